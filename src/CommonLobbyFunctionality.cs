@@ -1,0 +1,22 @@
+using UnityEngine;
+
+/// <summary>
+/// Describes the functionality that allows the player to leave the game
+/// Should be the same across all lobby types
+/// </summary>
+public class CommonLobbyFunctionality : MonoBehaviour
+{
+    [SerializeField]
+    private LobbyInfoButtonBehaviour infoButtons;
+    [SerializeField]
+    private GameObject functionality;
+
+    /// <summary>
+    /// infoButtons.Toggle takes no argument and runs on every call, whatever value is passed.
+    /// </summary>
+    public void Toggle(bool value)
+    {
+        infoButtons.Toggle();
+        functionality.SetActive(value);
+    }
+}

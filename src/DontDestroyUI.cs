@@ -1,0 +1,27 @@
+using UnityEngine;
+
+public class DontDestroyUI : MonoBehaviour
+{
+    /// <summary>
+    /// Static, so every copy shares it. A copy that starts while it is set destroys itself.
+    /// </summary>
+    static bool hasBeenCreated;
+
+    void Start()
+    {
+        if (!hasBeenCreated)
+        {
+            hasBeenCreated = true;
+        }
+        else
+        {
+            Destroy(gameObject);    
+        }
+        
+    }
+
+    private void OnDestroy()
+    {
+        hasBeenCreated = false;
+    }
+}

@@ -1,0 +1,9 @@
+public enum HeldObjectSettings {
+    Transform,
+    NoPosition,
+    NoRotation,
+    NoScale,
+    Powerup,
+    Hazard,
+    Spawnpoint
+}

@@ -1,0 +1,7 @@
+public enum InteractableColliderType {
+    FROSTY,
+    OUTHOUSE,
+    URNE_COIN,
+    BUMPER,
+    DRONE
+}

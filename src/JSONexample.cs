@@ -1,0 +1,12 @@
+using Newtonsoft.Json;
+using UnityEngine;
+
+/// <summary>
+/// Does nothing at runtime.
+/// </summary>
+public class JSONexample : MonoBehaviour
+{
+    void Start()
+    {
+    }
+}

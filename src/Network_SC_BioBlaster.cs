@@ -1,0 +1,55 @@
+using UnityEngine;
+
+[RequireComponent(typeof(SC_BioRifle))]
+public class Network_SC_BioBlaster : Bolt.GlobalEventListener
+{
+    SC_BioRifle bioBlaster;
+
+    public override void OnEvent(BioShotUpdateEvent evnt)
+    {
+        // The shot is matched by its exact position vector. Events for any other shot are ignored.
+        if (evnt.ID != transform.position)
+            return;
+
+        if (evnt.ScaleMultiplier != bioBlaster.CurrentStage)
+            bioBlaster.ScaleCorrection(evnt.ScaleMultiplier);
+    }
+
+    public override void OnEvent(BioShotDestroyedEvent evnt)
+    {
+        if (evnt.ID != transform.position)
+            return;
+
+        bioBlaster.ExternalDestroyShot();
+    }
+
+    void Start()
+    {
+        bioBlaster = GetComponent<SC_BioRifle>();
+        bioBlaster.OnScaleUpdate += TriggerUpdateEvent;
+        bioBlaster.OnTriggerDestroyShot += TriggerDestroyEvent;
+    }
+
+    void OnDestroy()
+    {
+        bioBlaster.OnScaleUpdate -= TriggerUpdateEvent;
+        bioBlaster.OnTriggerDestroyShot -= TriggerDestroyEvent;
+    }
+
+    void TriggerUpdateEvent()
+    {
+        // Scale updates are sent unreliably because a later update supersedes an earlier one. The
+        // destroy event is sent reliable and ordered.
+        BioShotUpdateEvent evnt = BioShotUpdateEvent.Create(Bolt.GlobalTargets.AllClients, Bolt.ReliabilityModes.Unreliable);
+        evnt.ScaleMultiplier = (float)bioBlaster.CurrentStage;
+        evnt.ID = transform.position;
+        evnt.Send();
+    }
+
+    void TriggerDestroyEvent()
+    {
+        BioShotDestroyedEvent evnt = BioShotDestroyedEvent.Create(Bolt.GlobalTargets.AllClients, Bolt.ReliabilityModes.ReliableOrdered);
+        evnt.ID = transform.position;
+        evnt.Send();
+    }
+}
