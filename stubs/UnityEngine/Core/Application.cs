@@ -1,0 +1,52 @@
+// Stand-in for UnityEngine: Application, the player's facts; the data folder is set by the host or a test.
+using System;
+
+namespace UnityEngine
+{
+    public enum SystemLanguage
+    {
+        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian,
+        Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean,
+        Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian,
+        Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown
+    }
+
+    public enum NetworkReachability
+    {
+        NotReachable,
+        ReachableViaCarrierDataNetwork,
+        ReachableViaLocalAreaNetwork
+    }
+
+    public static class Application
+    {
+        private static string dataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-data");
+
+        public static string persistentDataPath
+        {
+            get => dataPath;
+            set
+            {
+                dataPath = value;
+                PlayerPrefs.ReadFrom(value);
+            }
+        }
+
+        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+        public static bool isEditor => false;
+        public static bool isPlaying => true;
+        public static string version => "1.0";
+        public static NetworkReachability internetReachability => NetworkReachability.NotReachable;
+        public static bool quitRequested { get; private set; }
+
+        static Application()
+        {
+            EngineLoop.Resetting += () => quitRequested = false;
+        }
+
+        public static void Quit()
+        {
+            quitRequested = true;
+        }
+    }
+}

@@ -1,0 +1,208 @@
+// Stand-in for UnityEngine: GameObject, a named holder of components with active state, tag and layer.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> components = new List<Component>();
+        internal bool activeSelfValue = true;
+        internal bool isPrefabAsset;
+        internal int sceneHandle;
+        private Transform transformValue;
+
+        public GameObject() : this("New Game Object")
+        {
+        }
+
+        public GameObject(string name)
+        {
+            this.name = name;
+            sceneHandle = SceneManagement.SceneManager.ActiveHandle;
+            transformValue = (Transform)Activator.CreateInstance(typeof(Transform), true);
+            transformValue.gameObject = this;
+            components.Add(transformValue);
+            EngineLoop.Register(this);
+        }
+
+        public Transform transform => transformValue;
+        public GameObject gameObject => this;
+        public string tag { get; set; } = "Untagged";
+        public int layer { get; set; }
+        public bool activeSelf => activeSelfValue;
+
+        public bool activeInHierarchy
+        {
+            get
+            {
+                if (!activeSelfValue || destroyed) return false;
+                Transform parent = transformValue.parent;
+                return parent == null ? !isPrefabAsset : parent.gameObject.activeInHierarchy;
+            }
+        }
+
+        public SceneManagement.Scene scene => new SceneManagement.Scene(transformValue.root.gameObject.sceneHandle);
+
+        public bool CompareTag(string tag) => this.tag == tag;
+
+        internal void SetScene(int handle)
+        {
+            sceneHandle = handle;
+            foreach (Transform child in transformValue.children) child.gameObject.SetScene(handle);
+        }
+
+        public void SetActive(bool value)
+        {
+            if (activeSelfValue == value) return;
+            bool was = activeInHierarchy;
+            activeSelfValue = value;
+            if (was != activeInHierarchy) RefreshLife();
+        }
+
+        // Brings each component of this hierarchy in line with its active state (Awake/OnEnable/OnDisable).
+        internal void RefreshLife()
+        {
+            if (EngineLoop.LifeSuspended) return;
+            bool active = activeInHierarchy;
+            foreach (Component c in components.ToArray())
+            {
+                if (c.destroyed) continue;
+                if (active) c.Activate();
+                else c.Deactivate();
+            }
+            foreach (Transform child in transformValue.children.ToArray()) child.gameObject.RefreshLife();
+        }
+
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+
+        public Component AddComponent(Type componentType)
+        {
+            Component c = AddComponentSilently(componentType);
+            if (activeInHierarchy && !EngineLoop.LifeSuspended) c.Activate();
+            return c;
+        }
+
+        internal Component AddComponentSilently(Type componentType)
+        {
+            var c = (Component)Activator.CreateInstance(componentType, true);
+            c.gameObject = this;
+            if (c is Transform t)
+            {
+                transformValue.MoveTo(t);
+                components[0] = t;
+                transformValue = t;
+            }
+            else
+            {
+                components.Add(c);
+                EngineLoop.Register(c);
+            }
+            return c;
+        }
+
+        public T GetComponent<T>()
+        {
+            foreach (Component c in components)
+            {
+                if (c is T t && !c.destroyed) return t;
+            }
+            return default;
+        }
+
+        public Component GetComponent(Type type)
+        {
+            foreach (Component c in components)
+            {
+                if (type.IsInstanceOfType(c) && !c.destroyed) return c;
+            }
+            return null;
+        }
+
+        public T[] GetComponents<T>()
+        {
+            var found = new List<T>();
+            Collect(found, false, true);
+            return found.ToArray();
+        }
+
+        public T GetComponentInChildren<T>(bool includeInactive = false)
+        {
+            var found = new List<T>();
+            Collect(found, true, includeInactive);
+            return found.Count > 0 ? found[0] : default;
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        {
+            var found = new List<T>();
+            Collect(found, true, includeInactive);
+            return found.ToArray();
+        }
+
+        public T GetComponentInParent<T>()
+        {
+            for (Transform t = transformValue; t != null; t = t.parent)
+            {
+                if (!t.gameObject.activeInHierarchy) continue;
+                T found = t.gameObject.GetComponent<T>();
+                if (found != null) return found;
+            }
+            return default;
+        }
+
+        private void Collect<T>(List<T> found, bool children, bool includeInactive)
+        {
+            if (!includeInactive && !activeInHierarchy) return;
+            foreach (Component c in components)
+            {
+                if (c is T t && !c.destroyed) found.Add(t);
+            }
+            if (!children) return;
+            foreach (Transform child in transformValue.children) child.gameObject.Collect(found, true, includeInactive);
+        }
+
+        // Finds an active object by name, or by a path of names from a root separated by '/'.
+        public static GameObject Find(string name)
+        {
+            string path = name.TrimStart('/');
+            int slash = path.IndexOf('/');
+            string first = slash < 0 ? path : path.Substring(0, slash);
+            foreach (GameObject go in EngineLoop.LiveGameObjects())
+            {
+                if (!go.activeInHierarchy) continue;
+                if (slash < 0)
+                {
+                    if (go.name == name) return go;
+                }
+                else if (go.transform.parent == null && go.name == first)
+                {
+                    Transform t = go.transform.Find(path.Substring(slash + 1));
+                    if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+                }
+            }
+            return null;
+        }
+
+        public static GameObject FindGameObjectWithTag(string tag)
+        {
+            foreach (GameObject go in EngineLoop.LiveGameObjects())
+            {
+                if (go.activeInHierarchy && go.tag == tag) return go;
+            }
+            return null;
+        }
+
+        internal void DestroyNow()
+        {
+            foreach (Component c in components.ToArray())
+            {
+                if (!c.destroyed && c is Behaviour) c.DestroyNow();
+            }
+            foreach (Transform child in transformValue.children.ToArray()) child.gameObject.DestroyNow();
+            foreach (Component c in components) c.destroyed = true;
+            transformValue.Detach();
+            destroyed = true;
+        }
+    }
+}

@@ -1,0 +1,101 @@
+// Stand-in for UnityEngine: Input reads the keys and mouse position the host sets; Cursor keeps its state.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum KeyCode
+    {
+        None = 0,
+        Return = 13,
+        Escape = 27,
+        Space = 32,
+        Comma = 44,
+        Period = 46,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Keypad0 = 256, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9,
+        KeypadEnter = 271,
+        UpArrow = 273, DownArrow, RightArrow, LeftArrow,
+        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+        LeftShift = 304,
+        LeftControl = 306,
+        Mouse0 = 323, Mouse1, Mouse2
+    }
+
+    public enum CursorLockMode
+    {
+        None,
+        Locked,
+        Confined
+    }
+
+    public static class Cursor
+    {
+        public static bool visible { get; set; } = true;
+        public static CursorLockMode lockState { get; set; }
+    }
+
+    public static class Input
+    {
+        private static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> heldLastFrame = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> released = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> pending = new HashSet<KeyCode>();
+
+        public static Vector3 mousePosition { get; private set; }
+
+        static Input()
+        {
+            EngineLoop.Resetting += () =>
+            {
+                held.Clear();
+                heldLastFrame.Clear();
+                pressed.Clear();
+                released.Clear();
+                pending.Clear();
+                mousePosition = Vector3.zero;
+                Cursor.visible = true;
+                Cursor.lockState = CursorLockMode.None;
+            };
+        }
+
+        // The host presses (down) or releases a key; the change shows from the next frame on.
+        public static void SetKey(KeyCode key, bool down)
+        {
+            if (down)
+            {
+                held.Add(key);
+                pending.Add(key);
+            }
+            else
+            {
+                held.Remove(key);
+            }
+        }
+
+        public static void SetMousePosition(Vector3 position) => mousePosition = position;
+
+        // Called by the engine loop at the start of each frame.
+        internal static void NextFrame()
+        {
+            pressed.Clear();
+            released.Clear();
+            foreach (KeyCode key in pending) pressed.Add(key);
+            foreach (KeyCode key in heldLastFrame)
+            {
+                if (!held.Contains(key)) released.Add(key);
+            }
+            pending.Clear();
+            heldLastFrame.Clear();
+            heldLastFrame.UnionWith(held);
+            heldLastFrame.UnionWith(pressed);
+        }
+
+        public static bool anyKey => held.Count > 0 || pressed.Count > 0;
+        public static bool GetKey(KeyCode key) => held.Contains(key) || pressed.Contains(key);
+        public static bool GetKeyDown(KeyCode key) => pressed.Contains(key);
+        public static bool GetKeyUp(KeyCode key) => released.Contains(key);
+        public static float GetAxis(string axisName) => 0f;
+    }
+}

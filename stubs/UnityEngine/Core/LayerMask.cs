@@ -1,0 +1,43 @@
+// Stand-in for UnityEngine: LayerMask over a fixed table of the layer names the scripts use.
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct LayerMask
+    {
+        private static readonly string[] layers =
+        {
+            "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "",
+            "Player", "Actor", "Projectile", "AreaOfEffect", "Blocker", "Ground", "InteractableCollider", "HazardLayer",
+            "InvisibleForCamera", "MouseRayCollider", "ScorchMarkCollider"
+        };
+
+        [SerializeField]
+        private int m_Mask;
+
+        public int value
+        {
+            get => m_Mask;
+            set => m_Mask = value;
+        }
+
+        public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(layers, layerName);
+
+        public static string LayerToName(int layer) => layer >= 0 && layer < layers.Length ? layers[layer] : "";
+
+        public static int GetMask(params string[] layerNames)
+        {
+            int mask = 0;
+            foreach (string name in layerNames)
+            {
+                int layer = NameToLayer(name);
+                if (layer >= 0) mask |= 1 << layer;
+            }
+            return mask;
+        }
+
+        public static implicit operator int(LayerMask mask) => mask.m_Mask;
+        public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
+    }
+}
