@@ -1,5 +1,4 @@
 using UnityEngine;
-using Elrevio;
 
 public class Actor : MonoBehaviour
 {

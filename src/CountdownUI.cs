@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Bolt;
 using FMODUnity;
 using Tanknarok.Localization;
-using Tanknarok.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Rendering;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using FMODUnity;
 using UnityEngine;
-using WiredPlayer;
 
 /// <summary>
 /// A set of pistons driven along their own forward axis on a fixed interval; their colliders are

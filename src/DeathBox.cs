@@ -4,7 +4,6 @@ using UnityEngine;
 using FMOD.Studio;
 using FMODUnity;
 using System;
-using WiredPlayer;
 
 /// <summary>
 /// Raises a dummy rocket, shakes the box, then on the server fires a pooled missile at a random

@@ -3,7 +3,6 @@ using Newtonsoft.Json.Converters;
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using Powerups;
 
 /// <summary>
 /// Serialized level: objectInfo[i] gives the transform and settings for the prefab whose ID is

@@ -1,13 +1,6 @@
 using Bolt;
-using Controllers;
-using Lidgren.Network;
-using Maps;
-using PlayerData;
-using Player;
 using System;
 using System.Collections.Generic;
-using Tanknarok.Networking;
-using Tanknarok.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using Bolt;
 using Pathfinding;
-using Pathfinding.RVO;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using Pathfinding;
-using Pathfinding.RVO;
 using System;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using Bolt;
 
 using System;
-using ProtocolTokens;
 
 /// <summary>
 /// Relays tile spawns from the host to clients and applies received spawns locally.

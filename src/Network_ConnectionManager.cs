@@ -2,9 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Bolt;
-using ProtocolTokens;
+using static ProtocolTokens;
 using Tanknarok.Network;
-using Tanknarok.UI;
 using UdpKit;
 
 /// <summary>

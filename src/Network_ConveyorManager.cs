@@ -1,7 +1,6 @@
 using UnityEngine;
 using Bolt;
 
-using ProtocolTokens;
 
 [RequireComponent(typeof(ConveyorManager))]
 public class Network_ConveyorManager : GlobalEventListener

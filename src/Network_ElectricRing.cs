@@ -2,7 +2,7 @@ using UnityEngine;
 using Bolt;
 
 using System;
-using ProtocolTokens;
+using static ProtocolTokens;
 
 public class Network_ElectricRing : GlobalEventListener
 {

@@ -7,7 +7,6 @@ using Bolt;
 using TMPro;
 using Tanknarok.Network;
 using static TanknarokDebug;
-using Tanknarok.Utils;
 
 /// <summary>
 /// Tracks each connection's player slot and score so a backup host can rebuild the match when the

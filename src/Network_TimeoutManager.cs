@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Utils;
 
 /// <summary>
 /// The server watches every client connection and a client watches its server. A connection that

@@ -1,6 +1,5 @@
 using UnityEngine;
 using FMODUnity;
-using DG.Tweening;
 
 public class TV_BHG : TankVisual
 {

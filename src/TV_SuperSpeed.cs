@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using DG.Tweening;
 
 [RequireComponent(typeof(WC_SuperSpeed))]
 public class TV_SuperSpeed : TankVisual

@@ -1,4 +1,4 @@
-using ProtocolTokens;
+using static ProtocolTokens;
 using UnityEngine;
 
 /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Elrevio;
 
 /// <summary>
 /// ScriptableObject shared by every scene that references it, so the list and the static player

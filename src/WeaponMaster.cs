@@ -1,5 +1,4 @@
 using UnityEngine;
-using Elrevio;
 
 [CreateAssetMenu(fileName = "WeaponMaster", menuName = "Weapon Master", order = 1)]
 public class WeaponMaster : ScriptableObject

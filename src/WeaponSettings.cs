@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Elrevio;
 
 
 [CreateAssetMenu(fileName = "Weapon Settings", menuName = "Scriptable Object/Special/Weapon Settings", order = 1)]

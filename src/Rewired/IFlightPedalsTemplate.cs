@@ -3,8 +3,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using Rewired;
-using Rewired.Data;
-using Rewired.Data.Mapping;
 
 namespace Rewired {
     /// <summary>

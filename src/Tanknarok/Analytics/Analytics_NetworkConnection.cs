@@ -1,4 +1,3 @@
-using Tanknarok.UI;
 using UnityEngine;
 
 namespace Tanknarok.Analytics

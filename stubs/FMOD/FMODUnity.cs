@@ -1,0 +1,93 @@
+// Stand-in for FMOD for Unity: RuntimeManager creates instances and keeps buses by path; emitters play and stop their event; nothing sounds.
+using System;
+using System.Collections.Generic;
+using FMOD.Studio;
+using UnityEngine;
+
+namespace FMODUnity
+{
+    [AttributeUsage(AttributeTargets.Field)]
+    public class EventRefAttribute : Attribute
+    {
+    }
+
+    public static class RuntimeManager
+    {
+        private static readonly Dictionary<string, Bus> buses = new Dictionary<string, Bus>();
+
+        static RuntimeManager()
+        {
+            EngineLoop.Resetting += () =>
+            {
+                buses.Clear();
+                EventInstance.all.Clear();
+            };
+        }
+
+        public static EventInstance CreateInstance(string path)
+        {
+            return new EventInstance(path);
+        }
+
+        public static void PlayOneShot(string path)
+        {
+            PlayOneShot(path, Vector3.zero);
+        }
+
+        public static void PlayOneShot(string path, Vector3 position)
+        {
+            EventInstance instance = CreateInstance(path);
+            instance.start();
+            instance.release();
+        }
+
+        public static Bus GetBus(string path)
+        {
+            if (!buses.TryGetValue(path, out Bus bus))
+            {
+                bus = new Bus { state = new Bus.State() };
+                buses[path] = bus;
+            }
+            return bus;
+        }
+    }
+
+    public class StudioEventEmitter : MonoBehaviour
+    {
+        public string Event = "";
+
+        private EventInstance instance;
+
+        public EventInstance EventInstance => instance;
+
+        public void Play()
+        {
+            if (string.IsNullOrEmpty(Event))
+            {
+                return;
+            }
+            if (!instance.playing)
+            {
+                instance.release();
+                instance = RuntimeManager.CreateInstance(Event);
+            }
+            instance.start();
+        }
+
+        public void Stop()
+        {
+            instance.stop(STOP_MODE.ALLOWFADEOUT);
+            instance.release();
+        }
+
+        public bool IsPlaying()
+        {
+            return instance.playing;
+        }
+
+        public void SetParameter(string name, float value)
+        {
+            instance.SetParameter(name, value);
+        }
+    }
+}
