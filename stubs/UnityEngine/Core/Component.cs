@@ -34,11 +34,11 @@ namespace UnityEngine
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
 
         // Awake/OnEnable when the object becomes active, OnDisable when it stops; MonoBehaviour does the work.
-        internal virtual void Activate()
+        internal virtual void LifeStart()
         {
         }
 
-        internal virtual void Deactivate()
+        internal virtual void LifeStop()
         {
         }
 
@@ -60,8 +60,8 @@ namespace UnityEngine
                 if (enabledValue == value) return;
                 enabledValue = value;
                 if (EngineLoop.LifeSuspended || gameObject == null || !gameObject.activeInHierarchy) return;
-                if (value) Activate();
-                else Deactivate();
+                if (value) LifeStart();
+                else LifeStop();
             }
         }
 

@@ -5,12 +5,12 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        public static void Log(object message) => Console.WriteLine(message);
-        public static void Log(object message, Object context) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.WriteLine(message);
-        public static void LogWarning(object message, Object context) => Console.WriteLine(message);
-        public static void LogError(object message) => Console.WriteLine(message);
-        public static void LogError(object message, Object context) => Console.WriteLine(message);
+        public static void Log(object message) => Console.WriteLine(message ?? "Null");
+        public static void Log(object message, Object context) => Console.WriteLine(message ?? "Null");
+        public static void LogWarning(object message) => Console.WriteLine(message ?? "Null");
+        public static void LogWarning(object message, Object context) => Console.WriteLine(message ?? "Null");
+        public static void LogError(object message) => Console.WriteLine(message ?? "Null");
+        public static void LogError(object message, Object context) => Console.WriteLine(message ?? "Null");
         public static void LogException(Exception exception) => Console.WriteLine(exception);
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }

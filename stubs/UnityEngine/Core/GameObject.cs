@@ -68,18 +68,26 @@ namespace UnityEngine
             foreach (Component c in components.ToArray())
             {
                 if (c.destroyed) continue;
-                if (active) c.Activate();
-                else c.Deactivate();
+                if (active) c.LifeStart();
+                else c.LifeStop();
             }
             foreach (Transform child in transformValue.children.ToArray()) child.gameObject.RefreshLife();
         }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
+        // Components named by [RequireComponent] are added first when missing, as Unity does.
         public Component AddComponent(Type componentType)
         {
+            foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
+                {
+                    if (required != null && !required.IsAbstract && GetComponent(required) == null) AddComponent(required);
+                }
+            }
             Component c = AddComponentSilently(componentType);
-            if (activeInHierarchy && !EngineLoop.LifeSuspended) c.Activate();
+            if (activeInHierarchy && !EngineLoop.LifeSuspended) c.LifeStart();
             return c;
         }
 

@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine: Input reads the keys and mouse position the host sets; Cursor keeps its state.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -95,6 +96,7 @@ namespace UnityEngine
         public static bool anyKey => held.Count > 0 || pressed.Count > 0;
         public static bool GetKey(KeyCode key) => held.Contains(key) || pressed.Contains(key);
         public static bool GetKeyDown(KeyCode key) => pressed.Contains(key);
+        public static bool GetKeyDown(string name) => GetKeyDown((KeyCode)Enum.Parse(typeof(KeyCode), name.Replace(" ", ""), true));
         public static bool GetKeyUp(KeyCode key) => released.Contains(key);
         public static float GetAxis(string axisName) => 0f;
     }

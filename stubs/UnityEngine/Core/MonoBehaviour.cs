@@ -10,7 +10,7 @@ namespace UnityEngine
         internal bool enabledLive;
         internal bool started;
 
-        internal override void Activate()
+        internal override void LifeStart()
         {
             if (!awoken)
             {
@@ -26,7 +26,7 @@ namespace UnityEngine
             }
         }
 
-        internal override void Deactivate()
+        internal override void LifeStop()
         {
             if (!gameObject.activeInHierarchy) EngineLoop.StopCoroutines(this);
             if (!enabledLive) return;

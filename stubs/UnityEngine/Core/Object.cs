@@ -6,20 +6,6 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    [Flags]
-    public enum HideFlags
-    {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
-        HideAndDontSave = 61
-    }
-
     public class Object
     {
         private static int nextInstanceId = 1;
@@ -32,8 +18,6 @@ namespace UnityEngine
             get => objectName;
             set => objectName = value;
         }
-
-        public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() => instanceId;
 
