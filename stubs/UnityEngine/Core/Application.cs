@@ -41,7 +41,11 @@ namespace UnityEngine
 
         static Application()
         {
-            EngineLoop.Resetting += () => quitRequested = false;
+            EngineLoop.Resetting += () =>
+            {
+                quitRequested = false;
+                systemLanguage = SystemLanguage.English;
+            };
         }
 
         public static void Quit()

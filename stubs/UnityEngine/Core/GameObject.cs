@@ -42,8 +42,6 @@ namespace UnityEngine
             }
         }
 
-        public SceneManagement.Scene scene => new SceneManagement.Scene(transformValue.root.gameObject.sceneHandle);
-
         public bool CompareTag(string tag) => this.tag == tag;
 
         internal void SetScene(int handle)
@@ -125,13 +123,6 @@ namespace UnityEngine
                 if (type.IsInstanceOfType(c) && !c.destroyed) return c;
             }
             return null;
-        }
-
-        public T[] GetComponents<T>()
-        {
-            var found = new List<T>();
-            Collect(found, false, true);
-            return found.ToArray();
         }
 
         public T GetComponentInChildren<T>(bool includeInactive = false)

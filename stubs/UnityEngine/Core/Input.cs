@@ -34,6 +34,15 @@ namespace UnityEngine
     {
         public static bool visible { get; set; } = true;
         public static CursorLockMode lockState { get; set; }
+
+        static Cursor()
+        {
+            EngineLoop.Resetting += () =>
+            {
+                visible = true;
+                lockState = CursorLockMode.None;
+            };
+        }
     }
 
     public static class Input
@@ -56,8 +65,6 @@ namespace UnityEngine
                 released.Clear();
                 pending.Clear();
                 mousePosition = Vector3.zero;
-                Cursor.visible = true;
-                Cursor.lockState = CursorLockMode.None;
             };
         }
 

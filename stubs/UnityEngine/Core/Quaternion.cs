@@ -150,15 +150,13 @@ namespace UnityEngine
 
         public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
 
-        public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
+        private static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
         {
             float sign = Dot(a, b) < 0f ? -1f : 1f;
             return new Quaternion(a.x + (b.x * sign - a.x) * t, a.y + (b.y * sign - a.y) * t, a.z + (b.z * sign - a.z) * t, a.w + (b.w * sign - a.w) * t).normalized;
         }
 
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => SlerpUnclamped(a, b, Mathf.Clamp01(t));
-
-        public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
+        private static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
         {
             float dot = Dot(a, b);
             if (dot < 0f)

@@ -34,7 +34,7 @@ namespace UnityEngine
             }
         }
 
-        public static Vector3 onUnitSphere
+        private static Vector3 onUnitSphere
         {
             get
             {

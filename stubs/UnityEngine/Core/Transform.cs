@@ -182,11 +182,6 @@ namespace UnityEngine
             rotation = q * rotation;
         }
 
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self)
-        {
-            position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-        }
-
         public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
 
         public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
