@@ -17,7 +17,7 @@ namespace UnityEngine
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
         private static readonly List<Invocation> invocations = new List<Invocation>();
         private static readonly List<(Object target, double due)> destroys = new List<(Object, double)>();
-        private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+        private static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
         private static double frameTime;
         private static double fixedTime;
         private static int suspended;
@@ -156,14 +156,15 @@ namespace UnityEngine
             return found;
         }
 
-        // Calls a lifecycle or invoked method found by name (private included); exceptions are logged as Unity does.
-        internal static object Send(Object target, string method)
+        // Calls a lifecycle, message or invoked method found by name (private included), with the arguments given;
+        // exceptions are logged as Unity does. Stand-ins raise messages such as OnTriggerEnter(other) through it.
+        internal static object Send(Object target, string method, params object[] args)
         {
-            MethodInfo m = FindMethod(target.GetType(), method);
+            MethodInfo m = FindMethod(target.GetType(), method, args.Length);
             if (m == null) return null;
             try
             {
-                return m.Invoke(target, null);
+                return m.Invoke(target, args);
             }
             catch (TargetInvocationException e)
             {
@@ -172,15 +173,21 @@ namespace UnityEngine
             }
         }
 
-        private static MethodInfo FindMethod(Type type, string name)
+        private static MethodInfo FindMethod(Type type, string name, int argCount)
         {
-            if (methods.TryGetValue((type, name), out MethodInfo found)) return found;
-            for (Type t = type; t != null && t.Assembly != typeof(EngineLoop).Assembly; t = t.BaseType)
+            if (methods.TryGetValue((type, name, argCount), out MethodInfo found)) return found;
+            for (Type t = type; t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) && t != typeof(Object) && found == null; t = t.BaseType)
             {
-                found = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-                if (found != null) break;
+                foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (m.Name == name && m.GetParameters().Length == argCount)
+                    {
+                        found = m;
+                        break;
+                    }
+                }
             }
-            methods[(type, name)] = found;
+            methods[(type, name, argCount)] = found;
             return found;
         }
 
@@ -310,7 +317,7 @@ namespace UnityEngine
                 if (i.repeatRate > 0f) i.due += i.repeatRate;
                 else invocations.Remove(i);
                 if (i.owner.destroyed) continue;
-                if (FindMethod(i.owner.GetType(), i.method) == null) Debug.LogError("Trying to Invoke method: " + i.owner.GetType().Name + "." + i.method + " couldn't be called.");
+                if (FindMethod(i.owner.GetType(), i.method, 0) == null) Debug.LogError("Trying to Invoke method: " + i.owner.GetType().Name + "." + i.method + " couldn't be called.");
                 else Send(i.owner, i.method);
             }
         }
