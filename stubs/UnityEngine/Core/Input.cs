@@ -48,7 +48,7 @@ namespace UnityEngine
     public static class Input
     {
         private static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
-        private static readonly HashSet<KeyCode> heldLastFrame = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> heldThisFrame = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> released = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> pending = new HashSet<KeyCode>();
@@ -60,7 +60,7 @@ namespace UnityEngine
             EngineLoop.Resetting += () =>
             {
                 held.Clear();
-                heldLastFrame.Clear();
+                heldThisFrame.Clear();
                 pressed.Clear();
                 released.Clear();
                 pending.Clear();
@@ -68,7 +68,7 @@ namespace UnityEngine
             };
         }
 
-        // The host presses (down) or releases a key; the change shows from the next frame on.
+        // The host presses (down) or releases a key.
         public static void SetKey(KeyCode key, bool down)
         {
             if (down)
@@ -84,24 +84,24 @@ namespace UnityEngine
 
         public static void SetMousePosition(Vector3 position) => mousePosition = position;
 
-        // Called by the engine loop at the start of each frame.
+        // Called by the engine loop at the start of each frame: what the host set since shows from now on.
         internal static void NextFrame()
         {
             pressed.Clear();
             released.Clear();
-            foreach (KeyCode key in pending) pressed.Add(key);
-            foreach (KeyCode key in heldLastFrame)
-            {
-                if (!held.Contains(key)) released.Add(key);
-            }
+            pressed.UnionWith(pending);
             pending.Clear();
-            heldLastFrame.Clear();
-            heldLastFrame.UnionWith(held);
-            heldLastFrame.UnionWith(pressed);
+            foreach (KeyCode key in heldThisFrame)
+            {
+                if (!held.Contains(key) && !pressed.Contains(key)) released.Add(key);
+            }
+            heldThisFrame.Clear();
+            heldThisFrame.UnionWith(held);
+            heldThisFrame.UnionWith(pressed);
         }
 
-        public static bool anyKey => held.Count > 0 || pressed.Count > 0;
-        public static bool GetKey(KeyCode key) => held.Contains(key) || pressed.Contains(key);
+        public static bool anyKey => heldThisFrame.Count > 0;
+        public static bool GetKey(KeyCode key) => heldThisFrame.Contains(key);
         public static bool GetKeyDown(KeyCode key) => pressed.Contains(key);
         public static bool GetKeyDown(string name) => GetKeyDown((KeyCode)Enum.Parse(typeof(KeyCode), name.Replace(" ", ""), true));
         public static bool GetKeyUp(KeyCode key) => released.Contains(key);

@@ -78,7 +78,7 @@ namespace UnityEngine
             var found = new SortedDictionary<string, Object>(StringComparer.Ordinal);
             foreach (var pair in registered)
             {
-                if (path.Length > 0 && !pair.Key.StartsWith(path + "/")) continue;
+                if (path.Length > 0 && pair.Key != path && !pair.Key.StartsWith(path + "/")) continue;
                 Object match = Match(pair.Value, systemTypeInstance);
                 if (match != null) found[pair.Key] = match;
             }
