@@ -62,11 +62,10 @@ namespace UnityEngine
         internal void RefreshLife()
         {
             if (EngineLoop.LifeSuspended) return;
-            bool active = activeInHierarchy;
             foreach (Component c in components.ToArray())
             {
                 if (c.destroyed) continue;
-                if (active) c.LifeStart();
+                if (activeInHierarchy) c.LifeStart();
                 else c.LifeStop();
             }
             foreach (Transform child in transformValue.children.ToArray()) child.gameObject.RefreshLife();
