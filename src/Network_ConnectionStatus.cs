@@ -4,7 +4,7 @@ using Bolt;
 using UdpKit;
 using UnityEngine;
 using Photon.Realtime;
-using Utils;
+using static Utils;
 
 /// <summary>
 /// Network status manager

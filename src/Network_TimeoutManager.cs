@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using static Utils;
 
 /// <summary>
 /// The server watches every client connection and a client watches its server. A connection that

@@ -162,7 +162,7 @@ public class SC_Missile : BaseShot
         this.hitPosition = this.endPos;
 
         // Gravity is passed as a negative value to match the downward force used in flight.
-        ThrowData data = Utils.CalculateThrowData(this.startPos, this.endPos, this.maxHeight,-g );
+        Utils.ThrowData data = Utils.CalculateThrowData(this.startPos, this.endPos, this.maxHeight,-g );
         return data.velocity;
     }
 
