@@ -6,5 +6,6 @@ using UnityEngine;
 public enum NetworkProjectileDamage {
 
     FAVOUR_THE_SHOOTER,
-    SERVER_AUTHORATIVE
+    SERVER_AUTHORATIVE,
+    CLIENT_AUTHORATIVE
 }
