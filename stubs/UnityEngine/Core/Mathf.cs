@@ -35,6 +35,12 @@ namespace UnityEngine
             foreach (float v in values) m = Math.Min(m, v);
             return m;
         }
+        public static int Min(params int[] values)
+        {
+            int m = values.Length > 0 ? values[0] : 0;
+            foreach (int v in values) m = Math.Min(m, v);
+            return m;
+        }
         public static float Max(float a, float b) => a > b ? a : b;
         public static int Max(int a, int b) => a > b ? a : b;
         public static float Max(params float[] values)
