@@ -1,0 +1,47 @@
+// Stand-in for Bolt: the runtime settings asset and the start config copied from it, keeping the values set.
+public class BoltConfig
+{
+    public bool useNetworkSimulation;
+    public float simulatedPingMean;
+    public float simulatedLoss;
+}
+
+public class BoltRuntimeSettings
+{
+    private static BoltRuntimeSettings settings;
+
+    public static BoltRuntimeSettings instance
+    {
+        get
+        {
+            if (settings == null)
+            {
+                settings = new BoltRuntimeSettings();
+            }
+            return settings;
+        }
+    }
+
+    public string photonAppId = "";
+    public bool photonUsePunch;
+    public int RoomUpdateRate;
+    public int RoomCreateTimeout;
+    public int RoomJoinTimeout;
+    public bool overrideTimeScale;
+    private readonly BoltConfig config = new BoltConfig();
+
+    internal static void Clear()
+    {
+        settings = null;
+    }
+
+    public BoltConfig GetConfigCopy()
+    {
+        return new BoltConfig
+        {
+            useNetworkSimulation = config.useNetworkSimulation,
+            simulatedPingMean = config.simulatedPingMean,
+            simulatedLoss = config.simulatedLoss
+        };
+    }
+}
