@@ -188,7 +188,7 @@ namespace Tanknarok.Network
 							tankShooting.FireBarrelWeapon();
 							if (evnt.LastShot)
 							{
-								tankShooting.ResetBarrelWeapon();
+								tankShooting.ResetBarrelWeapon(false);
 							}
 						}
 
@@ -201,7 +201,7 @@ namespace Tanknarok.Network
 						tankShooting.FireAddonWeapon();
 						if (evnt.LastShot)
 						{
-							tankShooting.ResetAddonWeapon();
+							tankShooting.ResetAddonWeapon(false);
 						}
 
 						break;
