@@ -1,0 +1,173 @@
+// Stand-in for UnityEngine UI: selectables keep navigation, colours and values; value changes and clicks invoke their listeners.
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public struct Navigation
+    {
+        public Selectable selectOnUp { get; set; }
+
+        public Selectable selectOnDown { get; set; }
+
+        public Selectable selectOnLeft { get; set; }
+
+        public Selectable selectOnRight { get; set; }
+    }
+
+    public struct ColorBlock
+    {
+        public Color normalColor { get; set; }
+    }
+
+    public class Selectable : UIBehaviour
+    {
+        [field: SerializeField]
+        public Navigation navigation { get; set; }
+
+        [field: SerializeField]
+        public ColorBlock colors { get; set; } = new ColorBlock { normalColor = Color.white };
+
+        public virtual void Select()
+        {
+            if (EventSystem.current != null)
+            {
+                EventSystem.current.SetSelectedGameObject(gameObject);
+            }
+        }
+
+        public Selectable FindSelectableOnUp()
+        {
+            return navigation.selectOnUp;
+        }
+
+        public Selectable FindSelectableOnDown()
+        {
+            return navigation.selectOnDown;
+        }
+
+        public Selectable FindSelectableOnLeft()
+        {
+            return navigation.selectOnLeft;
+        }
+
+        public Selectable FindSelectableOnRight()
+        {
+            return navigation.selectOnRight;
+        }
+    }
+
+    public class Button : Selectable
+    {
+        [System.Serializable]
+        public class ButtonClickedEvent : UnityEvent
+        {
+        }
+
+        [field: SerializeField]
+        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+    }
+
+    public class Toggle : Selectable
+    {
+        [System.Serializable]
+        public class ToggleEvent : UnityEvent<bool>
+        {
+        }
+
+        [SerializeField] private bool on = true;
+
+        [field: SerializeField]
+        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+
+        public bool isOn
+        {
+            get { return on; }
+            set
+            {
+                if (on != value)
+                {
+                    on = value;
+                    onValueChanged.Invoke(value);
+                }
+            }
+        }
+    }
+
+    public class Slider : Selectable
+    {
+        [System.Serializable]
+        public class SliderEvent : UnityEvent<float>
+        {
+        }
+
+        [SerializeField] private float min;
+        [SerializeField] private float max = 1f;
+        [SerializeField] private float current;
+
+        [field: SerializeField]
+        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+
+        public float minValue
+        {
+            get { return min; }
+            set
+            {
+                min = value;
+                Set(current);
+            }
+        }
+
+        public float maxValue
+        {
+            get { return max; }
+            set
+            {
+                max = value;
+                Set(current);
+            }
+        }
+
+        public float value
+        {
+            get { return current; }
+            set { Set(value); }
+        }
+
+        private void Set(float input)
+        {
+            float clamped = Mathf.Clamp(input, min, max);
+            if (clamped != current)
+            {
+                current = clamped;
+                onValueChanged.Invoke(clamped);
+            }
+        }
+    }
+
+    public class Scrollbar : Selectable
+    {
+        [field: SerializeField]
+        public float value { get; set; }
+    }
+
+    public class Dropdown : Selectable
+    {
+        [field: SerializeField]
+        public int value { get; set; }
+    }
+
+    public class InputField : Selectable
+    {
+        [field: SerializeField]
+        public string text { get; set; } = "";
+
+        public void ActivateInputField()
+        {
+        }
+
+        public void MoveTextEnd(bool shift)
+        {
+        }
+    }
+}
