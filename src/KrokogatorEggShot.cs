@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.VFX;
 using Tanknarok.Network;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.VFX;
 using Tanknarok.Network;
 
 public class Network_KrokogatorEggShot : MonoBehaviour {
