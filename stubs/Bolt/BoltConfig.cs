@@ -1,4 +1,6 @@
 // Stand-in for Bolt: the runtime settings asset and the start config copied from it, keeping the values set.
+using UnityEngine;
+
 public class BoltConfig
 {
     public bool useNetworkSimulation;
@@ -9,6 +11,11 @@ public class BoltConfig
 public class BoltRuntimeSettings
 {
     private static BoltRuntimeSettings settings;
+
+    static BoltRuntimeSettings()
+    {
+        EngineLoop.Resetting += () => settings = null;
+    }
 
     public static BoltRuntimeSettings instance
     {
@@ -29,11 +36,6 @@ public class BoltRuntimeSettings
     public int RoomJoinTimeout;
     public bool overrideTimeScale;
     private readonly BoltConfig config = new BoltConfig();
-
-    internal static void Clear()
-    {
-        settings = null;
-    }
 
     public BoltConfig GetConfigCopy()
     {

@@ -31,12 +31,18 @@ public static class BoltNetwork
 {
     private static BoltNetworkModes mode;
     private static bool singlePlayer;
-    private static bool hooked;
     private static ulong lastNetworkId;
     private static GameObject globalBehaviours;
     private static readonly List<Action> pending = new List<Action>();
     private static readonly Dictionary<PrefabId, GameObject> prefabs = new Dictionary<PrefabId, GameObject>();
     internal static readonly List<BoltEntity> entities = new List<BoltEntity>();
+
+    static BoltNetwork()
+    {
+        EngineLoop.BeforeUpdate += Update;
+        EngineLoop.FixedStep += FixedStep;
+        EngineLoop.Resetting += Clear;
+    }
 
     public static bool IsRunning
     {
@@ -81,7 +87,6 @@ public static class BoltNetwork
     /// <summary>The host registers the prefab a PrefabId stands for, as Bolt's prefab database did.</summary>
     public static void RegisterPrefab(PrefabId prefabId, GameObject prefab)
     {
-        Hook();
         prefabs[prefabId] = prefab;
     }
 
@@ -130,7 +135,6 @@ public static class BoltNetwork
 
     private static BoltEntity Attach(GameObject gameObject, IProtocolToken token)
     {
-        Hook();
         BoltEntity entity = gameObject.GetComponent<BoltEntity>();
         entity.IsAttached = true;
         entity.IsOwner = true;
@@ -183,7 +187,6 @@ public static class BoltNetwork
 
     internal static void Start(BoltNetworkModes newMode, bool newSinglePlayer)
     {
-        Hook();
         mode = newMode;
         singlePlayer = newSinglePlayer;
         ServerFrame = 0;
@@ -265,20 +268,7 @@ public static class BoltNetwork
     /// <summary>Session requests are answered in the next frame.</summary>
     internal static void Later(Action action)
     {
-        Hook();
         pending.Add(action);
-    }
-
-    internal static void Hook()
-    {
-        if (hooked)
-        {
-            return;
-        }
-        hooked = true;
-        EngineLoop.BeforeUpdate += Update;
-        EngineLoop.FixedStep += FixedStep;
-        EngineLoop.Resetting += Clear;
     }
 
     /// <summary>Runs what was requested and raises what was sent before this frame, in that order.</summary>
@@ -320,10 +310,6 @@ public static class BoltNetwork
 
     private static void Clear()
     {
-        EngineLoop.BeforeUpdate -= Update;
-        EngineLoop.FixedStep -= FixedStep;
-        EngineLoop.Resetting -= Clear;
-        hooked = false;
         mode = BoltNetworkModes.None;
         singlePlayer = false;
         ServerFrame = 0;
@@ -335,6 +321,5 @@ public static class BoltNetwork
         Bolt.Event.queue.Clear();
         GlobalEventListenerBase.listeners.Clear();
         BoltMatchmaking.Clear();
-        BoltRuntimeSettings.Clear();
     }
 }

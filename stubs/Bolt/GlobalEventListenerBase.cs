@@ -13,7 +13,6 @@ namespace BoltInternal
 
         protected void OnEnable()
         {
-            BoltNetwork.Hook();
             listeners.Add(this);
         }
 
