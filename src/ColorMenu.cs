@@ -288,7 +288,7 @@ public class ColorMenu : MonoBehaviour {
     /// Only reads colour buttons in the lobby; each player changes by at most one step per frame.
     /// </summary>
     void Update() {
-        if(GameManager.gameState == GameManager.GameState.LOBBY) {
+        if(GameManager.gameState == GameState.LOBBY) {
             foreach (var selecterData in allSelecterData.Values) {
                 if (selecterData.RewiredPlayer != null) {
                     if (selecterData.RewiredPlayer.GetButtonDown(RewiredInputStrings.lobbyChangeColorLeft)) {

@@ -7,10 +7,10 @@ public class ControlUIIcons : ScriptableObject {
     public Sprite ps4;
 
     /// <summary>
-    /// Keyboard is used for any scheme other than CONTROLLER.
+    /// Keyboard is used for any scheme other than Controller.
     /// </summary>
     public Sprite GetIcon(ControlScheme controlScheme, ControllerTypes controllerType) {
-        if (controlScheme == ControlScheme.CONTROLLER) {
+        if (controlScheme == ControlScheme.Controller) {
             return GetSpesificControllerIcon(controllerType);
 
         } else return keyboard;

@@ -82,7 +82,7 @@ public class ErrorBoxHandler : MonoBehaviour
 
         switch (reason)
         {
-            case DisconnectReason.KICKED_BY_SERVER:
+            case DisconnectReason.KICKED_BY_HOST:
                 errorBox.Show(ErrorBoxUI.Error.KICKED_BY_SERVER_FORCED);
                 return;
             case DisconnectReason.PLAYER_CONNECTION_TIMEOUT:

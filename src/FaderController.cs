@@ -44,7 +44,7 @@ public class FaderController : GlobalEventListener
         // Any start mode shows the fader. It is hidden again by SessionCreated, by a running
         // single-player game, or when a client's initializer starts.
         if (boltState == InitBolt.BoltState.StartingClient ||
-            boltState == InitBolt.BoltState.StartingHost ||
+            boltState == InitBolt.BoltState.StartingOnlineServer ||
             boltState == InitBolt.BoltState.StartingSinglePlayer)
         {
             ToggleFader(true);

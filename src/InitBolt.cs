@@ -1264,7 +1264,7 @@ public class InitBolt : GlobalEventListener
         matchMaking.JoinedSession = false;
         // Only a client that was kicked or timed out falls back to local play here; other
         // disconnects are handled by the shutdown path.
-        if (disconnectReason == DisconnectReason.KICKED || disconnectReason == DisconnectReason.PLAYER_CONNECTION_TIMEOUT)
+        if (disconnectReason == DisconnectReason.KICKED_BY_HOST || disconnectReason == DisconnectReason.PLAYER_CONNECTION_TIMEOUT)
         {
             if (Running && BoltNetwork.IsRunning)
             {
@@ -1368,11 +1368,11 @@ public class InitBolt : GlobalEventListener
         if (Network_ConnectionManager.Blacklist.Contains(incomingClientToken.nickname))
         {
             // Blacklisting is by nickname only, checked before the version so kicked players
-            // receive KICKED rather than VERSION_MISMATCH.
+            // receive CONNECTION_REFUSED_BLACKLISTED rather than DIFFERENT_GAMEVERSION.
             if (TanknarokDebug.IsLogLevelActive(TanknarokDebug.LogCategory.BOLT))
                 Debug.Log("User " + incomingClientToken.nickname + " has been blacklisted");
             ProtocolTokens.CustomDisconnectReason disconnectToken = new ProtocolTokens.CustomDisconnectReason();
-            disconnectToken.reason = (int)DisconnectReason.KICKED;
+            disconnectToken.reason = (int)DisconnectReason.CONNECTION_REFUSED_BLACKLISTED;
             BoltNetwork.Refuse(endpoint, disconnectToken);
             return;
         }
@@ -1381,7 +1381,7 @@ public class InitBolt : GlobalEventListener
         if (incomingClientToken.version != Application.version)
         {
             ProtocolTokens.CustomDisconnectReason disconnectToken = new ProtocolTokens.CustomDisconnectReason();
-            disconnectToken.reason = (int)DisconnectReason.VERSION_MISMATCH;
+            disconnectToken.reason = (int)DisconnectReason.DIFFERENT_GAMEVERSION;
             BoltNetwork.Refuse(endpoint, disconnectToken);
             return;
         }

@@ -28,7 +28,7 @@ public class InitBoltUI : MonoBehaviour
     private CanvasGroupAlphaAnimator textInfoCanvasGroup = null;
 
     /// <summary>
-    /// Left at its default value on purpose. SetTextInfo turns LocalizationKey.empty into an empty
+    /// Left at its default value on purpose. SetTextInfo turns this key into an empty
     /// string rather than its name.
     /// </summary>
     private LocalizationKey empty;
@@ -143,7 +143,7 @@ public class InitBoltUI : MonoBehaviour
     {
         // Turns the key into its enum name, which is what the localized text component looks up.
         // The empty key maps to "" so nothing is shown.
-        string localization = key == LocalizationKey.empty ? "" : key.ToString();
+        string localization = key == empty ? "" : key.ToString();
         if(textActive)
             textInfo.SetLocalizationKey(localization);
 

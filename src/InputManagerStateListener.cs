@@ -101,7 +101,7 @@ public class InputManagerStateListener
 
     private void OnBoltStateChanged(InitBolt.BoltState boltState)
     {
-        if (boltState == InitBolt.BoltState.Starting ||
+        if (boltState == InitBolt.BoltState.StartingOnlineServer ||
             boltState == InitBolt.BoltState.StartingClient ||
             boltState == InitBolt.BoltState.StartingSinglePlayer)
         {

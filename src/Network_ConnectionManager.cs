@@ -374,7 +374,7 @@ public class Network_ConnectionManager : GlobalEventListener
         if (!Network_HostMigration.hostMigrationOngoing)
         {
             //This check is to ensure that when you connect in WIN lobby you dont see the pop up for waiting for players to join! 
-            if (!waitToJoinScreen.Active && evnt.CurrentTheme != (int) Theme.MAINMENU && evnt.CurrentTheme != (int) Theme.WINLOBBY
+            if (!waitToJoinScreen.Active && evnt.CurrentTheme != (int) Theme.MAINLOBBY && evnt.CurrentTheme != (int) Theme.WINLOBBY
                )
             {
                 waitToJoinScreen.ToggleActive(true, evnt.CurrentTheme);

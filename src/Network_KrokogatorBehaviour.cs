@@ -92,9 +92,9 @@ public class Network_KrokogatorBehaviour : EntityBehaviour<IKrokogator> {
             krokogatorDummy.Head.SetJawAngle(state.JawAngle);
             krokogatorDummy.TargetDirection = state.TargetDirection;
 
-            // The bite target is applied only while in BITE, so the offset is ignored in every
+            // The bite target is applied only while in BITING_TARGET, so the offset is ignored in every
             // other state.
-            if (state.State == (int)KrokogatorState.BITE) {
+            if (state.State == (int)KrokogatorBehaviour.KrokogatorState.BITING_TARGET) {
                 krokogatorDummy.SetBiteTarget(state.TargetPlayer, state.BitePositionOffset);
             }
         }

@@ -362,7 +362,7 @@ public class TankSpawner : Bolt.GlobalEventListener
                 // pass, so this player's write-back and every later player are skipped that frame.
                 float addRemoveTimer = addRemoveTimers[i];
 
-                if (GameManager.networkState == GameManager.NetworkState.DISCONNECTED
+                if (GameManager.networkState == NetworkState.LOCAL
                     && player.GetButton(RewiredInputStrings.lobbyLeave) && localPlayersHasTank.ContainsKey(player))
                 {
                     if (!BoltNetwork.IsSinglePlayer)
@@ -404,7 +404,7 @@ public class TankSpawner : Bolt.GlobalEventListener
                     {
                         return;
                     }
-                    if (GameManager.networkState == GameManager.NetworkState.DISCONNECTED)
+                    if (GameManager.networkState == NetworkState.LOCAL)
                     {
                         addRemoveTimer = 0f;
                         SpawnTanks(i);

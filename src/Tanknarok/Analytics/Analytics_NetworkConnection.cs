@@ -64,7 +64,7 @@ namespace Tanknarok.Analytics
 			}
 			else
 			{
-				if (boltState == InitBolt.BoltState.StartingServer)
+				if (boltState == InitBolt.BoltState.StartingOnlineServer)
 				{
 					EndQuickJoinSequence(Analytics_States.QuickJoinState.started_server);
 				}

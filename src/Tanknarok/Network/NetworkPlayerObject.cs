@@ -78,7 +78,7 @@ namespace Tanknarok.Network
 
                 //spawn
 
-                if (playerType == PlayerType.PLAYER_CLIENT)
+                if (playerType == PlayerType.LOCAL)
                 {
                     tank = BoltNetwork.Instantiate(BoltPrefabs.Player_Tank, settingsToken);
                 }
