@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// A vehicle; VehicleVariableList keeps a list of them.
+/// </summary>
+public class Vehicle : MonoBehaviour
+{
+}
