@@ -360,12 +360,13 @@ public class TankPropertiesList : ScriptableObject
     }
 
     /// <summary>
-    /// Resets the list and Count only; static player lists, waiting lists and OnDestroyed
+    /// Resets the list and the counts only; static player lists, waiting lists and OnDestroyed
     /// subscriptions are left as they are.
     /// </summary>
     public void Clean()
     {
         variable.Clear();
         Count = 0;
+        count = Count;
     }
 }
