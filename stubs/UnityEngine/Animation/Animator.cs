@@ -17,10 +17,7 @@ namespace UnityEngine
 
         public AnimatorOverrideController(RuntimeAnimatorController controller)
         {
-            runtimeAnimatorController = controller;
         }
-
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
         public AnimationClip this[string name]
         {

@@ -26,12 +26,12 @@ namespace UnityEngine
 
     public class AnimationCurve
     {
+        private readonly Keyframe[] keys;
+
         public AnimationCurve(params Keyframe[] keys)
         {
             this.keys = keys;
         }
-
-        public Keyframe[] keys { get; set; }
 
         public float Evaluate(float time)
         {

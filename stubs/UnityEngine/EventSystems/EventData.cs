@@ -13,8 +13,7 @@ namespace UnityEngine.EventSystems
         public enum InputButton
         {
             Left,
-            Right,
-            Middle
+            Right
         }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)

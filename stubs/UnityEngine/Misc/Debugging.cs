@@ -25,15 +25,7 @@ namespace UnityEngine
 
     public enum TextAnchor
     {
-        UpperLeft,
-        UpperCenter,
-        UpperRight,
-        MiddleLeft,
-        MiddleCenter,
-        MiddleRight,
-        LowerLeft,
-        LowerCenter,
-        LowerRight
+        MiddleLeft = 3
     }
 
     public class GUIStyle

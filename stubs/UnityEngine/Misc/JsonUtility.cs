@@ -43,12 +43,14 @@ namespace UnityEngine
                 List<MemberInfo> members = new List<MemberInfo>();
                 for (Type type = objectType; type != null && type != typeof(object); type = type.BaseType)
                 {
+                    // Base class fields come first, as Unity writes them.
+                    int at = 0;
                     foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
                         bool kept = field.IsPublic ? !field.IsNotSerialized : field.IsDefined(typeof(SerializeField), true);
                         if (kept && Serializable(field.FieldType))
                         {
-                            members.Add(field);
+                            members.Insert(at++, field);
                         }
                     }
                 }

@@ -47,19 +47,20 @@ namespace UnityEngine
 
     public struct Ray
     {
+        private Vector3 towards;
+
         public Ray(Vector3 origin, Vector3 direction)
         {
             this.origin = origin;
-            this.direction = direction.normalized;
+            towards = direction.normalized;
         }
 
         public Vector3 origin { get; set; }
 
-        public Vector3 direction { get; set; }
-
-        public Vector3 GetPoint(float distance)
+        public Vector3 direction
         {
-            return origin + direction * distance;
+            get { return towards; }
+            set { towards = value.normalized; }
         }
     }
 

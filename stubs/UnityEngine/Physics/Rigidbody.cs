@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine physics: Rigidbody keeps its settings and velocity; forces change the velocity as one physics step would, MovePosition/MoveRotation move the transform, nothing is simulated.
+// Stand-in for UnityEngine physics: Rigidbody keeps its settings and velocity; forces change the velocity as one physics step would, MovePosition moves the transform, nothing is simulated.
 using System;
 
 namespace UnityEngine
@@ -14,12 +14,8 @@ namespace UnityEngine
     [Flags]
     public enum RigidbodyConstraints
     {
-        None = 0,
-        FreezePositionX = 2,
         FreezePositionY = 4,
-        FreezePositionZ = 8,
         FreezeRotationX = 16,
-        FreezeRotationY = 32,
         FreezeRotationZ = 64
     }
 
@@ -67,11 +63,6 @@ namespace UnityEngine
         public void MovePosition(Vector3 position)
         {
             transform.position = position;
-        }
-
-        public void MoveRotation(Quaternion rot)
-        {
-            transform.rotation = rot;
         }
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)

@@ -47,7 +47,7 @@ namespace UnityEngine.Rendering.PostProcessing
 
     public class PostProcessProfile : ScriptableObject
     {
-        public List<PostProcessEffectSettings> settings = new List<PostProcessEffectSettings>();
+        private readonly List<PostProcessEffectSettings> settings = new List<PostProcessEffectSettings>();
 
         public T AddSettings<T>() where T : PostProcessEffectSettings
         {

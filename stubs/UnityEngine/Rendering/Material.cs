@@ -38,12 +38,10 @@ namespace UnityEngine
 
         public Material(Shader shader)
         {
-            this.shader = shader;
         }
 
         public Material(Material source)
         {
-            shader = source.shader;
             name = source.name;
             enableInstancing = source.enableInstancing;
             foreach (KeyValuePair<int, object> pair in source.values)
@@ -51,8 +49,6 @@ namespace UnityEngine
                 values[pair.Key] = pair.Value;
             }
         }
-
-        public Shader shader { get; set; }
 
         public bool enableInstancing { get; set; }
 
