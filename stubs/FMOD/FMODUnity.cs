@@ -38,7 +38,7 @@ namespace FMODUnity
         {
             EventInstance instance = CreateInstance(path);
             instance.start();
-            instance.release();
+            instance.Release();
         }
 
         public static Bus GetBus(string path)
@@ -68,7 +68,7 @@ namespace FMODUnity
             }
             if (!instance.playing)
             {
-                instance.release();
+                instance.Release();
                 instance = RuntimeManager.CreateInstance(Event);
             }
             instance.start();
@@ -77,7 +77,7 @@ namespace FMODUnity
         public void Stop()
         {
             instance.stop(STOP_MODE.ALLOWFADEOUT);
-            instance.release();
+            instance.Release();
         }
 
         public bool IsPlaying()

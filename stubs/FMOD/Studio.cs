@@ -47,7 +47,7 @@ namespace FMOD.Studio
             }
         }
 
-        public void release()
+        internal void Release()
         {
             all.Remove(state);
         }
