@@ -32,6 +32,7 @@ namespace UnityEngine.SceneManagement
 
         public string name => SceneManager.Describe(handle).name;
         public int buildIndex => SceneManager.Describe(handle).buildIndex;
+        public PhysicsScene GetPhysicsScene() => new PhysicsScene();
     }
 
     public static class SceneManager
