@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine textures, sprites and meshes: they keep their size, pixels and vertices; Graphics draws and blits nothing.
+// Stand-in for UnityEngine textures, sprites and meshes: they keep their size and vertices; Graphics draws and blits nothing.
 namespace UnityEngine
 {
     public enum TextureFormat
