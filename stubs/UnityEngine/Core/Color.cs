@@ -63,6 +63,7 @@ namespace UnityEngine
             H = h < 0f ? h + 1f : h;
         }
 
+        public static Color operator *(Color a, Color b) => new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a);
         public static bool operator ==(Color a, Color b) => a.Equals(b);
         public static bool operator !=(Color a, Color b) => !a.Equals(b);
         public static implicit operator Vector4(Color c) => new Vector4(c.r, c.g, c.b, c.a);

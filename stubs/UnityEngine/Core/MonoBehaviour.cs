@@ -61,6 +61,8 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) => EngineLoop.AddInvoke(this, methodName, time, -1f);
 
+        public void CancelInvoke() => EngineLoop.CancelInvokes(this, null);
+
         public void CancelInvoke(string methodName) => EngineLoop.CancelInvokes(this, methodName);
     }
 }
