@@ -1,4 +1,5 @@
 using Bolt;
+using Tanknarok.Network;
 
 using System.Collections.Generic;
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Bolt;
 using System.Collections;
 
 // Placed on colliderboxes located above powerup boxes spawns
