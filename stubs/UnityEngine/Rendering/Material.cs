@@ -64,6 +64,12 @@ namespace UnityEngine
             set { SetTexture("_MainTex", value); }
         }
 
+        public Vector2 mainTextureOffset
+        {
+            get { return Get<Vector2>(Shader.PropertyToID("_MainTex_Offset")); }
+            set { values[Shader.PropertyToID("_MainTex_Offset")] = value; }
+        }
+
         public void SetColor(string name, Color value)
         {
             values[Shader.PropertyToID(name)] = value;
