@@ -38,6 +38,11 @@ namespace UnityEngine
 
         public static void SetFloat(string key, float value) => values[key] = value.ToString("R", System.Globalization.CultureInfo.InvariantCulture);
 
+        public static string GetString(string key, string defaultValue = "") =>
+            values.TryGetValue(key, out string v) ? v : defaultValue;
+
+        public static void SetString(string key, string value) => values[key] = value;
+
         public static void Save()
         {
             Directory.CreateDirectory(Application.persistentDataPath);
