@@ -28,6 +28,9 @@ namespace UnityEngine.UI
         [field: SerializeField]
         public ColorBlock colors { get; set; } = new ColorBlock { normalColor = Color.white };
 
+        [field: SerializeField]
+        public bool interactable { get; set; } = true;
+
         public virtual void Select()
         {
             if (EventSystem.current != null)
