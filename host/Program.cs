@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using Rewired;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// The engine's part: builds the scenes, runs frames and reads commands from standard input, one a
+/// line: frames N, press P ACTION, release P ACTION, key KEY (down, or up again), quit. Besides what
+/// the game logs, it prints the states and events the game raises on its way.
+/// </summary>
+public static class Program
+{
+    private static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
+    private static GameManager gameManager;
+
+    public static void Main()
+    {
+        Scenes.Register();
+        Watch();
+        SceneManager.LoadScene(Scenes.FirstScene);
+
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+            {
+                continue;
+            }
+            switch (words[0])
+            {
+                case "frames":
+                    EngineLoop.RunFrames(int.Parse(words[1]));
+                    break;
+                case "press":
+                    ReInput.players.GetPlayer(int.Parse(words[1])).Press(words[2]);
+                    break;
+                case "release":
+                    ReInput.players.GetPlayer(int.Parse(words[1])).Release(words[2]);
+                    break;
+                case "key":
+                    KeyCode key = Enum.Parse<KeyCode>(words[1]);
+                    bool down = keysDown.Add(key);
+                    if (!down)
+                    {
+                        keysDown.Remove(key);
+                    }
+                    Input.SetKey(key, down);
+                    break;
+                case "quit":
+                    return;
+                default:
+                    Console.WriteLine("Unknown command: " + line);
+                    break;
+            }
+        }
+    }
+
+    private static void Watch()
+    {
+        GameInitializer.OnInitStateChanged += state => Console.WriteLine("Init state: " + state);
+        Scenes.TankList.OnTankAdded += tank => Console.WriteLine("Tank joined: " + tank.Player);
+        Scenes.TankList.OnTankRemoved += tank => Console.WriteLine("Tank left: " + tank.Player);
+        LevelManager.OnLevelFinishLoading += (theme, level) => Console.WriteLine("Level loaded: " + theme + " " + level);
+        Scenes.Scores.OnScoreUpdated += player => Console.WriteLine("Round won by " + player + ", scores: " + string.Join(" ", Scenes.Scores.Variable));
+        EngineLoop.EndOfFrame += () =>
+        {
+            // The game manager lives in a scene: its loop-state event is watched once it exists.
+            GameManager current = UnityEngine.Object.FindObjectOfType<GameManager>();
+            if (current != null && current != gameManager)
+            {
+                gameManager = current;
+                gameManager.OnGameLoopStateChanged += state => Console.WriteLine("Game loop state: " + state);
+            }
+        };
+    }
+}

@@ -1,0 +1,154 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Reflection.Emit;
+using System.Runtime.CompilerServices;
+using Rewired;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The start as the host runs it: the scenes from the host's builders, input through Rewired players.
+public class StartTests : EngineTest
+{
+    private readonly List<GameInitializer.InitState> initStates = new List<GameInitializer.InitState>();
+    private readonly List<GameLoopState> loopStates = new List<GameLoopState>();
+
+    public StartTests()
+    {
+        ResetGameStatics();
+        Scenes.Register();
+        GameInitializer.OnInitStateChanged += initStates.Add;
+        SceneManager.LoadScene(Scenes.FirstScene);
+        EngineLoop.RunFrames(10);
+        UnityEngine.Object.FindObjectOfType<GameManager>().OnGameLoopStateChanged += loopStates.Add;
+    }
+
+    // The game's statics outlive a scene, as in one Unity run: each test clears them and reruns the
+    // type initializers (called directly, as reflection runs a type initializer only once).
+    private static void ResetGameStatics()
+    {
+        foreach (Type type in typeof(GameManager).Assembly.GetTypes())
+        {
+            if (type.ContainsGenericParameters)
+            {
+                continue;
+            }
+            RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (!field.IsLiteral && !field.IsInitOnly)
+                {
+                    field.SetValue(null, null);
+                }
+            }
+            if (type.TypeInitializer != null)
+            {
+                DynamicMethod rerun = new DynamicMethod("", null, Type.EmptyTypes, type.Module, true);
+                ILGenerator il = rerun.GetILGenerator();
+                il.Emit(OpCodes.Call, type.TypeInitializer);
+                il.Emit(OpCodes.Ret);
+                rerun.Invoke(null, null);
+            }
+        }
+    }
+
+    private static void Press(int player, string action)
+    {
+        ReInput.players.GetPlayer(player).Press(action);
+        EngineLoop.RunFrame();
+        ReInput.players.GetPlayer(player).Release(action);
+    }
+
+    private void StartMatch()
+    {
+        Press(0, RewiredInputStrings.lobbyJoin);
+        EngineLoop.RunFrames(30);
+        Press(1, RewiredInputStrings.lobbyJoin);
+        EngineLoop.RunFrames(30);
+        Press(0, RewiredInputStrings.lobbyReadyUp);
+        Press(1, RewiredInputStrings.lobbyReadyUp);
+        EngineLoop.RunFrames(600);
+    }
+
+    private static void Kill(Players player)
+    {
+        Scenes.TankList.GetTank(player).Tank.Damage(new Damage(100, Players.NONE, 0, Damage.DamageType.HITPOINT, Vector3.zero));
+    }
+
+    [Fact]
+    public void BootWaitsForAnInputThenALocalTankJoinsTheLobby()
+    {
+        Assert.Equal(GameInitializer.InitState.WAITING_TO_START, initStates[^1]);
+        Assert.Empty(Scenes.TankList.Variable);
+
+        Press(0, RewiredInputStrings.lobbyJoin);
+        EngineLoop.RunFrames(30);
+
+        Assert.Equal(new[] { GameInitializer.InitState.INITIALIZING, GameInitializer.InitState.WAITING_TO_START,
+            GameInitializer.InitState.STARTING_GAME, GameInitializer.InitState.STARTED }, initStates);
+        Assert.Equal(Players.PLAYER1, Assert.Single(Scenes.TankList.Variable).Player);
+        Assert.Equal(new List<Players> { Players.PLAYER1 }, Scenes.TankList.LocalPlayers);
+        Assert.Equal(Theme.MAINLOBBY, LevelManager.ActiveTheme);
+    }
+
+    [Fact]
+    public void ASecondPlayerJoinsAndLeavesByHoldingLeave()
+    {
+        Press(0, RewiredInputStrings.lobbyJoin);
+        EngineLoop.RunFrames(30);
+        Press(1, RewiredInputStrings.lobbyJoin);
+        EngineLoop.RunFrames(5);
+        Assert.Equal(2, Scenes.TankList.count);
+
+        ReInput.players.GetPlayer(1).Press(RewiredInputStrings.lobbyLeave);
+        EngineLoop.RunFrames(50);
+        Assert.Equal(2, Scenes.TankList.count);
+        EngineLoop.RunFrames(20);
+
+        Assert.Equal(1, Scenes.TankList.count);
+        Assert.Equal(Players.PLAYER1, Assert.Single(Scenes.TankList.Variable).Player);
+    }
+
+    [Fact]
+    public void AllReadyLoadsALevelAndTheCountdownEndsInPlaying()
+    {
+        StartMatch();
+
+        Assert.NotEqual(Theme.MAINLOBBY, LevelManager.ActiveTheme);
+        Assert.Equal(GameState.PLAYING, GameManager.gameState);
+        Assert.Equal(new[] { GameLoopState.ENDING_ROUND, GameLoopState.LOADING_NEXT, GameLoopState.WAITING_FOR_PLAYERS,
+            GameLoopState.COUNTING_DOWN, GameLoopState.PLAYING }, loopStates);
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<PowerupSpawn>());
+        Assert.Equal(new Vector3(12, 0, 8), Scenes.TankList.GetTank(Players.PLAYER2).Tank.transform.position);
+        Assert.All(Scenes.TankList.Variable, tank => Assert.True(tank.Tank.gameObject.activeSelf));
+    }
+
+    [Fact]
+    public void ATankDestroyedEndsTheRoundWithAPointToTheOther()
+    {
+        StartMatch();
+        Kill(Players.PLAYER1);
+        EngineLoop.RunFrames(120);
+
+        Assert.Equal(new List<int> { 0, 1, 0, 0 }, Scenes.Scores.Variable);
+        Assert.Equal(GameLoopState.LOADING_NEXT, GameManager.gameLoopState);
+        EngineLoop.RunFrames(600);
+        Assert.Equal(GameLoopState.PLAYING, GameManager.gameLoopState);
+        Assert.NotEqual(Theme.WINLOBBY, LevelManager.ActiveTheme);
+    }
+
+    [Fact]
+    public void MaxScoreLeadsToTheWinLobbyWithTheFinalScores()
+    {
+        Scenes.MaxScore.Variable = 1;
+        StartMatch();
+        Kill(Players.PLAYER2);
+        EngineLoop.RunFrames(300);
+
+        Assert.Equal(Theme.WINLOBBY, LevelManager.ActiveTheme);
+        Assert.Equal(new[] { (Players.PLAYER1, 1), (Players.PLAYER2, 0) },
+            Scenes.Scores.FinalScoreRecord.GetScores().ConvertAll(score => (score.playerID, score.score)));
+        Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<ScoreBoard>().Length);
+    }
+}
