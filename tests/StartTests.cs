@@ -66,6 +66,11 @@ public class StartTests : EngineTest
         EngineLoop.RunFrames(30);
         Press(1, RewiredInputStrings.lobbyJoin);
         EngineLoop.RunFrames(30);
+        ReadyUp();
+    }
+
+    private static void ReadyUp()
+    {
         Press(0, RewiredInputStrings.lobbyReadyUp);
         Press(1, RewiredInputStrings.lobbyReadyUp);
         EngineLoop.RunFrames(600);
@@ -150,5 +155,10 @@ public class StartTests : EngineTest
         Assert.Equal(new[] { (Players.PLAYER1, 1), (Players.PLAYER2, 0) },
             Scenes.Scores.FinalScoreRecord.GetScores().ConvertAll(score => (score.playerID, score.score)));
         Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<ScoreBoard>().Length);
+
+        // The win lobby is a lobby again: ready-up there starts the next match.
+        ReadyUp();
+        Assert.NotEqual(Theme.WINLOBBY, LevelManager.ActiveTheme);
+        Assert.Equal(new List<int> { 0, 0, 0, 0 }, Scenes.Scores.Variable);
     }
 }
