@@ -95,6 +95,7 @@ public class StartTests : EngineTest
         Assert.Equal(Players.PLAYER1, Assert.Single(Scenes.TankList.Variable).Player);
         Assert.Equal(new List<Players> { Players.PLAYER1 }, Scenes.TankList.LocalPlayers);
         Assert.Equal(Theme.MAINLOBBY, LevelManager.ActiveTheme);
+        Assert.Equal(new Vector3(-6, 0, -4), Scenes.TankList.Variable[0].Tank.transform.position);
     }
 
     [Fact]
