@@ -1,84 +1,18 @@
-using System;
 using System.Collections.Generic;
-using System.Reflection;
-using System.Reflection.Emit;
-using System.Runtime.CompilerServices;
 using Rewired;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
-// The start as the host runs it: the scenes from the host's builders, input through Rewired players.
-public class StartTests : EngineTest
+public class StartTests : GameTest
 {
     private readonly List<GameInitializer.InitState> initStates = new List<GameInitializer.InitState>();
     private readonly List<GameLoopState> loopStates = new List<GameLoopState>();
 
     public StartTests()
     {
-        ResetGameStatics();
-        Scenes.Register();
         GameInitializer.OnInitStateChanged += initStates.Add;
-        SceneManager.LoadScene(Scenes.FirstScene);
-        EngineLoop.RunFrames(10);
+        Boot();
         UnityEngine.Object.FindObjectOfType<GameManager>().OnGameLoopStateChanged += loopStates.Add;
-    }
-
-    // The game's statics outlive a scene, as in one Unity run: each test clears them and reruns the
-    // type initializers (called directly, as reflection runs a type initializer only once).
-    private static void ResetGameStatics()
-    {
-        foreach (Type type in typeof(GameManager).Assembly.GetTypes())
-        {
-            if (type.ContainsGenericParameters)
-            {
-                continue;
-            }
-            RuntimeHelpers.RunClassConstructor(type.TypeHandle);
-            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (!field.IsLiteral && !field.IsInitOnly)
-                {
-                    field.SetValue(null, null);
-                }
-            }
-            if (type.TypeInitializer != null)
-            {
-                DynamicMethod rerun = new DynamicMethod("", null, Type.EmptyTypes, type.Module, true);
-                ILGenerator il = rerun.GetILGenerator();
-                il.Emit(OpCodes.Call, type.TypeInitializer);
-                il.Emit(OpCodes.Ret);
-                rerun.Invoke(null, null);
-            }
-        }
-    }
-
-    private static void Press(int player, string action)
-    {
-        ReInput.players.GetPlayer(player).Press(action);
-        EngineLoop.RunFrame();
-        ReInput.players.GetPlayer(player).Release(action);
-    }
-
-    private void StartMatch()
-    {
-        Press(0, RewiredInputStrings.lobbyJoin);
-        EngineLoop.RunFrames(30);
-        Press(1, RewiredInputStrings.lobbyJoin);
-        EngineLoop.RunFrames(30);
-        ReadyUp();
-    }
-
-    private static void ReadyUp()
-    {
-        Press(0, RewiredInputStrings.lobbyReadyUp);
-        Press(1, RewiredInputStrings.lobbyReadyUp);
-        EngineLoop.RunFrames(600);
-    }
-
-    private static void Kill(Players player)
-    {
-        Scenes.TankList.GetTank(player).Tank.Damage(new Damage(100, Players.NONE, 0, Damage.DamageType.HITPOINT, Vector3.zero));
     }
 
     [Fact]

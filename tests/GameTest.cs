@@ -1,0 +1,81 @@
+using System;
+using System.Reflection;
+using System.Reflection.Emit;
+using System.Runtime.CompilerServices;
+using Rewired;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+// A test of the game as the host runs it: the scenes from the host's builders, input through Rewired players.
+public abstract class GameTest : EngineTest
+{
+    protected GameTest()
+    {
+        ResetGameStatics();
+        Scenes.Register();
+    }
+
+    // Loads the first scene as the host does and runs to the start screen (WAITING_TO_START).
+    protected static void Boot()
+    {
+        SceneManager.LoadScene(Scenes.FirstScene);
+        EngineLoop.RunFrames(10);
+    }
+
+    // The game's statics outlive a scene, as in one Unity run: each test clears them and reruns the
+    // type initializers (called directly, as reflection runs a type initializer only once).
+    private static void ResetGameStatics()
+    {
+        foreach (Type type in typeof(GameManager).Assembly.GetTypes())
+        {
+            if (type.ContainsGenericParameters)
+            {
+                continue;
+            }
+            RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (!field.IsLiteral && !field.IsInitOnly)
+                {
+                    field.SetValue(null, null);
+                }
+            }
+            if (type.TypeInitializer != null)
+            {
+                DynamicMethod rerun = new DynamicMethod("", null, Type.EmptyTypes, type.Module, true);
+                ILGenerator il = rerun.GetILGenerator();
+                il.Emit(OpCodes.Call, type.TypeInitializer);
+                il.Emit(OpCodes.Ret);
+                rerun.Invoke(null, null);
+            }
+        }
+    }
+
+    protected static void Press(int player, string action)
+    {
+        ReInput.players.GetPlayer(player).Press(action);
+        EngineLoop.RunFrame();
+        ReInput.players.GetPlayer(player).Release(action);
+    }
+
+    protected static void StartMatch()
+    {
+        Press(0, RewiredInputStrings.lobbyJoin);
+        EngineLoop.RunFrames(30);
+        Press(1, RewiredInputStrings.lobbyJoin);
+        EngineLoop.RunFrames(30);
+        ReadyUp();
+    }
+
+    protected static void ReadyUp()
+    {
+        Press(0, RewiredInputStrings.lobbyReadyUp);
+        Press(1, RewiredInputStrings.lobbyReadyUp);
+        EngineLoop.RunFrames(600);
+    }
+
+    protected static void Kill(Players player)
+    {
+        Scenes.TankList.GetTank(player).Tank.Damage(new Damage(100, Players.NONE, 0, Damage.DamageType.HITPOINT, Vector3.zero));
+    }
+}
