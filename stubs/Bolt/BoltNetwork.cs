@@ -168,15 +168,15 @@ public static class BoltNetwork
         return entities.Find(entity => entity != null && entity.NetworkId == id);
     }
 
-    /// <summary>Hitboxes are not simulated here, so an overlap finds none.</summary>
+    /// <summary>No hitbox history is kept: every frame's overlap finds the hitboxes where they are now.</summary>
     public static BoltPhysicsHits OverlapSphereAll(Vector3 origin, float radius)
     {
-        return new BoltPhysicsHits();
+        return BoltPhysicsHits.Overlap(origin, radius);
     }
 
     public static BoltPhysicsHits OverlapSphereAll(Vector3 origin, float radius, int frame)
     {
-        return new BoltPhysicsHits();
+        return BoltPhysicsHits.Overlap(origin, radius);
     }
 
     /// <summary>Without a hitbox history a body is where it is now.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for Bolt lag compensation: hitboxes are not simulated, so overlap queries return no hits.
+// Stand-in for Bolt lag compensation: no hitbox history is kept, so an overlap finds the hitboxes inside the sphere where they are now.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -22,6 +22,21 @@ namespace Bolt.LagCompensation
     public class BoltPhysicsHits
     {
         private readonly List<BoltPhysicsHit> hits = new List<BoltPhysicsHit>();
+
+        internal static BoltPhysicsHits Overlap(Vector3 origin, float radius)
+        {
+            BoltPhysicsHits found = new BoltPhysicsHits();
+            foreach (BoltHitbox hitbox in Object.FindObjectsOfType<BoltHitbox>())
+            {
+                BoltHitboxBody body = hitbox.GetComponentInParent<BoltHitboxBody>();
+                float distance = Vector3.Distance(hitbox.transform.position, origin);
+                if (body != null && distance <= radius)
+                {
+                    found.hits.Add(new BoltPhysicsHit { body = body, hitbox = hitbox, distance = distance });
+                }
+            }
+            return found;
+        }
 
         public int count
         {

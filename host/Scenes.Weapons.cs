@@ -1,0 +1,151 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The weapons as the Unity project held them: for each installation its weapon prefab (the Weapon
+/// and its TankVisual on the root, a visual root and spawn point below), its WeaponSettings and the
+/// pooled shot prefabs, with the pools registered where ObjectPoolManager loads them. Also the
+/// area-of-effect and explosion pools and the powerup elements the stations draw from.
+/// </summary>
+public static partial class Scenes
+{
+    public static ObjectPool AoePool;
+    public static LayermaskVariable ShotMask;
+
+    private static ObjectPool explosions;
+    private static IntVariable seed;
+
+    private static void CreateWeapons()
+    {
+        // Shots hit tanks (Player), blockers, the ground and interactable colliders.
+        ShotMask = Asset<LayermaskVariable>(null, "variable", (LayerMask)(1 << 8 | 1 << 12 | 1 << 13 | 1 << 14));
+        seed = Asset<IntVariable>(null);
+        explosions = Pool("Explosion", Marker("Explosion").gameObject);
+        GameObject aoe = Prefab("AreaOfEffect");
+        aoe.layer = 11;
+        Add<SphereCollider>(aoe);
+        Add<AreaOfEffect>(aoe);
+        AoePool = Pool("AreaOfEffect", aoe, 8);
+
+        Barrel(0, "Main", Weapon<WC_Main, TankVisual>("Main", Shot<SC_Main>(Prefab("Shell"), "speed", 20f), int.MaxValue, 0.3f));
+        GameObject shell = Prefab("Explosive Shell");
+        Barrel(2, "Explosive", Weapon<WC_Explosive, TankVisual>("Explosive", Shot<SC_Explosive>(shell, "speed", 15f, "impactRadius", 3f,
+            "trail", Child<ParticleSystem>(shell, "Trail"))));
+        Barrel(3, "Grenades", Weapon<WC_Grenades, TankVisual>("Grenades", Grenade("Grenade", "speed", 10f, "warningTargetPrefab", Marker("Grenade Marker")), 3));
+        shell = Prefab("Cluster Shell");
+        Child<ParticleSystem>(shell, "Trail");
+        Barrel(4, "Cluster", Weapon<WC_Cluster, TankVisual>("Cluster", Shot<SC_Cluster>(shell, "speed", 10f, "rngSeed", seed,
+            "grenades", Pool("Cluster Grenade", Grenade("Cluster Grenade"), 10), "targetMarkerPrefab", Marker("Cluster Marker")), 1, 0.5f,
+            "weaponFireType", WeaponFireType.NESTED));
+        GameObject fragment = Prefab("Fragment");
+        ObjectPool fragments = Pool("Fragment", Shot<SC_Fragment>(fragment, "speed", 12f, "maxDuration", 1f, "scaleCurve", curve,
+            "visual", Child<Transform>(fragment, "Visual")), 10);
+        Barrel(5, "Fragmenting", Weapon<WC_Fragmenting, TankVisual>("Fragmenting", Shot<SC_Fragmenting>(Prefab("Fragmenting Shell"), "speed", 12f,
+            "maxDuration", 0.5f, "fragments", fragments, "seed", seed), 1, 0.5f, "weaponFireType", WeaponFireType.NESTED));
+        GameObject krokogator = Weapon<WC_Krokogator, TV_Krokogator>("Krokogator", Shot<KrokogatorEggShot>(Prefab("Krokogator Egg"), "speed", 8f), 2);
+        Set(krokogator.GetComponent<TV_Krokogator>(), "launcherArm", Child<Transform>(krokogator, "Launcher Arm"), "rotationCurve", curve,
+            "dummyEgg", Child<Transform>(krokogator, "Dummy Egg"), "dummyEggScaleCurve", curve);
+        Addon(6, "Krokogator", krokogator);
+        GameObject bio = Prefab("Bio Blob");
+        Add<SphereCollider>(bio).isTrigger = true;
+        GameObject blob = Child<MeshRenderer>(bio, "Visual").gameObject;
+        Barrel(7, "Bio Rifle", Weapon<WC_BioRifle, TankVisual>("Bio Rifle", Shot<SC_BioRifle>(bio, "speed", 10f, "maxDuration", 5f,
+            "stickMask", ShotMask, "bubbleParticles", Child<ParticleSystem>(blob, "Bubbles"), "visual", blob.transform,
+            "explosionsPerStage", new List<ParticleSystem> { Particles("Bio Explosion") }, "landingCurve", curve,
+            "scaleIncreaseCurve", curve, "rejectedCurve", curve), 3));
+        GameObject laser = Prefab("Laser Shot");
+        Child<LineRenderer>(laser, "LaserVisual");
+        Barrel(8, "Laser", Weapon<WC_Laser, TV_Laser>("Laser", Shot<SC_Laser>(laser, "speed", 40f, "maxDistance", 4f,
+            "damageMask", ShotMask, "sparkPrefab", Particles("Laser Spark")), 3));
+    }
+
+    private static GameObject Prefab(string name)
+    {
+        return EngineLoop.CreatePrefab(name);
+    }
+
+    // A pooled shot: the shot on a rigidbody in the projectile layer, with the shared collision mask
+    // and explosion pool.
+    private static GameObject Shot<T>(GameObject shot, params object[] fields) where T : BaseShot
+    {
+        shot.layer = 10;
+        Add<Rigidbody>(shot);
+        Set(Add<T>(shot, "collisionMask", ShotMask, "explosionPool", explosions), fields);
+        return shot;
+    }
+
+    private static GameObject Grenade(string name, params object[] fields)
+    {
+        GameObject grenade = Prefab(name);
+        Child<ParticleSystem>(grenade, "Trail");
+        Shot<SC_Grenade>(grenade, "impactRadius", 2f);
+        Set(grenade.GetComponent<SC_Grenade>(), fields);
+        return grenade;
+    }
+
+    private static T Child<T>(GameObject parent, string name) where T : Component
+    {
+        GameObject child = new GameObject(name);
+        child.transform.SetParent(parent.transform);
+        return typeof(T) == typeof(Transform) ? child.GetComponent<T>() : Add<T>(child);
+    }
+
+    // A marker or effect that plays its particles through a ParticleSystemPlayer, in the owner's colour.
+    private static ParticleSystemPlayer Marker(string name)
+    {
+        GameObject marker = Prefab(name);
+        Add<ParticleSystem>(marker);
+        Add<ColorChangeListener>(marker);
+        return Add<ParticleSystemPlayer>(marker);
+    }
+
+    private static ParticleSystem Particles(string name)
+    {
+        return Add<ParticleSystem>(EngineLoop.CreatePrefab(name));
+    }
+
+    private static ObjectPool Pool(string name, GameObject prefab, int size = 4)
+    {
+        // ObjectPool has no parameterless constructor; Unity's serializer filled the asset instead.
+        ObjectPool pool = new ObjectPool(prefab, size);
+        pool.DisplayName = name;
+        Resources.Register(AssetPathsUtil.objectPools + "/" + name, pool);
+        return pool;
+    }
+
+    // A weapon prefab firing shots from a pool of the given shot prefab (none for a null shot).
+    private static GameObject Weapon<TWeapon, TVisual>(string name, GameObject shot, int ammo = 1, float fireRate = 0.5f, params object[] settings)
+        where TWeapon : Weapon where TVisual : TankVisual
+    {
+        GameObject weapon = EngineLoop.CreatePrefab(name);
+        Transform visual = Child<Transform>(weapon, "Visual");
+        Transform spawnPoint = Child<Transform>(visual.gameObject, "SpawnPoint");
+        spawnPoint.localPosition = new Vector3(0f, 0.5f, 1f);
+        WeaponSettings weaponSettings = Asset<WeaponSettings>(null, "shotPool", shot == null ? null : Pool(name, shot), "ammo", ammo,
+            "fireRate", fireRate, "uninstallDuration", 0.5f, "weaponFireType", WeaponFireType.SINGLE_SHOT_SINGLE_AOE);
+        Set(weaponSettings, settings);
+        Add<TWeapon>(weapon, "weaponSettings", weaponSettings, "spawnPoint", spawnPoint);
+        Add<TVisual>(weapon, "visualRoot", visual, "barrelPopUpAnimation", curve);
+        return weapon;
+    }
+
+    private static BarrelInstallation Barrel(int id, string name, GameObject prefab)
+    {
+        return Installation<BarrelInstallation>(id, name, prefab, WeaponInstallation.InstallationTypeEnum.BARREL);
+    }
+
+    private static AddonInstallation Addon(int id, string name, GameObject prefab)
+    {
+        return Installation<AddonInstallation>(id, name, prefab, WeaponInstallation.InstallationTypeEnum.ADDON);
+    }
+
+    // The installation asset and the powerup element the stations draw it from.
+    private static T Installation<T>(int id, string name, GameObject prefab, WeaponInstallation.InstallationTypeEnum type,
+        PowerupSpawnerElement.PowerupTier tier = PowerupSpawnerElement.PowerupTier.TIER1) where T : WeaponInstallation
+    {
+        T installation = Asset<T>(AssetPathsUtil.weaponInstallations + "/" + name, "weaponID", id, "weaponName", name, "weaponKey", name,
+            "weaponPrefab", prefab, "installationType", type);
+        Asset<PowerupSpawnerElement>(AssetPathsUtil.powerupElements + "/" + name, "weapon", installation, "tier", tier);
+        return installation;
+    }
+}
