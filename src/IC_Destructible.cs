@@ -189,7 +189,7 @@ public class IC_Destructible : IC_Base
 
     public void ForceDestroy()
     {
-        this.OnCustomTriggerEnter(null, null);
+        this.HandleInteraction(this.gameObject);
     }
 
     /// <summary>

@@ -1,0 +1,114 @@
+using Pathfinding;
+using UnityEngine;
+
+/// <summary>
+/// The bots' and the level props' part: the NPC tank prefab (the player tank with a Seeker), and in
+/// "Lobby Intro" the host's bot menu and the A* object that rescans the grid when a level has
+/// loaded; the interactables and decorations levels hold, the Krokogator the egg hatches and the
+/// seeker drone with its strategy assets.
+/// </summary>
+public static partial class Scenes
+{
+    public static GameObject DestructiblePrefab;
+    public static GameObject DamageZonePrefab;
+    public static GameObject PushButtonPrefab;
+    public static GameObject PinballBumperPrefab;
+    public static GameObject SlipperyBlockPrefab;
+    public static GameObject FallingTreePrefab;
+    public static GameObject SkullPrefab;
+
+    private static void CreateNpcAssets(WeaponInstallation barrel, WeaponInstallation addon)
+    {
+        GameObject npcTank = CreateTankPrefab("NPC Tank", barrel, addon);
+        Add<Seeker>(npcTank);
+        BoltNetwork.RegisterPrefab(BoltPrefabs.NPC_Tank, npcTank);
+        CreateInteractables();
+        CreateDecorations();
+    }
+
+    private static void BuildNpcObjects()
+    {
+        GameObject serverMenu = Obj("ServerMenu");
+        Add<ServerMenu>(serverMenu, "informationText", Obj("Information Text", serverMenu.transform));
+        GameObject astar = Obj("A*");
+        Add<PathfindingGridUpdater>(astar);
+        Activate(serverMenu, astar);
+    }
+
+    // An interactable: its collider on the InteractableCollider layer and the InteractableCollider
+    // that hands the collider's callbacks to the IC components beside it.
+    private static GameObject Interactable(string name)
+    {
+        GameObject prop = EngineLoop.CreatePrefab(name);
+        prop.layer = 14;
+        Add<BoxCollider>(prop);
+        Add<InteractableCollider>(prop);
+        return prop;
+    }
+
+    private static GameObject ParticlesPrefab(string name)
+    {
+        GameObject particles = EngineLoop.CreatePrefab(name);
+        Add<ParticleSystem>(particles);
+        return particles;
+    }
+
+    private static void CreateInteractables()
+    {
+        DestructiblePrefab = Interactable("Destructible");
+        Add<IC_Particle>(DestructiblePrefab, "particlePrefab", ParticlesPrefab("Break Particles").GetComponent<ParticleSystem>());
+        Add<IC_Destructible>(DestructiblePrefab, "visual", Obj("Visual", DestructiblePrefab.transform).transform,
+            "debrisPrefab", EngineLoop.CreatePrefab("Debris"));
+
+        DamageZonePrefab = Interactable("Damage Zone");
+        DamageZonePrefab.GetComponent<BoxCollider>().isTrigger = true;
+        Add<IC_Damage>(DamageZonePrefab);
+
+        PushButtonPrefab = Interactable("Push Button");
+        Add<ICV_Button>(PushButtonPrefab, "buttonAnimator", Add<Animator>(Obj("Button", PushButtonPrefab.transform)));
+
+        PinballBumperPrefab = Interactable("Pinball Bumper");
+        Transform frame = Obj("Frame", PinballBumperPrefab.transform).transform;
+        Transform bumper = Obj("Bumper", PinballBumperPrefab.transform).transform;
+        Material glow = new Material((Shader)null);
+        glow.SetFloat("_EmissiveMultiplier", 1f);
+        Add<MeshRenderer>(Obj("Frame Star", frame), "shared", new[] { glow });
+        Add<MeshRenderer>(Obj("Bumper Rim", bumper), "shared", new[] { glow });
+        Add<PinballBumperVisual>(PinballBumperPrefab, "frameVisual", frame, "frameStarVisual", frame.Find("Frame Star"),
+            "bumperVisual", bumper, "bumperRimVisual", bumper.Find("Bumper Rim"), "bumperAnimation", Asset<AnimationCurveVariable>(null,
+                "variable", new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0))));
+
+        SlipperyBlockPrefab = Interactable("Slippery Block");
+        Add<Rigidbody>(SlipperyBlockPrefab);
+        Add<Triggerable_Slippery>(SlipperyBlockPrefab);
+        Add<SlipperyBlock>(SlipperyBlockPrefab, "movementMultiplierCurve", curve.Variable, "movementMultiplier", 1f);
+    }
+
+    private static void CreateDecorations()
+    {
+        // A tank or a shot breaks the tree; it lands on the ground or a blocker.
+        FallingTreePrefab = EngineLoop.CreatePrefab("Falling Tree");
+        Transform pivot = Obj("Pivot", FallingTreePrefab.transform).transform;
+        GameObject top = Obj("Top", FallingTreePrefab.transform);
+        top.transform.localPosition = new Vector3(0, 3, 0);
+        Add<MeshRenderer>(top);
+        Add<FallingTree>(FallingTreePrefab, "visualTop", top.transform, "visualBottom", Obj("Bottom", FallingTreePrefab.transform).transform,
+            "pivotPoint", pivot, "rbody", Add<Rigidbody>(FallingTreePrefab), "stun", true,
+            "layers", Asset<LayermaskVariable>(null, "variable", (LayerMask)(1 << 8 | 1 << 10)),
+            "startCollider", Add<SphereCollider>(FallingTreePrefab), "fallingCollider", Add<BoxCollider>(top),
+            "breakParticle", ParticlesPrefab("Tree Break"), "landingParticle", ParticlesPrefab("Tree Landing"));
+
+        // The skull shatters into shards; each shard puffs dust once it reaches the ground.
+        GameObject shards = EngineLoop.CreatePrefab("Skull Shards");
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject shard = Obj("Shard " + i, shards.transform);
+            Add<SphereCollider>(shard);
+            Add<ParticleOnCollision>(shard, "collisionParticlePrefab", ParticlesPrefab("Dust").GetComponent<ParticleSystem>(),
+                "collisionMask", (LayerMask)(1 << 13));
+        }
+        SkullPrefab = EngineLoop.CreatePrefab("Skull");
+        Add<SphereCollider>(SkullPrefab);
+        Add<ShatterOnCollision>(SkullPrefab, "shatteredPrefab", shards);
+    }
+}

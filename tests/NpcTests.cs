@@ -1,0 +1,134 @@
+using System.Reflection;
+using Rewired;
+using UnityEngine;
+using UnityEngine.Events;
+using Xunit;
+
+// The bots, the level props, the Krokogator and the seeker drone, from the host's prefabs.
+public class NpcTests : GameTest
+{
+    public NpcTests()
+    {
+        Boot();
+        Press(0, RewiredInputStrings.lobbyJoin);
+        EngineLoop.RunFrames(30);
+    }
+
+    private static TankBehaviour Tank(Players player) => Scenes.TankList.GetTank(player).Tank;
+
+    // Physics raising a message on every component of the object that has it.
+    private static void Raise(GameObject target, string message, params object[] args)
+    {
+        foreach (MonoBehaviour behaviour in target.GetComponentsInChildren<MonoBehaviour>(true))
+        {
+            MethodInfo method = behaviour.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (behaviour.gameObject == target && method?.GetParameters().Length == args.Length)
+            {
+                method.Invoke(behaviour, args);
+            }
+        }
+    }
+
+    private static GameObject Place(GameObject prefab, Vector3 position)
+    {
+        GameObject prop = Object.Instantiate(prefab, position, Quaternion.identity);
+        EngineLoop.RunFrame();
+        return prop;
+    }
+
+    [Fact]
+    public void ADestructibleBreaksWhereItIsHitAndWhenForced()
+    {
+        GameObject crate = Place(Scenes.DestructiblePrefab, new Vector3(3, 0, 3));
+        GameObject breaker = null;
+        crate.GetComponent<IC_Destructible>().OnDestructed += other => breaker = other;
+        TankBehaviour tank = Tank(Players.PLAYER1);
+
+        Raise(crate, "OnTriggerEnter", tank.GetComponent<Collider>());
+
+        Assert.Same(tank.gameObject, breaker);
+        Assert.False(crate.transform.Find("Visual").gameObject.activeSelf);
+        Assert.False(crate.GetComponent<Collider>().enabled);
+        GameObject debris = GameObject.Find("Debris(Clone)");
+        Assert.True(debris.activeSelf);
+        Assert.Equal(new Vector3(3, 0, 3), debris.transform.position);
+
+        // A copy told of a break (a client's copy of a spawned hazard) breaks without a hit.
+        GameObject other = Place(Scenes.DestructiblePrefab, new Vector3(-3, 0, 3));
+        other.GetComponent<IC_Destructible>().ForceDestroy();
+        Assert.False(other.transform.Find("Visual").gameObject.activeSelf);
+        Assert.False(other.GetComponent<Collider>().enabled);
+    }
+
+    [Fact]
+    public void APushButtonPressesWhileSomethingStandsOnIt()
+    {
+        GameObject button = Place(Scenes.PushButtonPrefab, Vector3.zero);
+        ICV_Button icv = button.GetComponent<ICV_Button>();
+        int pressed = 0, released = 0;
+        ((UnityEvent)typeof(ICV_Button).GetField("OnButtonPressed", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(icv)).AddListener(() => pressed++);
+        ((UnityEvent)typeof(ICV_Button).GetField("OnButtonReleased", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(icv)).AddListener(() => released++);
+        Collider tank = Tank(Players.PLAYER1).GetComponent<Collider>();
+
+        Raise(button, "OnTriggerEnter", tank);
+        Assert.Equal((1, 0), (pressed, released));
+        Raise(button, "OnTriggerExit", tank);
+        Assert.Equal((1, 1), (pressed, released));
+    }
+
+    [Fact]
+    public void APinballBumperPulsesWhenHitAndSettles()
+    {
+        GameObject bumper = Place(Scenes.PinballBumperPrefab, Vector3.zero);
+        Transform ball = bumper.transform.Find("Bumper");
+        Material glow = bumper.transform.Find("Bumper/Bumper Rim").GetComponent<MeshRenderer>().material;
+
+        Raise(bumper, "OnTriggerEnter", Tank(Players.PLAYER1).GetComponent<Collider>());
+        EngineLoop.RunFrames(12);
+        Assert.Equal(new Vector3(2, 1, 2), ball.localScale);
+        Assert.Equal(4f, glow.GetFloat("_EmissiveMultiplier"));
+        Assert.Equal(0f, bumper.transform.Find("Frame").localScale.y, 3);
+
+        EngineLoop.RunFrames(12);
+        Assert.Equal(Vector3.one, ball.localScale);
+        Assert.Equal(1f, glow.GetFloat("_EmissiveMultiplier"));
+    }
+
+    [Fact]
+    public void ASlipperyBlockSlidesFromATankThatDrivesIntoIt()
+    {
+        GameObject block = Place(Scenes.SlipperyBlockPrefab, new Vector3(0, 0, 2));
+        Rigidbody body = block.GetComponent<Rigidbody>();
+        Assert.Equal(5f, body.drag);
+
+        block.GetComponent<Triggerable>().Trigger(true);
+        Assert.Equal(0.3f, body.drag);
+
+        TankBehaviour tank = Tank(Players.PLAYER1);
+        tank.transform.position = Vector3.zero;
+        tank.currentVelocity = new Vector3(0, 0, 15);
+        Raise(block, "OnTriggerEnter", tank.GetComponent<Collider>());
+        Assert.Equal(new Vector3(0, 0, 15), body.velocity);
+    }
+
+    [Fact]
+    public void ASkullShattersIntoShardsThatPuffDustOnTheGroundOnly()
+    {
+        GameObject skull = Place(Scenes.SkullPrefab, new Vector3(1, 2, 1));
+        Raise(skull, "OnCollisionEnter");
+        EngineLoop.RunFrame();
+
+        Assert.True(skull == null);
+        GameObject shards = GameObject.Find("Skull Shards(Clone)");
+        Assert.Equal(new Vector3(1, 2, 1), shards.transform.position);
+        GameObject shard = shards.transform.GetChild(0).gameObject;
+        Raise(shard, "OnTriggerEnter", Tank(Players.PLAYER1).GetComponent<Collider>());
+        Assert.True(shard.GetComponent<Collider>().enabled);
+
+        GameObject ground = new GameObject("Ground") { layer = 13 };
+        Raise(shard, "OnTriggerEnter", ground.AddComponent<BoxCollider>());
+        Assert.False(shard.GetComponent<Collider>().enabled);
+        ParticleSystem dust = Assert.Single(Object.FindObjectsOfType<ParticleSystem>(), p => p.name == "Dust(Clone)" && p.isPlaying);
+        Assert.Equal(shard.transform.position, dust.transform.position);
+    }
+}
