@@ -219,6 +219,7 @@ public class ColorMenu : MonoBehaviour {
 
                         OnNextColor?.Invoke(selecterData);
                     }
+                    break;
                 }
             }
         } else {
@@ -469,9 +470,6 @@ public class ColorMenu : MonoBehaviour {
             }
 
             // Find the most fitting next available color
-            key = FindNextAvailable(key);
-            // Steps right twice from the original key, so the colour directly to the right is
-            // skipped.
             return FindNextAvailable(key);
         }
     }

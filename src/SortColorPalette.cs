@@ -29,7 +29,6 @@ public class SortColorPalette : IComparer<ColorPalette>
 					result = 1;
 				}
 			}
-			result = 0;
 		}
 		return result;
 	}
