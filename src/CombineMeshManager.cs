@@ -65,10 +65,10 @@ public class CombineMeshManager : MonoBehaviour
     static void CombineMeshes()
     {
         TanknarokProfiler.BeginSample("Combine Meshes");
-        int totalVertexCount = 0;
 
         foreach (KeyValuePair<Material, List<MeshFilter>> pair in meshContainer)
         {
+            int totalVertexCount = 0;
             // Holds the number of mesh filters, not vertices.
             int vertexCount = pair.Value.Count;
             List<CombineInstance> combine = new List<CombineInstance>();
@@ -80,8 +80,6 @@ public class CombineMeshManager : MonoBehaviour
                     continue;
                 }
 
-                // The running total is carried over from the previous material, so a new material
-                // can flush early.
                 totalVertexCount += pair.Value[i].sharedMesh.vertexCount;
 
                 // Flushes the batch before this mesh would reach the limit, then starts a new
