@@ -154,14 +154,14 @@ public class DrawToTexture : MonoBehaviour
 
     private void UpdateRenderTexture(Material material)
     {
-        // A blit cannot read from the texture it writes to, so strokes read from this copy.
+        // A blit cannot read from the texture it writes to, so each stroke reads a fresh copy.
         var temp = RenderTexture.GetTemporary(splatMap.width, splatMap.height, 0, splatMap.format);
-        Graphics.Blit(splatMap, temp);
 
         int paintsPerformedThisFrame = 0;
         // Strokes beyond the cap stay queued for later frames.
         while (splatTextures.Count > 0 && paintsPerformedThisFrame < maxPaintOperationsPerFrame) 
         {
+            Graphics.Blit(splatMap, temp);
             paintsPerformedThisFrame++;
             PrepareDrawMaterial(splatTextures.Dequeue());
             Graphics.Blit(temp, splatMap, material);
