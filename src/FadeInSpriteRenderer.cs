@@ -3,7 +3,7 @@ using UnityEngine;
 [RequireComponent(typeof(SpriteRenderer))]
 public class FadeInSpriteRenderer : MonoBehaviour
 {
-    float originalAlpha = 255f;
+    float originalAlpha = 1f;
     private SpriteRenderer spriteRenderer;
     private float currentAlpha;
 

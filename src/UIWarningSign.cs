@@ -41,9 +41,12 @@ public class UIWarningSign : MonoBehaviour
         canvasGroup = GetComponent<CanvasGroup>();
         canvasGroup.alpha = 0;
         originScale = transform.localScale;
+    }
 
-        // OnClose shows the sign and OnOpen hides it. OnDisable undoes both, so a disabled sign
-        // gets no further calls.
+    // OnClose shows the sign and OnOpen hides it. OnDisable undoes both, so a disabled sign
+    // gets no further calls until it is enabled again.
+    private void OnEnable()
+    {
         trainCrossing.OnOpen += HideSign;
         trainCrossing.OnClose += ShowSign;
     }
