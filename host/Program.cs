@@ -62,6 +62,7 @@ public static class Program
         GameInitializer.OnInitStateChanged += state => Console.WriteLine("Init state: " + state);
         Scenes.TankList.OnTankAdded += tank => Console.WriteLine("Tank joined: " + tank.Player);
         Scenes.TankList.OnTankRemoved += tank => Console.WriteLine("Tank left: " + tank.Player);
+        ColorMenu.OnColorChange += tank => Console.WriteLine("Colour of " + tank.Player + ": " + tank.ColorKey);
         LevelManager.OnLevelFinishLoading += (theme, level) => Console.WriteLine("Level loaded: " + theme + " " + level);
         Scenes.Scores.OnScoreUpdated += player => Console.WriteLine("Round won by " + player + ", scores: " + string.Join(" ", Scenes.Scores.Variable));
         EngineLoop.EndOfFrame += () =>

@@ -231,8 +231,8 @@ public class CameraStrategy_SingleTarget : CameraStrategy
 
     private void UpdatePositionAndRotation()
     {
-        // Shake is added after the lerp, so it is not smoothed and does not feed into the next
-        // frame's lerp.
+        // Shake is added after the lerp, so it is not smoothed; the next frame's lerp starts from
+        // the shaken position.
         myCamera.transform.localPosition = Vector3.Lerp(myCamera.transform.localPosition, offset, Time.fixedDeltaTime * 10) + screenShaker.FinalPositionalShake;
         myCamera.transform.rotation = Quaternion.Lerp(myCamera.transform.rotation, Quaternion.Euler(cameraTiltAngle, 0, 0), Time.fixedDeltaTime * 10) * screenShaker.FinalRotationShake;
         // Driven from FixedUpdate, so it uses fixedDeltaTime; factor 10 closes about 20% of the
