@@ -50,7 +50,8 @@ public static partial class Scenes
         Add<SphereCollider>(bio).isTrigger = true;
         GameObject blob = Child<MeshRenderer>(bio, "Visual").gameObject;
         Barrel(7, "Bio Rifle", Weapon<WC_BioRifle, TankVisual>("Bio Rifle", Shot<SC_BioRifle>(bio, "speed", 10f, "maxDuration", 5f,
-            "stickMask", ShotMask, "bubbleParticles", Child<ParticleSystem>(blob, "Bubbles"), "visual", blob.transform,
+            "collisionMask", Asset<LayermaskVariable>(null, "variable", (LayerMask)(1 << 8)),
+            "stickMask", Asset<LayermaskVariable>(null, "variable", (LayerMask)(1 << 12 | 1 << 13)), "bubbleParticles", Child<ParticleSystem>(blob, "Bubbles"), "visual", blob.transform,
             "explosionsPerStage", new List<ParticleSystem> { Particles("Bio Explosion") }, "landingCurve", curve,
             "scaleIncreaseCurve", curve, "rejectedCurve", curve), 3));
         GameObject laser = Prefab("Laser Shot");
@@ -136,7 +137,9 @@ public static partial class Scenes
 
     private static AddonInstallation Addon(int id, string name, GameObject prefab)
     {
-        return Installation<AddonInstallation>(id, name, prefab, WeaponInstallation.InstallationTypeEnum.ADDON);
+        AddonInstallation addon = Installation<AddonInstallation>(id, name, prefab, WeaponInstallation.InstallationTypeEnum.ADDON);
+        Set(addon, "installLocation", WeaponInstallation.InstallationLocationEnum.HULL);
+        return addon;
     }
 
     // The installation asset and the powerup element the stations draw it from.

@@ -15,7 +15,7 @@ public class AreaOfEffect : MonoBehaviour {
     [SerializeField] private LayerMask collisionMask;
     [SerializeField] private LayerMask explosionMask;
 
-    Collider[] collidedRigidbodies = new Collider[0];
+    Collider[] collidedRigidbodies = new Collider[32];
 
     private SphereCollider impactCollider;
     private bool destroyThis;
@@ -35,8 +35,8 @@ public class AreaOfEffect : MonoBehaviour {
         impactData.Clear();
 
         if (!BoltNetwork.IsRunning) {
-            // Callers get null, not an empty list, when Bolt is not running.
-            return null; // Sandbox fix
+            // Callers get the emptied list when Bolt is not running.
+            return impactData.data; // Sandbox fix
         }
 
         if(attacker != Players.NONE){
@@ -108,11 +108,11 @@ public class AreaOfEffect : MonoBehaviour {
 
         impactCollider.radius = radius;
 
-        Physics.OverlapSphereNonAlloc(transform.position, radius, collidedRigidbodies);
-        foreach (Collider collider in collidedRigidbodies) {
+        int collided = Physics.OverlapSphereNonAlloc(transform.position, radius, collidedRigidbodies);
+        for (int i = 0; i < collided; i++) {
             try{
 
-                collidedRigidbody = collider.GetComponent<Rigidbody>();
+                collidedRigidbody = collidedRigidbodies[i].GetComponent<Rigidbody>();
                 collidedRigidbody.AddExplosionForce(1000, transform.position, radius);
 
             } catch (NullReferenceException) {

@@ -345,7 +345,7 @@ public class BaseShot : MonoBehaviour {
         // Ownerless shots use the hazard weapon ID and do not need shotInfo.
         int weaponID = owner == Players.NONE ? Hazard.weaponID : shotInfo.weaponID;
         newImpactData.Clear();
-        newImpactData = DamageManager.Instance.SpawnAreaOfEffect(hitPoint, weaponID, hitPoints, owner, Damage.DamageType.HITPOINT, dealDamageToAttacker, impactRadius, NetworkDummy, -1);
+        newImpactData = DamageManager.Instance.SpawnAreaOfEffect(hitPoint, weaponID, finalHitPoints, owner, Damage.DamageType.HITPOINT, dealDamageToAttacker, impactRadius, NetworkDummy, -1);
         CheckImpactDataForKills(newImpactData);
         impactData.AddRange(newImpactData);
     }

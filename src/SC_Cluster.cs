@@ -133,11 +133,10 @@ public class SC_Cluster : BaseShot{
 
         float timePassed = 0f;
 
-        // i steps by 0.1 up to totalTime and timePassed is totalTime*i, so the sampled time runs
-        // to roughly totalTime squared; each pair of samples is joined by a raycast until one
+        // i steps by 0.1 s up to totalTime; each pair of samples is joined by a raycast until one
         // hits.
         for (float i = 0f; i < totalTime; i += 0.1f) {
-            timePassed = totalTime * i;
+            timePassed = i;
 
             currentPosition = transform.position 
                 + (veloCopy * timePassed)

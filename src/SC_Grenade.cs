@@ -119,7 +119,7 @@ public class SC_Grenade : BaseShot{
         // first hit becomes the landing point.
         for (float i = 0f; i < totalTime; i += 0.1f)
         {
-            timePassed = totalTime * i;
+            timePassed = i;
 
             currentPosition = transform.position
                 + (veloCopy * timePassed)

@@ -228,11 +228,10 @@ public class SC_OrbitalStrike : BaseShot
 
         float totalTime = 0;
 
-        // The loop bound and multiplier both use totalTime, so the sampled time runs up to
-        // totalTime squared in 0.1 steps.
+        // The sampled time runs up to totalTime in 0.1 s steps.
         for (float T = 0f; T < this.totalTime; T += 0.1f)
         {
-            totalTime = this.totalTime * T;
+            totalTime = T;
             newPos = this.transform.position + (velocity * totalTime) + vector_up * -g * Mathf.Pow(totalTime, 2) * .5f;
 
 

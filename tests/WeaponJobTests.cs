@@ -26,7 +26,7 @@ public class WeaponJobTests : GameTest
     {
         TankShooting shooting = tank.GetComponent<TankShooting>();
         Assert.True(shooting.SetWeapon(Resources.Load<WeaponInstallation>(AssetPathsUtil.weaponInstallations + "/" + weapon)));
-        EngineLoop.RunFrames(20);
+        EngineLoop.RunFrames(40);
         return shooting;
     }
 
@@ -50,6 +50,22 @@ public class WeaponJobTests : GameTest
             new object[] { new RaycastHit { collider = target.GetComponent<Collider>(), point = target.transform.position } });
     }
 
+    // A physics message (OnTriggerEnter, ...) to every script on the object, as the engine sends it.
+    private static void Raise(GameObject to, string message, object argument)
+    {
+        foreach (MonoBehaviour script in to.GetComponentsInChildren<MonoBehaviour>().Where(script => script.gameObject == to))
+        {
+            script.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(script, new[] { argument });
+        }
+    }
+
+    private static Collider Ground()
+    {
+        GameObject ground = new GameObject("Ground");
+        ground.layer = LayerMask.NameToLayer("Ground");
+        return ground.AddComponent<BoxCollider>();
+    }
+
     [Fact]
     public void TheMainGunFiresAPooledShellThatHitsDamagesTheTargetAndExplodes()
     {
@@ -68,5 +84,78 @@ public class WeaponJobTests : GameTest
         Assert.Equal(4, target.TankProperties.Health);
         Assert.False(shell.gameObject.activeSelf);
         Assert.Equal(target.transform.position, Live<ParticleSystemPlayer>().transform.position);
+    }
+
+    [Fact]
+    public void APickedWeaponMountsOnItsPartFiresFromItsPoolAndGivesWayToTheInitialOneWhenSpent()
+    {
+        TankShooting shooting = Install("Explosive");
+        Weapon explosive = shooting.CurrentBarrelWeapon.Weapon;
+        Assert.Same(shooting.Turret, explosive.transform.parent);
+        Assert.Equal((true, Players.PLAYER1), (explosive.Active, explosive.Owner));
+        Install("Krokogator");
+        Assert.Equal("Hull", shooting.CurrentAddonWeapon.Weapon.transform.parent.name);
+
+        foreach (var (weapon, action, id) in new[] { ("Grenades", "tank_ShootBarrel", 3), ("Fragmenting", "tank_ShootBarrel", 5),
+            ("Krokogator", "tank_ShootAddon", 6), ("Bio Rifle", "tank_ShootBarrel", 7), ("Laser", "tank_ShootBarrel", 8),
+            ("Explosive", "tank_ShootBarrel", 2) })
+        {
+            Install(weapon);
+            Fire(action);
+            BaseShot shot = Object.FindObjectsOfType<BaseShot>().Single(s => s.shotInfo != null && s.shotInfo.weaponID == id);
+            Assert.Equal(("PLAYER1", Players.PLAYER1), (shot.tag, shot.shotInfo.player));
+            Assert.Equal(shot.Speed, shot.GetComponent<Rigidbody>().velocity.magnitude, 1);
+        }
+
+        EngineLoop.RunFrames(40);
+        Assert.IsType<WC_Main>(shooting.CurrentBarrelWeapon.Weapon);
+        Assert.False(explosive.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TheClusterShellBurstsIntoGrenadesAndTheFragmentingShellIntoFragmentsThatCountAsItsSubShots()
+    {
+        Install("Cluster");
+        Fire();
+        SC_Cluster cluster = Live<SC_Cluster>();
+        Hit(cluster, Ground());
+        SC_Grenade[] grenades = Object.FindObjectsOfType<SC_Grenade>();
+        Assert.Equal(5, grenades.Length);
+        Assert.All(grenades, grenade => Assert.Equal((Players.PLAYER1, 4, WeaponFireType.NESTED),
+            (grenade.shotInfo.player, grenade.shotInfo.weaponID, grenade.shotInfo.weaponFireType)));
+        Hit(grenades[0], target);
+        Assert.Equal((Players.PLAYER1, 4), (damages[0].Attacker, damages[0].WeaponID));
+        Hit(grenades[1], tank);
+        Assert.Equal(5, tank.TankProperties.Health);
+
+        Install("Fragmenting");
+        Fire();
+        EngineLoop.RunFrames(30);
+        SC_Fragment[] fragments = Object.FindObjectsOfType<SC_Fragment>();
+        Assert.Equal(5, fragments.Length);
+        Assert.All(fragments, fragment => Assert.Equal((1f, 5), (fragment.transform.position.y, fragment.shotInfo.weaponID)));
+        Assert.Equal(5, fragments.Select(fragment => fragment.MaxDuration).Distinct().Count());
+        EngineLoop.RunFrames(90);
+        Assert.Empty(Object.FindObjectsOfType<SC_Fragment>());
+    }
+
+    [Fact]
+    public void BioBlobsStickMergeAndExplodeWithTheirStagesDamage()
+    {
+        Install("Bio Rifle");
+        Fire();
+        SC_BioRifle first = Live<SC_BioRifle>();
+        Raise(first.gameObject, "OnTriggerEnter", Ground());
+        Assert.True(first.Active);
+        EngineLoop.RunFrames(40);
+        Fire();
+        SC_BioRifle second = Object.FindObjectsOfType<SC_BioRifle>().Single(blob => blob != first);
+        Raise(second.gameObject, "OnTriggerEnter", first.GetComponent<Collider>());
+        Assert.False(second.gameObject.activeSelf);
+        Assert.Equal(2, first.CurrentStage);
+
+        Raise(first.gameObject, "OnTriggerEnter", target.GetComponent<Collider>());
+        Assert.Equal((Players.PLAYER1, 7, 2f), (damages[0].Attacker, damages[0].WeaponID, damages[0].HitPoints));
+        Assert.False(first.gameObject.activeSelf);
     }
 }
