@@ -16,6 +16,7 @@ public static partial class Scenes
     public static GameObject SlipperyBlockPrefab;
     public static GameObject FallingTreePrefab;
     public static GameObject SkullPrefab;
+    public static GameObject KrokogatorPrefab;
 
     private static void CreateNpcAssets(WeaponInstallation barrel, WeaponInstallation addon)
     {
@@ -24,6 +25,7 @@ public static partial class Scenes
         BoltNetwork.RegisterPrefab(BoltPrefabs.NPC_Tank, npcTank);
         CreateInteractables();
         CreateDecorations();
+        CreateKrokogator();
     }
 
     private static void BuildNpcObjects()
@@ -110,5 +112,53 @@ public static partial class Scenes
         SkullPrefab = EngineLoop.CreatePrefab("Skull");
         Add<SphereCollider>(SkullPrefab);
         Add<ShatterOnCollision>(SkullPrefab, "shatteredPrefab", shards);
+    }
+
+    // The creature the Krokogator egg hatches: the server's brain and the clients' dummy on one
+    // network prefab, a body of torso, head, legs and tail that shakes while it runs, and a biting
+    // dummy shown instead of the body while it hangs on a tank.
+    private static void CreateKrokogator()
+    {
+        KrokogatorPrefab = EngineLoop.CreatePrefab("Krokogator");
+        Transform root = KrokogatorPrefab.transform;
+        Add<BoltEntity>(KrokogatorPrefab);
+        Add<Rigidbody>(KrokogatorPrefab);
+        Add<BoxCollider>(KrokogatorPrefab);
+        Transform visual = Obj("Visual", root).transform;
+        Transform jump = Obj("Jump", visual).transform;
+        GameObject body = Obj("Body", jump);
+        GameObject torso = Obj("Torso", body.transform);
+        KrokogatorHead head = KrokogatorHeadPart(torso.transform, "Head");
+        var legs = new KrokogatorLegStepper[4];
+        for (int i = 0; i < legs.Length; i++)
+        {
+            legs[i] = Add<KrokogatorLegStepper>(Obj("Leg " + i, torso.transform), "offset", i * Mathf.PI / 2);
+        }
+        Add<KrokogatorTail>(torso, "krokoHead", head, "tail1", Obj("Tail 1", torso.transform).transform, "tail2", Obj("Tail 2", torso.transform).transform);
+        GameObject bitingDummy = Obj("Biting Dummy", root);
+        bitingDummy.SetActive(false);
+        ParticleSystem stunned = Add<ParticleSystem>(Obj("Stunned Particles", root));
+        ParticleSystem destroyed = Add<ParticleSystem>(Obj("Destroyed Particles", root));
+        LayermaskVariable world = Asset<LayermaskVariable>(null, "variable", (LayerMask)(1 << 12 | 1 << 13));
+        Add<KrokogatorBehaviour>(KrokogatorPrefab, "legs", legs, "head", head, "torso", Add<KrokogatorTorso>(torso), "shaker", Add<MotorShake>(body),
+            "worldCollisionMask", world, "secondarySpeedCurve", curve, "targetSearchLayerMask", Asset<LayermaskVariable>(null, "variable", (LayerMask)(1 << 8)),
+            "attackLayerMask", Asset<LayermaskVariable>(null, "variable", (LayerMask)(1 << 8 | 1 << 12 | 1 << 13)), "searchTempTarget", Obj("Search Target", root).transform,
+            "leapLerpCurve", curve, "jumpTransform", jump, "stunnedParticles", stunned, "legsAudioSource", Add<FMODUnity.StudioEventEmitter>(KrokogatorPrefab),
+            "leapStartPointTrans", Obj("Leap Start", root).transform, "leapEndPointTrans", Obj("Leap End", root).transform,
+            "stunImpactPointTrans", Obj("Stun Impact", root).transform, "destroyedParticle", destroyed);
+        Add<KrokogatorDummyBehaviour>(KrokogatorPrefab, "legs", legs, "head", head, "torso", torso.GetComponent<KrokogatorTorso>(), "shaker", body.GetComponent<MotorShake>(),
+            "jumpTransform", jump, "stunnedParticles", stunned, "tanks", TankList, "bitingDummyTrans", bitingDummy.transform,
+            "bitingDummyHead", KrokogatorHeadPart(bitingDummy.transform, "Head"), "destroyedParticle", destroyed);
+        Add<Network_KrokogatorBehaviour>(KrokogatorPrefab, "krokogatorVisualMain", visual);
+        BoltNetwork.RegisterPrefab(BoltPrefabs.Bolt_Krokogator, KrokogatorPrefab);
+
+        // The egg the Krokogator addon fires hatches the creature.
+        Add<Network_KrokogatorEggShot>(Resources.Load<ObjectPool>(AssetPathsUtil.objectPools + "/Krokogator").Prefab);
+    }
+
+    private static KrokogatorHead KrokogatorHeadPart(Transform torso, string name)
+    {
+        GameObject head = Obj(name, torso);
+        return Add<KrokogatorHead>(head, "upperJaw", Obj("Upper Jaw", head.transform).transform, "jawRotationCurve", curve);
     }
 }

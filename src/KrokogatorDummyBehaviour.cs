@@ -170,7 +170,7 @@ public class KrokogatorDummyBehaviour : MonoBehaviour
         }
 
         // Toggle motor shaker
-        if (krokogatorState == KrokogatorBehaviour.KrokogatorState.CHASING)
+        if (newKrokogatorState == KrokogatorBehaviour.KrokogatorState.CHASING)
         {
             shaker.ToggleShake(true);
         }

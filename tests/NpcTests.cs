@@ -131,4 +131,102 @@ public class NpcTests : GameTest
         ParticleSystem dust = Assert.Single(Object.FindObjectsOfType<ParticleSystem>(), p => p.name == "Dust(Clone)" && p.isPlaying);
         Assert.Equal(shard.transform.position, dust.transform.position);
     }
+
+    [Fact]
+    public void ADamageZoneHitsWhatEntersOrStaysWhileItDealsDamage()
+    {
+        GameObject zone = Place(Scenes.DamageZonePrefab, Vector3.zero);
+        TankBehaviour tank = Tank(Players.PLAYER1);
+        var damages = new System.Collections.Generic.List<Damage>();
+        tank.OnDamageTaken += damages.Add;
+
+        zone.GetComponent<IC_Damage>().DealDamage = false;
+        Raise(zone, "OnTriggerEnter", tank.GetComponent<Collider>());
+        Assert.Empty(damages);
+
+        zone.GetComponent<IC_Damage>().DealDamage = true;
+        Raise(zone, "OnTriggerStay", tank.GetComponent<Collider>());
+        Damage damage = Assert.Single(damages);
+        Assert.Equal((Players.NONE, Hazard.weaponID, 5f), (damage.Attacker, damage.WeaponID, damage.HitPoints));
+    }
+
+    private static void Call(object target, string method, params object[] args)
+    {
+        target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args);
+    }
+
+    private static void SetField(object target, string field, object value)
+    {
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+    }
+
+    [Fact]
+    public void AKrokogatorEggHatchesACreatureThatWakesSearchesAndBitesATank()
+    {
+        Press(1, RewiredInputStrings.lobbyJoin);
+        TankShooting shooting = Tank(Players.PLAYER1).GetComponent<TankShooting>();
+        shooting.SetWeapon(Resources.Load<WeaponInstallation>(AssetPathsUtil.weaponInstallations + "/Krokogator"));
+        EngineLoop.RunFrames(60);
+        shooting.FireAddonWeapon();
+        EngineLoop.RunFrame();
+
+        // The egg fired spawns its creature out of sight and places it where it lands.
+        KrokogatorBehaviour krokogator = Object.FindObjectOfType<KrokogatorBehaviour>();
+        Assert.Equal((Players.PLAYER1, 6, new Vector3(200, 0, 200)), (krokogator.owner, krokogator.ShotInfo.weaponID, krokogator.transform.position));
+        KrokogatorEggShot egg = Object.FindObjectOfType<KrokogatorEggShot>();
+        Call(egg, "CheckCollision", new RaycastHit { collider = new GameObject("Ground") { layer = 13 }.AddComponent<BoxCollider>(), point = new Vector3(0, 0, 3) });
+        Assert.Equal(new Vector3(0, 0.3f, 3), krokogator.transform.position);
+        Assert.Equal(KrokogatorBehaviour.KrokogatorState.IDLE, krokogator.GetKrokogatorState());
+        EngineLoop.RunFrames(130);
+        Assert.Equal(KrokogatorBehaviour.KrokogatorState.SEARCHING, krokogator.GetKrokogatorState());
+
+        // What its bite ray finds: the second tank's hull, one unit behind its centre.
+        TankBehaviour victim = Tank(Players.PLAYER2);
+        Call(krokogator, "ChangeKrokogatorState", KrokogatorBehaviour.KrokogatorState.BITING_TARGET);
+        SetField(krokogator, "biteTargetTank", victim);
+        SetField(krokogator, "chaseTarget", victim.TankHull);
+        SetField(krokogator, "bitePositionOffset", new Vector3(0, 0, -1));
+        EngineLoop.RunFrame();
+
+        Assert.Equal(victim.TankHull.position + new Vector3(0, 0.23f, -1.3f), krokogator.transform.position);
+        Assert.Equal(0, victim.TankProperties.Health);
+        ImpactData.SingleData bite = Assert.Single(krokogator.ShotInfo.impactData);
+        Assert.Equal((Players.PLAYER1, Players.PLAYER2, true, 5), (bite.attacker, bite.victim, bite.deadlyImpact, bite.hitPoints));
+        Assert.Equal(KrokogatorBehaviour.KrokogatorState.RECOVER_FROM_BITE, krokogator.GetKrokogatorState());
+        EngineLoop.RunFrames(70);
+        Assert.Equal(KrokogatorBehaviour.KrokogatorState.SEARCHING, krokogator.GetKrokogatorState());
+    }
+
+    [Fact]
+    public void AKrokogatorDummyShakesOnlyWhileChasingAndHangsOnTheTankItBites()
+    {
+        GameObject krokogator = Object.Instantiate(Scenes.KrokogatorPrefab);
+        // A client's copy, as Bolt's attach leaves it: the dummy runs and the state comes from the server.
+        krokogator.GetComponent<KrokogatorBehaviour>().enabled = false;
+        krokogator.GetComponent<Network_KrokogatorBehaviour>().enabled = false;
+        KrokogatorDummyBehaviour dummy = krokogator.GetComponent<KrokogatorDummyBehaviour>();
+        Transform body = krokogator.transform.Find("Visual/Jump/Body");
+        EngineLoop.RunFrame();
+
+        dummy.SetKrokogatorState((int)KrokogatorBehaviour.KrokogatorState.CHASING);
+        dummy.TargetDirection = Vector3.right;
+        EngineLoop.RunFrames(3);
+        Assert.NotEqual(Vector3.zero, body.localPosition);
+        dummy.SetKrokogatorState((int)KrokogatorBehaviour.KrokogatorState.SEARCHING);
+        EngineLoop.RunFrames(3);
+        Assert.Equal(Vector3.zero, body.localPosition);
+
+        Transform hull = Tank(Players.PLAYER1).TankHull;
+        dummy.SetKrokogatorState((int)KrokogatorBehaviour.KrokogatorState.BITING_TARGET);
+        dummy.SetBiteTarget((int)Players.PLAYER1, new Vector3(0, 0, -1));
+        EngineLoop.RunFrame();
+        Transform biting = krokogator.transform.Find("Biting Dummy");
+        Assert.False(body.gameObject.activeSelf);
+        Assert.True(biting.gameObject.activeSelf);
+        Assert.Equal(hull.position + new Vector3(0, 0.3f, -1.3f), biting.position);
+
+        dummy.SetKrokogatorState((int)KrokogatorBehaviour.KrokogatorState.RECOVER_FROM_BITE);
+        Assert.True(body.gameObject.activeSelf);
+        Assert.False(biting.gameObject.activeSelf);
+    }
 }
