@@ -7,6 +7,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using Tanknarok;
+using Newtonsoft.Json;
 
 public class LevelEditorUI : MonoBehaviour
 {
@@ -21,6 +22,7 @@ public class LevelEditorUI : MonoBehaviour
     [SerializeField]
     private CursorState cursorState;
     private List<GameObject> objectSettings = new List<GameObject>();
+    [SerializeField]
     private string saveLevelPath = "Assets/Resources/EditorLevels/Custom/";
     private string loadLevelPath = "EditorLevels/Custom/";
 
@@ -563,9 +565,8 @@ public class LevelEditorUI : MonoBehaviour
         if (selectedObj == null)
         {
             selectedObj = obj;
-            // The holding UI is set from the source prefab's settings. The spawned copy then gets
-            // the settings passed in from the label.
-            ToggleHoldingObject(true, selectedObj.GetComponent<LevelEntity>().LevelEditorSettings);
+            // The holding UI is set from the label's settings, which the spawned copy then gets.
+            ToggleHoldingObject(true, settings);
             
             // The placed object is a fresh copy at the origin under the level parent, and it is
             // tracked in spawnedObjects so it can be cleared later.
@@ -809,9 +810,11 @@ public class LevelEditorUI : MonoBehaviour
         toolTipUI.SetActive(false);
         testLevelUI.SetActive(true);
 
-        // Test play switches to the game camera. ExitTestMode switches back.
+        // Test play switches to the game camera and stops the editing inputs. ExitTestMode switches
+        // back.
         SwitchCamera(false);
         moveCamera = false;
+        uiState = UIState.TESTING;
     }
 
     public void ExitTestMode()
@@ -822,6 +825,7 @@ public class LevelEditorUI : MonoBehaviour
         UnityEngine.Object tank = FindObjectOfType<TankBehaviour>();
         SwitchCamera(true);
         moveCamera = true; 
+        uiState = UIState.EDITING;
     }
 
     public void CloseWindow(GameObject obj)
@@ -844,26 +848,9 @@ public class LevelEditorUI : MonoBehaviour
         {
             LevelEntity entity = entities[i];
 
-            // Only DEFAULT entities are written. Powerups, spawn points and every other type are
-            // skipped by continue.
-            switch (entity.Type)
-            {
-                case ObjectType.DEFAULT:
-                    break;
-                case ObjectType.POWERUP:
-                    continue;
-                case ObjectType.SPAWNPOINT:
-                    // Every saved object is written as its ObjectID, world position and local
-                    // scale.
-                    continue;
-                default:
-                    continue;
-            }
-
-            ObjectInfo data = new ObjectInfo();
-            ModifyDefaultInfo(ref data, entity);
-
-            lData.objectInfo.Add(data);
+            // Every entity is written as the game's levels hold it: ID, ObjectID, position,
+            // rotation, scale and its settings.
+            entity.Save(i, ref lData);
             
             lData.objectsDataID.Add(entities[i].ObjectID);
             
@@ -873,7 +860,10 @@ public class LevelEditorUI : MonoBehaviour
 
         if (path.Length != 0)
         {
-            string jsonString = JsonUtility.ToJson(lData, true);
+            // Written as the game's level loader (LevelEntityParser) reads it.
+            JsonSerializerSettings settings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto };
+            settings.Converters.Add(new Vector3Converter());
+            string jsonString = JsonConvert.SerializeObject(lData, Formatting.Indented, settings);
             File.WriteAllText(path, jsonString);
         }
 
@@ -918,10 +908,13 @@ public class LevelEditorUI : MonoBehaviour
         }
 
         //LevelData
-        LevelData lData = JsonUtility.FromJson<LevelData>(text.text);
+        LevelData lData = null;
+        new LevelEntityParser().Load(ref lData, text.text);
         
         //Load prefabs and commons
         EnterEditState(lData.Theme);
+        // The level brings its own spawn points in place of the default ones.
+        Destroy(spawnedObjects[spawnedObjects.Count - 1]);
         
         List<LevelEntity> entities = new List<LevelEntity>();
         List<LevelEntity> commons = new List<LevelEntity>();

@@ -41,15 +41,14 @@ public class LevelEditor_HazardSettings : MonoBehaviour
             if(TanknarokDebug.IsLogLevelActive(TanknarokDebug.LogCategory.LEVEL_EDITOR))
                 Debug.Log(field.ToString());
 
-            // Only doubles get a row, yet index still advances, so a non-double field misaligns
-            // objects[index] below.
-            if(field.GetType() == typeof(double))
+            // Only doubles get a row, and index counts the rows.
+            if(field is double)
             {
                 objects.Add(Instantiate(intTemplate, settingsParent));
                 objects[index].GetComponentInChildren<InputField>().text = (field.ToString());
+                index++;
             }
 
-            index++;
             // Grows across calls and is never reset.
             numberOfSettings++;
         }
@@ -59,6 +58,8 @@ public class LevelEditor_HazardSettings : MonoBehaviour
         {
             if (TanknarokDebug.IsLogLevelActive(TanknarokDebug.LogCategory.LEVEL_EDITOR))
                 Debug.Log(name);
+            if (!(fields[name] is double))
+                continue;
 
             // The label is the last space-separated word of the key, e.g. "Fire rate" shows
             // "rate".
@@ -88,6 +89,7 @@ public class LevelEditor_HazardSettings : MonoBehaviour
         }
 
         ObjectInfo objectInfo = new ObjectInfo();
+        objectInfo.ObjectID = entity.ObjectID;
         objectInfo.Position = entity.transform.position;
         objectInfo.Rotation = entity.transform.eulerAngles;
         objectInfo.Scale = entity.transform.localScale;

@@ -16,18 +16,17 @@ public class LevelEditor_PowerupSettings : MonoBehaviour
     private InputField respawnTime;
 
     /// <summary>
-    /// Expects info as [PowerupType, bool, number]; a different order or type throws on the casts.
+    /// Expects info as PowerupSpawn's public fields in order: singlePowerupPath,
+    /// setRandomWithinCategory, useTier1-3, startWithRespawning, respawnTime, ...
     /// </summary>
     public void Init(List<object> info)
     {
-        type = (PowerupType)info[0];
-
         // Dropdown option order must match the PowerupType enum values.
         powerupType.value = (int)type;
 
         randomize.isOn = (bool)info[1];
 
-        respawnTime.text = info[2].ToString();
+        respawnTime.text = info[6].ToString();
     }
 
     public void Save(ref LevelEntity entity)
@@ -41,14 +40,15 @@ public class LevelEditor_PowerupSettings : MonoBehaviour
             Debug.Log("- " + (respawnTime.text));
         }
         ObjectInfo objectInfo = new ObjectInfo();
+        objectInfo.ObjectID = entity.ObjectID;
         objectInfo.Position = entity.transform.position;
         objectInfo.Rotation = entity.transform.eulerAngles;
         objectInfo.Scale = entity.transform.localScale;
-        // Values are appended in the same order Init reads them.
-        objectInfo.fieldValues.Add(type);
-        objectInfo.fieldValues.Add(randomize.isOn);
+        // The entity's values with the edited ones put where Init reads them.
+        objectInfo.fieldValues = new List<object>(entity.Values);
+        objectInfo.fieldValues[1] = randomize.isOn;
         // Non-integer text throws FormatException.
-        objectInfo.fieldValues.Add((System.Convert.ToInt32(respawnTime.text)) );
+        objectInfo.fieldValues[6] = (System.Convert.ToInt32(respawnTime.text));
 
         entity.Values = objectInfo.fieldValues;
         
