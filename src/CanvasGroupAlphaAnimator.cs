@@ -52,6 +52,8 @@ public class CanvasGroupAlphaAnimator : MonoBehaviour {
     public void Toggle(bool value, bool delayed = false) {
         if (delayed) StartCoroutine(StartDelayed(value));
         else {
+            // A toggle now overrides one still waiting for its delay.
+            StopAllCoroutines();
             active = value;
 
             if (value) ToggleScripts(true);

@@ -11,12 +11,9 @@ public class CommonLobbyFunctionality : MonoBehaviour
     [SerializeField]
     private GameObject functionality;
 
-    /// <summary>
-    /// infoButtons.Toggle takes no argument and runs on every call, whatever value is passed.
-    /// </summary>
     public void Toggle(bool value)
     {
-        infoButtons.Toggle();
+        infoButtons.Toggle(value);
         functionality.SetActive(value);
     }
 }

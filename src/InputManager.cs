@@ -125,7 +125,7 @@ public class InputManager
         player = Players.NONE;
         foreach (var keyValuePair in players)
         {
-            if (keyValuePair.Value.RewiredPlayer.id == controllerID)
+            if (keyValuePair.Value.RewiredPlayer?.id == controllerID)
             {
                 player = keyValuePair.Key;
                 return true;
@@ -179,15 +179,14 @@ public class InputManager
     public static void ToggleAllowControllerForPlayer1(bool toggle)
     {
         allowControllerForPlayer1 = toggle;
-        // Player 0 is excluded from auto-assignment when the flag is true, which the log below
-        // reports as player 1 being unable to use a controller.
-        ReInput.players.GetPlayer(0).controllers.excludeFromControllerAutoAssignment = allowControllerForPlayer1;
+        // Player 0 is excluded from auto-assignment when the flag is false.
+        ReInput.players.GetPlayer(0).controllers.excludeFromControllerAutoAssignment = !allowControllerForPlayer1;
 
         ReassignControllers(allowControllerForPlayer1);
 
         if (TanknarokDebug.IsLogLevelActive(TanknarokDebug.LogCategory.INPUT))
         {
-            Debug.Log(allowControllerForPlayer1 ? "Player 1 <color=red>cannot</color> use controller" : "Player 1 <color=green>can</color> use controller");
+            Debug.Log(!allowControllerForPlayer1 ? "Player 1 <color=red>cannot</color> use controller" : "Player 1 <color=green>can</color> use controller");
         }
     }
 

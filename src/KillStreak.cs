@@ -22,9 +22,7 @@ public class KillStreak {
 			kills++;
 		}
 		else if (player != shooter) {
-			// A different shooter takes over the streak at 0, not 1, so their first kill here is
-			// not counted.
-			kills = 0;
+			kills = 1;
 			player = shooter;
 		}
 		else if (player == shooter) {

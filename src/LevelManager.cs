@@ -876,7 +876,7 @@ public class LevelManager : MonoBehaviour
   #region Lobby Transition
 
   /// <summary>
-  /// Ends the match: the win lobby theme becomes active and levelIndex resets, so the next
+  /// Ends the match: the lobby's theme becomes active and levelIndex resets, so the next
   /// LoadLevelData treats its call as a lobby exit and chooses a theme.
   /// </summary>
   public IEnumerator LobbyTransition(Theme lobbyTransitionTheme, bool showVisuals = true)
@@ -887,7 +887,7 @@ public class LevelManager : MonoBehaviour
 
     OnMatchOver?.Invoke();
     levelIndex = 0;
-    SetActiveTheme(lobbyTheme);
+    SetActiveTheme(lobbyTransitionTheme == Theme.MAINLOBBY ? introTheme : lobbyTheme);
     previousLevelTheme = activeTheme.Theme;
     OnThemeChanged?.Invoke(activeTheme.Theme);
 

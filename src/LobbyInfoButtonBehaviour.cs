@@ -1,14 +1,14 @@
 using UnityEngine;
 
 /// <summary>
-/// The lobby's info buttons. Each Toggle hides them when shown and shows them when hidden.
+/// The lobby's info buttons, shown while the lobby's common functionality is on.
 /// </summary>
 public class LobbyInfoButtonBehaviour : MonoBehaviour
 {
     [SerializeField] private GameObject buttons;
 
-    public void Toggle()
+    public void Toggle(bool value)
     {
-        buttons.SetActive(!buttons.activeSelf);
+        buttons.SetActive(value);
     }
 }

@@ -139,6 +139,9 @@ public class LocalPlayerInput : InputStrategy
     public override void Terminate()
     {
         tankInput.TankBehaviour.OnResetTank -= OnRespawn;
+        tankInput.RewiredPlayer.RemoveInputEventDelegate(gotInput, Rewired.UpdateLoopType.Update, Rewired.InputActionEventType.AxisActiveChanged);
+        tankInput.RewiredPlayer.RemoveInputEventDelegate(gotInput, Rewired.UpdateLoopType.Update, Rewired.InputActionEventType.ButtonPressed);
+        tankInput.RewiredPlayer.RemoveInputEventDelegate(gotInput, Rewired.UpdateLoopType.Update, Rewired.InputActionEventType.ButtonPressed);
     }
 
     /// <summary>

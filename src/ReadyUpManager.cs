@@ -56,6 +56,12 @@ public class ReadyUpManager : MonoBehaviour
         // Clears ready state each time the manager is enabled, and raises OnReadyUpToggle for each
         // entry.
         ResetAll();
+        OnManagerActiveToggled?.Invoke(true);
+    }
+
+    private void OnDisable()
+    {
+        OnManagerActiveToggled?.Invoke(false);
     }
 
     private void ResetAll()

@@ -138,7 +138,7 @@ public class ScoreBoard : MonoBehaviour
 
         Color newScoreColor = scoreText.color;
         newScoreColor.a = originalAlpha;
-        playerText.color = newScoreColor;
+        scoreText.color = newScoreColor;
     }
 
     #endregion

@@ -460,7 +460,7 @@ public class TankBehaviour : Actor
     {
         if (this.invincibilityFramesTimer > 0)
         {
-            this.invincibilityFramesTimer -= Time.fixedDeltaTime;
+            this.invincibilityFramesTimer -= Time.deltaTime;
         }
         else if (invincibilityFramesTimer < 0 && tankState == TankState.DAMAGED)
         {
@@ -635,7 +635,7 @@ public class TankBehaviour : Actor
 
     void UpdateHonkTimer()
     {
-        this.honkTimer = Mathf.Max(this.honkTimer - Time.fixedDeltaTime, 0);
+        this.honkTimer = Mathf.Max(this.honkTimer - Time.deltaTime, 0);
     }
     
     void Move()
@@ -969,7 +969,7 @@ public class TankBehaviour : Actor
         }
 
         //used to cancel the death animation timer 
-        CancelInvoke("InvokedReset");
+        CancelInvoke("FullReset");
 
         spawnIndicator.Deactivate();
         
@@ -988,7 +988,7 @@ public class TankBehaviour : Actor
     public void Despawn()
     {
         //used to cancel the death animation timer 
-        CancelInvoke("InvokedReset");
+        CancelInvoke("FullReset");
 
         if (gameObject.activeSelf)
         {
@@ -1051,7 +1051,7 @@ public class TankBehaviour : Actor
             deathExplosionInstance.SetActive(true);
         }
 
-        base.DestroyActor(spawnAOE);
+        gameObject.SetActive(false);
         
         if(OnTankDeath != null)
             OnTankDeath(this);

@@ -151,11 +151,13 @@ public class TankPropertiesList : ScriptableObject
     public void RemoveTank(TankPropertiesContent tank)
     {
         if (TanknarokDebug.IsLogLevelActive(TanknarokDebug.LogCategory.TANKSPAWNER)) UnityEngine.Debug.Log("<color=red>TankList.RemoveTank( " + tank.Player.ToString() + ")</color>");
-        // Count is decremented even if the tank was not in the list, so repeated removals can
-        // drive it below the real size.
+        // A tank that is not listed (already removed) changes nothing and raises no events.
+        if (!variable.Remove(tank))
+        {
+            return;
+        }
         Count--;
         count = Count;
-        variable.Remove(tank);
         tank.Tank.OnDestroyed -= OnTankDestroyed;
         currentPlayers.Remove(tank.Player);
         if (localPlayers.Contains(tank.Player))
@@ -202,11 +204,9 @@ public class TankPropertiesList : ScriptableObject
 
         for (int i = localTanksWaitingToBeAdded.Count - 1; i >= 0; i--)
         {
-            // Condition is the reverse of the loop above: a waiting local tank is passed to
-            // AddTank only while its player already has a tank in the main list.
-            if (GetTank(localTanksWaitingToBeAdded[i].Player) != null)
+            if (!localPlayers.Contains(localTanksWaitingToBeAdded[i].Player))
             {
-                AddTank(localTanksWaitingToBeAdded[i]);
+                AddLocalTank(localTanksWaitingToBeAdded[i]);
                 localTanksWaitingToBeAdded.RemoveAt(i);
             }
         }

@@ -252,7 +252,7 @@ public class TankShooting : MonoBehaviour
     {
         // Plain ADDON and BARREL are refused while a delayed reset is pending, unless the current
         // slot allows new installs during use. Super and buff types can always be installed.
-        switch (weaponInstallation.installationType)
+        switch (weaponInstallation.InstallationType())
         {
             case WeaponInstallation.InstallationTypeEnum.BARREL:
                return !barrelResetInProgress || (barrelResetInProgress && currentBarrelWeapon.AllowNewInstallationDuringUse);
@@ -297,7 +297,7 @@ public class TankShooting : MonoBehaviour
     /// </summary>
     public void SetWeaponAsDefault(WeaponInstallation weapon)
     {
-        switch (weapon.installationType)
+        switch (weapon.InstallationType())
         {
             case WeaponInstallation.InstallationTypeEnum.ADDON:
             case WeaponInstallation.InstallationTypeEnum.SUPERADDON:

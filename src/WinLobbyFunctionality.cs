@@ -176,5 +176,6 @@ public class WinLobbyFunctionality : MonoBehaviour
 
     private void FadeInControlls()
     {
+        controlls.SetActive(true);
     }
 }

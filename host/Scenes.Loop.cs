@@ -1,0 +1,100 @@
+using System.Collections.Generic;
+using Rewired;
+using Tanknarok.Localization;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Video;
+
+/// <summary>
+/// The match loop's, the lobby's and the input's part of Lobby Intro: the start-screen UI, the HUD
+/// (level name, join slots, score panels, ready markers, join pop-ups), the error box, the idle
+/// screensaver, the lobby respawner, the control icon, the debug tools, and the map rule sets of the
+/// project's Rewired players.
+/// </summary>
+public static partial class Scenes
+{
+    private static void BuildLoop(GameObject ui, GameObject lobbyFunctionality, GameObject managers)
+    {
+        // The Rewired configuration gives every player the rule sets in InputManagerControlMapEnabler's order.
+        foreach (Player player in ReInput.players.AllPlayers)
+        {
+            while (player.controllers.maps.mapEnabler.ruleSets.Count < 7)
+            {
+                player.controllers.maps.mapEnabler.ruleSets.Add(new ControllerMapEnabler.RuleSet());
+            }
+        }
+        Add<LobbyRespawner>(lobbyFunctionality, "tanks", TankList);
+        Add<InputManagerControlMapEnabler>(managers);
+
+        GameObject loading = Obj("Loading Screen", ui.transform);
+        loading.SetActive(false);
+        GameObject info = Obj("Info Text", loading.transform);
+        Add<TextMeshProUGUI>(info);
+        Add<MotorShake>(info).enabled = false;
+        Add<GameInitializerUI>(Obj("Start Screen", ui.transform), "loadingInfoPanel", Fader("Loading Info", loading), "infoTextPanel", Fader("Info Panel", loading),
+            "splashScreen", Fader("Splash", ui), "loadingScreen", loading, "infoText", Add<LocalizedText>(info, "textKey", "misc_loading"),
+            "cog", Fader("Cog", loading), "logoShowSnd", "event:/UI/LogoShow", "transitionToLobbySnd", "event:/UI/ToLobby", "startScreenSnapshotEvent", "snapshot:/StartScreen");
+
+        GameObject indicator = EngineLoop.CreatePrefab("Ready Indicator");
+        Add<RectTransform>(indicator);
+        Text("Ready Text", indicator.transform);
+        GameObject bubble = Obj("Ready Bubble", indicator.transform);
+        Add<RectTransform>(bubble);
+        Add<ReadyUpIndicator>(indicator, "readyUpBouble", bubble, "popUp", Add<PopUpText>(bubble, "popUpSize", curve.Variable), "readyToggleSnd", "event:/UI/Ready");
+        Add<ReadyUpUIContainer>(Obj("Ready Markers", ui.transform), "tanks", TankList, "indicatorPrefab", indicator.GetComponent<ReadyUpIndicator>(),
+            "readyUpManager", lobbyFunctionality.GetComponent<ReadyUpManager>());
+
+        GameObject scores = Obj("Score Panels", ui.transform);
+        List<ScoreUI> panels = new List<ScoreUI>();
+        for (int i = 0; i < 4; i++)
+        {
+            GameObject panel = Obj("Score Panel " + i, scores.transform);
+            Add<CanvasGroup>(panel);
+            Add<FMODUnity.StudioEventEmitter>(panel);
+            panels.Add(Add<ScoreUI>(panel, "scoreList", Scores, "maxScore", MaxScore, "scoreText", Text("Score", panel.transform), "ownerText", Text("Owner", panel.transform)));
+        }
+        Add<ScoreContainer>(scores, "scorePanels", panels, "tanks", TankList, "scoreList", Scores);
+
+        GameObject levelName = Obj("Level Name", ui.transform);
+        Add<LevelNameBox>(levelName, "levelText", Add<TextMeshProUGUI>(levelName));
+        GameObject slots = Obj("Join Slots", ui.transform);
+        for (int i = 0; i < 4; i++)
+        {
+            Add<Image>(Obj("Slot " + i, slots.transform));
+        }
+        Add<AllPlayerJoinUI>(slots, "tanks", TankList, "joinInImage", new Sprite { name = "Join In" }, "joinedImage", new Sprite { name = "Joined" });
+
+        GameObject popUp = EngineLoop.CreatePrefab("New Player Pop-Up");
+        Add<CanvasGroup>(popUp);
+        Add<NewPlayerPopUpUI>(popUp, "nicknameText", Text("Nickname", popUp.transform), "joinText", Text("Join Text", popUp.transform),
+            "popCurve", curve, "fadeCurve", curve, "duration", 2f);
+        Add<Network_NewPlayerPopUpManager>(Obj("Player Pop-Ups", ui.transform), "popUpUIPrefab", popUp.GetComponent<NewPlayerPopUpUI>());
+
+        GameObject errorBox = Obj("Error Box", ui.transform);
+        GameObject box = Obj("Box", errorBox.transform);
+        Add<ErrorBoxUI>(errorBox, "box", box, "titleText", Localized("Title", box), "messageText", Localized("Message", box));
+        Add<ErrorBoxHandler>(errorBox);
+        box.SetActive(false);
+
+        GameObject idle = Obj("Idle Screensaver", ui.transform);
+        Add<IdleScreensaver>(idle, "videoPlayer", Add<VideoPlayer>(idle), "idleImage", Add<RawImage>(idle), "musicVolume", Asset<IntVariable>(null, "variable", 100),
+            "sfxVolume", Asset<IntVariable>(null, "variable", 100), "idleVolume", Asset<IntVariable>(null));
+
+        GameObject icon = Obj("Control Icon", ui.transform);
+        Add<Image>(icon);
+        Add<ControlUIIconChanger>(icon, "iconCollection", Asset<ControlUIIcons>(null, "keyboard", new Sprite { name = "Keyboard" },
+            "xbox", new Sprite { name = "Xbox" }, "ps4", new Sprite { name = "PS4" }));
+    }
+
+    private static CanvasGroupAlphaAnimator Fader(string name, GameObject parent)
+    {
+        return Add<CanvasGroupAlphaAnimator>(Obj(name, parent.transform));
+    }
+
+    private static LocalizedText Localized(string name, GameObject parent)
+    {
+        GameObject text = Text(name, parent.transform).gameObject;
+        return Add<LocalizedText>(text, "textKey", "empty");
+    }
+}

@@ -1,0 +1,343 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Rewired;
+using Tanknarok.Localization;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+// The match loop and the lobby as the host runs them: the start screen, scene hand-offs, rounds,
+// levels, scores, lobby switching, pausing, migration, pools and the HUD.
+public class LoopTests : GameTest
+{
+    protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
+
+    protected static T Get<T>(object target, string field)
+    {
+        for (Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null)
+            {
+                return (T)f.GetValue(target);
+            }
+        }
+        throw new MissingFieldException(target.GetType().Name, field);
+    }
+
+    protected static TankBehaviour Tank(Players player) => Scenes.TankList.GetTank(player).Tank;
+
+    protected static void Join(int players)
+    {
+        for (int i = 0; i < players; i++)
+        {
+            Press(i, RewiredInputStrings.lobbyJoin);
+            EngineLoop.RunFrames(30);
+        }
+    }
+
+    [Fact]
+    public void StartScreenPromptsForAKeyThenClearsOnStart()
+    {
+        Boot();
+        GameInitializerUI ui = Find<GameInitializerUI>();
+        LocalizedText info = Get<LocalizedText>(ui, "infoText");
+        Assert.True(Get<GameObject>(ui, "loadingScreen").activeSelf);
+        Assert.Equal("misc_pressanykey", info.textKey);
+        Assert.True(info.GetComponent<MotorShake>().enabled);
+        Assert.False(Get<bool>(Get<CanvasGroupAlphaAnimator>(ui, "cog"), "active"));
+
+        Press(0, RewiredInputStrings.lobbyJoin);
+        EngineLoop.RunFrame();
+        Assert.False(Get<bool>(Get<CanvasGroupAlphaAnimator>(ui, "infoTextPanel"), "active"));
+        Assert.True(Get<CanvasGroupAlphaAnimator>(ui, "loadingInfoPanel") == null);
+    }
+
+    [Fact]
+    public void TheSavedLanguageIsAppliedBeforeLobbyIntroLoads()
+    {
+        Application.systemLanguage = SystemLanguage.Japanese;
+        PlayerPrefs.SetInt("game_language", (int)SystemLanguage.English);
+        Boot();
+
+        Assert.Equal(SystemLanguage.English, Localize.currentLanguage);
+        Assert.True(Localize.GetLocalizedText("misc_loading", out _));
+        Assert.Equal("Lobby Intro", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void IntroDelayedAndAsyncLoadersHandTheSceneOn()
+    {
+        SceneManager.RegisterScene("Intro", () => Set(new GameObject("Intro").AddComponent<IntroScreen>(), "nextScene", "Delayed"));
+        SceneManager.RegisterScene("Delayed", () => Set(new GameObject("Delayed").AddComponent<LoadSceneDelayed>(), "buildIndex", 4));
+        SceneManager.RegisterScene("Loading", () =>
+        {
+            GameObject panels = new GameObject("Info Panels");
+            panels.SetActive(false);
+            GameObject panel = new GameObject("Panel");
+            panel.transform.SetParent(panels.transform);
+            Set(panel.AddComponent<InfoPanelElement>(), "visibleDuration", 3f);
+            new GameObject("Loader").AddComponent<AsyncSceneLoader>();
+            Set(Find<AsyncSceneLoader>(), "infoSeqeuence", panels.AddComponent<InfoPanelStepByStep>());
+            panels.SetActive(true);
+        });
+        SceneManager.LoadScene("Intro");
+        EngineLoop.RunFrames(5);
+        Assert.Equal("Intro", SceneManager.GetActiveScene().name);
+
+        Press(0, RewiredInputStrings.generalAction);
+        EngineLoop.RunFrames(2);
+        Assert.Equal("Delayed", SceneManager.GetActiveScene().name);
+        EngineLoop.RunFrames(230);
+        Assert.Equal("Delayed", SceneManager.GetActiveScene().name);
+        EngineLoop.RunFrames(20);
+        Assert.Equal("Loading", SceneManager.GetActiveScene().name);
+
+        Press(0, RewiredInputStrings.generalAction);
+        EngineLoop.RunFrames(2);
+        Assert.Equal("Lobby Intro", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void ATankKilledInTheLobbyRespawnsUnlessTheMatchIsStarting()
+    {
+        Boot();
+        Join(2);
+        TankBehaviour tank = Tank(Players.PLAYER1);
+        tank.transform.position = new Vector3(3, 0, 3);
+        Kill(Players.PLAYER1);
+        EngineLoop.RunFrames(55);
+        Assert.False(tank.gameObject.activeSelf);
+        EngineLoop.RunFrames(30);
+        Assert.True(tank.gameObject.activeSelf);
+        Assert.Equal(new Vector3(-6, 0, -4), tank.transform.position);
+        Assert.Equal(5, tank.TankProperties.Health);
+
+        // All ready within the second after a death: the despawn cancels the pending respawn.
+        Kill(Players.PLAYER1);
+        Press(0, RewiredInputStrings.lobbyReadyUp);
+        Press(1, RewiredInputStrings.lobbyReadyUp);
+        EngineLoop.RunFrames(80);
+        Assert.Equal(GameLoopState.LOADING_NEXT, GameManager.gameLoopState);
+        Assert.False(tank.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ReadyMarkersShowEachJoinedTanksStateAndHideDuringLevels()
+    {
+        Boot();
+        Join(2);
+        var markers = Get<Dictionary<Players, ReadyUpIndicator>>(Find<ReadyUpUIContainer>(), "readyUpIndicators");
+        Assert.True(Get<bool>(markers[Players.PLAYER2], "isActive"));
+        Assert.False(Get<bool>(markers[Players.PLAYER3], "isActive"));
+
+        Press(1, RewiredInputStrings.lobbyReadyUp);
+        EngineLoop.RunFrame();
+        Assert.True(markers[Players.PLAYER2].IsReady);
+        Assert.False(markers[Players.PLAYER1].IsReady);
+        Assert.Equal(Camera.main.WorldToScreenPoint(Tank(Players.PLAYER2).transform.position), markers[Players.PLAYER2].transform.position);
+
+        Press(0, RewiredInputStrings.lobbyReadyUp);
+        EngineLoop.RunFrames(400);
+        Assert.NotEqual(Theme.MAINLOBBY, LevelManager.ActiveTheme);
+        Assert.False(Get<bool>(markers[Players.PLAYER1], "isActive"));
+    }
+
+    [Fact]
+    public void EveryFourLevelsTheThemeChanges()
+    {
+        Boot();
+        List<Theme> levels = new List<Theme>();
+        LevelManager.OnLevelFinishLoading += (theme, level) => levels.Add(theme);
+        StartMatch();
+        for (int round = 0; round < 4; round++)
+        {
+            Kill(round % 2 == 0 ? Players.PLAYER1 : Players.PLAYER2);
+            EngineLoop.RunFrames(420);
+        }
+
+        Assert.Equal(5, levels.Count);
+        Assert.All(levels.GetRange(1, 3), theme => Assert.Equal(levels[0], theme));
+        Assert.NotEqual(levels[0], levels[4]);
+        Assert.Equal(GameLoopState.PLAYING, GameManager.gameLoopState);
+    }
+
+    [Fact]
+    public void TheCountdownCountsThreeTwoOneWhileTankInputIsBlocked()
+    {
+        Boot();
+        Join(2);
+        Press(0, RewiredInputStrings.lobbyReadyUp);
+        Press(1, RewiredInputStrings.lobbyReadyUp);
+        TMP_Text countdown = Get<TMP_Text>(Find<CountdownUI>(), "countdownText");
+        List<string> shown = new List<string>();
+        ReInput.players.GetPlayer(0).SetAxis(RewiredInputStrings.tankMoveHorizontal, 1);
+        while (GameManager.gameLoopState != GameLoopState.PLAYING || EngineLoop.FrameCount < 100)
+        {
+            EngineLoop.RunFrame();
+            if (countdown.gameObject.activeSelf && !shown.Contains(countdown.text))
+            {
+                shown.Add(countdown.text);
+                Assert.True(Tank(Players.PLAYER1).TankProperties.TankInput.InputStrategy.InputBlock);
+            }
+        }
+        Vector3 start = Tank(Players.PLAYER1).transform.position;
+        Assert.Equal(new[] { "3", "2", "1" }, shown);
+        Assert.False(countdown.gameObject.activeSelf);
+
+        EngineLoop.RunFrames(60);
+        Assert.False(Tank(Players.PLAYER1).TankProperties.TankInput.InputStrategy.InputBlock);
+        Assert.True(Vector3.Distance(start, Tank(Players.PLAYER1).transform.position) > 0.1f);
+    }
+
+    [Fact]
+    public void TheWinnerIsCrownedAndTheControlsShowOnceTheBoardsFade()
+    {
+        Scenes.MaxScore.Variable = 1;
+        Boot();
+        StartMatch();
+        Kill(Players.PLAYER2);
+        EngineLoop.RunFrames(300);
+        WinLobbyFunctionality winLobby = Find<WinLobbyFunctionality>();
+        var boards = Get<Dictionary<Players, ScoreBoard>>(winLobby, "scoreBoards");
+        Assert.True(Get<GameObject>(boards[Players.PLAYER1], "crown").activeSelf);
+        Assert.False(Get<GameObject>(boards[Players.PLAYER2], "crown").activeSelf);
+        Assert.True(Get<List<ParticleSystem>>(winLobby, "confetti")[0].isPlaying);
+        Assert.Equal("1", Get<TMP_Text>(boards[Players.PLAYER1], "scoreText").text);
+        GameObject controls = Get<GameObject>(winLobby, "controlls");
+        Assert.False(controls.activeSelf);
+
+        EngineLoop.RunFrames(700);
+        Assert.Equal(0f, Get<TMP_Text>(boards[Players.PLAYER1], "scoreText").color.a);
+        Assert.True(controls.activeSelf);
+    }
+
+    [Fact]
+    public void TheScorePanelsShowTheOldScoreThenTheNewOne()
+    {
+        Boot();
+        StartMatch();
+        var panels = Get<List<ScoreUI>>(Find<ScoreContainer>(), "scorePanels");
+        Assert.Equal("PLAYER2", Get<TMP_Text>(panels[1], "ownerText").text);
+        Assert.False(Get<TMP_Text>(panels[1], "scoreText").enabled);
+
+        Kill(Players.PLAYER1);
+        EngineLoop.RunFrames(70);
+        TMP_Text score = Get<TMP_Text>(panels[1], "scoreText");
+        Assert.True(score.enabled);
+        Assert.Equal("0", score.text);
+        EngineLoop.RunFrames(45);
+        Assert.Equal("1", score.text);
+        Assert.Equal("0", Get<TMP_Text>(panels[0], "scoreText").text);
+    }
+
+    [Fact]
+    public void PlayersLeavingMidMatchLoseTheirScoreAndTheLastOneReturnsToTheLobby()
+    {
+        Boot();
+        Join(3);
+        ReadyUp();
+        Press(2, RewiredInputStrings.lobbyReadyUp);
+        EngineLoop.RunFrames(600);
+        Assert.Equal(GameLoopState.PLAYING, GameManager.gameLoopState);
+        Kill(Players.PLAYER1);
+        EngineLoop.RunFrames(5);
+        Assert.Equal(GameLoopState.PLAYING, GameManager.gameLoopState);
+        Scenes.Scores.Variable[2] = 2;
+
+        TankSpawner spawner = Find<TankSpawner>();
+        spawner.DebugDespawnTanks();
+        EngineLoop.RunFrames(60);
+        Assert.Equal(2, Scenes.TankList.count);
+        Assert.Equal(0, Scenes.Scores.Variable[2]);
+        Assert.Equal(GameLoopState.ENDING_ROUND, GameManager.gameLoopState);
+
+        EngineLoop.RunFrames(400);
+        spawner.DebugDespawnTanks();
+        EngineLoop.RunFrames(60);
+        Assert.Equal(1, Scenes.TankList.count);
+        Assert.Equal(Theme.MAINLOBBY, LevelManager.ActiveTheme);
+        Assert.Equal(GameState.LOBBY, GameManager.gameState);
+        Assert.True(Tank(Players.PLAYER1).gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void QuittingToTheLobbyShowsTheMainLobbyLayout()
+    {
+        Boot();
+        StartMatch();
+        LobbyBehaviour lobby = Find<LobbyBehaviour>();
+        GameObject arena = Get<GameObject>(lobby, "arena");
+        GameObject defaultLobby = Get<GameObject>(lobby, "defaultLobby");
+        GameObject winLobby = Get<GameObject>(lobby, "winLobbyFunctionality");
+        GameObject infoButtons = Get<GameObject>(Find<LobbyInfoButtonBehaviour>(), "buttons");
+        Assert.False(arena.activeSelf || defaultLobby.activeSelf || winLobby.activeSelf || infoButtons.activeInHierarchy);
+
+        OptionsMenu.OnQuitToLobby();
+        EngineLoop.RunFrames(60);
+        Assert.Equal(Theme.MAINLOBBY, LevelManager.ActiveTheme);
+        Assert.Equal("MAINLOBBY", Get<TMP_Text>(Find<GameManager>(), "activeThemeText").text);
+        Assert.True(arena.activeSelf && defaultLobby.activeSelf && infoButtons.activeInHierarchy);
+        Assert.False(winLobby.activeSelf);
+        Assert.All(Scenes.TankList.Variable, tank => Assert.True(tank.Tank.gameObject.activeSelf));
+
+        lobby.SetLobbyType(Theme.WINLOBBY);
+        Assert.True(winLobby.activeSelf && infoButtons.activeInHierarchy);
+        Assert.False(defaultLobby.activeSelf);
+        InitBolt.OnBoltStateChanged(InitBolt.BoltState.StartingClient);
+        Assert.True(defaultLobby.activeSelf && infoButtons.activeInHierarchy);
+        Assert.False(winLobby.activeSelf);
+    }
+
+    [Fact]
+    public void OpeningTheMenuPausesSinglePlayerAndClosingItResumes()
+    {
+        Boot();
+        Join(1);
+        MenuNavigation.OnToggleMenu(true);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.False(BoltRuntimeSettings.instance.overrideTimeScale);
+        MenuNavigation.OnToggleMenu(false);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.True(BoltRuntimeSettings.instance.overrideTimeScale);
+    }
+
+    [Fact]
+    public void AHostMigrationMidRoundLoadsTheNextLevelAndAClientRoleOnlyFollows()
+    {
+        Boot();
+        StartMatch();
+        int resumed = 0;
+        GameManager.OnGameResuming += () => resumed++;
+        InitBolt.OnHostMigrationDone(Theme.MAINLOBBY);
+        Assert.Equal(1, resumed);
+
+        Scenes.Scores.Variable[1] = 2;
+        Network_HostMigration.hostMigrationOngoing = true;
+        InitBolt.OnHostMigrationDone(LevelManager.ActiveTheme);
+        EngineLoop.RunFrames(62);
+        Assert.Equal(GameLoopState.LOADING_NEXT, GameManager.gameLoopState);
+        Assert.Equal(2, Scenes.Scores.Variable[1]);
+        Assert.Equal(1, resumed);
+        EngineLoop.RunFrames(95);
+        Assert.Equal(2, resumed);
+        Assert.Equal(GameLoopState.COUNTING_DOWN, GameManager.gameLoopState);
+        Assert.Equal(0f, Get<float>(Find<CameraScreenFXBehaviour>(), "glitchAmount"));
+        EngineLoop.RunFrames(300);
+
+        GameManager gameManager = Find<GameManager>();
+        gameManager.ReInitialize(GameManager.InitializationLevel.CLIENT);
+        Kill(Players.PLAYER1);
+        EngineLoop.RunFrames(5);
+        Assert.Equal(GameLoopState.PLAYING, GameManager.gameLoopState);
+        gameManager.ForceGameLoopState(GameLoopState.ENDING_ROUND);
+        Assert.False(Tank(Players.PLAYER2).gameObject.activeSelf);
+        EngineLoop.RunFrames(120);
+        Assert.Equal(GameLoopState.ENDING_ROUND, GameManager.gameLoopState);
+        gameManager.ForceGameLoopState(GameLoopState.COUNTING_DOWN);
+        Assert.Equal(0.2f + 0.4f * 2, GameManager.GetTimeBeforeCountdown(), 3);
+    }
+}
