@@ -72,7 +72,8 @@ public class LoopTests : GameTest
     public void IntroDelayedAndAsyncLoadersHandTheSceneOn()
     {
         SceneManager.RegisterScene("Intro", () => Set(new GameObject("Intro").AddComponent<IntroScreen>(), "nextScene", "Delayed"));
-        SceneManager.RegisterScene("Delayed", () => Set(new GameObject("Delayed").AddComponent<LoadSceneDelayed>(), "buildIndex", 4));
+        SceneManager.RegisterScene("Delayed", () => Set(new GameObject("Delayed").AddComponent<LoadSceneDelayed>(), "buildIndex",
+            SceneManager.GetActiveScene().buildIndex + 1));
         SceneManager.RegisterScene("Loading", () =>
         {
             GameObject panels = new GameObject("Info Panels");
