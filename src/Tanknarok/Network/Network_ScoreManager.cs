@@ -76,7 +76,7 @@ namespace Tanknarok.Network
                 Debug.Log("<color=red> Network_ScoreManager.OnScoreUpdated</color>");
             }
 
-            UpdateScoreEvent evnt = UpdateScoreEvent.Create(GlobalTargets.Everyone, ReliabilityModes.ReliableOrdered);
+            UpdateScoreEvent evnt = UpdateScoreEvent.Create(GlobalTargets.Others, ReliabilityModes.ReliableOrdered);
             evnt.WinningPlayer = (int)winningPlayer;
             ScoreList scoreList = scoreManager.GetScores();
             evnt.P1 = scoreList.GetPlayerScore(0);

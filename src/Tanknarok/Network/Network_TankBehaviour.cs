@@ -92,7 +92,7 @@ namespace Tanknarok.Network
         {
             if (BoltNetwork.IsServer)
             {
-                TankHonkEvent evnt = TankHonkEvent.Create(GlobalTargets.Everyone);
+                TankHonkEvent evnt = TankHonkEvent.Create(GlobalTargets.Others);
                 evnt.PlayerID = (int)tankBehaviour.Player;
                 if (!boltConnectionInitialized)
                 {

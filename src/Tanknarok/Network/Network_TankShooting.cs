@@ -45,7 +45,7 @@ namespace Tanknarok.Network
 		}
 
 		/// <summary>
-		/// Records the current and previous barrel or addon ID, then tells every peer which weapon
+		/// Records the current and previous barrel or addon ID, then tells every client which weapon
 		/// was installed for this owner.
 		/// </summary>
 		private void SendInstallNewWeaponEvent(WeaponInstallation weaponInstallation)
@@ -70,7 +70,7 @@ namespace Tanknarok.Network
 
 			// Reliable ordered delivery keeps installs in sequence with the shot events. Otherwise
 			// a client could fire a weapon it has not installed yet.
-			InstallNewWeaponEvent evnt = InstallNewWeaponEvent.Create(GlobalTargets.Everyone, ReliabilityModes.ReliableOrdered);
+			InstallNewWeaponEvent evnt = InstallNewWeaponEvent.Create(GlobalTargets.Others, ReliabilityModes.ReliableOrdered);
 			evnt.PlayerID = (int) tankShooting.Owner;
 			evnt.WeaponID = weaponInstallation.weaponID;
 			evnt.Send();

@@ -26,9 +26,9 @@ namespace Tanknarok.Stats
             {
                 if(TanknarokDebug.IsLogLevelActive(TanknarokDebug.LogCategory.GENERAL)) Debug.Log("<color=green>Sending Kill event</color>");
 
-                // Everyone includes the server itself, so every peer records the kill through
-                // OnEvent.
-                KillStatsEvent ev = KillStatsEvent.Create(Bolt.GlobalTargets.Everyone, Bolt.ReliabilityModes.ReliableOrdered);
+                // The server recorded the kill before raising OnTankKilled, so only the other peers
+                // record it through OnEvent.
+                KillStatsEvent ev = KillStatsEvent.Create(Bolt.GlobalTargets.Others, Bolt.ReliabilityModes.ReliableOrdered);
                 ev.PlayerShooting = (int)shooter;
                 ev.PlayerKilled = (int)target;
                 ev.WeaponID = weaponId;
@@ -37,7 +37,7 @@ namespace Tanknarok.Stats
         }
 
         /// <summary>
-        /// Runs on every peer with the same shooter, target and weapon, keeping kill stats
+        /// Runs on every client with the same shooter, target and weapon, keeping kill stats
         /// consistent.
         /// </summary>
         public override void OnEvent(KillStatsEvent evnt)
