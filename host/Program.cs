@@ -12,12 +12,15 @@ using UnityEngine.SceneManagement;
 public static class Program
 {
     private static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
+    private static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
     private static GameManager gameManager;
+    private static string networkText;
 
     public static void Main()
     {
         Scenes.Register();
         Watch();
+        EngineLoop.FixedStep += Triggers;
         SceneManager.LoadScene(Scenes.FirstScene);
 
         string line;
@@ -65,8 +68,18 @@ public static class Program
         ColorMenu.OnColorChange += tank => Console.WriteLine("Colour of " + tank.Player + ": " + tank.ColorKey);
         LevelManager.OnLevelFinishLoading += (theme, level) => Console.WriteLine("Level loaded: " + theme + " " + level);
         Scenes.Scores.OnScoreUpdated += player => Console.WriteLine("Round won by " + player + ", scores: " + string.Join(" ", Scenes.Scores.Variable));
+        InitBolt.OnBoltStateChanged += state => Console.WriteLine("Bolt state: " + state);
+        InitBolt.OnInitBoltStateChanged += state => Console.WriteLine("Connection: " + state);
         EngineLoop.EndOfFrame += () =>
         {
+            // The connection text InitBoltUI sets.
+            GameObject info = GameObject.Find("Network Info Text");
+            string text = info != null ? info.GetComponent<TMPro.TextMeshProUGUI>().text : null;
+            if (!string.IsNullOrEmpty(text) && text != networkText)
+            {
+                networkText = text;
+                Console.WriteLine("Network text: " + text);
+            }
             // The game manager lives in a scene: its loop-state event is watched once it exists.
             GameManager current = UnityEngine.Object.FindObjectOfType<GameManager>();
             if (current != null && current != gameManager)
@@ -75,5 +88,46 @@ public static class Program
                 gameManager.OnGameLoopStateChanged += state => Console.WriteLine("Game loop state: " + state);
             }
         };
+    }
+
+    // The physics engine's part for trigger spheres: one that overlaps a solid sphere raises
+    // OnTriggerEnter, then OnTriggerStay each fixed step, then OnTriggerExit, on the trigger's object.
+    private static void Triggers()
+    {
+        HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
+        SphereCollider[] spheres = UnityEngine.Object.FindObjectsOfType<SphereCollider>();
+        foreach (SphereCollider trigger in spheres)
+        {
+            foreach (SphereCollider body in spheres)
+            {
+                if (trigger.isTrigger && !body.isTrigger && trigger.enabled && body.enabled
+                    && Vector3.Distance(trigger.transform.position, body.transform.position) < trigger.radius + body.radius)
+                {
+                    now.Add((trigger, body));
+                    SendTrigger(trigger, touching.Contains((trigger, body)) ? "OnTriggerStay" : "OnTriggerEnter", body);
+                }
+            }
+        }
+        foreach ((Collider trigger, Collider body) in touching)
+        {
+            if (!now.Contains((trigger, body)) && trigger != null && trigger.gameObject.activeInHierarchy)
+            {
+                SendTrigger(trigger, "OnTriggerExit", body);
+            }
+        }
+        touching = now;
+    }
+
+    private static void SendTrigger(Collider trigger, string message, Collider other)
+    {
+        foreach (MonoBehaviour behaviour in trigger.GetComponentsInChildren<MonoBehaviour>())
+        {
+            System.Reflection.MethodInfo method = behaviour.GetType().GetMethod(message,
+                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+            if (behaviour.gameObject == trigger.gameObject && behaviour.isActiveAndEnabled && method != null)
+            {
+                method.Invoke(behaviour, new object[] { other });
+            }
+        }
     }
 }

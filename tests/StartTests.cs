@@ -81,8 +81,9 @@ public class StartTests : GameTest
     [Fact]
     public void MaxScoreLeadsToTheWinLobbyWithTheFinalScores()
     {
-        Scenes.MaxScore.Variable = 1;
         StartMatch();
+        // Set in local play, as the options menu does: a local start restores the local limits.
+        Scenes.MaxScore.Variable = 1;
         Kill(Players.PLAYER2);
         EngineLoop.RunFrames(300);
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine UI: selectables keep navigation, colours and values; value changes and clicks invoke their listeners.
+// Stand-in for UnityEngine UI: selectables keep navigation, colours and values; value changes and clicks invoke their listeners; a focused input field takes typed digits.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -162,11 +162,31 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
+        private bool focused;
+
         [field: SerializeField]
         public string text { get; set; } = "";
 
         public void ActivateInputField()
         {
+            focused = true;
+        }
+
+        // A focused field takes the digits typed on the keyboard (the host's keys).
+        private void Update()
+        {
+            for (KeyCode key = KeyCode.Alpha0; focused && key <= KeyCode.Alpha9; key++)
+            {
+                if (Input.GetKeyDown(key))
+                {
+                    text += (char)('0' + (key - KeyCode.Alpha0));
+                }
+            }
+        }
+
+        private void OnDisable()
+        {
+            focused = false;
         }
 
         public void MoveTextEnd(bool shift)
