@@ -73,7 +73,7 @@ public static partial class Scenes
         Add<TMPro.TextMeshProUGUI>(infoText);
         Add<CanvasGroupAlphaAnimator>(infoText);
         Add<InitBoltUI>(info, "textInfo", Localized(infoText), "startServerChoicePopup", Add<Animator>(Obj("Start Server Popup", info.transform)),
-            "retryIDChoicePopup", Add<Animator>(Obj("Retry ID Popup", info.transform)), "loadingGear", Add<CanvasGroupAlphaAnimator>(Obj("Gear", info.transform)));
+            "retryIDChoicePopup", Add<Animator>(Obj("Retry ID Popup", info.transform)), "loadingGear", Add<CanvasGroupAlphaAnimator>(Obj("Loading Gear", info.transform)));
         Add<Network_SearchTimer>(info, "timerText", Text("Search Timer", info.transform), "canvasGroup", Add<CanvasGroupAlphaAnimator>(Obj("Search Group", info.transform)));
         GameObject roomId = Obj("Room ID", ui.transform);
         Add<Animator>(roomId);

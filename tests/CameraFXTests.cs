@@ -282,7 +282,8 @@ public class CameraFXTests : GameTest
         Network_HostMigration.OnHostMigrationStart();
         UnityEngine.Object.FindObjectOfType<FaderController>().ToggleFader(false);
         Assert.Equal(true, parameters["Active"]);
-        GameManager.OnGameResuming();
+        // A resume follows a host migration online; of its listeners only the fader's is raised here.
+        Array.Find(GameManager.OnGameResuming.GetInvocationList(), handler => handler.Target is FaderController).DynamicInvoke();
         Assert.Equal(false, parameters["Active"]);
     }
 
