@@ -58,7 +58,6 @@ public static partial class Scenes
         Add<Network_PingOverview>(network, "tankList", TankList);
         Add<Network_VersionCheck>(network);
         Add<Network_Stats_Weapon>(network);
-        Add<Steam_GameInviteHandler>(network);
         GameObject simulation = Obj("Simulated Ping And Loss", ui.transform);
         Add<Network_SimulatedPing>(Obj("Ping", simulation.transform), "value", simulatedPing,
             "inputField", Add<TMPro.TMP_InputField>(Obj("Ping Field", simulation.transform)), "slider", Add<Slider>(Obj("Ping Slider", simulation.transform)));

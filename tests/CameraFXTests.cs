@@ -282,8 +282,7 @@ public class CameraFXTests : GameTest
         Network_HostMigration.OnHostMigrationStart();
         UnityEngine.Object.FindObjectOfType<FaderController>().ToggleFader(false);
         Assert.Equal(true, parameters["Active"]);
-        // A resume follows a host migration online; of its listeners only the fader's is raised here.
-        Array.Find(GameManager.OnGameResuming.GetInvocationList(), handler => handler.Target is FaderController).DynamicInvoke();
+        GameManager.OnGameResuming();
         Assert.Equal(false, parameters["Active"]);
     }
 
