@@ -58,6 +58,75 @@ public static partial class Scenes
         Child<LineRenderer>(laser, "LaserVisual");
         Barrel(8, "Laser", Weapon<WC_Laser, TV_Laser>("Laser", Shot<SC_Laser>(laser, "speed", 40f, "maxDistance", 4f,
             "damageMask", ShotMask, "sparkPrefab", Particles("Laser Spark")), 3));
+        CreateSpecialWeapons();
+    }
+
+    // The hitscan, salvo and strike weapons.
+    private static void CreateSpecialWeapons()
+    {
+        GameObject spark = Prefab("Minigun Spark");
+        Add<ParticleSystem>(spark);
+        Child<SplatTexturePainter>(spark, "Scorch Mark");
+        GameObject minigun = Weapon<WC_Minigun, TV_Minigun>("Minigun", Shot<SC_Minigun>(Prefab("Minigun Burst"), "rngSeed", seed,
+            "sparkExplosionPrefab", spark.GetComponent<ParticleSystem>(), "shotTrailPrefab", Drawn(Add<LineRenderer>(Prefab("Minigun Trail")))), 20, 0.3f);
+        Set(minigun.GetComponent<TV_Minigun>(), "barrelRotatingPart", Child<Transform>(minigun, "Barrels"));
+        Barrel(9, "Minigun", minigun);
+
+        GameObject volt = Prefab("Giga Volt Shot");
+        Child<LineRenderer>(volt, "Core");
+        Child<LineRenderer>(volt, "Squiggle");
+        Barrel(10, "Giga Volt", Weapon<WC_GigaVolt, TankVisual>("Giga Volt", Shot<SC_GigaVolt>(volt, "squiggleIntensityCurve", curve, "fadeCurve", curve,
+            "damageMask", ShotMask, "sparkExplosionPool", Pool("Giga Volt Spark", Marker("Giga Volt Spark").gameObject)), 2));
+
+        GameObject chain = Prefab("Chain Lightning Shot");
+        Drawn(Add<LineRenderer>(chain));
+        Child<LineRenderer>(chain, "Core");
+        Child<LineRenderer>(chain, "Squiggle");
+        ParticleSystem hit = Child<ParticleSystem>(chain, "Damage Particle");
+        Add<ColorChangeListener>(hit.gameObject);
+        GameObject charger = Prefab("Chain Charger");
+        Drawn(Add<LineRenderer>(charger));
+        GameObject chainLightning = Weapon<WC_ChainLightning, TV_ChainLightning>("Chain Lightning", Shot<SC_ChainLightning>(chain, "tanks", TankList,
+            "damageParticle", hit, "squiggleIntensityCurve", curve, "fadeCurve", curve, "damageMask", ShotMask), 1, 0.5f, "recoil", 5f);
+        Set(chainLightning.GetComponent<TV_ChainLightning>(), "tanks", TankList, "chainShotChargerPrefab", Add<WC_LaserSightLine>(charger));
+        Barrel(11, "Chain Lightning", chainLightning);
+
+        GameObject missile = Prefab("Missile");
+        Child<Transform>(missile, "Visual");
+        Child<ParticleSystem>(missile, "Trail");
+        GameObject missiles = Weapon<WC_Missiles, TV_Missiles>("Rapid Missiles", Shot<SC_Missile>(missile, "distance", 8f,
+            "targetMarkerPrefab", Marker("Missile Marker")), 1, 0.5f, "rapidShotDelay", 0.1f, "weaponFireType", WeaponFireType.MULTIPLE_SERIES);
+        Set(missiles.GetComponent<WC_Missiles>(), "rngSeed", seed);
+        for (int i = 0; i < 4; i++)
+        {
+            Child<Transform>(missiles.GetComponent<Weapon>().SpawnPoint.gameObject, "Tube " + i).localPosition = new Vector3(i * 0.2f - 0.3f, 0f, 0f);
+        }
+        Addon(12, "Rapid Missiles", missiles);
+
+        GameObject bomb = Prefab("Airstrike Bomb");
+        Shot<SC_AirstrikeBomb>(bomb, "impactRadius", 2f, "warningTargetPrefab", Marker("Bomb Marker"));
+        GameObject plane = Prefab("Airstrike Plane");
+        Addon(13, "Airstrike", Weapon<WC_Airstrike, TV_Airstrike>("Airstrike", Shot<SC_Airstrike>(plane, "speed", 20f, "bombList", Pool("Airstrike Bomb", bomb, 10),
+            "tanks", TankList, "meshRenderer", Child<MeshRenderer>(plane, "Plane Mesh")), 1, 0.5f, "weaponFireType", WeaponFireType.NESTED));
+
+        GameObject beam = Prefab("Orbital Beam");
+        Shot<SC_OrbitalBeam>(beam, "impactRadius", 2f, "warmupParticle", Child<ParticleSystem>(beam, "Warmup"), "beamSound", Add<FMODUnity.StudioEventEmitter>(beam));
+        GameObject strike = Prefab("Orbital Strike Shell");
+        Add<SoundEmitter_Tick>(strike);
+        Child<RotationAroundAxis>(strike, "Arrow");
+        ParticleSystemPlayer warning = Child<ParticleSystemPlayer>(strike, "Warning");
+        Add<ParticleSystem>(warning.gameObject);
+        Addon(14, "Orbital Strike", Weapon<WC_Grenades, TankVisual>("Orbital Strike", Shot<SC_OrbitalStrike>(strike, "speed", 10f, "numberOfBombs", 4,
+            "orbitalRandomSeeds", Asset<IntVariableList>(null, "variable", new List<int> { 3, 1, 4, 1, 5, 9, 2, 6, 5, 3 }), "seedIndex", Asset<IntVariable>(null),
+            "bombList", Pool("Orbital Beam", beam, 10), "targetMarkerPrefab", Marker("Orbital Marker"), "warningParticle", warning, "tanks", TankList,
+            "meshRenderer", Child<MeshRenderer>(strike, "Shell Mesh"), "randomSeed", seed), 1, 0.5f, "weaponFireType", WeaponFireType.NESTED));
+    }
+
+    // A renderer with a material of its own, as a prefab's renderer has.
+    private static T Drawn<T>(T renderer) where T : Renderer
+    {
+        renderer.sharedMaterial = new Material((Shader)null);
+        return renderer;
     }
 
     private static GameObject Prefab(string name)
@@ -88,7 +157,12 @@ public static partial class Scenes
     {
         GameObject child = new GameObject(name);
         child.transform.SetParent(parent.transform);
-        return typeof(T) == typeof(Transform) ? child.GetComponent<T>() : Add<T>(child);
+        T component = typeof(T) == typeof(Transform) ? child.GetComponent<T>() : Add<T>(child);
+        if (component is Renderer renderer)
+        {
+            Drawn(renderer);
+        }
+        return component;
     }
 
     // A marker or effect that plays its particles through a ParticleSystemPlayer, in the owner's colour.

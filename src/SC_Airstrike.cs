@@ -56,6 +56,7 @@ public class SC_Airstrike : BaseShot
         nextTargetDistance = distanceStepSize;
         // Measure from the current spawn point, since pooled planes are re-enabled elsewhere.
         lastPlanePosition = transform.position;
+        transform.localScale = Vector3.zero;
     }
 
     protected override void OnEnable()

@@ -72,7 +72,8 @@ public class SC_ChainLightning : BaseShot
         anticipationLine = GetComponent<LineRenderer>();
         anticipationLine.enabled = false;
 
-        LineRenderer[] _lines = GetComponentsInChildren<LineRenderer>();
+        // The pool initializes its shots after deactivating them, so inactive lines count too.
+        LineRenderer[] _lines = GetComponentsInChildren<LineRenderer>(true);
 
         lines.Clear();
         lineMaterials.Clear();

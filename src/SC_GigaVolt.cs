@@ -31,7 +31,8 @@ public class SC_GigaVolt : BaseShot{
 
     public override void Initialize(){
 
-        lines = GetComponentsInChildren<LineRenderer>();
+        // The pool initializes its shots after deactivating them, so inactive lines count too.
+        lines = GetComponentsInChildren<LineRenderer>(true);
         // Base Initialize is skipped; only the line renderers and damage style are set up here.
         networkProjectileDamageStyle = NetworkProjectileDamage.FAVOUR_THE_SHOOTER;
 

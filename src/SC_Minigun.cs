@@ -259,6 +259,7 @@ public class ShotTrail
     public void Set()
     {
         shotTrail.SetPositions(positions);
+        timer = 0;
         active = true;
     }
 

@@ -158,4 +158,117 @@ public class WeaponJobTests : GameTest
         Assert.Equal((Players.PLAYER1, 7, 2f), (damages[0].Attacker, damages[0].WeaponID, damages[0].HitPoints));
         Assert.False(first.gameObject.activeSelf);
     }
+
+    [Fact]
+    public void TheMinigunFiresItsFiveTracersAndTheHitscanBeamsFadeBackIntoTheirPools()
+    {
+        TankShooting shooting = Install("Minigun");
+        Transform barrels = shooting.CurrentBarrelWeapon.Weapon.transform.Find("Barrels");
+        Fire();
+        SC_Minigun burst = Live<SC_Minigun>();
+        EngineLoop.RunFrames(15);
+        Assert.True(burst.gameObject.activeSelf);
+        Assert.All(burst.shots, trail => Assert.NotEqual(Vector3.zero, trail.positions[1]));
+        EngineLoop.RunFrames(15);
+        Assert.False(burst.gameObject.activeSelf);
+        Assert.NotEqual(Quaternion.identity, barrels.localRotation);
+
+        Install("Giga Volt");
+        Fire();
+        SC_GigaVolt volt = Live<SC_GigaVolt>();
+        LineRenderer core = volt.GetComponentInChildren<LineRenderer>();
+        Assert.Equal(volt.transform.position + volt.transform.forward * 60f, core.GetPosition(core.positionCount - 1));
+        EngineLoop.RunFrames(65);
+        Assert.False(volt.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ChainLightningChargesInTheShootersColourWhileTheTankIsHeldThenFires()
+    {
+        TankShooting shooting = Install("Chain Lightning");
+        Fire();
+        LineRenderer charger = shooting.CurrentBarrelWeapon.Weapon.GetComponentsInChildren<LineRenderer>().Single();
+        Assert.True(charger.enabled);
+        Assert.Equal(tank.TankProperties.PlayerMaterial.GetColor("_RimColor"), charger.startColor);
+        Assert.Empty(Object.FindObjectsOfType<SC_ChainLightning>());
+        EngineLoop.RunFrames(30);
+        SC_ChainLightning lightning = Live<SC_ChainLightning>();
+        Assert.False(charger.enabled);
+        Assert.Equal(11, lightning.shotInfo.weaponID);
+        LineRenderer core = lightning.transform.Find("Core").GetComponent<LineRenderer>();
+        Assert.Equal(lightning.transform.position + lightning.transform.forward * 60f, core.GetPosition(core.positionCount - 1));
+        EngineLoop.RunFrames(130);
+        Assert.False(lightning.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void RapidMissilesLeaveOneByOneAndEachExplodesWhereItWasAimed()
+    {
+        TankShooting shooting = Install("Rapid Missiles");
+        Weapon launcher = shooting.CurrentAddonWeapon.Weapon;
+        Fire("tank_ShootAddon", 1);
+        EngineLoop.RunFrames(2);
+        Assert.Single(Object.FindObjectsOfType<SC_Missile>());
+        EngineLoop.RunFrames(30);
+        SC_Missile[] missiles = Object.FindObjectsOfType<SC_Missile>();
+        Assert.Equal(4, missiles.Length);
+        Assert.False(launcher.Active);
+
+        // The flight physics would make: the missile reaches its aim point, next to the target.
+        target.transform.position = missiles[0].endPos;
+        missiles[0].transform.position = missiles[0].endPos;
+        EngineLoop.RunFrames(2);
+        Assert.False(missiles[0].gameObject.activeSelf);
+        Assert.Equal((Players.PLAYER1, 12), (damages[0].Attacker, damages[0].WeaponID));
+    }
+
+    [Fact]
+    public void AnAirstrikePlaneFliesInFromBehindAndDropsBombsAlongItsWay()
+    {
+        Weapon airstrike = Install("Airstrike").CurrentAddonWeapon.Weapon;
+        Assert.Single(airstrike.OnShoot.GetInvocationList());
+        Fire("tank_ShootAddon", 1);
+        EngineLoop.RunFrames(2);
+        SC_Airstrike plane = Live<SC_Airstrike>();
+        Assert.Equal(10f, plane.transform.position.y - airstrike.SpawnPoint.position.y, 1);
+        Assert.True(plane.transform.localScale.x < 1f);
+
+        // The flight physics would make, 5 units a step.
+        for (int i = 0; i < 10; i++)
+        {
+            plane.transform.position += plane.transform.forward * 5f;
+            EngineLoop.RunFrames(2);
+        }
+        SC_AirstrikeBomb[] bombs = Object.FindObjectsOfType<SC_AirstrikeBomb>();
+        Assert.Equal(6, bombs.Length);
+        Hit(bombs[0], target);
+        Assert.Equal((Players.PLAYER1, 13), (damages[0].Attacker, damages[0].WeaponID));
+
+        // Past its run the plane goes back to its pool; the next strike takes it and grows in again.
+        plane.transform.position += plane.transform.forward * 40f;
+        EngineLoop.RunFrames(4);
+        Assert.False(plane.gameObject.activeSelf);
+        Install("Airstrike");
+        Fire("tank_ShootAddon", 1);
+        EngineLoop.RunFrames(2);
+        Assert.True(Live<SC_Airstrike>().transform.localScale.x < 1f);
+    }
+
+    [Fact]
+    public void AnOrbitalStrikeSticksToWhatItHitsAndDropsItsSeededBeamsThere()
+    {
+        Install("Orbital Strike");
+        Fire("tank_ShootAddon", 1);
+        EngineLoop.RunFrames(2);
+        SC_OrbitalStrike strike = Live<SC_OrbitalStrike>();
+        strike.transform.position = target.transform.position;
+        Hit(strike, target);
+        EngineLoop.RunFrames(3);
+        Assert.Equal(target.transform.position, Live<SC_OrbitalBeam>().transform.position);
+        EngineLoop.RunFrames(40);
+        Assert.Equal((Players.PLAYER1, 14), (damages[0].Attacker, damages[0].WeaponID));
+        EngineLoop.RunFrames(90);
+        Assert.False(strike.gameObject.activeSelf);
+        Assert.Empty(Object.FindObjectsOfType<SC_OrbitalBeam>());
+    }
 }
