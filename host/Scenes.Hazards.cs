@@ -1,0 +1,237 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The level hazards as the Unity project held them: one prefab per hazard (its LevelEntity, the
+/// hazard, its network counterpart and the parts the hazard points at), registered under
+/// LevelEntities/ where the themes' StoredAssetPaths name them, and the assets the hazards load by
+/// path from level data.
+/// </summary>
+public static partial class Scenes
+{
+    private static LayermaskVariable hazardMask;
+
+    private static void CreateHazards()
+    {
+        // Hazards see the ground, blockers, tanks and loose objects (Default).
+        hazardMask = Asset<LayermaskVariable>(null, "variable", (LayerMask)(1 << 0 | 1 << 8 | 1 << 12 | 1 << 13));
+        AnimationCurveVariable fall = Asset<AnimationCurveVariable>("ScriptableObjects/Curves/Fall", "variable",
+            new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 0)));
+        LaserBeam laser = LaserBeamPrefab();
+
+        GameObject conveyor = Hazard("ConveyorManager");
+        GameObject belt = EngineLoop.CreatePrefab("conveyor segment");
+        Add<BoxCollider>(belt).isTrigger = true;
+        Add<MeshRenderer>(belt);
+        Add<MaterialScroller>(belt);
+        Add<FMODUnity.StudioEventEmitter>(conveyor);
+        Add<ConveyorManager>(conveyor, "smallObjectPrefab", Add<ConveyorSegment>(belt, "layerMask", hazardMask), "largeObjectPrefab", belt.GetComponent<ConveyorSegment>());
+        Add<Network_ConveyorManager>(conveyor);
+
+        GameObject node = EngineLoop.CreatePrefab("Electric Tower");
+        Add<ElectricTower>(node, "particles", Part<ParticleSystem>(node, "Particles"), "emissionPoint", Part<Transform>(node, "Emission Point"));
+        GameObject beam = EngineLoop.CreatePrefab("Electric Connection");
+        Add<FMODUnity.StudioEventEmitter>(beam);
+        Add<ElectricConnection>(beam, "line1", Part<LineRenderer>(beam, "Line 1"), "line2", Part<LineRenderer>(beam, "Line 2"),
+            "line3", Part<LineRenderer>(beam, "Line 3"), "anticipationSparks", Part<ParticleSystem>(beam, "Sparks"), "collisionMask", hazardMask.Variable);
+        GameObject towers = Hazard("ElectricTowerManager");
+        Add<ElectricTowerManager>(towers, "rngSeed", entitySeed, "electricConnectionPrefab", beam.GetComponent<ElectricConnection>(), "nodePrefab", node);
+        Add<Network_ElectricTowerManager>(towers);
+
+        GameObject segment = EngineLoop.CreatePrefab("Ring Connection");
+        Add<LineRenderer>(segment);
+        Add<RingConnection>(segment, "trail", Part<ParticleSystem>(segment, "Trail"), "death", Part<ParticleSystem>(segment, "Death"),
+            "sizeOverTime", curve.Variable, "worldCollisionMask", hazardMask.Variable, "playerCollisionMask", hazardMask.Variable);
+        GameObject ring = Hazard("ElectricRing");
+        GameObject trigger = Part<SphereCollider>(ring, "Trigger").gameObject;
+        Add<InteractableCollider>(trigger);
+        Add<IC_GeneralTrigger>(trigger);
+        Add<ElectricRing>(ring, "density", 8, "ringConnectionPrefab", segment.GetComponent<RingConnection>(), "emissionPoint", Part<Transform>(ring, "Emission Point"),
+            "pulsatorRetractionAnimCurve", curve, "slammer", Part<Transform>(ring, "Slammer"));
+        Add<Network_ElectricRing>(ring);
+
+        GameObject spikes = Hazard("FloorSpikeManager");
+        Add<FloorSpikeManager>(spikes, "tanks", TankList, "seed", entitySeed, "normalSpikePrefab", Spikes("Normal", 4), "halvedSpikePrefab", Spikes("Halved", 2),
+            "singleSpikePrefab", Spikes("Single", 1));
+        Add<Network_FloorSpikeManager>(spikes);
+
+        ObjectPool explosions = new ObjectPool(Effect("Bomb Explosion").gameObject, 2) { DisplayName = "Bomb Explosion" };
+        Resources.Register(AssetPathsUtil.objectPools + "/Bomb Explosion", explosions);
+        GameObject bomb = EngineLoop.CreatePrefab("Time Bomb");
+        Add<Rigidbody>(bomb);
+        Add<SphereCollider>(bomb);
+        Add<FallingTimeBomb>(bomb, "visual", Part<MeshRenderer>(bomb, "Visual").transform, "scaleCurve", curve, "bounceCurve", fall,
+            "explosionPool", explosions, "landingParticle", Part<ParticleSystem>(bomb, "Landing"));
+        Resources.Register("Hazards/TimeBomb", bomb);
+        GameObject bombs = Hazard("FallingHazardManager");
+        Add<FallingHazardManager>(bombs, "seed", entitySeed, "layermask", hazardMask);
+        Add<Network_FallingHazardManager>(bombs);
+
+        GameObject roller = EngineLoop.CreatePrefab("Rolling Hazard");
+        roller.layer = LayerMask.NameToLayer("HazardLayer");
+        Add<SphereCollider>(roller).isTrigger = true;
+        Add<RollingHazard>(roller, "visual", Part<Transform>(roller, "Visual"), "deathParticle", Effect("Rolling Hazard Death").gameObject, "impactRadius", 2f);
+        GameObject rolling = Hazard("RollingHazardManager");
+        Add<RollingHazardManager>(rolling, "seed", entitySeed, "objectPrefab", roller, "poolCount", 3, "poolParent", Part<Transform>(rolling, "Pool"),
+            "objectList", Asset<GameObjectRuntimeSet>(null));
+        Add<Network_RollingHazardManager>(rolling);
+
+        GameObject crusher = Hazard("Crusher");
+        Transform piston = Part<Transform>(crusher, "Piston");
+        Part<BoxCollider>(piston.gameObject, "Piston Head");
+        Add<Crusher>(crusher, "interval", 5f, "crushers", new List<Transform> { piston }, "explosionParticle", Part<ParticleSystem>(crusher, "Explosion"),
+            "anticipationCurve", curve, "retractCurve", fall);
+        Add<Network_Crusher>(crusher);
+
+        GameObject meteor = EngineLoop.CreatePrefab("Meteor");
+        Add<Meteor>(meteor, "impactRadius", 2f);
+        GameObject meteors = Hazard("MeteorController");
+        Add<MeteorController>(meteors, "seed", entitySeed, "meteorPrefab", meteor, "anticipationParticle", Effect("Meteor Marker").gameObject,
+            "scorchParticle", Effect("Meteor Scorch").gameObject, "explotionParticle", Effect("Meteor Explosion").gameObject);
+        Add<Network_MeteorController>(meteors);
+
+        GameObject stone = EngineLoop.CreatePrefab("Volcano Stone");
+        Add<SphereCollider>(stone);
+        Add<Rigidbody>(stone);
+        Add<VolcanoStone>(stone, "targetMarker", Part<Transform>(stone, "Target Marker").gameObject, "trail", Part<ParticleSystem>(stone, "Trail"),
+            "stoneExplosionPrefab", Effect("Stone Explosion").gameObject, "collisionMask", hazardMask);
+        Asset<AnimationCurveVariable>("ScriptableObjects/Curves/VolcanoAfterSpit", "variable", new AnimationCurve(new Keyframe(0, 0.5f), new Keyframe(1, 1)));
+        GameObject volcano = Hazard("Volcano");
+        Add<BoltEntity>(volcano);
+        Add<BoltSyncronizeTimer>(volcano);
+        Add<Volcano>(volcano, "seed", entitySeed, "spawnpoint", Part<Transform>(volcano, "Spawnpoint"), "vulcanoStonePrefab", stone.GetComponent<VolcanoStone>(),
+            "spitParticles", new[] { Part<ParticleSystem>(volcano, "Spit"), Part<ParticleSystem>(volcano, "Smoke") }, "vulcanoAnticipationAnimCurve", curve,
+            "motorShake", Part<MotorShake>(volcano, "Visual"));
+
+        GameObject missile = EngineLoop.CreatePrefab("Death Box Missile");
+        Add<Rigidbody>(missile);
+        Part<MeshFilter>(missile, "Mesh").mesh = new Mesh();
+        foreach (string part in new[] { "LaunchTrail", "Boosters", "Burst" })
+        {
+            Part<ParticleSystem>(missile, part);
+        }
+        Add<RandomTargetMissile>(missile, "collisionMask", hazardMask, "targets", TankList, "duration", 1f, "startSpeed", 10f, "targetSpeed", 10f);
+        GameObject box = Hazard("DeathBox");
+        Add<FMODUnity.StudioEventEmitter>(box);
+        Add<DeathBox>(box, "seed", entitySeed, "tanks", TankList, "objectList", Asset<GameObjectRuntimeSet>(null, "list", new List<GameObject> { missile }),
+            "spawnedObjects", new List<GameObject>(), "visual", Part<Transform>(box, "Visual"), "visualMesh", Part<MeshFilter>(box, "Dummy Rocket"),
+            "launchParticles", Part<ParticleSystem>(box, "Launch"), "spawnPoint", Part<Transform>(box, "Spawn Point"), "launchPoint", Part<Transform>(box, "Launch Point"),
+            "visualCurve", curve, "shake", Part<MotorShake>(box, "Shake"), "shakeMultiplier", curve, "launchCurve", curve, "launchAnimDuration", 0.5f);
+        Add<Network_DeathBox>(box);
+
+        GameObject barrel = EngineLoop.CreatePrefab("Barrel");
+        Add<BoxCollider>(barrel);
+        Add<Rigidbody>(barrel);
+        Resources.Register("Hazards/Barrel", barrel);
+        Add<Network_HazardSpawner>(Add<HazardSpawner>(Hazard("HazardSpawner")).gameObject);
+
+        GameObject onOff = Hazard("LaserOnOff");
+        Add<BoltEntity>(onOff);
+        Add<BoltSyncronizeTimer>(onOff);
+        Add<LaserOnOff>(onOff, "laserPrefab", laser, "spawnPoint", Part<Transform>(onOff, "Spawn Point"), "anticipationAnimCurve", curve, "visual", Part<Transform>(onOff, "Visual"));
+
+        GameObject turret = Hazard("LaserTurret");
+        Add<SphereCollider>(turret).radius = 6f;
+        Add<LaserTurret>(turret, "laserBeamPrefab", laser, "spawnPoint", Part<Transform>(turret, "Spawn Point"), "turretArms", new[] { Part<Transform>(turret, "Arm") },
+            "anticipationAnim", curve);
+
+        GameObject sweeper = Hazard("LaserTurretVacillating");
+        Add<LaserTurretVacillating>(sweeper, "rotationFieldAngle", 60f, "delay", 0.5f, "laserBeamPrefab", laser, "spawnPoint", Part<Transform>(sweeper, "Spawn Point"));
+
+        GameObject magnet = Hazard("Magnet");
+        Part<ParticleSystem>(magnet, "Magnetic Particles");
+        Add<Magnet>(magnet, "layerMask", hazardMask);
+
+        GameObject pillars = Hazard("MovingSpikePillar");
+        Transform pillar = Part<RotateForever>(Part<Transform>(pillars, "Pillars").gameObject, "Pillar").transform;
+        Transform waypoints = Part<Transform>(pillars, "Waypoints");
+        foreach (Vector3 corner in new[] { new Vector3(-2, 0, -2), new Vector3(-2, 0, 2), new Vector3(2, 0, 2), new Vector3(2, 0, -2) })
+        {
+            Part<Transform>(waypoints.gameObject, "Waypoint").localPosition = corner;
+        }
+        pillar.localPosition = new Vector3(-2, 0, -2);
+        Add<MovingSpikePillar>(pillars, "pathingObjectParent", pillar.parent, "waypointParent", waypoints);
+
+        GameObject saw = Hazard("PingPongObstacle");
+        Transform blade = Part<RotationAroundAxis>(saw, "Sawblade").transform;
+        Part<RotateForever>(blade.gameObject, "Blade");
+        Part<ParticleSystem>(blade.gameObject, "Sparks");
+        Add<PingPongObstacle>(saw, "obstacle", blade, "audioSource", Add<FMODUnity.StudioEventEmitter>(saw));
+        Add<Network_MovingSawblade>(saw);
+
+        GameObject bars = Hazard("DungeonBars");
+        Add<BoltEntity>(bars);
+        Add<BoltSyncronizeTimer>(bars);
+        Transform open = Part<Transform>(bars, "Open Position");
+        open.localPosition = new Vector3(0, 2.5f, 0);
+        Add<DungeonBars>(bars, "blockingMask", hazardMask, "visual", Part<Transform>(bars, "Visual"), "openPos", open, "closePos", Part<Transform>(bars, "Closed Position"));
+
+        GameObject plate = Hazard("DungeonTriggerButton");
+        Add<BoxCollider>(plate).isTrigger = true;
+        Add<DungeonTriggerButton>(plate, "visual", Part<Transform>(plate, "Visual"), "ableToActivate", hazardMask);
+
+        GameObject floor = Hazard("Dungeon_AliveTiles");
+        for (int i = 0; i < 3; i++)
+        {
+            Part<Transform>(floor, "Tile").localPosition = new Vector3(i * 2 - 2, 0, 0);
+        }
+        Add<Dungeon_AliveTiles>(floor);
+        Add<Network_AliveTiles>(floor);
+        GameObject tile = EngineLoop.CreatePrefab("dungeon_FlyingTiles_Single");
+        Part<RotationAroundAxis>(tile, "Visual").enabled = false;
+        Add<BoltEntity>(tile);
+        Add<BoxCollider>(tile).enabled = false;
+        Add<Rigidbody>(tile);
+        Add<InteractableCollider>(tile);
+        Add<dungeon_SingleAliveTile>(tile, "destructable", Add<IC_Destructible>(tile), "particle", Add<IC_Particle>(tile, "particlePrefab", Effect("Tile Break")),
+            "rbodySync", Add<BoltSyncronizeRigidbody>(tile));
+        BoltNetwork.RegisterPrefab(BoltPrefabs.dungeon_FlyingTiles_Single, tile);
+    }
+
+    // A level entity prefab, registered where the loader finds it by its id.
+    private static GameObject Hazard(string id)
+    {
+        GameObject prefab = EngineLoop.CreatePrefab(id);
+        Add<LevelEntity>(prefab, "objectID", id, "type", ObjectType.HAZARD);
+        Resources.Register("LevelEntities/" + id, prefab);
+        return prefab;
+    }
+
+    private static T Part<T>(GameObject parent, string name) where T : Component
+    {
+        GameObject part = new GameObject(name);
+        part.transform.SetParent(parent.transform);
+        return typeof(T) == typeof(Transform) ? part.GetComponent<T>() : Add<T>(part);
+    }
+
+    private static ParticleSystem Effect(string name)
+    {
+        return Add<ParticleSystem>(EngineLoop.CreatePrefab(name));
+    }
+
+    // A spike tile with its holes (one per corner it covers), dust, collider and particle prefabs.
+    private static GameObject Spikes(string name, int holes)
+    {
+        GameObject spikes = EngineLoop.CreatePrefab(name + " Spikes");
+        Transform holesParent = Part<Transform>(spikes, "Holes");
+        for (int i = 0; i < holes; i++)
+        {
+            Part<Transform>(holesParent.gameObject, "Hole");
+        }
+        // The spikes start lowered, their collider off.
+        BoxCollider spikeCollider = Part<BoxCollider>(spikes, "Spikes");
+        spikeCollider.enabled = false;
+        Add<FloorSpikes>(spikes, "spikeHolesParent", holesParent, "timedSpikeParticles", Effect("Timed Spike Dust"), "triggerSpikeParticles", Effect("Trigger Spike Dust"),
+            "activateParticle", Part<ParticleSystem>(spikes, "Activate"), "spikeCollider", spikeCollider);
+        return spikes;
+    }
+
+    private static LaserBeam LaserBeamPrefab()
+    {
+        GameObject beam = EngineLoop.CreatePrefab("Laser Beam");
+        Add<LineRenderer>(beam);
+        Add<FMODUnity.StudioEventEmitter>(beam);
+        return Add<LaserBeam>(beam, "collisionMask", hazardMask, "damageMask", hazardMask, "spark", Part<ParticleSystem>(beam, "Spark"),
+            "muzzleFlash", Part<Transform>(beam, "Muzzle Flash").gameObject, "scorchmarkPainter", Part<SplatTexturePainter>(beam, "Scorch Marks"));
+    }
+}
