@@ -100,7 +100,7 @@ public static partial class Scenes
         Add<BoltEntity>(volcano);
         Add<BoltSyncronizeTimer>(volcano);
         Add<Volcano>(volcano, "seed", entitySeed, "spawnpoint", Part<Transform>(volcano, "Spawnpoint"), "vulcanoStonePrefab", stone.GetComponent<VolcanoStone>(),
-            "spitParticles", new[] { Part<ParticleSystem>(volcano, "Spit"), Part<ParticleSystem>(volcano, "Smoke") }, "vulcanoAnticipationAnimCurve", curve,
+            "spitParticles", new[] { Part<ParticleSystem>(volcano, "Spit"), Part<ParticleSystem>(volcano, "Smoke") }, "vulcanoAnticipationAnimCurve", Asset<AnimationCurveVariable>(null, "variable", new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 1.3f))),
             "motorShake", Part<MotorShake>(volcano, "Visual"));
 
         GameObject missile = EngineLoop.CreatePrefab("Death Box Missile");

@@ -186,7 +186,7 @@ public class DeathBox : Saveable_Entity
     {
         visualMesh.transform.position = spawnPoint.position;
         launchObject = GetRandomObject();
-        currentMesh = launchObject.GetComponentInChildren<MeshFilter>().mesh;
+        currentMesh = launchObject.GetComponentInChildren<MeshFilter>(true).mesh;
         launchObject.transform.rotation = Quaternion.Euler(-90, 0, 0);
         launchObject.transform.position = launchPoint.position;
 

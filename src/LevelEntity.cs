@@ -122,6 +122,10 @@ public class LevelEntity : MonoBehaviour
                             float val = System.Convert.ToSingle(info.fieldValues[i]);
                             fields[i].SetValue(saveableEntity, val);
                         }
+                        else if (fields[i].FieldType == typeof(double))
+                        {
+                            fields[i].SetValue(saveableEntity, System.Convert.ToDouble(info.fieldValues[i]));
+                        }
                         else
                         {
                             int val = System.Convert.ToInt32(info.fieldValues[i]);
