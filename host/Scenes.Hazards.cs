@@ -23,7 +23,7 @@ public static partial class Scenes
         GameObject belt = EngineLoop.CreatePrefab("conveyor segment");
         Add<BoxCollider>(belt).isTrigger = true;
         Add<MeshRenderer>(belt);
-        Add<MaterialScroller>(belt);
+        Add<MaterialScroller>(belt).enabled = false;
         Add<FMODUnity.StudioEventEmitter>(conveyor);
         Add<ConveyorManager>(conveyor, "smallObjectPrefab", Add<ConveyorSegment>(belt, "layerMask", hazardMask), "largeObjectPrefab", belt.GetComponent<ConveyorSegment>());
         Add<Network_ConveyorManager>(conveyor);

@@ -87,8 +87,12 @@ public class DungeonBars : Saveable_Entity
 		else
 			yield return new WaitForSeconds(2f);
 
-		syncronizer = GetComponent<BoltSyncronizeTimer>();
-		if (BoltNetwork.IsServer)
+		// Single player keeps state and timer locally, as offline: its level entities are not
+		// attached, so the synchronizer never ticks.
+		state = State.Offset;
+		if (!BoltNetwork.IsSinglePlayer)
+			syncronizer = GetComponent<BoltSyncronizeTimer>();
+		if (BoltNetwork.IsServer && syncronizer != null)
         {
 			syncronizer.ResetTimer();
 			// Only the server writes the synced state. The cycle starts in Offset with the timer
@@ -172,13 +176,13 @@ public class DungeonBars : Saveable_Entity
 		{
 
 			// Notify clients of state change when we are server
-			if (BoltNetwork.IsServer)
+			if (BoltNetwork.IsServer && syncronizer != null)
 			{
 				syncronizer.ResetTimer();
 				syncronizer.state.EnumState = (int)State.Closed;
 			}
 			// IF there is no peers then change state locally 
-			else if (!BoltNetwork.IsRunning)
+			else if (syncronizer == null)
 			{
 				// Close the door
 				timer = 0f;
@@ -191,13 +195,13 @@ public class DungeonBars : Saveable_Entity
 		}
 		else if (state == State.Closed && timer >= closeDuration)
 		{
-			if (BoltNetwork.IsServer)
+			if (BoltNetwork.IsServer && syncronizer != null)
 			{
 				syncronizer.ResetTimer();
 				syncronizer.state.EnumState = (int)State.Open;
 
 			}
-			else if(!BoltNetwork.IsRunning)
+			else if(syncronizer == null)
 			{
 				// Open the door
 				timer = 0f;
@@ -227,7 +231,7 @@ public class DungeonBars : Saveable_Entity
 				// When the offset runs out, the bar enters the state chosen by startOpen.
 				if (timer >= startOffset)
 				{
-					if(BoltNetwork.IsServer)
+					if(BoltNetwork.IsServer && syncronizer != null)
 					{
                         if(startOpen)
                         {
@@ -240,7 +244,7 @@ public class DungeonBars : Saveable_Entity
 
 						syncronizer.ResetTimer();
 					}
-					else if(!BoltNetwork.IsRunning)
+					else if(syncronizer == null)
 					{
                         if(startOpen)
                         {

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Laser that cycles Offset, then Off (anticipation), then On. With Bolt running the server drives
-/// the state and timer through BoltSyncronizeTimer; offline it keeps them locally.
+/// Laser that cycles Offset, then Off (anticipation), then On. Online the server drives the state
+/// and timer through BoltSyncronizeTimer; offline and in single player it keeps them locally.
 /// </summary>
 public class LaserOnOff : Saveable_Entity
 {
@@ -81,9 +81,13 @@ public class LaserOnOff : Saveable_Entity
         laser = Instantiate(laserPrefab, spawnPoint.position, spawnPoint.rotation, transform);
         laser.Range = range;
         laser.Active = false;
-        syncronizer = GetComponent<BoltSyncronizeTimer>();
+        // Single player keeps state and timer locally, as offline: its level entities are not
+        // attached, so the synchronizer never ticks.
+        state = State.Offset;
+        if (!BoltNetwork.IsSinglePlayer)
+            syncronizer = GetComponent<BoltSyncronizeTimer>();
 
-        if (BoltNetwork.IsServer)
+        if (BoltNetwork.IsServer && syncronizer != null)
         {
             syncronizer.ResetTimer();
             // Only the server writes the synced state; clients read it back in Update.
@@ -155,7 +159,7 @@ public class LaserOnOff : Saveable_Entity
             case State.Offset:
                 if (timer >= startDelay)
                 {
-                    if (BoltNetwork.IsServer)
+                    if (BoltNetwork.IsServer && syncronizer != null)
                     {
                         syncronizer.ResetTimer();
                         syncronizer.state.EnumState = (int)State.Off;
@@ -178,12 +182,12 @@ public class LaserOnOff : Saveable_Entity
                 {
                     laser.Active = false;
 
-                    if (BoltNetwork.IsServer)
+                    if (BoltNetwork.IsServer && syncronizer != null)
                     {
                         syncronizer.ResetTimer();
                         syncronizer.state.EnumState = (int)State.Off;
                     }
-                    else if (BoltNetwork.IsRunning == false)
+                    else if (syncronizer == null)
                     {
                         timer = 0f;
                         state = State.Off;
@@ -201,12 +205,12 @@ public class LaserOnOff : Saveable_Entity
                 // phase end together.
                 if (timer >= anticipationTime)
                 {
-                    if (BoltNetwork.IsServer)
+                    if (BoltNetwork.IsServer && syncronizer != null)
                     {
                         syncronizer.ResetTimer();
                         syncronizer.state.EnumState = (int)State.On;
                     }
-                    else if (BoltNetwork.IsRunning == false)
+                    else if (syncronizer == null)
                     {
                         timer = 0f;
                         state = State.On;

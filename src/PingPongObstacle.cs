@@ -71,6 +71,8 @@ public class PingPongObstacle : Saveable_Entity
         RotateForever sawBlade = GetComponentInChildren<RotateForever>();
         if (sawBlade != null)
             sawBlade.enabled = true;
+        if (rotationScript != null)
+            rotationScript.enabled = true;
 
         ParticleSystem ps = GetComponentInChildren<ParticleSystem>();
         if (ps != null)
