@@ -24,7 +24,7 @@ public static partial class Scenes
         Add<BoxCollider>(belt).isTrigger = true;
         Add<MeshRenderer>(belt);
         Add<MaterialScroller>(belt).enabled = false;
-        Add<FMODUnity.StudioEventEmitter>(conveyor);
+        Add<FMODUnity.StudioEventEmitter>(conveyor, "Event", "event:/Hazards/Conveyor");
         Add<ConveyorManager>(conveyor, "smallObjectPrefab", Add<ConveyorSegment>(belt, "layerMask", hazardMask), "largeObjectPrefab", belt.GetComponent<ConveyorSegment>());
         Add<Network_ConveyorManager>(conveyor);
 

@@ -223,9 +223,7 @@ public class Dungeon_AliveTiles : Saveable_Entity
         // The time-based loop cap can return an inactive index.
         float timer = 0f;
 
-        // With integer arguments, Random.Range excludes the upper bound, so the last tile is never
-        // picked here.
-        int index = Random.Range(0, tiles.Count - 1);
+        int index = Random.Range(0, tiles.Count);
 
         // Escape condition
         while (!tiles[index].gameObject.activeInHierarchy)
@@ -233,7 +231,7 @@ public class Dungeon_AliveTiles : Saveable_Entity
             if (timer >= 10f)
                 break;
 
-            index = Random.Range(0, tiles.Count - 1);
+            index = Random.Range(0, tiles.Count);
 
             // Time.deltaTime does not advance inside this loop, so 10 s is reached only after
             // about 10 / deltaTime tries.
