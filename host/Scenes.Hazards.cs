@@ -131,7 +131,9 @@ public static partial class Scenes
         Add<LaserOnOff>(onOff, "laserPrefab", laser, "spawnPoint", Part<Transform>(onOff, "Spawn Point"), "anticipationAnimCurve", curve, "visual", Part<Transform>(onOff, "Visual"));
 
         GameObject turret = Hazard("LaserTurret");
-        Add<SphereCollider>(turret).radius = 6f;
+        SphereCollider range = Add<SphereCollider>(turret);
+        range.isTrigger = true;
+        range.radius = 6f;
         Add<LaserTurret>(turret, "laserBeamPrefab", laser, "spawnPoint", Part<Transform>(turret, "Spawn Point"), "turretArms", new[] { Part<Transform>(turret, "Arm") },
             "anticipationAnim", curve);
 
