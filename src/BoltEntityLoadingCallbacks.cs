@@ -59,6 +59,7 @@ public class BoltEntityLoadingCallbacks : GlobalEventListener
     {
         spawnedObjects.Clear();
         objectInfos.Clear();
+        indexList.Clear();
     }
 
     private void LevelLoaded(Theme theme)
@@ -90,9 +91,10 @@ public class BoltEntityLoadingCallbacks : GlobalEventListener
                 }
             }
 
-            // Fresh lists replace the old ones; indexList is kept.
+            // Fresh lists replace the old ones.
             spawnedObjects = new List<GameObject>();
             objectInfos = new List<ObjectInfo>();
+            indexList = new List<int>();
 
             OnObjectsLoaded?.Invoke();
         }
@@ -142,7 +144,7 @@ public class BoltEntityLoadingCallbacks : GlobalEventListener
                         }
                     }
                 }
-                catch (IndexOutOfRangeException e)
+                catch (ArgumentOutOfRangeException e)
                 {
                     if (TanknarokDebug.IsLogLevelActive(TanknarokDebug.LogCategory.BOLT))
                     {
@@ -155,6 +157,7 @@ public class BoltEntityLoadingCallbacks : GlobalEventListener
         // Emptied and announced even when nothing was loaded.
         spawnedObjects.Clear();
         objectInfos.Clear();
+        indexList.Clear();
         OnObjectsLoaded?.Invoke();
     }
 }

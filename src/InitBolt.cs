@@ -1127,6 +1127,9 @@ public class InitBolt : GlobalEventListener
         }
         if (TanknarokDebug.IsLogLevelActive(TanknarokDebug.LogCategory.BOLT))
             Debug.Log("BoltStartDone - BoltState: " + boltState.ToString());
+        // Resets the fallback so that a shutdown nobody asked for restarts in local play; a code
+        // join below sets its own.
+        ChangeInitializerStateOnRestart(InitializerState.LocalPlay);
         // boltState was set before launch by the requesting method, so it tells which kind of
         // start just completed.
         switch (boltState)
@@ -1170,8 +1173,6 @@ public class InitBolt : GlobalEventListener
                 break;
         }
 
-        // Resets the fallback so that a shutdown nobody asked for restarts in local play.
-        ChangeInitializerStateOnRestart(InitializerState.LocalPlay);
         // Running is set last so Update and ShutdownBolt only treat Bolt as started once all the
         // start-up work above is done.
         Running = true;

@@ -80,7 +80,7 @@ public class Network_ConnectionManager : GlobalEventListener
     }
 
     /// <summary>
-    /// Access to get network ping (/2, because ping is one-way)
+    /// Access to get network ping in milliseconds (/2, because ping is one-way)
     /// </summary>
     public static float Ping
     {
@@ -88,9 +88,8 @@ public class Network_ConnectionManager : GlobalEventListener
         {
             if (BoltNetwork.IsRunning && BoltNetwork.Server != null)
             {
-                // PingNetwork is halved and then rounded to a whole number, so a round trip of 0.3
-                // gives 0 and 1.4 gives 1. Fractions below one unit never show.
-                return Mathf.RoundToInt(BoltNetwork.Server.PingNetwork / 2f);
+                // PingNetwork is the round trip in seconds, so a round trip of 0.085 gives 43 ms.
+                return Mathf.RoundToInt(BoltNetwork.Server.PingNetwork * 1000 / 2f);
             }
 
             return 0;
@@ -515,9 +514,9 @@ public class Network_ConnectionManager : GlobalEventListener
             if (TanknarokDebug.IsLogLevelActive(TanknarokDebug.LogCategory.BOLT)) Debug.LogError("ConnectionManager: InvalidCastException when getting disconnect token");
         }
         
-        // While migration is running, any disconnect that carries a non-default reason is ignored
-        // entirely, including the server-side cleanup below.
-        if(Network_HostMigration.hostMigrationOngoing && disconnectReason != default(DisconnectReason)) return;
+        // While migration is running, any disconnect that carries a reason of its own (not the lost
+        // connection fallback) is ignored entirely, including the server-side cleanup below.
+        if(Network_HostMigration.hostMigrationOngoing && disconnectReason != DisconnectReason.LOST_CONNECTION_TO_SERVER) return;
         
         //Remote disconnect: start host migration & reset level manager
         if (remoteDisconnect && BoltNetwork.IsRunning && BoltNetwork.IsClient)
@@ -630,10 +629,9 @@ public class Network_ConnectionManager : GlobalEventListener
     {
         if (TanknarokDebug.IsLogLevelActive(TanknarokDebug.LogCategory.BOLT)) Debug.Log("<Color=Blue>Player " + connection + " disconnected from the server</Color>");
         var playerObject = NetworkPlayerObjectRegistry.GetNetworkPlayer(connection);
-        WaitingPlayer waitingPlayer = new WaitingPlayer(connection, true);
-        // This Contains/Remove compares WaitingPlayer instances, so the match depends on how
-        // WaitingPlayer defines equality.
-        if (playersWaitingToJoinMatch.Contains(waitingPlayer))
+        WaitingPlayer waitingPlayer = playersWaitingToJoinMatch.Find(player => player.connection == connection);
+        // A player still waiting to join has no tank on the battlefield yet.
+        if (waitingPlayer != null)
         {
             playersWaitingToJoinMatch.Remove(waitingPlayer);
         }

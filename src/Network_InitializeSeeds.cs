@@ -70,6 +70,7 @@ public class Network_InitializeSeeds : GlobalEventListener
     /// </summary>
     private void InitRandomSeeds() {
         // Fill int list with random numbers within a range of 9999 (a lot of combinations)
+        orbitalSeeds.Variable.Clear();
         for (int i = 0; i < 10; i++)
             orbitalSeeds.Variable.Add(Random.Range(0, 9999));
     }

@@ -414,9 +414,7 @@ public class Network_Matchmaking : GlobalEventListener
         if (retries < maxRetries) {
             retries++;
             if (joinMethod == JoinMethod.MatchName) {
-                // The retry passes no connection token, so this join goes without the saved
-                // connection info.
-                JoinSessionViaMatchName(lastSavedJoinID);
+                JoinSessionViaMatchName(lastSavedJoinID, lastSavedConnectionInfo);
             }
         } else {
             if (TanknarokDebug.IsLogLevelActive(TanknarokDebug.LogCategory.MATCHMAKING)) {

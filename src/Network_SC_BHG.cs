@@ -101,7 +101,7 @@ public class Network_SC_BHG : Bolt.EntityEventListener<ISyncronizeRigidbodyState
         if (!BoltNetwork.IsServer)
             return;
 
-        bhg.OnShotDestroyed -= TriggerDestroyShotEvent;
+        bhg.OnBHGCollision -= TriggerDestroyShotEvent;
 
         // The entity is attached on demand so that the state change can be sent to clients.
         if (!GetComponent<BoltEntity>().IsAttached)
