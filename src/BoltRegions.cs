@@ -104,7 +104,8 @@ public static class BoltRegions
             return (BoltRegion)int.Parse(id.Substring(0, id.Length - guidLength));
         }
 
-        return (BoltRegion)((int.Parse(id) - firstRoomCode) % regionCodes.Length);
+        // A typed code below 100000 (a leading zero) still names a region.
+        return (BoltRegion)(((int.Parse(id) - firstRoomCode) % regionCodes.Length + regionCodes.Length) % regionCodes.Length);
     }
 
     public static LocalizationKey GetLocalizationKeyFromRegion(BoltRegion region)
