@@ -1,0 +1,208 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Bolt;
+using Rewired;
+using TMPro;
+using UdpKit;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The network modes as the host runs them: local play, the lobby's mode pads and the online modes,
+// which find no server here and come back to local play, and the sync of the host's events.
+public class NetworkTests : GameTest
+{
+    private readonly List<InitBolt.InitBoltState> states = new List<InitBolt.InitBoltState>();
+    private readonly List<string> texts = new List<string>();
+
+    public NetworkTests()
+    {
+        Boot();
+        InitBolt.OnInitBoltStateChanged += state => states.Add(state);
+        InitBolt.OnInitBoltStateChanged += state => texts.Add(Find<TextMeshProUGUI>("Network Info Text").text);
+        Press(0, RewiredInputStrings.lobbyJoin);
+        EngineLoop.RunFrames(30);
+        states.Clear();
+        texts.Clear();
+    }
+
+    private static T Find<T>(string name) where T : Component => GameObject.Find(name).GetComponent<T>();
+
+    private static InitBolt InitBolt => UnityEngine.Object.FindObjectOfType<InitBolt>();
+
+    private static TankBehaviour Tank => Scenes.TankList.GetTank(Players.PLAYER1).Tank;
+
+    private static T Get<T>(object target, string field)
+    {
+        for (Type type = target.GetType(); ; type = type.BaseType)
+        {
+            FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+            if (info != null)
+            {
+                return (T)info.GetValue(target);
+            }
+        }
+    }
+
+    private static bool Active(Animator animator) => (bool)Get<Dictionary<string, object>>(animator, "parameters")["Active"];
+
+    // Player one's tank drives onto a pad: physics raises the pad's triggers, the inner one each
+    // fixed step while the tank stands in it.
+    private static void StandOnPad(Network_ModeSelection.SelectionMode mode)
+    {
+        Network_ModeSelection pad = Array.Find(UnityEngine.Object.FindObjectsOfType<Network_ModeSelection>(), each => each.Mode == mode);
+        Collider tank = Tank.GetComponent<Collider>();
+        Trigger(Get<InteractableCollider>(pad, "activationTrigger"), "OnTriggerEnter", tank);
+        InteractableCollider selection = Get<InteractableCollider>(pad, "trigger");
+        Trigger(selection, "OnTriggerEnter", tank);
+        EngineLoop.FixedStep += Stay;
+        EngineLoop.RunFrames(70);
+        EngineLoop.FixedStep -= Stay;
+
+        void Stay() => Trigger(selection, "OnTriggerStay", tank);
+    }
+
+    private static void Trigger(InteractableCollider collider, string message, Collider other)
+    {
+        if (collider.gameObject.activeInHierarchy)
+        {
+            typeof(InteractableCollider).GetMethod(message, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(collider, new object[] { other });
+        }
+    }
+
+    private static void EnterOnlineLobby()
+    {
+        StandOnPad(Network_ModeSelection.SelectionMode.ENTERONLINELOBBY);
+        EngineLoop.RunFrames(60);
+    }
+
+    private static void Type(params KeyCode[] keys)
+    {
+        foreach (KeyCode key in keys)
+        {
+            Input.SetKey(key, true);
+            EngineLoop.RunFrame();
+            Input.SetKey(key, false);
+            EngineLoop.RunFrame();
+        }
+    }
+
+    private static void AssertBackInLocalPlay()
+    {
+        EngineLoop.RunFrames(60);
+        Assert.Equal(InitBolt.BoltState.RunningSinglePlayer, InitBolt.boltState);
+        Assert.True(BoltNetwork.IsSinglePlayer);
+        Assert.True(GameObject.Find("Local Lobby").activeSelf);
+        Assert.Equal(NetworkState.LOCAL, GameManager.networkState);
+        Assert.True(Tank.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void BootStartsLocalPlayInTheLocalLobbyWithoutInternet()
+    {
+        Assert.True(InitBolt.Running);
+        Assert.Equal(InitBolt.InitializerState.Started, InitBolt.initializerState);
+        AssertBackInLocalPlay();
+        Assert.False(GameObject.Find("Online Lobby") != null);
+        Assert.False(Network_ConnectionStatus.HasInternet);
+        Assert.False(Get<bool>(Find<CanvasGroupAlphaAnimator>("Lost Internet"), "active"));
+        Assert.True(Network_VersionCheck.versionUpToDate);
+
+        // Orbital seeds are drawn once per scene start, ten of them, also after a restart.
+        IntVariableList seeds = Get<IntVariableList>(UnityEngine.Object.FindObjectOfType<Network_InitializeSeeds>(), "orbitalSeeds");
+        Assert.Equal(10, seeds.Variable.Count);
+        UnityEngine.Object.FindObjectOfType<LevelManager>().DebugRestartGame();
+        EngineLoop.RunFrames(10);
+        Assert.Equal(10, seeds.Variable.Count);
+    }
+
+    [Fact]
+    public void HostingCreatesNoSessionAndFallsBackToLocalPlayWithItsRoomCodeRegion()
+    {
+        InitBolt.ChangeBestRegion(BoltRegions.BoltRegion.JAPAN);
+        EnterOnlineLobby();
+        Assert.True(GameObject.Find("Online Lobby").activeSelf);
+        Assert.Equal(NetworkState.ONLINE, GameManager.networkState);
+        Assert.Equal("0", Find<TextMeshProUGUI>("Online Player Count").text);
+
+        StandOnPad(Network_ModeSelection.SelectionMode.SERVER);
+
+        Assert.Equal(new[] { InitBolt.InitBoltState.OnStartingOnlineServer, InitBolt.InitBoltState.OnRunningOnlineServer,
+            InitBolt.InitBoltState.OnStartingSinglePlayerServer, InitBolt.InitBoltState.OnStartingSinglePlayerServer,
+            InitBolt.InitBoltState.OnRunningSinglePlayerServer }, states);
+        Assert.Equal("Creating server", texts[0]);
+        Assert.Equal("Going back to local play", texts[^1]);
+        AssertBackInLocalPlay();
+        // The room code, copied for sharing, has six digits and carries the region hosted in.
+        string code = GUIUtility.systemCopyBuffer;
+        Assert.Matches("^[1-9][0-9]{5}$", code);
+        Assert.Equal(BoltRegions.BoltRegion.JAPAN, BoltRegions.GetRegionFromID(code));
+    }
+
+    [Fact]
+    public void QuickJoinFindsNoSessionThenOffersHostingOrCancelBackToLocalPlay()
+    {
+        EnterOnlineLobby();
+        StandOnPad(Network_ModeSelection.SelectionMode.QUICK);
+        Assert.Equal(InitBolt.BoltState.RunningClient, InitBolt.boltState);
+        Assert.Equal(new[] { "Preparing quick join", "Searching for a game" }, texts);
+        Animator offer = Find<Animator>("Start Server Popup");
+
+        EngineLoop.RunFrames(600);
+        Assert.Equal(InitBolt.InitBoltState.OnQuickJoinTakingLong, states[^1]);
+        Assert.True(Active(offer));
+        Press(0, RewiredInputStrings.onlineCancel);
+        EngineLoop.RunFrames(5);
+        Assert.Equal("Going back to local play", texts[^1]);
+        AssertBackInLocalPlay();
+
+        // Taking the offer hosts instead, which fails as hosting does.
+        EnterOnlineLobby();
+        StandOnPad(Network_ModeSelection.SelectionMode.QUICK);
+        EngineLoop.RunFrames(600);
+        Press(0, RewiredInputStrings.onlineAction);
+        EngineLoop.RunFrames(5);
+        Assert.Contains(InitBolt.InitBoltState.OnStartingOnlineServer, states);
+        Assert.False(Active(offer));
+        AssertBackInLocalPlay();
+    }
+
+    [Fact]
+    public void JoinByCodeSearchesTheCodesRegionTimesOutAndEscapeGoesBackToLocalPlay()
+    {
+        EnterOnlineLobby();
+        StandOnPad(Network_ModeSelection.SelectionMode.CODE);
+        GameObject entry = GameObject.Find("Room Code Entry");
+        Assert.True(entry.activeSelf);
+
+        // A typed code with a leading zero still names a region.
+        Type(KeyCode.Alpha0, KeyCode.Alpha1, KeyCode.Alpha2, KeyCode.Alpha3, KeyCode.Alpha4, KeyCode.Alpha5, KeyCode.Return);
+        EngineLoop.RunFrames(5);
+        Assert.False(entry.activeSelf);
+        Assert.Equal(BoltRegions.GetRegionFromID("012345"), InitBolt.regionCode);
+        Assert.Equal(InitBolt.InitializerState.AttemptJoinServerViaID, InitBolt.initializerState);
+        Assert.Equal("Finding game by ID", texts[^1]);
+
+        // Empty session lists give up the search; a code join keeps its client for another code.
+        Network_Matchmaking matchmaking = UnityEngine.Object.FindObjectOfType<Network_Matchmaking>();
+        for (int i = 0; i < 6; i++)
+        {
+            matchmaking.SessionListUpdated(new Map<Guid, UdpSession>());
+        }
+        EngineLoop.RunFrames(5);
+        Assert.Equal(InitBolt.BoltState.RunningClient, InitBolt.boltState);
+
+        EngineLoop.RunFrames(900);
+        Assert.Equal(InitBolt.InitBoltState.OnConnectionViaIDFailed, states[^1]);
+        Assert.Equal(InitBolt.ConnectionState.CONNECTION_FAILED, InitBolt.connectionState);
+        Assert.True(Active(Find<Animator>("Retry ID Popup")));
+        Assert.True(entry.activeSelf);
+
+        Type(KeyCode.Escape);
+        EngineLoop.RunFrames(5);
+        Assert.False(entry.activeSelf);
+        Assert.Equal("Going back to local play", texts[^1]);
+        AssertBackInLocalPlay();
+    }
+}
