@@ -31,6 +31,8 @@ public class ErrorBoxUI : MonoBehaviour
     /// </summary>
     public void Show(Error error, Players player)
     {
+        // Shown first: the texts refresh their key when enabled, which would drop the player.
+        box.SetActive(true);
         switch (error)
         {
             case Error.RICH_PRESENCE_NOT_IN_LOBBY:
@@ -50,7 +52,6 @@ public class ErrorBoxUI : MonoBehaviour
                 break;
         }
 
-        box.SetActive(true);
         CancelInvoke(nameof(Hide));
         Invoke(nameof(Hide), displayTime);
     }

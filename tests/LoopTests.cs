@@ -9,9 +9,8 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// The match loop and the lobby as the host runs them: the start screen, scene hand-offs, rounds,
-// levels, scores, lobby switching, pausing, migration, pools and the HUD.
-public class LoopTests : GameTest
+// Reads and drives the host's scene for the loop's and the tank's tests.
+public abstract class LoopTest : GameTest
 {
     protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
@@ -39,6 +38,12 @@ public class LoopTests : GameTest
         }
     }
 
+}
+
+// The match loop and the lobby as the host runs them: the start screen, scene hand-offs, rounds,
+// levels, scores, lobby switching, pausing, migration, pools and the HUD.
+public class LoopTests : LoopTest
+{
     [Fact]
     public void StartScreenPromptsForAKeyThenClearsOnStart()
     {
@@ -340,5 +345,107 @@ public class LoopTests : GameTest
         Assert.Equal(GameLoopState.ENDING_ROUND, GameManager.gameLoopState);
         gameManager.ForceGameLoopState(GameLoopState.COUNTING_DOWN);
         Assert.Equal(0.2f + 0.4f * 2, GameManager.GetTimeBeforeCountdown(), 3);
+    }
+
+    [Fact]
+    public void PoolsAreFilledAtStartHandOutFreeCopiesGrowAndResetOnALevel()
+    {
+        GameObject shell = EngineLoop.CreatePrefab("Loop Shell");
+        ObjectPool asset = new ObjectPool(shell, 2) { DisplayName = "Loop Shells" };
+        Resources.Register(AssetPathsUtil.objectPools + "/Loop Shells", asset);
+        Boot();
+        Assert.True(ObjectPoolManager.GetPool("Loop Shells", out ObjectPool pool));
+        Assert.Equal(2, pool.poolParent.childCount);
+
+        GameObject first = pool.GetAvailable();
+        first.SetActive(true);
+        GameObject second = pool.GetAvailable();
+        Assert.NotSame(first, second);
+        second.SetActive(true);
+        GameObject third = pool.GetAvailable();
+        Assert.Equal(3, pool.poolParent.childCount);
+        Assert.Same(pool.poolParent, third.transform.parent);
+
+        StartMatch();
+        Assert.False(first.activeSelf || second.activeSelf);
+    }
+
+    [Fact]
+    public void TheHudShowsLevelNameJoinSlotsStateAndJoinPopUps()
+    {
+        Boot();
+        Join(1);
+        List<Image> slots = Get<List<Image>>(Find<AllPlayerJoinUI>(), "playerIndicators");
+        Assert.Equal(new[] { "Joined", "Join In", "Join In", "Join In" }, slots.ConvertAll(slot => slot.sprite.name));
+        TMP_Text levelName = Get<TMP_Text>(Find<LevelNameBox>(), "levelText");
+        Assert.Equal("", levelName.text);
+
+        Join(2);
+        ReadyUp();
+        Assert.Equal(LevelManager.CurrentLevel, levelName.text);
+        Assert.Equal("Game loop state: PLAYING", Get<TMP_Text>(Find<GameManager>(), "gameStateText").text);
+        Assert.Equal(LevelManager.ActiveTheme.ToString(), Get<TMP_Text>(Find<GameManager>(), "activeThemeText").text);
+
+        Network_NewPlayerPopUpManager popUps = Find<Network_NewPlayerPopUpManager>();
+        popUps.OnEvent(new PlayerConnectEvent { Nickname = "Ann" });
+        popUps.OnEvent(new PlayerDisconnectEvent { Nickname = "Bob" });
+        NewPlayerPopUpUI popUp = Find<NewPlayerPopUpUI>();
+        Assert.Equal("Ann", Get<TMP_Text>(popUp, "nicknameText").text);
+        Assert.Equal("joined the game", Get<TMP_Text>(popUp, "joinText").text);
+        EngineLoop.RunFrames(60);
+        Assert.Equal(0.5f, popUp.GetComponent<CanvasGroup>().alpha, 1);
+        EngineLoop.RunFrames(62);
+        Assert.Equal("Bob", Get<TMP_Text>(Find<NewPlayerPopUpUI>(), "nicknameText").text);
+        EngineLoop.RunFrames(122);
+        Assert.Null(Find<NewPlayerPopUpUI>());
+    }
+
+    [Fact]
+    public void ErrorBoxesShowForAPadThatDropsFromATankAndForDeniedInvites()
+    {
+        Boot();
+        Join(1);
+        Assert.True(TankSpawner.SpawnNPCTank());
+        EngineLoop.RunFrame();
+        Controller stray = new Controller(3, ControllerType.Joystick, "Stray Pad");
+        Controller pad = new Controller(0, ControllerType.Joystick, "Pad");
+        ReInput.controllers.Connect(stray);
+        ReInput.controllers.Connect(pad);
+        ErrorBoxUI errorBox = Find<ErrorBoxUI>();
+        GameObject box = Get<GameObject>(errorBox, "box");
+
+        ReInput.controllers.Disconnect(stray);
+        Assert.False(box.activeSelf);
+        ReInput.controllers.Disconnect(pad);
+        Assert.True(box.activeSelf);
+        Assert.Equal("error_controller_disconnected", Get<LocalizedText>(errorBox, "titleText").textKey);
+        Assert.StartsWith("PLAYER1", Get<LocalizedText>(errorBox, "messageText").GetComponent<TMP_Text>().text);
+        EngineLoop.RunFrames(310);
+        Assert.False(box.activeSelf);
+
+        InitBolt.OnRichPresenceDenied();
+        Assert.True(box.activeSelf);
+        Assert.Equal("network_error_friendjoin", Get<LocalizedText>(errorBox, "titleText").textKey);
+    }
+
+    [Fact]
+    public void AfterTwentyIdleSecondsTheScreensaverPlaysAndAnInputEndsIt()
+    {
+        Boot();
+        Join(1);
+        IdleScreensaver idle = Find<IdleScreensaver>();
+        IntVariable music = Get<IntVariable>(idle, "musicVolume");
+        music.Variable = 70;
+        EngineLoop.RunFrames(1130);
+        Assert.False(idle.idleImage.enabled);
+        EngineLoop.RunFrames(60);
+        Assert.True(idle.idleImage.enabled);
+        Assert.Equal(0, music.Variable);
+        Assert.Equal(100, Get<IntVariable>(idle, "idleVolume").Variable);
+
+        Press(0, RewiredInputStrings.tankHonk);
+        Assert.False(idle.idleImage.enabled);
+        Assert.Equal(70, music.Variable);
+        Assert.Equal(0, Get<IntVariable>(idle, "idleVolume").Variable);
     }
 }
