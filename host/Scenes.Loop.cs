@@ -14,7 +14,7 @@ using UnityEngine.Video;
 /// </summary>
 public static partial class Scenes
 {
-    private static void BuildLoop(GameObject ui, GameObject lobbyFunctionality, GameObject managers)
+    private static void BuildLoop(GameObject ui, GameObject lobbyFunctionality, GameObject managers, GameObject network)
     {
         // The Rewired configuration gives every player the rule sets in InputManagerControlMapEnabler's order.
         foreach (Player player in ReInput.players.AllPlayers)
@@ -69,7 +69,7 @@ public static partial class Scenes
         Add<CanvasGroup>(popUp);
         Add<NewPlayerPopUpUI>(popUp, "nicknameText", Text("Nickname", popUp.transform), "joinText", Text("Join Text", popUp.transform),
             "popCurve", curve, "fadeCurve", curve, "duration", 2f);
-        Add<Network_NewPlayerPopUpManager>(Obj("Player Pop-Ups", ui.transform), "popUpUIPrefab", popUp.GetComponent<NewPlayerPopUpUI>());
+        Add<Network_NewPlayerPopUpManager>(network, "popUpUIPrefab", popUp.GetComponent<NewPlayerPopUpUI>());
 
         GameObject errorBox = Obj("Error Box", ui.transform);
         GameObject box = Obj("Box", errorBox.transform);
