@@ -17,6 +17,11 @@ public static partial class Scenes
     public static GameObject FallingTreePrefab;
     public static GameObject SkullPrefab;
     public static GameObject KrokogatorPrefab;
+    public static GameObject SeekerDronePrefab;
+    public static AIMovementStrategy FollowDirection;
+    public static AIMovementStrategy CopyPosition;
+    public static AITargetingStrategy TargetWithinRange;
+    public static AITargetingStrategy SpecificTarget;
 
     private static void CreateNpcAssets(WeaponInstallation barrel, WeaponInstallation addon)
     {
@@ -26,6 +31,7 @@ public static partial class Scenes
         CreateInteractables();
         CreateDecorations();
         CreateKrokogator();
+        CreateSeekerDrone();
     }
 
     private static void BuildNpcObjects()
@@ -160,5 +166,33 @@ public static partial class Scenes
     {
         GameObject head = Obj(name, torso);
         return Add<KrokogatorHead>(head, "upperJaw", Obj("Upper Jaw", head.transform).transform, "jawRotationCurve", curve);
+    }
+
+    // The factory's seeker drone, a network entity that levels place, with the strategy assets it
+    // can be given: it chases (or follows the trail of) what its targeting finds, behind blockers
+    // nothing is found, and a hit on its stun trigger stuns it.
+    private static void CreateSeekerDrone()
+    {
+        LayermaskVariable blockers = Asset<LayermaskVariable>(null, "variable", (LayerMask)(1 << 12));
+        FollowDirection = Asset<MovementStrategy_FollowDirection>(null, "moveSpeed", 6f);
+        CopyPosition = Asset<MovementStrategy_CopyPosition>(null, "moveSpeed", 6f);
+        TargetWithinRange = Asset<TargetingStrategy_WithinRange>(null, "tanks", TankList, "collisionMask", blockers);
+        SpecificTarget = Asset<TargetingStrategy_SpecificTarget>(null, "tanks", TankList, "collisionMask", blockers);
+
+        SeekerDronePrefab = EngineLoop.CreatePrefab("Seeker Drone");
+        Add<BoltEntity>(SeekerDronePrefab);
+        Add<Rigidbody>(SeekerDronePrefab);
+        Add<FMODUnity.StudioEventEmitter>(SeekerDronePrefab);
+        GameObject stunTrigger = Obj("Stun Trigger", SeekerDronePrefab.transform);
+        stunTrigger.layer = 14;
+        Add<SphereCollider>(stunTrigger).isTrigger = true;
+        Add<InteractableCollider>(stunTrigger);
+        Add<IC_GeneralTrigger>(stunTrigger);
+        Transform visual = Obj("Visual", SeekerDronePrefab.transform).transform;
+        Add<RotationAroundAxis>(Obj("Sawblade", visual), "rpm", 120f);
+        Add<SeekerDrone>(SeekerDronePrefab, "accelerationCurve", curve, "deAccelerationCurve", curve, "rotationCurve", curve, "stunCurve", curve,
+            "movement", FollowDirection, "targeting", TargetWithinRange, "visual", visual,
+            "foundTargetParticle", Add<ParticleSystem>(Obj("Found Target", visual)), "lostTargetParticle", Add<ParticleSystem>(Obj("Lost Target", visual)),
+            "stunParticle", Add<ParticleSystem>(Obj("Stunned", visual)));
     }
 }

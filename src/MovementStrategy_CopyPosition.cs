@@ -19,7 +19,7 @@ public class MovementStrategy_CopyPosition : AIMovementStrategy
 		positionsToFollow.Clear();
 	}
 
-	public override Vector3 Move(Transform transform, Transform target)
+	public override Vector3 Move(Vector3 position, Transform target, float acceleration)
 	{
 		if(lastTarget != null && lastTarget != target)
 		{
@@ -40,7 +40,19 @@ public class MovementStrategy_CopyPosition : AIMovementStrategy
 			positionsToFollow.Add(targetPos);
 		}
 
-		Vector3 pos = Vector3.MoveTowards(transform.position, positionsToFollow[0], Time.deltaTime * moveSpeed);
+		return Move(position);
+	}
+
+	/// <summary>
+	/// Walks the trail left so far; with none left it stays where it is.
+	/// </summary>
+	public override Vector3 Move(Vector3 position)
+	{
+		if (positionsToFollow.Count == 0)
+		{
+			return position;
+		}
+		Vector3 pos = Vector3.MoveTowards(position, positionsToFollow[0], Time.deltaTime * moveSpeed);
 		// The breadcrumb is dropped only once reached exactly; MoveTowards lands on it when the
 		// step covers the remaining distance.
 		if(pos == positionsToFollow[0])

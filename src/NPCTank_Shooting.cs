@@ -467,9 +467,8 @@ public class NPCTank_Shooting
         // If period of seconds has been passed. Sometimes change the lookon tank to look at.
         if ( Time.time > lastDirectionChange + timeTillNextDirectionChange )
         {
-            // The int overload of Random.Range excludes its upper bound, so the farthest player is
-            // never picked, and an empty list would throw.
-            lookAtTarget = targetCollection.playersSortedByDistance[UnityEngine.Random.Range( 0, targetCollection.playersSortedByDistance.Count - 1 )];
+            // An empty list would throw.
+            lookAtTarget = targetCollection.playersSortedByDistance[UnityEngine.Random.Range( 0, targetCollection.playersSortedByDistance.Count )];
             // Set time since last direction change to current 
             lastDirectionChange = Time.time;
             // Set a randomised new period until direction change, between 0.5 and 2 seconds.

@@ -89,7 +89,7 @@ public class TargetingStrategy_WithinRange : AITargetingStrategy
 					if (Physics.Raycast(rays[j], out colliderInfo, distance, (int)collisionMask.Variable))
 					{
 						target = null;
-						CheckForTarget(transform);
+						return CheckForTarget(transform);
 					}
 				}
 				
@@ -107,7 +107,7 @@ public class TargetingStrategy_WithinRange : AITargetingStrategy
 				if (targetStillWithinReach)
 				{
 					target = null;
-					CheckForTarget(transform);
+					return CheckForTarget(transform);
 				}
 				else
 				{

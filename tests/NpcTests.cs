@@ -112,6 +112,28 @@ public class NpcTests : GameTest
     }
 
     [Fact]
+    public void ATreeATankDrivesIntoStunsItFallsAwayAndShakesTheCameraWhereItLands()
+    {
+        GameObject tree = Place(Scenes.FallingTreePrefab, Vector3.zero);
+        Transform top = tree.transform.Find("Top");
+        TankBehaviour tank = Tank(Players.PLAYER1);
+        tank.transform.position = new Vector3(-2, 0, 0);
+
+        Raise(tree, "OnTriggerEnter", tank.GetComponent<Collider>());
+        Assert.Equal(0.6f, tank.StunMultiplier, 3);
+        Assert.True(tree.transform.Find("Tree Break(Clone)").GetComponent<ParticleSystem>().isPlaying);
+        EngineLoop.RunFrames(60);
+        Assert.True(top.position.x > 1 && top.position.y < 3);
+
+        Raise(tree, "OnTriggerEnter", new GameObject("Ground") { layer = 13 }.AddComponent<BoxCollider>());
+        EngineLoop.RunFrame();
+        Assert.True(tree.transform.Find("Tree Landing(Clone)").GetComponent<ParticleSystem>().isPlaying);
+        Assert.False(top.GetComponent<MeshRenderer>().enabled);
+        Assert.False(top.GetComponent<Collider>().enabled);
+        Assert.NotEqual(Vector3.zero, Camera.main.transform.parent.GetComponent<ScreenShaker>().FinalPositionalShake);
+    }
+
+    [Fact]
     public void ASkullShattersIntoShardsThatPuffDustOnTheGroundOnly()
     {
         GameObject skull = Place(Scenes.SkullPrefab, new Vector3(1, 2, 1));
@@ -228,5 +250,65 @@ public class NpcTests : GameTest
         dummy.SetKrokogatorState((int)KrokogatorBehaviour.KrokogatorState.RECOVER_FROM_BITE);
         Assert.True(body.gameObject.activeSelf);
         Assert.False(biting.gameObject.activeSelf);
+    }
+
+    // The host's bot menu: hold the server-menu button and let go of add-bot.
+    private static TankBehaviour AddBot()
+    {
+        EngineLoop.RunFrames(30);
+        Player host = ReInput.players.GetPlayer(0);
+        host.Press(RewiredInputStrings.lobbyServerMenu);
+        EngineLoop.RunFrame();
+        Press(0, RewiredInputStrings.lobbyAddBot);
+        EngineLoop.RunFrame();
+        host.Release(RewiredInputStrings.lobbyServerMenu);
+        return TankSpawner.NPCTanks[^1];
+    }
+
+    [Fact]
+    public void ABotFromTheHostMenuPlaysTheMatchDrivingAtThePlayerAndFiringAtIt()
+    {
+        TankBehaviour bot = AddBot();
+        Assert.IsType<NPCTank_Input>(bot.GetComponent<TankInput>().InputStrategy);
+        Assert.Equal(new[] { Players.PLAYER2 }, Scenes.TankList.NPCTanks);
+
+        // Ready with the bot counted: the level loads, its grid is rescanned, and the bot plays.
+        Press(0, RewiredInputStrings.lobbyReadyUp);
+        EngineLoop.RunFrames(300);
+        Assert.Equal(GameState.PLAYING, GameManager.gameState);
+        Assert.Contains(LevelManager.OnLevelFinishLoading.GetInvocationList(), handler => handler.Target is PathfindingGridUpdater);
+        TankBehaviour player = Tank(Players.PLAYER1);
+        float start = Vector3.Distance(bot.transform.position, player.transform.position);
+
+        // The theme (and with it the random draws) follows the wall clock, so wait for the first shot.
+        SC_Main shell = null;
+        for (int frame = 0; frame < 900 && shell == null; frame++)
+        {
+            EngineLoop.RunFrame();
+            shell = System.Array.Find(Object.FindObjectsOfType<SC_Main>(), s => s.Owner == Players.PLAYER2 && s.gameObject.activeSelf);
+        }
+        Assert.True(Vector3.Distance(player.transform.position, bot.transform.position) < start / 2);
+        // The shell's line passes the player within a tank's width.
+        Vector3 line = shell.GetComponent<Rigidbody>().velocity.normalized;
+        Assert.True(Vector3.Cross(line, player.transform.position - shell.transform.position).magnitude < 1.5f);
+    }
+
+    [Fact]
+    public void SeekerDronesChaseATankInReachEachByItsStrategies()
+    {
+        GameObject chaser = Object.Instantiate(Scenes.SeekerDronePrefab, new Vector3(-2, 0, -4), Quaternion.identity);
+        GameObject follower = Object.Instantiate(Scenes.SeekerDronePrefab, new Vector3(-6, 0, 4), Quaternion.identity);
+        Set(follower.GetComponent<SeekerDrone>(), "movement", Scenes.CopyPosition);
+        Set(follower.GetComponent<SeekerDrone>(), "targeting", Scenes.SpecificTarget);
+        GameObject idle = Object.Instantiate(Scenes.SeekerDronePrefab, new Vector3(10, 0, -4), Quaternion.identity);
+        Vector3 tank = Tank(Players.PLAYER1).transform.position;
+
+        // They wake after three seconds; the tank is in reach of the first two only.
+        EngineLoop.RunFrames(170);
+        Assert.Equal(new Vector3(-2, 0, -4), chaser.transform.position);
+        EngineLoop.RunFrames(120);
+        Assert.True(Vector3.Distance(chaser.transform.position, tank) < 0.5f);
+        Assert.True(Vector3.Distance(follower.transform.position, tank) < 0.5f);
+        Assert.Equal(new Vector3(10, 0, -4), idle.transform.position);
     }
 }
