@@ -26,6 +26,8 @@ public class AudioVolumeControl : MonoBehaviour
     private float currentMasterVolume = -1;
     private float currentMusicVolume = -1;
     private float currentSfxVolume = -1;
+    private float currentAmbienceVolume = -1;
+    private float currentUiVolume = -1;
 
     void Start()
     {
@@ -33,13 +35,14 @@ public class AudioVolumeControl : MonoBehaviour
         sfxBus = FMODUnity.RuntimeManager.GetBus("bus:/SFX_MASTER");
         musicBus = FMODUnity.RuntimeManager.GetBus("bus:/Music_MASTER");
         ambienceBus = FMODUnity.RuntimeManager.GetBus("bus:/AMB_MASTER");
+        uiBus = FMODUnity.RuntimeManager.GetBus("bus:/UI_MASTER");
         volumeTestEvent = FMODUnity.RuntimeManager.CreateInstance("event:/UI/Menu/SFX_VolumeExample");
 
         SetBusVolume(masterBus, ref currentMasterVolume, masterVolume.Variable);
         SetBusVolume(sfxBus, ref currentSfxVolume, sfxVolume.Variable);
         SetBusVolume(musicBus, ref currentMusicVolume, musicVolume.Variable);
-        // uiBus is never fetched, so this call goes to a default Bus struct.
-        SetBusVolume(uiBus, ref currentSfxVolume, sfxVolume.Variable);
+        SetBusVolume(ambienceBus, ref currentAmbienceVolume, sfxVolume.Variable);
+        SetBusVolume(uiBus, ref currentUiVolume, sfxVolume.Variable);
 
         LevelManager.OnLevelUnloaded += OnLevelUnloaded;
     }
@@ -52,12 +55,11 @@ public class AudioVolumeControl : MonoBehaviour
     void Update()
     {
         SetBusVolume(masterBus, ref currentMasterVolume, masterVolume.Variable);
-        // SFX and ambience share currentSfxVolume, so once sfxBus records the new value the
-        // ambience call sees no change and returns early.
+        // Ambience and UI follow the SFX setting, each with its own last value.
         SetBusVolume(sfxBus, ref currentSfxVolume, sfxVolume.Variable, true);
-        SetBusVolume(ambienceBus, ref currentSfxVolume, sfxVolume.Variable, true);
+        SetBusVolume(ambienceBus, ref currentAmbienceVolume, sfxVolume.Variable, true);
         SetBusVolume(musicBus, ref currentMusicVolume, musicVolume.Variable);
-        SetBusVolume(uiBus, ref currentSfxVolume, sfxVolume.Variable);
+        SetBusVolume(uiBus, ref currentUiVolume, sfxVolume.Variable);
     }
 
     public void SetBusVolume(FMOD.Studio.Bus bus, ref float currentVolume, float newVolume, bool triggerExample = false)

@@ -37,7 +37,7 @@ public class BoolMenuButtonCustom : SelectableCustom
     private void UpdateButtonText()
     {
         if (buttonText == null)
-            Initialize();
+            buttonText = GetComponentInChildren<LocalizedText>();
         
         if (var)
         {

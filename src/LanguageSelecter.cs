@@ -178,6 +178,7 @@ public class LanguageSelecter : MonoBehaviour
         // Invoke still fires after the component is disabled, so the scene loads one second later
         // while input is already off.
         Invoke("LoadNext", 1f);
+        LocalizeUtils.PlayerLanguage = Localize.currentLanguage;
         enabled = false;
         parentAnimator.SetTrigger("ScaleDown");
         screenFader.SetBool("Active", false);

@@ -329,6 +329,8 @@ public class MenuNavigation : MonoBehaviour
         {
             newTab.Select();
 
+            // Removed first: a tab that was current when the menu closed is still subscribed.
+            newTab.OnNavigateNext -= NavigateNext;
             newTab.OnNavigateNext += NavigateNext;
 
             currentTab = newTab;

@@ -146,7 +146,7 @@ public class MenuTab : MonoBehaviour
 
     public void FindSelectable(Direction dir)
     {
-        SelectableCustom sel = currentlySelected.FindSelectable(dir);
+        SelectableCustom sel = currentlySelected?.FindSelectable(dir);
 
         if (sel != null)
         {

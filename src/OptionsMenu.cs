@@ -432,6 +432,7 @@ public class OptionsMenu : MonoBehaviour
         // names.
         if (Enum.TryParse(language, out newLanguage))
             Localize.ChangeLanguage(newLanguage);
+        LocalizeUtils.PlayerLanguage = Localize.currentLanguage;
     }
 
     public void OnMaxPointsChanged(int value)

@@ -20,12 +20,12 @@ public class SliderCustom : SelectableCustom
 
     public virtual void Initialize()
     {
-        initialized = true;
-
         slider = GetComponent<Slider>();
-        // Any later call to Initialize adds this listener again, so each extra call makes one
-        // value change run ChangeValue once more.
-        slider.onValueChanged.AddListener((float a) => { ChangeValue(); });
+        // Only the first call adds the listener, so one value change runs ChangeValue once
+        // however often Initialize is called.
+        if (!initialized)
+            slider.onValueChanged.AddListener((float a) => { ChangeValue(); });
+        initialized = true;
     }
     private void OnEnable()
     {

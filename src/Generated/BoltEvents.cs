@@ -484,6 +484,22 @@ public class ElectricRingUpdateEvent : Bolt.Event
     }
 }
 
+public class EmoChatEvent : Bolt.Event
+{
+    public int PlayerID { get; set; }
+    public int ChatOptionIndex { get; set; }
+
+    public static EmoChatEvent Create(GlobalTargets targets, ReliabilityModes reliability)
+    {
+        return Prepare(new EmoChatEvent(), targets);
+    }
+
+    protected override void Raise(GlobalEventListenerBase listener)
+    {
+        (listener as GlobalEventListener)?.OnEvent(this);
+    }
+}
+
 public class EntityInitEvent : Bolt.Event
 {
     public float StartDelay { get; set; }

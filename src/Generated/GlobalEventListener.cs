@@ -36,6 +36,7 @@ namespace Bolt
         public virtual void OnEvent(ElectricRingStartEvent evnt) { }
         public virtual void OnEvent(ElectricRingStopEvent evnt) { }
         public virtual void OnEvent(ElectricRingUpdateEvent evnt) { }
+        public virtual void OnEvent(EmoChatEvent evnt) { }
         public virtual void OnEvent(EntityInitEvent evnt) { }
         public virtual void OnEvent(EntityRepeatInitEvent evnt) { }
         public virtual void OnEvent(ExistingHostMigrationInfoEvent evnt) { }

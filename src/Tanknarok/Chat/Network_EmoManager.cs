@@ -33,14 +33,14 @@ namespace Tanknarok.Chat
         {
             // Goes to Others only, so the sender does not receive its own emoji again. The sender
             // has already shown it locally in EmoManager.
-            QuickChatEvent quickChatEvent = QuickChatEvent.Create(Bolt.GlobalTargets.Others, Bolt.ReliabilityModes.ReliableOrdered);
+            EmoChatEvent quickChatEvent = EmoChatEvent.Create(Bolt.GlobalTargets.Others, Bolt.ReliabilityModes.ReliableOrdered);
             quickChatEvent.ChatOptionIndex = index;
             quickChatEvent.PlayerID = (int)player;
 
             quickChatEvent.Send();
         }
 
-        public override void OnEvent(QuickChatEvent evnt)
+        public override void OnEvent(EmoChatEvent evnt)
         {
             // Throws if the player has no EmojiPlayer here, for example when the tank has not been
             // added yet.

@@ -30,7 +30,7 @@ namespace Tanknarok.Chat
             if (networkEvent)
                 return;
 
-            var evnt = ManualChatEvent.Create(GlobalTargets.OnlySelf);
+            var evnt = ManualChatEvent.Create(GlobalTargets.Others);
             evnt.PlayerID = (int) player;
             evnt.Message = chatMessage;
             evnt.Send();

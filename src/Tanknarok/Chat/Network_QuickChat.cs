@@ -32,7 +32,7 @@ namespace Tanknarok.Chat
             if (networkEvent)
                 return;
 
-            var evnt = QuickChatEvent.Create(GlobalTargets.OnlyServer);
+            var evnt = QuickChatEvent.Create(GlobalTargets.Others);
             evnt.PlayerID = (int) player;
             evnt.ChatOptionIndex = chatOptionIndex;
             evnt.Send();

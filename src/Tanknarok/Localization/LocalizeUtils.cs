@@ -14,7 +14,7 @@ namespace Tanknarok.Localization
         /// </summary>
         private const string STR_LOCALIZATIONTOOL_PREFIX = "LocalizationTool/";
         public const string STR_LOCALIZATION_PREFIX = "LanguageFiles/";
-        private const string STR_LOCALIZATION_KEY = "locale";
+        private const string STR_LOCALIZATION_KEY = "game_language";
 
         public static TextAsset FindLocalizationFile(SystemLanguage language)
         {
@@ -29,7 +29,8 @@ namespace Tanknarok.Localization
         }
 
         /// <summary>
-        /// Saved as an int in PlayerPrefs under "locale". If nothing is saved yet, it falls back to
+        /// Saved as an int in PlayerPrefs under "game_language", the key SystemLanguageSelect
+        /// reads at the next start. If nothing is saved yet, it falls back to
         /// the OS language. Setting it saves to disk immediately.
         /// </summary>
         public static SystemLanguage PlayerLanguage
