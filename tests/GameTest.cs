@@ -24,7 +24,7 @@ public abstract class GameTest : EngineTest
 
     // The game's statics outlive a scene, as in one Unity run: each test clears them and reruns the
     // type initializers (called directly, as reflection runs a type initializer only once).
-    private static void ResetGameStatics()
+    protected static void ResetGameStatics()
     {
         foreach (Type type in typeof(GameManager).Assembly.GetTypes())
         {
