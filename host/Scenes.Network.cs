@@ -59,10 +59,18 @@ public static partial class Scenes
         Add<Network_VersionCheck>(network);
         Add<Network_Stats_Weapon>(network);
         GameObject simulation = Obj("Simulated Ping And Loss", ui.transform);
-        Add<Network_SimulatedPing>(Obj("Ping", simulation.transform), "value", simulatedPing,
-            "inputField", Add<TMPro.TMP_InputField>(Obj("Ping Field", simulation.transform)), "slider", Add<Slider>(Obj("Ping Slider", simulation.transform)));
-        Add<Network_SimulatedPacketLoss>(Obj("Loss", simulation.transform), "value", simulatedPacketLoss,
-            "inputField", Add<TMPro.TMP_InputField>(Obj("Loss Field", simulation.transform)), "slider", Add<Slider>(Obj("Loss Slider", simulation.transform)));
+        Network_SimulatedPing ping = Add<Network_SimulatedPing>(Obj("Ping", simulation.transform), "value", simulatedPing);
+        Network_SimulatedPacketLoss loss = Add<Network_SimulatedPacketLoss>(Obj("Loss", simulation.transform), "value", simulatedPacketLoss);
+        SimulationControls(ping, value => ping.SetValue((Slider)value), value => ping.SetValue((TMPro.TMP_InputField)value));
+        SimulationControls(loss, value => loss.SetValue((Slider)value), value => loss.SetValue((TMPro.TMP_InputField)value));
+
+        // The wait-to-join screen's background and the panel it shows for each tank.
+        Network_WaitToJoinScreen waitScreen = Find<Network_WaitToJoinScreen>();
+        Add<Image>(waitScreen.transform.Find("Visual").gameObject);
+        GameObject panel = EngineLoop.CreatePrefab("Info Panel");
+        Set(waitScreen, "infoPanelPrefab", Add<Network_InfoPanel>(panel, "playerText", Text("Player", panel.transform),
+            "scoreText", Text("Score", panel.transform), "healthGreenImage", Add<Image>(Obj("Health", panel.transform)),
+            "healthRedImage", Add<Image>(Obj("Health Lost", panel.transform))));
 
         GameObject status = Obj("Connection Status", ui.transform);
         Add<Network_ConnectionStatusUI>(status, "lostServerConnectionIndicator", Add<CanvasGroupAlphaAnimator>(Obj("Lost Host", status.transform)),
@@ -108,6 +116,16 @@ public static partial class Scenes
         return Add<Network_ModeSelection>(pad, "mode", mode, "dependsOnInternetConnection", false, "hologram", Add<ParticleSystem>(hologram),
             "trigger", PadArea(pad, "Selection Trigger", 1.5f), "activationTrigger", PadArea(pad, "Activation Area", 3f),
             "animator", Add<Animator>(pad), "noInternetIndicator", Add<ParticleSystem>(Obj("No Internet", pad.transform)));
+    }
+
+    // A simulation setting's slider and field, each handing itself to the setting when changed.
+    private static void SimulationControls(MonoBehaviour setting, System.Action<Object> slid, System.Action<Object> typed)
+    {
+        Slider slider = Add<Slider>(Obj("Slider", setting.transform));
+        TMPro.TMP_InputField field = Add<TMPro.TMP_InputField>(Obj("Field", setting.transform));
+        slider.onValueChanged.AddListener(value => slid(slider));
+        field.onDeselect.AddListener(text => typed(field));
+        Set(setting, "slider", slider, "inputField", field);
     }
 
     private static InteractableCollider PadArea(GameObject pad, string name, float radius)
