@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using Bolt;
 using Rewired;
@@ -204,5 +205,135 @@ public class NetworkTests : GameTest
         Assert.False(entry.activeSelf);
         Assert.Equal("Going back to local play", texts[^1]);
         AssertBackInLocalPlay();
+    }
+
+    // An event from the host arriving: Bolt raises it on every listener of this machine.
+    private static void Receive(Bolt.Event evnt)
+    {
+        foreach (GlobalEventListener listener in UnityEngine.Object.FindObjectsOfType<GlobalEventListener>())
+        {
+            listener.GetType().GetMethod("OnEvent", new[] { evnt.GetType() }).Invoke(listener, new object[] { evnt });
+        }
+    }
+
+    // A join by code that finds nothing keeps a client running for 15 s: time to follow the
+    // events a host would send it.
+    private static void StartClient()
+    {
+        InitBolt.AttemptConnectionWithID("412345");
+        EngineLoop.RunFrames(5);
+        Assert.True(BoltNetwork.IsClient);
+    }
+
+    [Fact]
+    public void AnInviteJoinsByMatchNameFromTheLocalLobbyOnlyAndFallsBackWithConnectionFailed()
+    {
+        int denied = 0;
+        InitBolt.OnRichPresenceDenied += () => denied++;
+        InitBolt.AttemptConnectionWithRichPressence("12" + Guid.NewGuid());
+        EngineLoop.RunFrames(3);
+        Assert.Equal(BoltRegions.BoltRegion.USAWEST, InitBolt.regionCode);
+        Assert.Equal(InitBolt.BoltState.RunningClient, InitBolt.boltState);
+        Assert.Equal("Finding game by ID", texts[0]);
+
+        // Invites are taken from the local lobby only.
+        InitBolt.AttemptConnectionWithRichPressence("7" + Guid.NewGuid());
+        Assert.Equal(1, denied);
+
+        // The join is retried five times, each with the player's connection info, then given up.
+        EngineLoop.RunFrames(10);
+        Assert.NotNull(Get<ProtocolTokens.ConnectionInfo>(UnityEngine.Object.FindObjectOfType<Network_Matchmaking>(), "lastSavedConnectionInfo"));
+        Assert.Equal(InitBolt.InitBoltState.OnConnectionFailed, states[^3]);
+        Assert.Equal("Connection failed", texts[^3]);
+        AssertBackInLocalPlay();
+    }
+
+    [Fact]
+    public void AClientAppliesTheHostsJoinScreensSettingsSeedsAndThemeAndLocalPlayRestoresItsLimits()
+    {
+        Scenes.MaxScore.Variable = 3;
+        StartClient();
+        Network_WaitToJoinScreen screen = Get<Network_WaitToJoinScreen>(UnityEngine.Object.FindObjectOfType<Network_ConnectionManager>(), "waitToJoinScreen");
+
+        Receive(ClientConnectionQueuedEvent.Create(null));
+        MenuUpdateEvent settings = MenuUpdateEvent.Create(GlobalTargets.AllClients, ReliabilityModes.ReliableOrdered);
+        settings.MaxPoints = 9;
+        Receive(settings);
+        OrbitalStrikeInitEvent seeds = OrbitalStrikeInitEvent.Create(null, ReliabilityModes.ReliableOrdered);
+        seeds.Token = new ProtocolTokens.OrbitalStrikeSeeds { seeds = "4,5,6" };
+        Receive(seeds);
+        PreloadThemeEvent theme = PreloadThemeEvent.Create(GlobalTargets.OnlyClients, ReliabilityModes.ReliableOrdered);
+        theme.Theme = (int)Theme.Ice;
+        Receive(theme);
+        EngineLoop.RunFrames(2);
+        Assert.True(screen.Active);
+        Assert.Equal(9, Scenes.MaxScore.Variable);
+        IntVariableList orbitalSeeds = Get<IntVariableList>(UnityEngine.Object.FindObjectOfType<Network_InitializeSeeds>(), "orbitalSeeds");
+        Assert.Equal(new List<int> { 4, 5, 6 }, orbitalSeeds.Variable);
+        Assert.Equal(Theme.Ice, LevelManager.PreloadedTheme);
+
+        // Admitted while the lobby plays: the queue screen goes and the connection text clears.
+        Receive(ClientConnectionInitializedEvent.Create(null));
+        EngineLoop.RunFrames(2);
+        Assert.False(screen.Active);
+        Assert.Equal(InitBolt.InitBoltState.OnClientConnectedAndReady, states[^1]);
+
+        InitBolt.StartLocalPlay();
+        AssertBackInLocalPlay();
+        Assert.Equal(3, Scenes.MaxScore.Variable);
+    }
+
+    [Fact]
+    public void TheHostsInstallsDamageHonksAndScoresApplyOnceWithoutEchoes()
+    {
+        TextWriter console = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        try
+        {
+            TankShooting shooting = Tank.GetComponent<TankShooting>();
+            int installs = 0;
+            shooting.OnInstallNewWeapon += weapon => installs++;
+            int scores = 0;
+            UnityEngine.Object.FindObjectOfType<ScoreManager>().OnNewScoreSet += player => scores++;
+
+            shooting.SetWeapon(Resources.Load<WeaponInstallation>(AssetPathsUtil.weaponInstallations + "/Explosive"));
+            Tank.Damage(new Damage(1, Players.NONE, 0, Damage.DamageType.HITPOINT, Vector3.zero));
+            Press(0, RewiredInputStrings.tankHonk);
+            EngineLoop.RunFrames(30);
+            Assert.Equal(1, installs);
+            Assert.Equal(4, Tank.TankProperties.Health);
+
+            Press(1, RewiredInputStrings.lobbyJoin);
+            EngineLoop.RunFrames(30);
+            ReadyUp();
+            Kill(Players.PLAYER2);
+            EngineLoop.RunFrames(60);
+            Assert.Equal(1, scores);
+            Assert.Equal(new List<int> { 1, 0, 0, 0 }, Scenes.Scores.Variable);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        Assert.DoesNotContain("Exception", log.ToString());
+    }
+
+    [Fact]
+    public void SimulatedPingAndLossFollowTheirSlidersAndFieldsWithinRange()
+    {
+        Slider pingSlider = GameObject.Find("Ping").GetComponentInChildren<Slider>();
+        TMP_InputField pingField = GameObject.Find("Ping").GetComponentInChildren<TMP_InputField>();
+        IntVariable ping = Get<IntVariable>(InitBolt, "simulatedPing");
+        pingSlider.value = 40;
+        Assert.Equal(40, ping.Variable);
+        Assert.Equal("40", pingField.text);
+        pingField.text = "250";
+        pingField.OnDeselect(null);
+        Assert.Equal(100, ping.Variable);
+        Assert.Equal(100, pingSlider.value);
+
+        GameObject.Find("Loss").GetComponentInChildren<Slider>().value = 30;
+        Assert.Equal(0.3f, Get<FloatVariable>(InitBolt, "simulatedPacketLoss").Variable, 3);
     }
 }
