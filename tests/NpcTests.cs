@@ -311,4 +311,24 @@ public class NpcTests : GameTest
         Assert.True(Vector3.Distance(follower.transform.position, tank) < 0.5f);
         Assert.Equal(new Vector3(10, 0, -4), idle.transform.position);
     }
+
+    [Fact]
+    public void ThePhysicsMirrorKeepsADummyWhereEachTankDrives()
+    {
+        Press(1, RewiredInputStrings.lobbyJoin);
+        ReInput.players.GetPlayer(0).SetAxis(RewiredInputStrings.tankMoveHorizontal, 1f);
+        EngineLoop.RunFrames(30);
+        Rigidbody[] Dummies() => System.Array.FindAll(Object.FindObjectsOfType<Rigidbody>(), body => body.name == "Tank Dummy(Clone)");
+
+        Assert.Equal(2, Dummies().Length);
+        foreach (Players player in new[] { Players.PLAYER1, Players.PLAYER2 })
+        {
+            Assert.Contains(Dummies(), dummy => Vector3.Distance(dummy.position, Tank(player).transform.position) < 0.1f);
+        }
+        Assert.NotEqual(-6f, Tank(Players.PLAYER1).transform.position.x, 1);
+
+        ReInput.players.GetPlayer(1).Press(RewiredInputStrings.lobbyLeave);
+        EngineLoop.RunFrames(80);
+        Assert.True(Vector3.Distance(Assert.Single(Dummies()).position, Tank(Players.PLAYER1).transform.position) < 0.1f);
+    }
 }
