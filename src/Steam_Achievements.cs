@@ -78,8 +78,8 @@ public class Steam_Achievements : MonoBehaviour {
 	private void StoreStats() {
 		bool success = SteamUserStats.StoreStats();
 		if (!success && SteamManager.Initialized) {
-			// Retries recursively with no limit or delay while Steam stays initialized.
-			StoreStats();
+			// Retries a second later while Steam stays initialized.
+			Invoke(nameof(StoreStats), 1f);
 		}
 	}
 

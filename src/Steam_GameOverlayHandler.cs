@@ -18,6 +18,9 @@ public class Steam_GameOverlayHandler : MonoBehaviour {
 	}
 
 	private void OnGameOverlayActivated(GameOverlayActivated_t pCallback) {
-		PlatformCallbackHandler.OnSteamOverlayActivated();
+		// The callback comes on opening and on closing; only opening counts.
+		if (pCallback.m_bActive != 0) {
+			PlatformCallbackHandler.OnSteamOverlayActivated();
+		}
 	}
 }

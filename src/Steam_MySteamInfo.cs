@@ -32,9 +32,9 @@ public class Steam_MySteamInfo : MonoBehaviour {
 			script = this;
 		}
 		else {
-			// A duplicate destroys only itself but still runs on and overwrites the static
-			// nickname and avatar.
+			// A duplicate destroys itself and leaves the static nickname and avatar alone.
 			Destroy(this);
+			return;
 		}
 
 		SetNickName();

@@ -121,8 +121,8 @@ public class Steam_Stats : MonoBehaviour {
 	private void StoreStats() {
 		bool success = SteamUserStats.StoreStats();
 		if (!success && SteamManager.Initialized) {
-			// Retries recursively with no limit while Steam stays initialized.
-			StoreStats();
+			// Retries a second later while Steam stays initialized.
+			Invoke(nameof(StoreStats), 1f);
 		}
 	}
 

@@ -359,6 +359,7 @@ public class TankBehaviour : Actor
         this.honkTimer = this.tankJumping.HonkDuration;
         if (this.tankJumping != null) { this.tankJumping.Honk(); }
         if (this.OnHonk != null) { this.OnHonk.Invoke(); }
+        Tanknarok.Stats.Stats_Tank.OnHonk(Player);
         this.honkParticles.Play();
     }
 

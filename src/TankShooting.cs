@@ -287,7 +287,10 @@ public class TankShooting : MonoBehaviour
             Debug.Log("Install new weapon " + weaponInstallation.weaponName);
         InstallWeapon(weaponInstallation, hardReset);
         if (triggerNewWeaponEvent)
+        {
             OnInstallNewWeapon?.Invoke(weaponInstallation);
+            Tanknarok.Stats.Stats_Weapon.InstalledNewWeapon(tankBehaviour.Player, weaponInstallation.weaponID);
+        }
 
         return true;
     }

@@ -25,8 +25,6 @@ public class Tanknarok_Achievements : MonoBehaviour {
 	protected static Dictionary<AchievementsAndStatsStrings.Achievements, bool> achievementStates = new Dictionary<AchievementsAndStatsStrings.Achievements, bool>();
 
 	protected virtual void Start() {
-		// Saved states load before subscribing, so an event cannot add a key that the load then
-		// adds again and throws on.
 		GetAchievementStatesFromSave();
 		SubscribeToEvents();
 	}
@@ -48,7 +46,7 @@ public class Tanknarok_Achievements : MonoBehaviour {
 		foreach (AchievementsAndStatsStrings.Achievements achv in System.Enum.GetValues(typeof(AchievementsAndStatsStrings.Achievements))) {
 			bool unlocked = PlayerPrefsUtils.GetInt(achv.ToString(), 0) == 1;
 			if (unlocked) {
-				achievementStates.Add(achv, unlocked);
+				achievementStates[achv] = unlocked;
 			}
 		}
 	}

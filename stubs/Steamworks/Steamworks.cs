@@ -54,6 +54,7 @@ namespace Steamworks
 
     public struct GameOverlayActivated_t
     {
+        public byte m_bActive;
     }
 
     public sealed class Callback<T> where T : struct

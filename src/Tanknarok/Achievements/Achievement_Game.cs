@@ -47,15 +47,13 @@ namespace Tanknarok.Achievements
             if (TanknarokDebug.IsLogLevelActive(TanknarokDebug.LogCategory.ACHIEVMENTS_AND_STATS))
                 Debug.Log("Winner of round is: <color=yellow>" + winningPlayer + "</color>");
 
-            // Round end reuses the match-ended handlers, so the same local or online stat values
-            // are re-sent every round.
             switch (gameType)
             {
                 case Stats.Stats_Game.GameType.LOCAL:
-                    HandleLocalMatchEnded();
+                    HandleLocalRoundEnded();
                     break;
                 case Stats.Stats_Game.GameType.ONLINE:
-                    HandleOnlineMatchEnded(winningPlayer);
+                    HandleOnlineRoundEnded();
                     break;
             }
 

@@ -50,8 +50,7 @@ namespace Tanknarok.Achievements
                 CheckKillFromTheGrave(shooterIsLocalPlayer, shooter, target, weaponID);
                 CheckKillsDuringRound(shooter);
 
-                // Sends the running total from Stats_Weapon. Subscription order decides whether
-                // that handler has already incremented the total for this kill.
+                // Sends the running total from Stats_Weapon, which already counts this kill.
                 OnStatUpdated?.Invoke(AchievementsAndStatsStrings.Stats.kills, Stats.Stats_Weapon.numberOfKills);
             }
         }

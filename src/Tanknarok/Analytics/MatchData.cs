@@ -102,6 +102,7 @@ namespace Tanknarok.Analytics
 			OnRoundOver(); //The round is over in the match as well
 			FindWinner();
 			Analytics_Manager.RegisterMatchData(this);
+			Analytics_Manager.SaveMatchData(this);
 		}
 
 		private void FindWinner()
@@ -131,6 +132,8 @@ namespace Tanknarok.Analytics
 			// A copy is stored because currentRound is reused and cleared right after.
 			matchRoundData.Add(new RoundData(currentRound));
 			currentRound.ClearRoundData();
+			// The next round's winner is whoever scores past these scores.
+			currentRound.score = scoreList.Variable.ToArray();
 		}
 
 		/// <summary>

@@ -44,6 +44,7 @@ namespace Tanknarok.Analytics
             playerKills = roundData.playerKills;
             hazardKills = roundData.hazardKills;
             score = roundData.score;
+            winner = roundData.winner;
             killsByWeapon = new Dictionary<int, int>(roundData.killsByWeapon);
         }
 

@@ -106,6 +106,8 @@ namespace Tanknarok.Stats
         static void OnMatchOver()
         {
             if(TanknarokDebug.IsLogLevelActive(TanknarokDebug.LogCategory.STATS)) Debug.Log("<color=red> OnMatchOver </color>");
+            // The match's last round ends here too.
+            OnRoundOver();
             // The winner of the last round is taken as the match winner.
             Players winningPlayer = scoreList.GetLastRoundsWinner();
             // Counted before branching, so matchesPlayed covers both local and online matches.

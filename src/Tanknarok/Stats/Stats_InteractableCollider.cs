@@ -16,14 +16,13 @@ namespace Tanknarok.Stats
         
         public static void Initialize()
         {
-            // Call this only once, because Dictionary.Add throws on a key that is already present
-            // and Terminate does not clear the entries.
+            // A second call (the scene loaded again) reloads the saved counts over the entries.
             foreach (InteractableColliderType et in Enum.GetValues(typeof(InteractableColliderType)))
             {
                 // The enum member name is the prefs key, so renaming a member starts its count
                 // again at 0.
                 int startValue = PlayerPrefsUtils.GetInt(et.ToString(), 0);
-                brokenInteractableColliders.Add(et, new Stats_Utils.IntStat(startValue));
+                brokenInteractableColliders[et] = new Stats_Utils.IntStat(startValue);
             }
         }
         

@@ -54,13 +54,12 @@ namespace Tanknarok.Stats
             damageDealt = PlayerPrefsUtils.GetInt(PlayerPrefsKeys.damageDealt, 0);
             numberOfKills = PlayerPrefsUtils.GetInt(PlayerPrefsKeys.numberOfKills, 0);
 
-            // Initialize must run only once per session. A second call would Add an existing
-            // weaponID and throw.
+            // A second call (the scene loaded again) reloads the saved counts over the entries.
             foreach (WeaponInstallation wi in weapons.Values)
             {
                 int tempStat = PlayerPrefsUtils.GetInt(wi.weaponKey, 0);
 
-                killedByWeaponType.Add(wi.weaponID, new Stats_Utils.IntStat(tempStat));
+                killedByWeaponType[wi.weaponID] = new Stats_Utils.IntStat(tempStat);
             }
         }
 
@@ -174,12 +173,13 @@ namespace Tanknarok.Stats
             if (TanknarokDebug.IsLogLevelActive(TanknarokDebug.LogCategory.STATS))
                 Debug.Log("<color=blue>Handling kill: shooter is local player</color> : " + shooterIsLocalPlayer);
 
-            OnTankKilled?.Invoke(shooterIsLocalPlayer, shooter, playerKilled, weaponID);
-
             // A client tracks only its own kills and hazard kills. Remote shooters' kills are left
             // to the machine that owns them.
             if (BoltNetwork.IsClient && !shooterIsLocalPlayer && weaponID != Hazard.weaponID)
+            {
+                OnTankKilled?.Invoke(shooterIsLocalPlayer, shooter, playerKilled, weaponID);
                 return;
+            }
 
             GetAllWeaponInstallations();
 
@@ -208,6 +208,9 @@ namespace Tanknarok.Stats
                 }
 
             }
+
+            // Raised once the totals count this kill, so listeners read them up to date.
+            OnTankKilled?.Invoke(shooterIsLocalPlayer, shooter, playerKilled, weaponID);
         }
 
         private static void UpdateKilledByWeaponType(Players shootingPlayer, int weaponID)
@@ -243,6 +246,13 @@ namespace Tanknarok.Stats
             }
 
             UpdateShotsMissed();
+
+            // Each deadly impact of the shot is a kill.
+            foreach (ImpactData.SingleData impact in shotInfo.impactData)
+            {
+                if (impact.deadlyImpact)
+                    RegisterKill(shotInfo, impact);
+            }
 
             PrintStats();
         }
