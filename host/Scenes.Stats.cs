@@ -1,6 +1,5 @@
 using Tanknarok.Analytics;
 using Tanknarok.Progression;
-using Tanknarok.Stats;
 using UnityEngine;
 
 /// <summary>
@@ -22,7 +21,6 @@ public static partial class Scenes
         GameObject stats = Obj("Stats And Achievements");
         Add<Tanknarok_Achievements>(stats);
         Add<StatsAndAchievementInitializer>(stats, "scoreList", Scores, "maxScore", MaxScore, "maxHealth", maxHealth, "tankList", TankList);
-        Add<Network_Stats_Weapon>(stats);
 
         GameObject analytics = Obj("Analytics");
         Add<Analytics_Manager>(analytics, "scoreList", Scores);
