@@ -202,12 +202,14 @@ public class FloorSpikeManager : Saveable_Entity
             // Settings must be applied before Initialize, which reads activateByTrigger to decide
             // whether the spike starts cycling by itself.
             fs.SetSpikeSettings(startOffset, loweredDuration, anticipationDuration, raisedDuration, speedMultiplier, (spikeActivation == SpikeActivation.OnTrigger ? true : false));
+            // Offline a timed spike raises dust in Initialize, so the shared particle system is made
+            // from the first spike before that.
+            spawnedSpikes.Add(fs);
+            InitSpikeParticle();
             fs.Initialize(seed.Variable);
 
             // Each spike gets the next seed value, e.g. seed 5 with three spikes gives 5, 6, 7.
             seed.Variable++;
-
-            spawnedSpikes.Add(fs);
         }
 
         // Needs at least one spawned spike; with no editor spikes spawnedSpikes[0] throws.

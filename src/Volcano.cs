@@ -206,7 +206,7 @@ public class Volcano : Saveable_Entity {
                 {
 
                     timer = 0;
-                    if (!BoltNetwork.IsSinglePlayer)
+                    if (BoltNetwork.IsRunning && !BoltNetwork.IsSinglePlayer)
                     {
                         syncronizer.ResetTimer();
                     }
@@ -215,7 +215,7 @@ public class Volcano : Saveable_Entity {
             }
         // The server publishes its state and clients adopt it. A client launches its own stones
         // when it sees SPITTING. Seeded launches keep the targets matching.
-        if (!BoltNetwork.IsSinglePlayer && (int)volcanoState != syncronizer.state.EnumState)
+        if (BoltNetwork.IsRunning && !BoltNetwork.IsSinglePlayer && (int)volcanoState != syncronizer.state.EnumState)
         {
             if (BoltNetwork.IsServer)
             {
@@ -352,6 +352,7 @@ public class Volcano : Saveable_Entity {
         stone.transform.position = spawnpoint.position;
         stone.SetVelocity(properties.velocity);
         stone.SetTarget(target);
+        stone.gameObject.SetActive(true);
     }
 
     /// <summary>
