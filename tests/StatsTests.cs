@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using Steamworks;
+using Tanknarok.Analytics;
+using Tanknarok.Progression;
 using Tanknarok.Stats;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -80,15 +83,257 @@ public class StatsTests : GameTest, IDisposable
 
         // The scene loaded again saves the totals and unlocks, and starts again from the save
         // without a fault.
-        StringWriter log = new StringWriter();
-        TextWriter console = Console.Out;
-        Console.SetOut(log);
-        Boot();
-        Console.SetOut(console);
-        Assert.DoesNotContain("at Tanknarok", log.ToString());
+        Assert.DoesNotContain("at Tanknarok", Logged(Boot));
         Assert.Equal(1000, PlayerPrefs.GetInt(PlayerPrefsKeys.honkKey));
         Assert.Equal(1, PlayerPrefs.GetInt(Achv.dedicatedhonker.ToString()));
         Assert.Equal(1000, Stats_Tank.honkCount);
         Assert.Equal(2, Stats_InteractableCollider.GetStat(InteractableColliderType.URNE_COIN));
+    }
+
+    // A trigger entered, which physics would raise, on each script of the object.
+    private static void Touch(Component target, Collider other)
+    {
+        foreach (MonoBehaviour script in target.GetComponentsInChildren<MonoBehaviour>(true))
+        {
+            if (script.gameObject == target.gameObject) script.GetType().GetMethod("OnTriggerEnter", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(script, new object[] { other });
+        }
+    }
+
+    [Fact]
+    public void AMatchCountsItsMatchRoundsThemesAndPerfectGameAndEvaluatesEveryRoundForAchievements()
+    {
+        var statsSent = new List<AchievementsAndStatsStrings.Stats>();
+        Tanknarok_Achievements.OnStatUpdated += (stat, value) => statsSent.Add(stat);
+        Scenes.MaxScore.Variable = 2;
+        Boot();
+        var installs = new List<(int, Players)>();
+        Stats_Weapon.OnInstallNewWeapon += (id, player) => installs.Add((id, player));
+        StartMatch();
+        Theme level = LevelManager.ActiveTheme;
+
+        // Player 2 picks up a weapon (a counted install), then wins the round at full health without
+        // firing its cannon.
+        Powerup powerup = Object.FindObjectOfType<Powerup>();
+        powerup.SetPowerupType(Resources.Load<PowerupSpawnerElement>(AssetPathsUtil.powerupElements + "/Explosive"));
+        Touch(powerup, Scenes.TankList.GetTank(Players.PLAYER2).Tank.GetComponent<Collider>());
+        Assert.Equal((2, Players.PLAYER2), installs[^1]);
+        Kill(Players.PLAYER1);
+        EngineLoop.RunFrames(700);
+        Assert.Equal(new[] { Achv.participationaward, Achv.healthy, Achv.myrighttriggeraintworkin }, unlocked);
+        Assert.Equal(0, Stats_Game.matchesPlayed);
+
+        // The final round is evaluated too; the match is local and perfect.
+        Kill(Players.PLAYER1);
+        EngineLoop.RunFrames(300);
+        Assert.Equal(Theme.WINLOBBY, LevelManager.ActiveTheme);
+        Assert.Equal(2, unlocked.FindAll(achv => achv == Achv.healthy).Count);
+        Assert.Equal((1, 1, 0, 1), (Stats_Game.matchesPlayed, Stats_Game.localMatchesPlayed, Stats_Game.onlineMatchesPlayed, Stats_Game.perfectMatches));
+        Assert.Contains(Achv.perfection, unlocked);
+        Assert.DoesNotContain(Achv.ihavefriends, unlocked);
+        Assert.Equal(new[] { Theme.MAINLOBBY, level, Theme.WINLOBBY }, Stats_Game.themesPlayed);
+        Assert.Single(statsSent, stat => stat == AchievementsAndStatsStrings.Stats.local_matches_played);
+
+        // Steam gets the unlocks and the stats.
+        Assert.True(SteamAchieved(Achv.perfection));
+        Assert.True(SteamAchieved(Achv.healthy));
+        Assert.Equal(1, SteamStat("rounds_played"));
+        Assert.Equal(1, SteamStat("local_matches_played"));
+    }
+
+    // A main-cannon shell of the player whose impacts are given, as its explosion would find them.
+    private static void Shot(Players shooter, params (string victim, bool deadly)[] impacts)
+    {
+        BaseShot shell = new GameObject("Shell").AddComponent<BaseShot>();
+        new ShotInfo(shell, shooter, WeaponFireType.SINGLE_SHOT_SINGLE_AOE, 0, true);
+        foreach (var (victim, deadly) in impacts)
+        {
+            shell.impactData.Add(new ImpactData.SingleData(shooter, victim, deadly, 3));
+        }
+        shell.DestroyShot(Vector3.zero);
+    }
+
+    [Fact]
+    public void ShotsHitsDamageAndKillsAreCountedPerWeaponAndUnlockTheKillAchievements()
+    {
+        Boot();
+        StartMatch();
+        Shot(Players.PLAYER1);
+        Shot(Players.PLAYER1, ("PLAYER2", true));
+        Assert.Equal((2, 2, 1, 3, 1), (Stats_Weapon.numberOfShotsFired, Stats_Weapon.numberOfBarrelShotsFired, Stats_Weapon.numberOfShotsHit,
+            Stats_Weapon.damageDealt, Stats_Weapon.numberOfShotsMissed));
+        Assert.Equal(1, Stats_Weapon.numberOfKills);
+        Assert.Equal(1, Stats_Weapon.GetKilledByWeaponStat(0));
+        Assert.Equal(1, SteamStat("kills"));
+        Assert.Contains(Achv.flawless, unlocked);
+
+        Shot(Players.PLAYER2, ("PLAYER1", true));
+        Shot(Players.PLAYER1, ("PLAYER2", true));
+        Shot(Players.PLAYER1, ("PLAYER2", true));
+        Shot(Players.PLAYER1, ("PLAYER2", true));
+        Shot(Players.PLAYER1, ("PLAYER1", true));
+        // Every local tank's kills count, player 2's too.
+        Assert.Equal(6, Stats_Weapon.numberOfKills);
+        Assert.Equal(6, SteamStat("kills"));
+        Assert.Contains(Achv.sweetrevenge, unlocked);
+        Assert.Contains(Achv.tankstermination, unlocked);
+        Assert.Contains(Achv.tanktastic, unlocked);
+        Assert.Contains(Achv.waitwhat, unlocked);
+        Assert.True(SteamAchieved(Achv.waitwhat));
+    }
+
+    [Fact]
+    public void BrokenInteractablesCountForTheLocalTankThatBrokeThem()
+    {
+        Boot();
+        Press(0, RewiredInputStrings.lobbyJoin);
+        EngineLoop.RunFrames(30);
+        Collider tank = Scenes.TankList.GetTank(Players.PLAYER1).Tank.GetComponent<Collider>();
+        var interactables = new Dictionary<InteractableColliderType, InteractableCollider>();
+        foreach (InteractableColliderType type in new[] { InteractableColliderType.URNE_COIN, InteractableColliderType.OUTHOUSE })
+        {
+            GameObject thing = new GameObject(type.ToString());
+            thing.AddComponent<BoxCollider>();
+            interactables[type] = thing.AddComponent<InteractableCollider>();
+            Set(interactables[type], "countStat", true);
+            Set(interactables[type], "statType", type);
+        }
+
+        Touch(interactables[InteractableColliderType.URNE_COIN], tank);
+        Touch(interactables[InteractableColliderType.URNE_COIN], new GameObject("Rock").AddComponent<BoxCollider>());
+        Touch(interactables[InteractableColliderType.OUTHOUSE], tank);
+        Assert.Equal(1, Stats_InteractableCollider.GetStat(InteractableColliderType.URNE_COIN));
+        Assert.Equal(1, SteamStat("coin_urnes_broken"));
+        Assert.Contains(Achv.ohpoop, unlocked);
+        Assert.True(SteamAchieved(Achv.ohpoop));
+    }
+
+    [Fact]
+    public void SteamGivesTheNameRichPresenceInvitesAndOverlayOpenings()
+    {
+        var names = new List<string>();
+        Steam_MySteamInfo.OnNickNameSet += names.Add;
+        int homePresses = 0;
+        PlatformCallbackHandler.OnHomeButtonPressed += () => homePresses++;
+        Boot();
+        Press(0, RewiredInputStrings.lobbyJoin);
+        EngineLoop.RunFrames(30);
+        Assert.Equal(new[] { "Player" }, names);
+        Assert.Equal("Player", Steam_MySteamInfo.nickname);
+        Assert.Null(Steam_MySteamInfo.avatar);
+        Assert.Equal("#Status_InLocalGame", SteamFriends.GetFriendRichPresence(SteamUser.GetSteamID(), "steam_display"));
+
+        // A second info object leaves the name alone.
+        new GameObject("Steam Info").AddComponent<Steam_MySteamInfo>();
+        EngineLoop.RunFrame();
+        Assert.Single(names);
+
+        // The overlay opening counts as the home button, its closing does not.
+        Callback<GameOverlayActivated_t>.Raise(new GameOverlayActivated_t { m_bActive = 1 });
+        Callback<GameOverlayActivated_t>.Raise(new GameOverlayActivated_t { m_bActive = 0 });
+        Assert.Equal(1, homePresses);
+
+        // A friend's join request joins the match their rich presence names.
+        new GameObject("Steam Invites").AddComponent<Steam_GameInviteHandler>();
+        EngineLoop.RunFrame();
+        string match = "12" + Guid.NewGuid();
+        SteamFriends.SetRichPresence("connect", match);
+        Callback<GameRichPresenceJoinRequested_t>.Raise(new GameRichPresenceJoinRequested_t { m_steamIDFriend = SteamUser.GetSteamID() });
+        Assert.Equal(match, InitBolt.matchName);
+        Assert.Equal(InitBolt.ConnectionState.ATTEMPTING_TO_CONNECT, InitBolt.connectionState);
+    }
+
+    // Runs the frames with the log captured and gives it.
+    private static string Logged(Action run)
+    {
+        StringWriter log = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(log);
+        try
+        {
+            run();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return log.ToString();
+    }
+
+    [Fact]
+    public void AMatchsRoundsAreRecordedReportedToAFileAndEarnExperienceShownAfterwards()
+    {
+        MatchData match = null;
+        Analytics_Manager.OnMatchDataRegistered += data => match = data;
+        ExperienceData experience = null;
+        Scenes.MaxScore.Variable = 2;
+        Boot();
+        Object.FindObjectOfType<ExperienceManager>().OnExperienceGathered += data => experience = data;
+        StartMatch();
+        Shot(Players.PLAYER2, ("PLAYER1", true));
+        Kill(Players.PLAYER1);
+        EngineLoop.RunFrames(700);
+        Kill(Players.PLAYER2);
+        EngineLoop.RunFrames(700);
+        string log = Logged(() =>
+        {
+            Kill(Players.PLAYER1);
+            EngineLoop.RunFrames(300);
+        });
+
+        Assert.Contains("Analytics event match_data: [match_duration, ", log);
+        Assert.False(match.onlineMatch);
+        Assert.Equal(3, match.roundsPlayed);
+        Assert.Equal(new[] { Players.PLAYER2, Players.PLAYER1, Players.PLAYER2 }, match.GetAllRoundData().ConvertAll(round => round.winner));
+        Assert.Equal(Players.PLAYER2, match.winner);
+        Assert.Equal(1, match.playerKills);
+        Assert.Equal(1, match.killsByWeapon[0]);
+        string report = File.ReadAllText(Path.Combine(folder, "TANKNAROK_MatchData_0.txt"));
+        Assert.Contains("Rounds played: 3", report);
+        Assert.Contains("Score: 0 | 1 | 0 | 0", report);
+        Assert.Contains("1 kills with weapon Main (id 0)", report);
+
+        Assert.Equal((150, 300, 50, ExperienceBank.GetTimeXP(match.duration), 0), (experience.matchFinished, experience.firstMatchOfTheDay,
+            experience.kill, experience.time, experience.matchWon));
+        EngineLoop.RunFrames(180);
+        Assert.EndsWith("Total: <color=yellow>+ " + experience.GetTotal() + "XP</color>", GameObject.Find("Experience Text").GetComponent<TMPro.TMP_Text>().text);
+    }
+
+    // Player one's tank drives onto a lobby pad: physics raises the pad's triggers, the inner one
+    // each fixed step while the tank stands in it.
+    private static void StandOnPad(Network_ModeSelection.SelectionMode mode)
+    {
+        Network_ModeSelection pad = Array.Find(Object.FindObjectsOfType<Network_ModeSelection>(), each => each.Mode == mode);
+        Collider tank = Scenes.TankList.GetTank(Players.PLAYER1).Tank.GetComponent<Collider>();
+        Touch(Field<InteractableCollider>(pad, "activationTrigger"), tank);
+        InteractableCollider selection = Field<InteractableCollider>(pad, "trigger");
+        Touch(selection, tank);
+        Action stay = () => typeof(InteractableCollider).GetMethod("OnTriggerStay", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(selection, new object[] { tank });
+        EngineLoop.FixedStep += stay;
+        EngineLoop.RunFrames(70);
+        EngineLoop.FixedStep -= stay;
+    }
+
+    private static T Field<T>(object target, string name)
+    {
+        return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+    }
+
+    [Fact]
+    public void TheOnlineMenuChoiceAndTheQuickJoinsWaitAreReported()
+    {
+        Boot();
+        Press(0, RewiredInputStrings.lobbyJoin);
+        EngineLoop.RunFrames(30);
+        StandOnPad(Network_ModeSelection.SelectionMode.ENTERONLINELOBBY);
+        EngineLoop.RunFrames(60);
+        string log = Logged(() =>
+        {
+            StandOnPad(Network_ModeSelection.SelectionMode.QUICK);
+            EngineLoop.RunFrames(120);
+            Press(0, RewiredInputStrings.onlineCancel);
+            EngineLoop.RunFrames(5);
+        });
+        Assert.Matches("Analytics event result_ingame_online_menu: \\[result, QUICK\\], \\[time_spent, 1\\.", log);
+        Assert.Matches("Analytics event result_quick_join: \\[result, quit\\], \\[time_spent, 2\\.", log);
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine Profiling, Analytics and Video: profiler samples, analytics events and video playback go nowhere.
+// Stand-in for UnityEngine Profiling, Analytics and Video: profiler samples and video playback go nowhere; analytics events go to the log.
 using System.Collections.Generic;
 
 namespace UnityEngine.Profiling
@@ -21,6 +21,7 @@ namespace UnityEngine.Analytics
     {
         public static void Custom(string customEventName, IDictionary<string, object> eventData)
         {
+            Debug.Log("Analytics event " + customEventName + ": " + string.Join(", ", eventData));
         }
     }
 }
