@@ -27,7 +27,8 @@ public static partial class Scenes
         Add<AreaOfEffect>(aoe);
         AoePool = Pool("AreaOfEffect", aoe, 8);
 
-        Barrel(0, "Main", Weapon<WC_Main, TankVisual>("Main", Shot<SC_Main>(Prefab("Shell"), "speed", 20f), int.MaxValue, 0.3f));
+        Barrel(0, "Main", Weapon<WC_Main, TankVisual>("Main", Shot<SC_Main>(Prefab("Shell"), "speed", 20f), int.MaxValue, 0.3f,
+            "powerupType", PowerupType.MAIN));
         GameObject shell = Prefab("Explosive Shell");
         Barrel(2, "Explosive", Weapon<WC_Explosive, TankVisual>("Explosive", Shot<SC_Explosive>(shell, "speed", 15f, "impactRadius", 3f,
             "trail", Child<ParticleSystem>(shell, "Trail"))));

@@ -265,32 +265,50 @@ public class NpcTests : GameTest
         return TankSpawner.NPCTanks[^1];
     }
 
+    // Runs frames until the condition holds (bots draw from a generator the game seeds from the clock).
+    private static void RunUntil(System.Func<bool> condition)
+    {
+        for (int frame = 0; frame < 900 && !condition(); frame++)
+        {
+            EngineLoop.RunFrame();
+        }
+        Assert.True(condition());
+    }
+
     [Fact]
-    public void ABotFromTheHostMenuPlaysTheMatchDrivingAtThePlayerAndFiringAtIt()
+    public void ABotFromTheHostMenuAimsAndFiresAtThePlayer()
     {
         TankBehaviour bot = AddBot();
         Assert.IsType<NPCTank_Input>(bot.GetComponent<TankInput>().InputStrategy);
         Assert.Equal(new[] { Players.PLAYER2 }, Scenes.TankList.NPCTanks);
 
-        // Ready with the bot counted: the level loads, its grid is rescanned, and the bot plays.
+        SC_Main shell = null;
+        RunUntil(() => (shell = System.Array.Find(Object.FindObjectsOfType<SC_Main>(), s => s.Owner == Players.PLAYER2 && s.gameObject.activeSelf)) != null);
+        // The shell's line passes the player within a tank's width.
+        Vector3 line = shell.GetComponent<Rigidbody>().velocity.normalized;
+        Assert.True(Vector3.Cross(line, Tank(Players.PLAYER1).transform.position - shell.transform.position).magnitude < 1.5f);
+    }
+
+    [Fact]
+    public void ABotInAMatchCollectsThePowerupThenChasesThePlayer()
+    {
+        TankBehaviour bot = AddBot();
+        // Ready with the bot counted: the level loads and its grid is rescanned.
         Press(0, RewiredInputStrings.lobbyReadyUp);
         EngineLoop.RunFrames(300);
         Assert.Equal(GameState.PLAYING, GameManager.gameState);
         Assert.Contains(LevelManager.OnLevelFinishLoading.GetInvocationList(), handler => handler.Target is PathfindingGridUpdater);
-        TankBehaviour player = Tank(Players.PLAYER1);
-        float start = Vector3.Distance(bot.transform.position, player.transform.position);
 
-        // The theme (and with it the random draws) follows the wall clock, so wait for the first shot.
-        SC_Main shell = null;
-        for (int frame = 0; frame < 900 && shell == null; frame++)
-        {
-            EngineLoop.RunFrame();
-            shell = System.Array.Find(Object.FindObjectsOfType<SC_Main>(), s => s.Owner == Players.PLAYER2 && s.gameObject.activeSelf);
-        }
-        Assert.True(Vector3.Distance(player.transform.position, bot.transform.position) < start / 2);
-        // The shell's line passes the player within a tank's width.
-        Vector3 line = shell.GetComponent<Rigidbody>().velocity.normalized;
-        Assert.True(Vector3.Cross(line, player.transform.position - shell.transform.position).magnitude < 1.5f);
+        PowerupSpawn station = Object.FindObjectOfType<PowerupSpawn>();
+        RunUntil(() => station.HasPowerupActive && Vector3.Distance(bot.transform.position, station.transform.position) < 1.5f);
+        Raise(station.GetComponentInChildren<Powerup>().gameObject, "OnTriggerEnter", bot.GetComponent<Collider>());
+        Assert.False(station.HasPowerupActive);
+        TankShooting shooting = bot.GetComponent<TankShooting>();
+        RunUntil(() => !(shooting.CurrentBarrelWeapon.Weapon is WC_Main && shooting.CurrentAddonWeapon.Weapon == null));
+
+        // Armed, it goes for the player (14 units away) and keeps about its weapon's range.
+        Transform player = Tank(Players.PLAYER1).transform;
+        RunUntil(() => Vector3.Distance(bot.transform.position, player.position) < 8);
     }
 
     [Fact]
