@@ -60,6 +60,7 @@ public static partial class Scenes
         Barrel(8, "Laser", Weapon<WC_Laser, TV_Laser>("Laser", Shot<SC_Laser>(laser, "speed", 40f, "maxDistance", 4f,
             "damageMask", ShotMask, "sparkPrefab", Particles("Laser Spark")), 3));
         CreateSpecialWeapons();
+        CreateSuperWeaponsAndBuffs();
     }
 
     // The hitscan, salvo and strike weapons.
@@ -88,7 +89,8 @@ public static partial class Scenes
         GameObject charger = Prefab("Chain Charger");
         Drawn(Add<LineRenderer>(charger));
         GameObject chainLightning = Weapon<WC_ChainLightning, TV_ChainLightning>("Chain Lightning", Shot<SC_ChainLightning>(chain, "tanks", TankList,
-            "damageParticle", hit, "squiggleIntensityCurve", curve, "fadeCurve", curve, "damageMask", ShotMask), 1, 0.5f, "recoil", 5f);
+            "damageParticle", hit, "squiggleIntensityCurve", curve, "fadeCurve", curve, "damageMask", ShotMask), 1, 0.5f, "recoil", 5f,
+            "uninstallDuration", 1f);
         Set(chainLightning.GetComponent<TV_ChainLightning>(), "tanks", TankList, "chainShotChargerPrefab", Add<WC_LaserSightLine>(charger));
         Barrel(11, "Chain Lightning", chainLightning);
 
@@ -121,6 +123,81 @@ public static partial class Scenes
             "orbitalRandomSeeds", Asset<IntVariableList>(null, "variable", new List<int> { 3, 1, 4, 1, 5, 9, 2, 6, 5, 3 }), "seedIndex", Asset<IntVariable>(null),
             "bombList", Pool("Orbital Beam", beam, 10), "targetMarkerPrefab", Marker("Orbital Marker"), "warningParticle", warning, "tanks", TankList,
             "meshRenderer", Child<MeshRenderer>(strike, "Shell Mesh"), "randomSeed", seed), 1, 0.5f, "weaponFireType", WeaponFireType.NESTED));
+    }
+
+    // The super weapons (their shots are Bolt entities, except the hyper beam's) and the buffs.
+    private static void CreateSuperWeaponsAndBuffs()
+    {
+        GameObject hole = Prefab("Shot BHG");
+        Add<BoltEntity>(hole);
+        Add<SphereCollider>(hole);
+        Add<FMODUnity.StudioEventEmitter>(hole);
+        Shot<SC_BHG>(hole, "speed", 6f, "impactRadius", 4f, "visual", Child<Transform>(hole, "Visual"), "animCurve", curve);
+        Add<Network_SC_BHG>(hole);
+        BoltNetwork.RegisterPrefab(BoltPrefabs.Shot_BHG, hole);
+        // The BHG's pool only marks that it shoots: its shot is spawned as a Bolt entity.
+        GameObject bhg = Weapon<WC_BHG, TV_BHG>("BHG", null, 1, 0.5f, "shotPool", new ObjectPool(hole, 0), "recoil", 5f,
+            "uninstallDuration", 1f);
+        Set(bhg.GetComponent<TV_BHG>(), "chargeUpParticle", Child<ParticleSystem>(bhg, "Charge Up"));
+        Barrel(15, "BHG", bhg);
+
+        GameObject beam = Prefab("Hyper Beam Shot");
+        GameObject damage = Child<BoxCollider>(beam, "Damage Collider").gameObject;
+        Shot<SC_HyperBeam>(beam, "damageCollider", damage.transform, "interactableCollider", Add<InteractableCollider>(damage),
+            "anticipationParticle", Child<ParticleSystem>(beam, "Anticipation"), "beamParticle", Child<ParticleSystem>(beam, "Beam"),
+            "scorchmarkPainter", Child<SplatTexturePainter>(beam, "Scorch Mark"));
+        GameObject hyperBeam = Weapon<WC_HyperBeam, TankVisual>("Hyper Beam", beam, 1, 0.5f, "recoil", 1f, "uninstallDuration", 5f);
+        Set(hyperBeam.GetComponent<WC_HyperBeam>(), "shieldParticles", Child<ParticleSystem>(hyperBeam, "Shield Particles"),
+            "shieldVisual", Child<MeshRenderer>(hyperBeam, "Shield"), "shieldExpandCurve", curve);
+        Barrel(16, "Hyper Beam", hyperBeam);
+
+        GameObject ion = Prefab("Shot Ion Cannon");
+        Add<BoltEntity>(ion);
+        Add<FMODUnity.StudioEventEmitter>(ion);
+        Shot<SC_IonCannonBehaviour>(ion, "speed", 10f, "maxDuration", 4f, "impactRadius", 2f, "tanks", TankList, "colorChanger", Add<ColorChangeListener>(ion),
+            "anticipationParticle", Child<ParticleSystem>(ion, "Anticipation"), "activeParticle", Child<ParticleSystem>(ion, "Beam"),
+            "damageCollider", Add<InteractableCollider>(Child<SphereCollider>(ion, "Damage Collider").gameObject), "raycastMask", ShotMask,
+            "scorchmarkPainter", Child<SplatTexturePainter>(ion, "Scorch Mark"));
+        Add<IonCannonController>(ion);
+        Add<Network_IonCannonBehaviour>(ion, "tanks", TankList);
+        BoltNetwork.RegisterPrefab(BoltPrefabs.Shot_IonCannon, ion);
+        GameObject ionCannon = Weapon<WC_IonCannon, TankVisual>("Ion Cannon", null);
+        Set(ionCannon.GetComponent<WC_IonCannon>(), "anticipationParticle", Child<ParticleSystem>(ionCannon, "Aim"), "layerMask", ShotMask);
+        Add<FMODUnity.StudioEventEmitter>(ionCannon);
+        Add<Network_WC_IonCannon>(ionCannon);
+        Addon(17, "Ion Cannon", ionCannon);
+
+        GameObject rocket = Prefab("Shot Controlled Missile");
+        Add<BoltEntity>(rocket);
+        Add<FMODUnity.StudioEventEmitter>(rocket);
+        Add<SphereCollider>(rocket).isTrigger = true;
+        Transform rocketVisual = Child<Transform>(rocket, "Visual");
+        Shot<SC_ControlledMissileBehaviour>(rocket, "maxDuration", 5f, "impactRadius", 2f, "tanks", TankList, "visual", rocketVisual,
+            "renderTransform", Child<MeshRenderer>(rocketVisual.gameObject, "Rocket").transform, "missileMaterial", new Material((Shader)null),
+            "trail", Child<ParticleSystem>(rocket, "Trail"), "idleFlame", Child<ParticleSystem>(rocket, "Idle Flame"), "beepCurve", curve.Variable);
+        Add<ControlledMissileController>(rocket);
+        Add<Tanknarok.Network.Network_ControlledMissileBehaviour>(rocket, "tanks", TankList);
+        BoltNetwork.RegisterPrefab(BoltPrefabs.Shot_ControlledMissile, rocket);
+        GameObject launcher = Weapon<WC_ControlledMissile, TankVisual>("ControlledMissile", null);
+        Transform launcherVisual = launcher.transform.Find("Visual");
+        ControlledMissileDummy dummy = Child<ControlledMissileDummy>(launcherVisual.gameObject, "Dummy Missile");
+        Set(dummy, "missileMaterial", new Material((Shader)null), "rocket", Child<MeshRenderer>(dummy.gameObject, "Rocket"));
+        Child<ParticleSystem>(dummy.gameObject, "Flame");
+        Set(launcher.GetComponent<WC_ControlledMissile>(), "dummyMissile", dummy, "visualRoot", launcherVisual, "tanksList", TankList);
+        Add<Network_WC_ControlledMissile>(launcher);
+        Addon(18, "ControlledMissile", launcher);
+
+        GameObject shield = Weapon<Weapon, TV_Shield>("Shield", null, 1, 0f, "duration", 3f);
+        Set(shield.GetComponent<TV_Shield>(), "shield", Add<Shield>(Child<MeshRenderer>(shield, "Shield").gameObject));
+        Buff(19, "Shield", shield);
+        GameObject sight = Weapon<WC_LaserSightBuff, TV_LaserSight>("Laser Sight", null, 1, 0f, "duration", 3f);
+        Set(sight.GetComponent<TV_LaserSight>(), "laserSight", Add<WC_LaserSightLine>(Child<LineRenderer>(sight, "Sight Line").gameObject));
+        Buff(20, "Laser Sight", sight);
+        GameObject speed = Weapon<WC_SuperSpeed, TV_SuperSpeed>("Super Speed", null, 1, 0f, "duration", 3f);
+        GameObject engine = Child<Transform>(speed.transform.Find("Visual").gameObject, "Rocket Engine").gameObject;
+        Set(speed.GetComponent<TV_SuperSpeed>(), "rocketEngines", new List<RocketEngine> { Add<RocketEngine>(engine, "idleGlowPrefab", Particles("Idle Glow"),
+            "boosterPrefab", Particles("Booster"), "idleGlowLocation", engine.transform, "boosterLocation", engine.transform) });
+        Buff(21, "Super Speed", speed);
     }
 
     // A renderer with a material of its own, as a prefab's renderer has.
@@ -215,6 +292,11 @@ public static partial class Scenes
         AddonInstallation addon = Installation<AddonInstallation>(id, name, prefab, WeaponInstallation.InstallationTypeEnum.ADDON);
         Set(addon, "installLocation", WeaponInstallation.InstallationLocationEnum.HULL);
         return addon;
+    }
+
+    private static BuffInstallation Buff(int id, string name, GameObject prefab)
+    {
+        return Installation<BuffInstallation>(id, name, prefab, WeaponInstallation.InstallationTypeEnum.BUFF);
     }
 
     // The installation asset and the powerup element the stations draw it from.

@@ -135,8 +135,8 @@ public class SC_HyperBeam : BaseShot{
     }
 
     /// <summary>
-    /// Stops damage and effects; UpdateShot then counts cooldownDuration before disabling the
-    /// object and raising OnShotDestroyed.
+    /// Stops damage and effects; Update then counts cooldownDuration through UpdateShot before
+    /// disabling the object and raising OnShotDestroyed, as the weapon lets go of the beam here.
     /// </summary>
     public void CoolDown()
     {
@@ -146,6 +146,15 @@ public class SC_HyperBeam : BaseShot{
         SuperWeaponPPPEffect.EndEffect(this);
 
         cooldownTimer = 0f;
+        active = false;
         coolingDown = true;
+    }
+
+    private void Update()
+    {
+        if (coolingDown)
+        {
+            UpdateShot(0f);
+        }
     }
 }

@@ -271,4 +271,48 @@ public class WeaponJobTests : GameTest
         Assert.False(strike.gameObject.activeSelf);
         Assert.Empty(Object.FindObjectsOfType<SC_OrbitalBeam>());
     }
+
+    [Fact]
+    public void TheBhgChargesThenItsBoltEntityFliesAndItsBlastDamagesAfterADelay()
+    {
+        TankShooting shooting = Install("BHG");
+        Fire();
+        Assert.True(shooting.CurrentBarrelWeapon.Weapon.transform.Find("Charge Up").GetComponent<ParticleSystem>().isPlaying);
+        Assert.Empty(Object.FindObjectsOfType<SC_BHG>());
+        EngineLoop.RunFrames(30);
+        SC_BHG hole = Live<SC_BHG>();
+        Assert.True(hole.GetComponent<BoltEntity>().IsAttached);
+        Assert.Equal(15, hole.shotInfo.weaponID);
+
+        hole.transform.position = target.transform.position;
+        Hit(hole, target);
+        Assert.Empty(damages);
+        EngineLoop.RunFrames(30);
+        Assert.Equal((Players.PLAYER1, 15), (damages[0].Attacker, damages[0].WeaponID));
+        EngineLoop.RunFrames(200);
+        Assert.True(hole == null);
+    }
+
+    [Fact]
+    public void TheHyperBeamShieldsItsTankAndBurnsWhatStaysInItThenCoolsDownIntoItsPool()
+    {
+        Install("Hyper Beam");
+        Fire();
+        SC_HyperBeam beam = Live<SC_HyperBeam>();
+        bool destroyed = false;
+        beam.OnShotDestroyed += shot => destroyed = true;
+        Collider damageCollider = beam.transform.Find("Damage Collider").GetComponent<Collider>();
+        Assert.False(damageCollider.enabled);
+        Kill(Players.PLAYER1);
+        Assert.Equal(5, tank.TankProperties.Health);
+
+        EngineLoop.RunFrames(65);
+        Assert.True(damageCollider.enabled);
+        Raise(damageCollider.gameObject, "OnTriggerStay", target.GetComponent<Collider>());
+        Assert.Equal((Players.PLAYER1, 16), (damages[0].Attacker, damages[0].WeaponID));
+
+        EngineLoop.RunFrames(260);
+        Assert.False(beam.gameObject.activeSelf);
+        Assert.True(destroyed);
+    }
 }
