@@ -80,6 +80,7 @@ public class ControlledMissileDummy : MonoBehaviour
     public void Deactivate()
     {
         gameObject.SetActive(false);
-        GetComponentInChildren<ParticleSystem>().Stop();
+        // The dummy is inactive by now, so its inactive particles are looked up too.
+        GetComponentInChildren<ParticleSystem>(true).Stop();
     }
 }

@@ -30,12 +30,14 @@ public class WeaponJobTests : GameTest
         return shooting;
     }
 
-    // Fire as the player does: hold the trigger for a few frames, then let go.
+    // Fire as the player does: hold the trigger for a few frames, let go, and let the tank's
+    // command run.
     private static void Fire(string action = "tank_ShootBarrel", int frames = 3)
     {
         Rewired.ReInput.players.GetPlayer(0).Press(action);
         EngineLoop.RunFrames(frames);
         Rewired.ReInput.players.GetPlayer(0).Release(action);
+        EngineLoop.RunFrames(2);
     }
 
     private static T Live<T>() where T : Component
@@ -207,7 +209,6 @@ public class WeaponJobTests : GameTest
         TankShooting shooting = Install("Rapid Missiles");
         Weapon launcher = shooting.CurrentAddonWeapon.Weapon;
         Fire("tank_ShootAddon", 1);
-        EngineLoop.RunFrames(2);
         Assert.Single(Object.FindObjectsOfType<SC_Missile>());
         EngineLoop.RunFrames(30);
         SC_Missile[] missiles = Object.FindObjectsOfType<SC_Missile>();
@@ -228,7 +229,6 @@ public class WeaponJobTests : GameTest
         Weapon airstrike = Install("Airstrike").CurrentAddonWeapon.Weapon;
         Assert.Single(airstrike.OnShoot.GetInvocationList());
         Fire("tank_ShootAddon", 1);
-        EngineLoop.RunFrames(2);
         SC_Airstrike plane = Live<SC_Airstrike>();
         Assert.Equal(10f, plane.transform.position.y - airstrike.SpawnPoint.position.y, 1);
         Assert.True(plane.transform.localScale.x < 1f);
@@ -250,7 +250,6 @@ public class WeaponJobTests : GameTest
         Assert.False(plane.gameObject.activeSelf);
         Install("Airstrike");
         Fire("tank_ShootAddon", 1);
-        EngineLoop.RunFrames(2);
         Assert.True(Live<SC_Airstrike>().transform.localScale.x < 1f);
     }
 
@@ -259,7 +258,6 @@ public class WeaponJobTests : GameTest
     {
         Install("Orbital Strike");
         Fire("tank_ShootAddon", 1);
-        EngineLoop.RunFrames(2);
         SC_OrbitalStrike strike = Live<SC_OrbitalStrike>();
         strike.transform.position = target.transform.position;
         Hit(strike, target);
@@ -314,5 +312,72 @@ public class WeaponJobTests : GameTest
         EngineLoop.RunFrames(260);
         Assert.False(beam.gameObject.activeSelf);
         Assert.True(destroyed);
+    }
+
+    // The right stick, from a gamepad.
+    private static void Steer(Vector3 direction)
+    {
+        Rewired.Player player = Rewired.ReInput.players.GetPlayer(0);
+        player.SetAxis("tank_AimHorizontal", direction.x, new Rewired.JoystickMap());
+        player.SetAxis("tank_AimVertical", direction.z, new Rewired.JoystickMap());
+    }
+
+    [Fact]
+    public void TheIonCannonAimsAheadFiresAfterItsAnticipationAndIsSteeredByTheRightStick()
+    {
+        WC_IonCannon weapon = (WC_IonCannon)Install("Ion Cannon").CurrentAddonWeapon.Weapon;
+        SC_IonCannonBehaviour cannon = Live<SC_IonCannonBehaviour>();
+        Assert.Equal(17, cannon.shotInfo.weaponID);
+        // Bolt sends the spawn to clients only; here the host's own tank takes it as a client would.
+        SpawnedIonCannonEvent spawned = SpawnedIonCannonEvent.Create(Bolt.GlobalTargets.Everyone);
+        spawned.Owner = cannon.GetComponent<BoltEntity>().NetworkId;
+        spawned.Send();
+        EngineLoop.RunFrames(30);
+        Vector3 aim = weapon.transform.position + weapon.transform.forward * 10f;
+        Assert.Equal(aim.x, cannon.transform.position.x, 1);
+
+        Fire("tank_ShootAddon", 1);
+        Assert.True(cannon.Active);
+        EngineLoop.RunFrames(65);
+        Vector3 fired = cannon.transform.position;
+        Steer(Vector3.right);
+        EngineLoop.RunFrames(30);
+        Assert.True(cannon.transform.position.x > fired.x + 1f);
+        Raise(cannon.transform.Find("Damage Collider").gameObject, "OnTriggerStay", target.GetComponent<Collider>());
+        Assert.Equal((Players.PLAYER1, 17), (damages[0].Attacker, damages[0].WeaponID));
+
+        EngineLoop.RunFrames(300);
+        Assert.True(cannon == null);
+    }
+
+    [Fact]
+    public void TheControlledMissileWaitsOnTheTankInItsColourThenFliesWhereSteeredAndBlowsUpOnContact()
+    {
+        WC_ControlledMissile weapon = (WC_ControlledMissile)Install("ControlledMissile").CurrentAddonWeapon.Weapon;
+        ControlledMissileDummy dummy = weapon.GetComponentInChildren<ControlledMissileDummy>();
+        Color rim = tank.TankProperties.PlayerMaterial.GetColor("_RimColor");
+        Assert.Equal(rim, dummy.GetComponentInChildren<MeshRenderer>().material.GetColor("_RimColor"));
+
+        Fire("tank_ShootAddon", 1);
+        Assert.Null(dummy.transform.parent);
+        SC_ControlledMissileBehaviour missile = Live<SC_ControlledMissileBehaviour>();
+        Assert.Equal(18, missile.shotInfo.weaponID);
+        SpawnedControlledMissileEvent spawned = SpawnedControlledMissileEvent.Create(Bolt.GlobalTargets.Everyone);
+        spawned.Owner = missile.GetComponent<BoltEntity>().NetworkId;
+        spawned.Send();
+        EngineLoop.RunFrames(2);
+        Assert.Same(missile, weapon.Missile);
+
+        Steer(Vector3.right);
+        Vector3 launched = missile.transform.position;
+        EngineLoop.RunFrames(30);
+        Assert.True(missile.transform.position.x > launched.x + 1f);
+        Assert.True(missile.transform.position.y < launched.y);
+
+        target.transform.position = missile.transform.position;
+        Raise(missile.gameObject, "OnTriggerEnter", target.GetComponent<Collider>());
+        Assert.Equal((Players.PLAYER1, 18), (damages[0].Attacker, damages[0].WeaponID));
+        EngineLoop.RunFrame();
+        Assert.True(missile == null);
     }
 }
