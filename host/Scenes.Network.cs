@@ -92,6 +92,10 @@ public static partial class Scenes
         GameObject empty = Obj("Empty Lobby", network.transform);
         GameObject local = Obj("Local Lobby", network.transform);
         GameObject online = Obj("Online Lobby", network.transform);
+
+        Add<Network_SessionManager>(initBolt);
+        Add<BoltEntityLoadingCallbacks>(network);
+
         GameObject entry = Obj("Room Code Entry", ui.transform);
         Add<NumberInputFieldManager>(entry, "inputField", Add<InputField>(Obj("Room Code Field", entry.transform)));
         Add<IngameNetworkMenu>(network, "emptyLobbyParent", empty, "localLobbyParent", local, "onlineLobbyParent", online,
@@ -103,7 +107,8 @@ public static partial class Scenes
                 Pad(online, Network_ModeSelection.SelectionMode.QUICK, new Vector3(-2, 0, 0)),
                 Pad(online, Network_ModeSelection.SelectionMode.CODE, new Vector3(-1, 0, -4)),
                 Pad(online, Network_ModeSelection.SelectionMode.ENTERLOCALLOBBBY, new Vector3(4, 0, -4))
-            });    }
+            });
+    }
 
     // A mode pad: the outer area switches the hologram on, standing in the inner trigger selects
     // the mode. The pads here are not gated on internet, so every mode can be tried.

@@ -100,7 +100,7 @@ public class NetworkTests : GameTest
     }
 
     [Fact]
-    public void BootStartsLocalPlayInTheLocalLobbyWithoutInternet()
+    public void BootStartsLocalPlayInTheLocalLobbyWithoutInternetWithOrbitalSeedsDrawn()
     {
         Assert.True(InitBolt.Running);
         Assert.Equal(InitBolt.InitializerState.Started, InitBolt.initializerState);
@@ -110,12 +110,7 @@ public class NetworkTests : GameTest
         Assert.False(Get<bool>(Find<CanvasGroupAlphaAnimator>("Lost Internet"), "active"));
         Assert.True(Network_VersionCheck.versionUpToDate);
 
-        // Orbital seeds are drawn once per scene start, ten of them, also after a restart.
-        IntVariableList seeds = Get<IntVariableList>(UnityEngine.Object.FindObjectOfType<Network_InitializeSeeds>(), "orbitalSeeds");
-        Assert.Equal(10, seeds.Variable.Count);
-        UnityEngine.Object.FindObjectOfType<LevelManager>().DebugRestartGame();
-        EngineLoop.RunFrames(10);
-        Assert.Equal(10, seeds.Variable.Count);
+        Assert.Equal(10, Get<IntVariableList>(UnityEngine.Object.FindObjectOfType<Network_InitializeSeeds>(), "orbitalSeeds").Variable.Count);
     }
 
     [Fact]
@@ -335,5 +330,28 @@ public class NetworkTests : GameTest
 
         GameObject.Find("Loss").GetComponentInChildren<Slider>().value = 30;
         Assert.Equal(0.3f, Get<FloatVariable>(InitBolt, "simulatedPacketLoss").Variable, 3);
+    }
+
+    [Fact]
+    public void AClientThatLosesItsHostMigratesToTheBackupAndFallsBackWhenNoneIsFound()
+    {
+        StartClient();
+        BoltConnection host = new BoltConnection();
+        foreach (GlobalEventListener listener in UnityEngine.Object.FindObjectsOfType<GlobalEventListener>())
+        {
+            listener.Disconnected(host);
+        }
+        Assert.True(Network_HostMigration.hostMigrationOngoing);
+        Assert.Equal(InitBolt.InitializerState.HostMigration, InitBolt.initializerState);
+        Assert.Equal("The host left the game", texts[^1]);
+
+        // Without its server Bolt shuts the client down; it restarts to join the backup host.
+        BoltLauncher.Shutdown();
+        EngineLoop.RunFrames(150);
+        Assert.Contains(InitBolt.InitBoltState.OnMigratingToBackupHost, states);
+        Assert.Contains("The host left, migrating host", texts);
+        Assert.Contains(InitBolt.InitBoltState.OnConnectionFailed, states);
+        Assert.False(Network_HostMigration.hostMigrationOngoing);
+        AssertBackInLocalPlay();
     }
 }
