@@ -562,7 +562,7 @@ public class LevelEditorUI : MonoBehaviour
     /// </summary>
     private void ObjectWasSelected(GameObject obj, List<HeldObjectSettings> settings)
     {   
-        if (selectedObj == null)
+        if (!holdingObject.variable)
         {
             selectedObj = obj;
             // The holding UI is set from the label's settings, which the spawned copy then gets.

@@ -158,40 +158,44 @@ public class EditorTests : GameTest
         Assert.Equal(45f, station.transform.eulerAngles.y, 3);
         Assert.False(Shown("objectSettingsUI"));
 
-        // A hazard gets one row per number field, labelled with the field's name.
-        GameObject hazard = new GameObject("Spinning Laser");
-        hazard.SetActive(false);
-        Set(hazard.AddComponent<LevelEntity>(), "objectID", "SpinningLaser");
-        Set(hazard.GetComponent<LevelEntity>(), "type", ObjectType.HAZARD);
-        Set(hazard.AddComponent<SpinningLaser>(), "spawnPoints", new Transform[0]);
-        hazard.SetActive(true);
-        RightClick(hazard, "Hazard");
+        // A hazard from the theme's palette gets one row per number field, labelled with its name.
+        editor.EnterEditState("Natural");
+        EngineLoop.RunFrame();
+        GameObject volcano = Place("Volcano");
+        Key(KeyCode.Mouse0);
+        RightClick(volcano, "Hazard");
         Assert.True(panels.GetChild(3).gameObject.activeSelf);
         InputField[] rows = panels.GetChild(3).GetComponentsInChildren<InputField>();
-        Assert.Equal(new[] { "15", "25" }, rows.Select(row => row.text));
-        Assert.Equal(new[] { "rotationSpeed", "laserRange" }, panels.GetChild(3).GetComponentsInChildren<Text>().Select(text => text.text));
+        Assert.Equal(new[] { "5", "20", "3", "10", "3" }, rows.Select(row => row.text));
+        Assert.Equal(new[] { "minRadius", "maxRadius", "startDelay", "spawnRate", "volcanostonesPerSecond" },
+            panels.GetChild(3).GetComponentsInChildren<Text>().Select(text => text.text));
 
-        rows[0].text = "30";
+        rows[1].text = "12";
         Key(KeyCode.C);
-        Assert.Equal(30.0, hazard.GetComponent<SpinningLaser>().rotationSpeed);
-        Assert.Equal(25.0, hazard.GetComponent<SpinningLaser>().laserRange);
+        Assert.Equal(12.0, volcano.GetComponent<Volcano>().maxRadius);
+        Assert.Equal(5.0, volcano.GetComponent<Volcano>().minRadius);
     }
 
-    private static void AssertStation(PowerupSpawn station)
+    // The level's objects as they were placed: a turned, scaled powerup station with a longer
+    // respawn and a volcano with a shorter reach.
+    private static void AssertLevel()
     {
+        PowerupSpawn station = Object.FindObjectOfType<PowerupSpawn>();
         Assert.Equal(new Vector3(3, 0, 2), station.transform.position);
         Assert.Equal(45f, station.transform.eulerAngles.y, 3);
         Assert.Equal(Vector3.one * 1.5f, station.transform.localScale);
         Assert.Equal(8f, station.respawnTime);
+        Assert.Equal(12.0, Object.FindObjectOfType<Volcano>().maxRadius);
+        Assert.Single(Object.FindObjectsOfType<SpawnLocations>(), spawns => spawns.GetComponent<LevelEntity>() != null);
     }
 
     [Fact]
     public void ASavedLevelLoadsBackInTheEditorAndInAMatchWithTheSameObjects()
     {
-        string file = Scenes.CustomLevelsFolder + "Factory/EditorTest.json";
+        string file = Scenes.CustomLevelsFolder + "Natural/EditorTest.json";
         try
         {
-            editor.EnterEditState("Factory");
+            editor.EnterEditState("Natural");
             EngineLoop.RunFrame();
             GameObject station = Place("PowerupSpawn");
             station.transform.position = new Vector3(3, 0, 2);
@@ -201,6 +205,11 @@ public class EditorTests : GameTest
             RightClick(station, "Powerup");
             Field<GameObject>("objectSettingsUI").GetComponentsInChildren<InputField>()[0].text = "8";
             Key(KeyCode.C);
+            GameObject volcano = Place("Volcano");
+            Key(KeyCode.Mouse0);
+            RightClick(volcano, "Hazard");
+            Field<GameObject>("objectSettingsUI").transform.GetChild(3).GetComponentsInChildren<InputField>()[1].text = "12";
+            Key(KeyCode.C);
 
             editor.SaveButton();
             Text levelName = Field<GameObject>("saveLevelUI").AddComponent<Text>();
@@ -208,24 +217,23 @@ public class EditorTests : GameTest
             editor.SaveLevel(levelName);
             Assert.False(Shown("saveLevelUI"));
             Newtonsoft.Json.Linq.JObject json = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file));
-            Assert.Equal("Factory", (string)json["Theme"]);
-            Assert.Equal(new[] { "SpawnLocations", "PowerupSpawn" }, json["objectsDataID"].Select(id => (string)id).OrderByDescending(id => id));
+            Assert.Equal("Natural", (string)json["Theme"]);
+            Assert.Equal(new[] { "PowerupSpawn", "SpawnLocations", "Volcano" }, json["objectsDataID"].Select(id => (string)id).OrderBy(id => id));
 
             editor.SelectTheme();
             editor.LoadButton();
             EngineLoop.RunFrame();
             Object.FindObjectsOfType<CustomLevelLabel>().Single(label => label.GetComponentInChildren<Text>().text == "EditorTest").Clicked();
             EngineLoop.RunFrame();
-            AssertStation(Object.FindObjectOfType<PowerupSpawn>());
-            Assert.Single(Object.FindObjectsOfType<SpawnLocations>());
             Assert.True(Shown("objectListUI"));
+            AssertLevel();
 
             Boot();
             StartMatch();
-            Object.FindObjectOfType<LevelManager>().DebugLoadLevel(Theme.Factory, "EditorLevels/Custom/Factory/EditorTest");
+            Object.FindObjectOfType<LevelManager>().DebugLoadLevel(Theme.Natural, "EditorLevels/Custom/Natural/EditorTest");
             EngineLoop.RunFrames(120);
             Assert.Equal("EditorTest", LevelManager.CurrentLevel);
-            AssertStation(Object.FindObjectOfType<PowerupSpawn>());
+            AssertLevel();
         }
         finally
         {
