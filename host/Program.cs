@@ -67,6 +67,8 @@ public static class Program
         Scenes.TankList.OnTankRemoved += tank => Console.WriteLine("Tank left: " + tank.Player);
         ColorMenu.OnColorChange += tank => Console.WriteLine("Colour of " + tank.Player + ": " + tank.ColorKey);
         LevelManager.OnLevelFinishLoading += (theme, level) => Console.WriteLine("Level loaded: " + theme + " " + level);
+        Tanknarok_Achievements.OnUnlockAchievement += achievement => Console.WriteLine("Achievement unlocked: " + achievement);
+        Tanknarok_Achievements.OnStatUpdated += (stat, value) => Console.WriteLine("Stat " + stat + ": " + value);
         MenuNavigation.OnToggleMenu += open => Console.WriteLine("Pause menu " + (open ? "open" : "closed"));
         Scenes.Scores.OnScoreUpdated += player => Console.WriteLine("Round won by " + player + ", scores: " + string.Join(" ", Scenes.Scores.Variable));
         InitBolt.OnBoltStateChanged += state => Console.WriteLine("Bolt state: " + state);
