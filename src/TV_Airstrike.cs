@@ -9,6 +9,6 @@ public class TV_Airstrike : TankVisual
 
     public override void Deactivate(bool hardReset = false)
     {
-        base.Deactivate();
+        base.Deactivate(hardReset);
     }
 }

@@ -21,7 +21,7 @@ public class TV_LaserSight : TankVisual
 
     public override void Deactivate(bool hardReset = false)
     {
-        base.Deactivate();
+        base.Deactivate(hardReset);
         laserSight.Deactivate();
     }
 }

@@ -23,7 +23,7 @@ public class TV_Shield : TankVisual
 
     public override void Deactivate(bool hardReset = false)
     {
-        base.Deactivate();
+        base.Deactivate(hardReset);
         shield.Deactivate();
     }
 }

@@ -380,4 +380,25 @@ public class WeaponJobTests : GameTest
         EngineLoop.RunFrame();
         Assert.True(missile == null);
     }
+
+    [Fact]
+    public void BuffsShowWhileTheyLastSpeedTheTankUpAndWearOff()
+    {
+        float speed = tank.TankProperties.TargetMovementSpeed;
+        Install("Shield");
+        Install("Laser Sight");
+        TankShooting shooting = Install("Super Speed");
+        Weapon shield = Object.FindObjectOfType<TV_Shield>().GetComponent<Weapon>();
+        Assert.True(shield.GetComponentInChildren<MeshRenderer>().enabled);
+        LineRenderer sight = Object.FindObjectOfType<WC_LaserSightBuff>().GetComponentInChildren<LineRenderer>();
+        Assert.True(sight.enabled);
+        Assert.Equal(shooting.Turret.position + shooting.Turret.forward * 20f, sight.GetPosition(1));
+        Assert.Equal(speed * 1.5f, tank.TankProperties.TargetMovementSpeed);
+        Assert.Contains(Object.FindObjectOfType<TV_SuperSpeed>().GetComponentsInChildren<ParticleSystem>(), booster => booster.isPlaying);
+
+        EngineLoop.RunFrames(150);
+        Assert.Equal(speed, tank.TankProperties.TargetMovementSpeed);
+        Assert.False(sight.enabled);
+        Assert.False(shield.gameObject.activeSelf);
+    }
 }
