@@ -139,17 +139,18 @@ public static partial class Scenes
         GameObject bhg = Weapon<WC_BHG, TV_BHG>("BHG", null, 1, 0.5f, "shotPool", new ObjectPool(hole, 0), "recoil", 5f,
             "uninstallDuration", 1f);
         Set(bhg.GetComponent<TV_BHG>(), "chargeUpParticle", Child<ParticleSystem>(bhg, "Charge Up"));
-        Barrel(15, "BHG", bhg);
+        Barrel(15, "BHG", bhg, PowerupSpawnerElement.PowerupTier.TIER3);
 
         GameObject beam = Prefab("Hyper Beam Shot");
         GameObject damage = Child<BoxCollider>(beam, "Damage Collider").gameObject;
         Shot<SC_HyperBeam>(beam, "damageCollider", damage.transform, "interactableCollider", Add<InteractableCollider>(damage),
             "anticipationParticle", Child<ParticleSystem>(beam, "Anticipation"), "beamParticle", Child<ParticleSystem>(beam, "Beam"),
             "scorchmarkPainter", Child<SplatTexturePainter>(beam, "Scorch Mark"));
-        GameObject hyperBeam = Weapon<WC_HyperBeam, TankVisual>("Hyper Beam", beam, 1, 0.5f, "recoil", 1f, "uninstallDuration", 5f);
+        GameObject hyperBeam = Weapon<WC_HyperBeam, TankVisual>("Hyper Beam", beam, 1, 0.5f, "recoil", 1f, "uninstallDuration", 5f,
+            "allowNewInstallationDuringUse", false);
         Set(hyperBeam.GetComponent<WC_HyperBeam>(), "shieldParticles", Child<ParticleSystem>(hyperBeam, "Shield Particles"),
             "shieldVisual", Child<MeshRenderer>(hyperBeam, "Shield"), "shieldExpandCurve", curve);
-        Barrel(16, "Hyper Beam", hyperBeam);
+        Barrel(16, "Hyper Beam", hyperBeam, PowerupSpawnerElement.PowerupTier.TIER3);
 
         GameObject ion = Prefab("Shot Ion Cannon");
         Add<BoltEntity>(ion);
@@ -165,7 +166,7 @@ public static partial class Scenes
         Set(ionCannon.GetComponent<WC_IonCannon>(), "anticipationParticle", Child<ParticleSystem>(ionCannon, "Aim"), "layerMask", ShotMask);
         Add<FMODUnity.StudioEventEmitter>(ionCannon);
         Add<Network_WC_IonCannon>(ionCannon);
-        Addon(17, "Ion Cannon", ionCannon);
+        Addon(17, "Ion Cannon", ionCannon, PowerupSpawnerElement.PowerupTier.TIER3);
 
         GameObject rocket = Prefab("Shot Controlled Missile");
         Add<BoltEntity>(rocket);
@@ -185,7 +186,7 @@ public static partial class Scenes
         Child<ParticleSystem>(dummy.gameObject, "Flame");
         Set(launcher.GetComponent<WC_ControlledMissile>(), "dummyMissile", dummy, "visualRoot", launcherVisual, "tanksList", TankList);
         Add<Network_WC_ControlledMissile>(launcher);
-        Addon(18, "ControlledMissile", launcher);
+        Addon(18, "ControlledMissile", launcher, PowerupSpawnerElement.PowerupTier.TIER3);
 
         GameObject shield = Weapon<Weapon, TV_Shield>("Shield", null, 1, 0f, "duration", 3f);
         Set(shield.GetComponent<TV_Shield>(), "shield", Add<Shield>(Child<MeshRenderer>(shield, "Shield").gameObject));
@@ -282,21 +283,21 @@ public static partial class Scenes
         return weapon;
     }
 
-    private static BarrelInstallation Barrel(int id, string name, GameObject prefab)
+    private static BarrelInstallation Barrel(int id, string name, GameObject prefab, PowerupSpawnerElement.PowerupTier tier = PowerupSpawnerElement.PowerupTier.TIER1)
     {
-        return Installation<BarrelInstallation>(id, name, prefab, WeaponInstallation.InstallationTypeEnum.BARREL);
+        return Installation<BarrelInstallation>(id, name, prefab, WeaponInstallation.InstallationTypeEnum.BARREL, tier);
     }
 
-    private static AddonInstallation Addon(int id, string name, GameObject prefab)
+    private static AddonInstallation Addon(int id, string name, GameObject prefab, PowerupSpawnerElement.PowerupTier tier = PowerupSpawnerElement.PowerupTier.TIER2)
     {
-        AddonInstallation addon = Installation<AddonInstallation>(id, name, prefab, WeaponInstallation.InstallationTypeEnum.ADDON);
+        AddonInstallation addon = Installation<AddonInstallation>(id, name, prefab, WeaponInstallation.InstallationTypeEnum.ADDON, tier);
         Set(addon, "installLocation", WeaponInstallation.InstallationLocationEnum.HULL);
         return addon;
     }
 
     private static BuffInstallation Buff(int id, string name, GameObject prefab)
     {
-        return Installation<BuffInstallation>(id, name, prefab, WeaponInstallation.InstallationTypeEnum.BUFF);
+        return Installation<BuffInstallation>(id, name, prefab, WeaponInstallation.InstallationTypeEnum.BUFF, PowerupSpawnerElement.PowerupTier.TIER2);
     }
 
     // The installation asset and the powerup element the stations draw it from.

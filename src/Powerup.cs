@@ -142,7 +142,7 @@ public class Powerup : MonoBehaviour
                 {
                         // Full stack, let the powerup jump for feedback
                     OnPowerupDenied();
-                    activePowerup.GetComponent<PowerupVisual>().Jump();
+                    GetComponentInChildren<PowerupVisual>().Jump();
                 }
             }
             catch (System.NullReferenceException)

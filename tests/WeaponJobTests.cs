@@ -401,4 +401,71 @@ public class WeaponJobTests : GameTest
         Assert.False(sight.enabled);
         Assert.False(shield.gameObject.activeSelf);
     }
+
+    [Fact]
+    public void ATankPicksUpTheStationsPowerupAndTheStationRechargesAndRespawnsAnother()
+    {
+        PowerupSpawn station = Live<PowerupSpawn>();
+        Powerup box = station.MyPowerup;
+        var states = new List<PowerupSpawn.PowerupState>();
+        var charges = new List<float>();
+        station.OnPowerupStateChanged += states.Add;
+        station.OnRecharge += charges.Add;
+        Assert.True(station.HasPowerupActive);
+        Assert.Equal(20, ((List<int>)typeof(PowerupSpawn).GetField("weights", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(station)).Count);
+        WeaponInstallation picked = station.PowerupType.weapon;
+        Assert.Equal(Color.yellow, station.transform.Find("Ring").GetComponent<MeshRenderer>().material.color);
+
+        Raise(box.gameObject, "OnTriggerEnter", tank.GetComponent<Collider>());
+        Assert.Equal(picked.weaponID, tank.GetComponent<TankShooting>().CurrentBarrelWeapon.ID);
+        Assert.False(box.gameObject.activeSelf);
+        Assert.Equal(new[] { PowerupSpawn.PowerupState.RESPAWNING, PowerupSpawn.PowerupState.STARTING_RESPAWN }, states);
+
+        EngineLoop.RunFrames(361);
+        Assert.True(box.gameObject.activeSelf);
+        Assert.Equal(PowerupSpawn.PowerupState.SPAWNED_AND_IDLE, states[2]);
+        Assert.Equal(1f, charges[^1]);
+        Assert.Equal(0.5f, charges[179], 2);
+    }
+
+    [Fact]
+    public void ATankBusyWithASuperWeaponIsRefusedThePowerupWhichJumpsThenAnIgnoredPowerupDespawns()
+    {
+        Install("Hyper Beam");
+        Fire();
+        PowerupSpawn station = Live<PowerupSpawn>();
+        Transform visual = station.MyPowerup.transform.Find("Visual");
+        Raise(station.MyPowerup.gameObject, "OnTriggerEnter", tank.GetComponent<Collider>());
+        Assert.Equal(16, tank.GetComponent<TankShooting>().CurrentBarrelWeapon.ID);
+        Assert.True(station.HasPowerupActive);
+        EngineLoop.RunFrames(15);
+        Assert.True(visual.localPosition.y > 1f);
+
+        Set(station.MyPowerup, "despawnAfterTime", true);
+        Set(station.MyPowerup, "timeToDespawn", 1f);
+        EngineLoop.RunFrames(70);
+        Assert.True(station == null);
+    }
+
+    [Fact]
+    public void AStationDrawsMostlyFromTheFirstTierAndNowAndThenFromTheOthers()
+    {
+        // A station with all tiers and no recharge time, loaded as a level loads it.
+        LevelEntity entity = Object.Instantiate(Resources.Load<GameObject>("LevelEntities/PowerupSpawn")).GetComponent<LevelEntity>();
+        entity.Load(new ObjectInfo { ID = 9, ObjectID = "PowerupSpawn", Scale = Vector3.one,
+            fieldValues = new List<object> { "", true, true, true, true, false, 0.0 } }, "PowerupSpawn");
+        PowerupSpawn station = entity.GetComponent<PowerupSpawn>();
+        var tiers = new List<PowerupSpawnerElement.PowerupTier>();
+        for (int i = 0; i < 88; i++)
+        {
+            PowerupPickupEvent pickup = PowerupPickupEvent.Create(Bolt.GlobalTargets.Everyone, Bolt.ReliabilityModes.ReliableOrdered);
+            pickup.ID = 9;
+            pickup.Send();
+            EngineLoop.RunFrames(2);
+            tiers.Add(station.PowerupType.tier);
+        }
+        Assert.InRange(tiers.Count(tier => tier == PowerupSpawnerElement.PowerupTier.TIER1), 70, 87);
+        Assert.Contains(PowerupSpawnerElement.PowerupTier.TIER2, tiers);
+        Assert.Contains(PowerupSpawnerElement.PowerupTier.TIER3, tiers);
+    }
 }
