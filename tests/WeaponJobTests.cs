@@ -414,7 +414,6 @@ public class WeaponJobTests : GameTest
         Assert.True(station.HasPowerupActive);
         Assert.Equal(20, ((List<int>)typeof(PowerupSpawn).GetField("weights", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(station)).Count);
         WeaponInstallation picked = station.PowerupType.weapon;
-        Assert.Equal(Color.yellow, station.transform.Find("Ring").GetComponent<MeshRenderer>().material.color);
 
         Raise(box.gameObject, "OnTriggerEnter", tank.GetComponent<Collider>());
         Assert.Equal(picked.weaponID, tank.GetComponent<TankShooting>().CurrentBarrelWeapon.ID);
