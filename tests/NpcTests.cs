@@ -312,6 +312,30 @@ public class NpcTests : GameTest
     }
 
     [Fact]
+    public void ABotSteersItsControlledMissileAtThePlayerAlsoAfterItDies()
+    {
+        TankBehaviour bot = AddBot();
+        RunUntil(() => bot.gameObject.activeSelf);
+        bot.GetComponent<TankShooting>().SetWeapon(Resources.Load<WeaponInstallation>(AssetPathsUtil.weaponInstallations + "/ControlledMissile"));
+        SC_ControlledMissileBehaviour missile = null;
+        RunUntil(() => (missile = System.Array.Find(Object.FindObjectsOfType<SC_ControlledMissileBehaviour>(), m => m.gameObject.activeSelf)) != null);
+        // Local play never raises the spawn event (it goes to clients only); it is raised here as on a client.
+        SpawnedControlledMissileEvent spawned = SpawnedControlledMissileEvent.Create(Bolt.GlobalTargets.Everyone);
+        spawned.Owner = missile.GetComponent<BoltEntity>().NetworkId;
+        spawned.Player = (int)Players.PLAYER2;
+        spawned.Send();
+
+        Transform player = Tank(Players.PLAYER1).transform;
+        float Apart() => Vector3.Distance(Vector3.Scale(missile.transform.position, new Vector3(1, 0, 1)), player.position);
+        RunUntil(() => Apart() < 1);
+        Kill(Players.PLAYER2);
+        Vector3 flying = missile.transform.position;
+        EngineLoop.RunFrames(30);
+        Assert.NotEqual(flying, missile.transform.position);
+        RunUntil(() => Apart() < 1);
+    }
+
+    [Fact]
     public void SeekerDronesChaseATankInReachEachByItsStrategies()
     {
         GameObject chaser = Object.Instantiate(Scenes.SeekerDronePrefab, new Vector3(-2, 0, -4), Quaternion.identity);
