@@ -279,7 +279,7 @@ public class NetworkTests : GameTest
     }
 
     [Fact]
-    public void TheHostsInstallsDamageHonksAndScoresApplyOnceWithoutEchoes()
+    public void TheHostsInstallsDamageHonksScoresAndKillsApplyOnceWithoutEchoes()
     {
         TextWriter console = Console.Out;
         StringWriter log = new StringWriter();
@@ -306,6 +306,17 @@ public class NetworkTests : GameTest
             EngineLoop.RunFrames(60);
             Assert.Equal(1, scores);
             Assert.Equal(new List<int> { 1, 0, 0, 0 }, Scenes.Scores.Variable);
+
+            // A kill the host's shot registers is counted once; one the host reports is counted on arrival.
+            int kills = 0;
+            Tanknarok.Stats.Stats_Weapon.OnTankKilled += (local, shooter, target, weapon) => kills++;
+            Tanknarok.Stats.Stats_Weapon.RegisterKill(Players.PLAYER1, Players.PLAYER2, 0);
+            EngineLoop.RunFrames(30);
+            Assert.Equal(1, kills);
+            KillStatsEvent reported = KillStatsEvent.Create(GlobalTargets.Others, ReliabilityModes.ReliableOrdered);
+            reported.PlayerKilled = (int)Players.PLAYER2;
+            Receive(reported);
+            Assert.Equal(2, kills);
         }
         finally
         {
