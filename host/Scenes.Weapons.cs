@@ -27,7 +27,7 @@ public static partial class Scenes
         Add<AreaOfEffect>(aoe);
         AoePool = Pool("AreaOfEffect", aoe, 8);
 
-        Barrel(0, "Main", Weapon<WC_Main, TankVisual>("Main", Shot<SC_Main>(Prefab("Shell"), "speed", 20f), int.MaxValue, 0.3f,
+        Barrel(4, "Main", Weapon<WC_Main, TankVisual>("Main", Shot<SC_Main>(Prefab("Shell"), "speed", 20f), int.MaxValue, 0.3f,
             "powerupType", PowerupType.MAIN));
         GameObject shell = Prefab("Explosive Shell");
         Barrel(2, "Explosive", Weapon<WC_Explosive, TankVisual>("Explosive", Shot<SC_Explosive>(shell, "speed", 15f, "impactRadius", 3f,
@@ -35,7 +35,7 @@ public static partial class Scenes
         Barrel(3, "Grenades", Weapon<WC_Grenades, TankVisual>("Grenades", Grenade("Grenade", "speed", 10f, "warningTargetPrefab", Marker("Grenade Marker")), 3));
         shell = Prefab("Cluster Shell");
         Child<ParticleSystem>(shell, "Trail");
-        Barrel(4, "Cluster", Weapon<WC_Cluster, TankVisual>("Cluster", Shot<SC_Cluster>(shell, "speed", 10f, "rngSeed", seed,
+        Barrel(0, "Cluster", Weapon<WC_Cluster, TankVisual>("Cluster", Shot<SC_Cluster>(shell, "speed", 10f, "rngSeed", seed,
             "grenades", Pool("Cluster Grenade", Grenade("Cluster Grenade"), 10), "targetMarkerPrefab", Marker("Cluster Marker")), 1, 0.5f,
             "weaponFireType", WeaponFireType.NESTED));
         GameObject fragment = Prefab("Fragment");
@@ -92,7 +92,7 @@ public static partial class Scenes
             "damageParticle", hit, "squiggleIntensityCurve", curve, "fadeCurve", curve, "damageMask", ShotMask), 1, 0.5f, "recoil", 5f,
             "uninstallDuration", 1f);
         Set(chainLightning.GetComponent<TV_ChainLightning>(), "tanks", TankList, "chainShotChargerPrefab", Add<WC_LaserSightLine>(charger));
-        Barrel(11, "Chain Lightning", chainLightning);
+        Barrel(1, "Chain Lightning", chainLightning);
 
         GameObject missile = Prefab("Missile");
         Child<Transform>(missile, "Visual");

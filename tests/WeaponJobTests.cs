@@ -77,12 +77,12 @@ public class WeaponJobTests : GameTest
 
         SC_Main shell = Live<SC_Main>();
         Assert.Equal("PLAYER1", shell.tag);
-        Assert.Equal(0, shell.shotInfo.weaponID);
+        Assert.Equal(4, shell.shotInfo.weaponID);
         Assert.Equal(20f, Vector3.Dot(shell.GetComponent<Rigidbody>().velocity, cannon.SpawnPoint.forward), 1);
 
         Hit(shell, target);
         Damage damage = Assert.Single(damages);
-        Assert.Equal((Players.PLAYER1, 0, 1f), (damage.Attacker, damage.WeaponID, damage.HitPoints));
+        Assert.Equal((Players.PLAYER1, 4, 1f), (damage.Attacker, damage.WeaponID, damage.HitPoints));
         Assert.Equal(4, target.TankProperties.Health);
         Assert.False(shell.gameObject.activeSelf);
         Assert.Equal(target.transform.position, Live<ParticleSystemPlayer>().transform.position);
@@ -123,10 +123,10 @@ public class WeaponJobTests : GameTest
         Hit(cluster, Ground());
         SC_Grenade[] grenades = Object.FindObjectsOfType<SC_Grenade>();
         Assert.Equal(5, grenades.Length);
-        Assert.All(grenades, grenade => Assert.Equal((Players.PLAYER1, 4, WeaponFireType.NESTED),
+        Assert.All(grenades, grenade => Assert.Equal((Players.PLAYER1, 0, WeaponFireType.NESTED),
             (grenade.shotInfo.player, grenade.shotInfo.weaponID, grenade.shotInfo.weaponFireType)));
         Hit(grenades[0], target);
-        Assert.Equal((Players.PLAYER1, 4), (damages[0].Attacker, damages[0].WeaponID));
+        Assert.Equal((Players.PLAYER1, 0), (damages[0].Attacker, damages[0].WeaponID));
         Hit(grenades[1], tank);
         Assert.Equal(5, tank.TankProperties.Health);
 
@@ -196,7 +196,7 @@ public class WeaponJobTests : GameTest
         EngineLoop.RunFrames(30);
         SC_ChainLightning lightning = Live<SC_ChainLightning>();
         Assert.False(charger.enabled);
-        Assert.Equal(11, lightning.shotInfo.weaponID);
+        Assert.Equal(1, lightning.shotInfo.weaponID);
         LineRenderer core = lightning.transform.Find("Core").GetComponent<LineRenderer>();
         Assert.Equal(lightning.transform.position + lightning.transform.forward * 60f, core.GetPosition(core.positionCount - 1));
         EngineLoop.RunFrames(130);
@@ -466,5 +466,27 @@ public class WeaponJobTests : GameTest
         Assert.InRange(tiers.Count(tier => tier == PowerupSpawnerElement.PowerupTier.TIER1), 70, 87);
         Assert.Contains(PowerupSpawnerElement.PowerupTier.TIER2, tiers);
         Assert.Contains(PowerupSpawnerElement.PowerupTier.TIER3, tiers);
+    }
+
+    [Fact]
+    public void ARoundWonWithoutPowerupsOrWithoutTheCannonUnlocksItsAchievementAndTheListsStartAgain()
+    {
+        var unlocked = new List<AchievementsAndStatsStrings.Achievements>();
+        Tanknarok.Achievements.Achievement_Game.OnAchievementUnlocked += unlocked.Add;
+        Fire();
+        Hit(Live<SC_Main>(), target);
+        target.GetComponent<TankShooting>().SetWeapon(Resources.Load<WeaponInstallation>(AssetPathsUtil.weaponInstallations + "/Explosive"), true, false);
+        EngineLoop.RunFrames(120);
+        Kill(Players.PLAYER2);
+        EngineLoop.RunFrames(300);
+        Assert.Contains(AchievementsAndStatsStrings.Achievements.whoneedsthoseanyway, unlocked);
+        Assert.DoesNotContain(AchievementsAndStatsStrings.Achievements.myrighttriggeraintworkin, unlocked);
+
+        unlocked.Clear();
+        EngineLoop.RunFrames(600);
+        Kill(Players.PLAYER1);
+        EngineLoop.RunFrames(300);
+        Assert.Contains(AchievementsAndStatsStrings.Achievements.whoneedsthoseanyway, unlocked);
+        Assert.Contains(AchievementsAndStatsStrings.Achievements.myrighttriggeraintworkin, unlocked);
     }
 }
