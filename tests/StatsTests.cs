@@ -144,7 +144,7 @@ public class StatsTests : GameTest, IDisposable
     private static void Shot(Players shooter, params (string victim, bool deadly)[] impacts)
     {
         BaseShot shell = new GameObject("Shell").AddComponent<BaseShot>();
-        new ShotInfo(shell, shooter, WeaponFireType.SINGLE_SHOT_SINGLE_AOE, 0, true);
+        new ShotInfo(shell, shooter, WeaponFireType.SINGLE_SHOT_SINGLE_AOE, 4, true);
         foreach (var (victim, deadly) in impacts)
         {
             shell.impactData.Add(new ImpactData.SingleData(shooter, victim, deadly, 3));
@@ -162,7 +162,7 @@ public class StatsTests : GameTest, IDisposable
         Assert.Equal((2, 2, 1, 3, 1), (Stats_Weapon.numberOfShotsFired, Stats_Weapon.numberOfBarrelShotsFired, Stats_Weapon.numberOfShotsHit,
             Stats_Weapon.damageDealt, Stats_Weapon.numberOfShotsMissed));
         Assert.Equal(1, Stats_Weapon.numberOfKills);
-        Assert.Equal(1, Stats_Weapon.GetKilledByWeaponStat(0));
+        Assert.Equal(1, Stats_Weapon.GetKilledByWeaponStat(4));
         Assert.Equal(1, SteamStat("kills"));
         Assert.Contains(Achv.flawless, unlocked);
 
@@ -286,11 +286,11 @@ public class StatsTests : GameTest, IDisposable
         Assert.Equal(new[] { Players.PLAYER2, Players.PLAYER1, Players.PLAYER2 }, match.GetAllRoundData().ConvertAll(round => round.winner));
         Assert.Equal(Players.PLAYER2, match.winner);
         Assert.Equal(1, match.playerKills);
-        Assert.Equal(1, match.killsByWeapon[0]);
+        Assert.Equal(1, match.killsByWeapon[4]);
         string report = File.ReadAllText(Path.Combine(folder, "TANKNAROK_MatchData_0.txt"));
         Assert.Contains("Rounds played: 3", report);
         Assert.Contains("Score: 0 | 1 | 0 | 0", report);
-        Assert.Contains("1 kills with weapon Main (id 0)", report);
+        Assert.Contains("1 kills with weapon Main (id 4)", report);
 
         Assert.Equal((150, 300, 50, ExperienceBank.GetTimeXP(match.duration), 0), (experience.matchFinished, experience.firstMatchOfTheDay,
             experience.kill, experience.time, experience.matchWon));
