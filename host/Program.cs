@@ -6,7 +6,8 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The engine's part: builds the scenes, runs frames and reads commands from standard input, one a
-/// line: frames N, press P ACTION, release P ACTION, key KEY (down, or up again), quit. Besides what
+/// line: frames N, press P ACTION, release P ACTION, key KEY (down, or up again), debug LEVEL (the
+/// debug feature level: ALL, INDIVIDUAL or NONE), quit. Besides what
 /// the game logs, it prints the states and events the game raises on its way.
 /// </summary>
 public static class Program
@@ -50,6 +51,9 @@ public static class Program
                         keysDown.Remove(key);
                     }
                     Input.SetKey(key, down);
+                    break;
+                case "debug":
+                    Debug_FeatureSelect.featureLevel = Enum.Parse<Debug_FeatureSelect.FeatureLevel>(words[1]);
                     break;
                 case "quit":
                     return;

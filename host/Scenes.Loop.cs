@@ -9,12 +9,12 @@ using UnityEngine.Video;
 /// <summary>
 /// The match loop's, the lobby's and the input's part of Lobby Intro: the start-screen UI, the HUD
 /// (level name, join slots, score panels, ready markers, join pop-ups), the error box, the idle
-/// screensaver, the lobby respawner, the control icon, the debug tools, and the map rule sets of the
-/// project's Rewired players.
+/// screensaver, the lobby respawner, the control icon, the debug tools (hotkeys, level picker,
+/// weapon assigner, input-map reset), and the map rule sets of the project's Rewired players.
 /// </summary>
 public static partial class Scenes
 {
-    private static void BuildLoop(GameObject ui, GameObject lobbyFunctionality, GameObject managers, GameObject network)
+    private static void BuildLoop(GameObject cameraRig, GameObject ui, GameObject lobbyFunctionality, GameObject managers, GameObject network)
     {
         // The Rewired configuration gives every player the rule sets in InputManagerControlMapEnabler's order.
         foreach (Player player in ReInput.players.AllPlayers)
@@ -26,6 +26,7 @@ public static partial class Scenes
         }
         Add<LobbyRespawner>(lobbyFunctionality, "tanks", TankList);
         Add<InputManagerControlMapEnabler>(managers);
+        BuildDebugTools(cameraRig, ui, managers);
 
         GameObject loading = Obj("Loading Screen", ui.transform);
         loading.SetActive(false);
@@ -85,6 +86,50 @@ public static partial class Scenes
         Add<Image>(icon);
         Add<ControlUIIconChanger>(icon, "iconCollection", Asset<ControlUIIcons>(null, "keyboard", new Sprite { name = "Keyboard" },
             "xbox", new Sprite { name = "Xbox" }, "ps4", new Sprite { name = "PS4" }));
+    }
+
+    private static void BuildDebugTools(GameObject cameraRig, GameObject ui, GameObject managers)
+    {
+        GameObject hotkeys = Obj("Debug Hotkeys", ui.transform);
+        GameObject stats = Obj("Network Stats", hotkeys.transform);
+        GameObject hotkeyText = EngineLoop.CreatePrefab("Hotkey Text");
+        Add<Debug_Hotkeys>(hotkeys, "uiElement", Obj("Hotkey Panel", hotkeys.transform), "pingSimulation", ui.transform.Find("Simulated Ping And Loss").gameObject,
+            "globalUIToggler", Asset<BoolVariable>(null, "variable", true), "uiMasterGroup", Add<CanvasGroup>(ui), "lobbyController", Obj("Lobby Controller", hotkeys.transform),
+            "networkStats", Add<NetworkStats>(stats, "statsUI", Obj("Stats UI", stats.transform)), "musicManager", managers.GetComponent<MusicManager>(),
+            "cameraStrategyManager", Add<CameraStrategyManager>(cameraRig), "hotkeyUITextPrefab", Add<TextMeshProUGUI>(hotkeyText),
+            "hotkeyHistoryPanel", Obj("Hotkey History", hotkeys.transform).transform);
+
+        GameObject themePanel = EngineLoop.CreatePrefab("Theme Panel");
+        Add<RectTransform>(themePanel);
+        Add<GridLayoutGroup>(themePanel);
+        GameObject levelPicker = Obj("Debug Level Loader", ui.transform);
+        Add<Debug_LevelLoader>(levelPicker, "levelPanel", Obj("Level Panel", levelPicker.transform).transform, "themeUIPrefab", themePanel,
+            "levelUIPrefab", DebugButton("Level Button"));
+
+        GameObject weaponAssign = Obj("Debug Weapon Assign", ui.transform);
+        GameObject subMenu = Obj("Weapon Sub Menu", weaponAssign.transform);
+        Add<RectTransform>(subMenu);
+        Debug_WeaponAssignSubMenu menu = Add<Debug_WeaponAssignSubMenu>(subMenu);
+        List<GameObject> playerButtons = new List<GameObject>();
+        for (int i = 0; i < 4; i++)
+        {
+            int player = i;
+            Button button = Add<Button>(Obj("Player " + (i + 1), subMenu.transform));
+            button.onClick.AddListener(() => menu.PlayerSelected(player));
+            playerButtons.Add(button.gameObject);
+        }
+        Set(menu, "playerButtons", playerButtons);
+        Add<Button>(Obj("All Players", subMenu.transform)).onClick.AddListener(menu.AllPlayers);
+        Add<Button>(Obj("Set As Default", subMenu.transform)).onClick.AddListener(menu.SetAsDefault);
+        Add<Debug_WeaponAssign>(weaponAssign, "tankList", TankList, "weaponPanel", Obj("Weapon Panel", weaponAssign.transform).transform,
+            "weaponBtnPrefab", DebugButton("Weapon Button"), "subMenu", menu);
+    }
+
+    private static Button DebugButton(string name)
+    {
+        GameObject button = EngineLoop.CreatePrefab(name);
+        Text("Label", button.transform);
+        return Add<Button>(button);
     }
 
     private static CanvasGroupAlphaAnimator Fader(string name, GameObject parent)

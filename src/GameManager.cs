@@ -94,7 +94,7 @@ public class GameManager : MonoBehaviour
     {
         initialized = true;
 
-        if (Debug_FeatureSelect.DebugFeaturesEnabled)
+        if (!Debug_FeatureSelect.DebugFeaturesEnabled)
         {
             gameStateText.gameObject.SetActive(false);
             activeThemeText.gameObject.SetActive(false);

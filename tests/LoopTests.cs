@@ -448,4 +448,91 @@ public class LoopTests : LoopTest
         Assert.Equal(70, music.Variable);
         Assert.Equal(0, Get<IntVariable>(idle, "idleVolume").Variable);
     }
+
+    private static void Key(KeyCode key, int frames = 1)
+    {
+        Input.SetKey(key, true);
+        EngineLoop.RunFrames(frames);
+        Input.SetKey(key, false);
+        EngineLoop.RunFrame();
+    }
+
+    [Fact]
+    public void TheDebugLevelSwitchesTheHotkeysLevelPickerWeaponAssignerAndMapReset()
+    {
+        Boot();
+        Join(1);
+        Assert.False(Get<TMP_Text>(Find<GameManager>(), "gameStateText").gameObject.activeSelf);
+        Input.SetKey(KeyCode.L, true);
+        Key(KeyCode.H);
+        Assert.Equal(1, Scenes.TankList.count);
+        Input.SetKey(KeyCode.L, false);
+
+        Debug_FeatureSelect.featureLevel = Debug_FeatureSelect.FeatureLevel.ALL;
+        Input.SetKey(KeyCode.L, true);
+        EngineLoop.RunFrame();
+        Assert.True(Get<GameObject>(Find<Debug_Hotkeys>(), "uiElement").activeSelf);
+        Key(KeyCode.H);
+        EngineLoop.RunFrames(30);
+        Assert.Equal(2, Scenes.TankList.count);
+        Key(KeyCode.U);
+        Assert.Equal(0, Tank(Players.PLAYER2).TankProperties.Health);
+        EngineLoop.RunFrames(90);
+        Key(KeyCode.Alpha0);
+        Input.SetKey(KeyCode.L, false);
+        EngineLoop.RunFrames(600);
+        Assert.NotEqual(Theme.MAINLOBBY, LevelManager.ActiveTheme);
+
+        MenuNavigation.OnToggleMenu(true);
+        Assert.Equal(InputManagerControlMapEnabler.RuleSets.IN_MENU, InputManagerControlMapEnabler.currentRuleSet);
+        Key(KeyCode.F8);
+        Assert.Equal(InputManagerControlMapEnabler.RuleSets.PLAYING, InputManagerControlMapEnabler.currentRuleSet);
+        Assert.True(ReInput.players.GetPlayer(1).controllers.maps.mapEnabler.ruleSets[0].enabled);
+        MenuNavigation.OnToggleMenu(false);
+
+        Input.SetKey(KeyCode.LeftShift, true);
+        EngineLoop.RunFrame();
+        Transform levels = Get<Transform>(Find<Debug_LevelLoader>(), "levelPanel");
+        Assert.True(levels.gameObject.activeSelf);
+        Button dungeon = Array.Find(levels.GetComponentsInChildren<Button>(), button => button.GetComponentInChildren<TMP_Text>().text == "DungeonArena");
+        dungeon.onClick.Invoke();
+        Input.SetKey(KeyCode.LeftShift, false);
+        EngineLoop.RunFrames(60);
+        Assert.Equal(Theme.Dungeon, LevelManager.ActiveTheme);
+        Assert.Equal("DungeonArena", LevelManager.CurrentLevel);
+
+        Input.SetKey(KeyCode.LeftControl, true);
+        EngineLoop.RunFrame();
+        Transform weapons = Get<Transform>(Find<Debug_WeaponAssign>(), "weaponPanel");
+        Assert.True(weapons.gameObject.activeSelf);
+        Array.Find(weapons.GetComponentsInChildren<Button>(), button => button.GetComponentInChildren<TMP_Text>().text == "Explosive").onClick.Invoke();
+        Debug_WeaponAssignSubMenu subMenu = Find<Debug_WeaponAssignSubMenu>();
+        Assert.True(subMenu.transform.Find("Player 2").gameObject.activeSelf);
+        Assert.False(subMenu.transform.Find("Player 3").gameObject.activeSelf);
+        subMenu.transform.Find("Set As Default").GetComponent<Button>().onClick.Invoke();
+        foreach (TankPropertiesContent tank in Scenes.TankList.Variable)
+        {
+            TankShooting shooting = tank.Tank.GetComponent<TankShooting>();
+            Assert.Equal(2, shooting.CurrentBarrelWeapon.ID);
+            Assert.Equal("Explosive", Get<WeaponInstallation>(shooting, "initialBarrelWeapon").weaponName);
+        }
+        Input.SetKey(KeyCode.LeftControl, false);
+
+        Input.SetKey(KeyCode.J, true);
+        Key(KeyCode.L);
+        Assert.False(InputManager.allowControllerForPlayer1);
+        Assert.True(ReInput.players.GetPlayer(0).controllers.excludeFromControllerAutoAssignment);
+    }
+
+    [Fact]
+    public void AKillStreakCountsANewShootersFirstKill()
+    {
+        KillStreak streak = new KillStreak(Players.NONE);
+        Assert.False(streak.CheckKillStreak(Players.PLAYER1, Players.PLAYER2, 0));
+        Assert.False(streak.CheckKillStreak(Players.PLAYER2, Players.PLAYER3, 0));
+        Assert.False(streak.CheckKillStreak(Players.PLAYER2, Players.PLAYER4, 0));
+        Assert.True(streak.CheckKillStreak(Players.PLAYER2, Players.PLAYER3, 0));
+        Assert.Equal(AchievementsAndStatsStrings.Achievements.tanktastic, streak.GetCurrentKillStreak());
+        Assert.False(streak.CheckKillStreak(Players.PLAYER4, Players.PLAYER2, 0));
+    }
 }

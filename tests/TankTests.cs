@@ -232,4 +232,22 @@ public class TankTests : LoopTest
         Assert.Equal(2, Scenes.TankList.count);
         Assert.Equal(new List<Players> { Players.PLAYER1, Players.PLAYER2 }, Scenes.TankList.LocalPlayers);
     }
+
+    [Fact]
+    public void ATankForATakenSlotWaitsAndJoinsAsLocalOnceTheSlotIsFree()
+    {
+        Boot();
+        Join(2);
+        TankBehaviour first = Tank(Players.PLAYER2);
+        BoltEntity second = BoltNetwork.Instantiate(BoltPrefabs.Player_Tank, new ProtocolTokens.TankSettings { playerID = (int)Players.PLAYER2, colorKey = "green" });
+        second.TakeControl(new ProtocolTokens.TankControlGainedToken { playerType = (int)PlayerType.LOCAL });
+        Assert.Same(first, Tank(Players.PLAYER2));
+        Assert.Equal(2, Scenes.TankList.count);
+
+        ReInput.players.GetPlayer(1).Press(RewiredInputStrings.lobbyLeave);
+        EngineLoop.RunFrames(70);
+        Assert.Same(second.GetComponent<TankBehaviour>(), Tank(Players.PLAYER2));
+        Assert.Equal(2, Scenes.TankList.count);
+        Assert.Equal(new List<Players> { Players.PLAYER1, Players.PLAYER2 }, Scenes.TankList.LocalPlayers);
+    }
 }
