@@ -328,6 +328,8 @@ public class NetworkTests : GameTest
     [Fact]
     public void SimulatedPingAndLossFollowTheirSlidersAndFieldsWithinRange()
     {
+        // The debug hotkeys (L+M) show the simulation panel, which starts hidden.
+        UnityEngine.Object.FindObjectOfType<Debug_Hotkeys>().TogglePingPacketLossUI();
         Slider pingSlider = GameObject.Find("Ping").GetComponentInChildren<Slider>();
         TMP_InputField pingField = GameObject.Find("Ping").GetComponentInChildren<TMP_InputField>();
         IntVariable ping = Get<IntVariable>(InitBolt, "simulatedPing");
