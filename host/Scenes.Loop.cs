@@ -79,8 +79,8 @@ public static partial class Scenes
         box.SetActive(false);
 
         GameObject idle = Obj("Idle Screensaver", ui.transform);
-        Add<IdleScreensaver>(idle, "videoPlayer", Add<VideoPlayer>(idle), "idleImage", Add<RawImage>(idle), "musicVolume", Asset<IntVariable>(null, "variable", 100),
-            "sfxVolume", Asset<IntVariable>(null, "variable", 100), "idleVolume", Asset<IntVariable>(null));
+        Add<IdleScreensaver>(idle, "videoPlayer", Add<VideoPlayer>(idle), "idleImage", Add<RawImage>(idle), "musicVolume", Settings.musicVolume,
+            "sfxVolume", Settings.sfxVolume, "idleVolume", Asset<IntVariable>(null));
 
         GameObject icon = Obj("Control Icon", ui.transform);
         Add<Image>(icon);

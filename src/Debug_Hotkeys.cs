@@ -311,7 +311,7 @@ public class Debug_Hotkeys : MonoBehaviour
     public void ToggleGlobalUI()
     {
         globalUIToggler.Variable = !globalUIToggler.Variable;
-        WriteToUI("Toggle all UI " + globalUIToggler);
+        WriteToUI("Toggle all UI " + globalUIToggler.Variable);
     }
 
     private void WriteToUI(string text)

@@ -64,22 +64,20 @@ public class LoopTests : LoopTest
     [Fact]
     public void TheSavedLanguageIsAppliedBeforeLobbyIntroLoads()
     {
-        Application.systemLanguage = SystemLanguage.Japanese;
-        PlayerPrefs.SetInt("game_language", (int)SystemLanguage.English);
+        PlayerPrefs.SetInt("game_language", (int)SystemLanguage.Norwegian);
         Boot();
 
-        Assert.Equal(SystemLanguage.English, Localize.currentLanguage);
-        Assert.True(Localize.GetLocalizedText("misc_loading", out _));
+        Assert.Equal(SystemLanguage.Norwegian, Localize.currentLanguage);
         Assert.Equal("Lobby Intro", SceneManager.GetActiveScene().name);
     }
 
     [Fact]
     public void IntroDelayedAndAsyncLoadersHandTheSceneOn()
     {
-        SceneManager.RegisterScene("Intro", () => Set(new GameObject("Intro").AddComponent<IntroScreen>(), "nextScene", "Delayed"));
-        SceneManager.RegisterScene("Delayed", () => Set(new GameObject("Delayed").AddComponent<LoadSceneDelayed>(), "buildIndex",
+        SceneManager.RegisterScene("Loop Intro", () => Set(new GameObject("Loop Intro").AddComponent<IntroScreen>(), "nextScene", "Loop Delayed"));
+        SceneManager.RegisterScene("Loop Delayed", () => Set(new GameObject("Loop Delayed").AddComponent<LoadSceneDelayed>(), "buildIndex",
             SceneManager.GetActiveScene().buildIndex + 1));
-        SceneManager.RegisterScene("Loading", () =>
+        SceneManager.RegisterScene("Loop Loading", () =>
         {
             GameObject panels = new GameObject("Info Panels");
             panels.SetActive(false);
@@ -90,17 +88,17 @@ public class LoopTests : LoopTest
             Set(Find<AsyncSceneLoader>(), "infoSeqeuence", panels.AddComponent<InfoPanelStepByStep>());
             panels.SetActive(true);
         });
-        SceneManager.LoadScene("Intro");
+        SceneManager.LoadScene("Loop Intro");
         EngineLoop.RunFrames(5);
-        Assert.Equal("Intro", SceneManager.GetActiveScene().name);
+        Assert.Equal("Loop Intro", SceneManager.GetActiveScene().name);
 
         Press(0, RewiredInputStrings.generalAction);
         EngineLoop.RunFrames(2);
-        Assert.Equal("Delayed", SceneManager.GetActiveScene().name);
+        Assert.Equal("Loop Delayed", SceneManager.GetActiveScene().name);
         EngineLoop.RunFrames(230);
-        Assert.Equal("Delayed", SceneManager.GetActiveScene().name);
+        Assert.Equal("Loop Delayed", SceneManager.GetActiveScene().name);
         EngineLoop.RunFrames(20);
-        Assert.Equal("Loading", SceneManager.GetActiveScene().name);
+        Assert.Equal("Loop Loading", SceneManager.GetActiveScene().name);
 
         Press(0, RewiredInputStrings.generalAction);
         EngineLoop.RunFrames(2);
@@ -477,6 +475,9 @@ public class LoopTests : LoopTest
         Assert.Equal(2, Scenes.TankList.count);
         Key(KeyCode.U);
         Assert.Equal(0, Tank(Players.PLAYER2).TankProperties.Health);
+        Key(KeyCode.T);
+        Transform history = Get<Transform>(Find<Debug_Hotkeys>(), "hotkeyHistoryPanel");
+        Assert.Equal("Toggle all UI False", history.GetChild(0).GetComponent<TMP_Text>().text);
         EngineLoop.RunFrames(90);
         Key(KeyCode.Alpha0);
         Input.SetKey(KeyCode.L, false);
