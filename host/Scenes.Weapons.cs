@@ -61,6 +61,7 @@ public static partial class Scenes
             "damageMask", ShotMask, "sparkPrefab", Particles("Laser Spark")), 3));
         CreateSpecialWeapons();
         CreateSuperWeaponsAndBuffs();
+        CreateLevelGuns();
     }
 
     // The hitscan, salvo and strike weapons.
@@ -199,6 +200,67 @@ public static partial class Scenes
         Set(speed.GetComponent<TV_SuperSpeed>(), "rocketEngines", new List<RocketEngine> { Add<RocketEngine>(engine, "idleGlowPrefab", Particles("Idle Glow"),
             "boosterPrefab", Particles("Booster"), "idleGlowLocation", engine.transform, "boosterLocation", engine.transform) });
         Buff(21, "Super Speed", speed);
+    }
+
+    // The guns a level holds (level entities, found by their id) and the electric canon prop.
+    private static void CreateLevelGuns()
+    {
+        GameObject beam = Prefab("Laser Beam");
+        Drawn(Add<LineRenderer>(beam));
+        Add<FMODUnity.StudioEventEmitter>(beam);
+        Add<LaserBeam>(beam, "collisionMask", ShotMask, "damageMask", ShotMask, "spark", Child<ParticleSystem>(beam, "Spark"),
+            "muzzleFlash", Child<Transform>(beam, "Muzzle Flash").gameObject, "scorchmarkPainter", Child<SplatTexturePainter>(beam, "Scorch Mark"));
+        GameObject laser = LevelGun("SpinningLaser");
+        Add<SpinningLaser>(laser, "spawnPoints", new[] { Child<Transform>(laser, "Spawn Point") }, "laserBeamPrefab", beam.GetComponent<LaserBeam>());
+
+        GameObject flamethrower = LevelGun("SpinningFlamethrower");
+        Add<SpinningFlamethrower>(flamethrower, "spawnPoints", new[] { Child<Transform>(flamethrower, "Spawn Point") }, "flameThrowerPrefab", Flame(true));
+
+        GameObject onOff = LevelGun("FlamethrowerOnOff");
+        Add<BoltEntity>(onOff);
+        Add<BoltSyncronizeTimer>(onOff);
+        Add<FlamethrowerOnOff>(onOff, "anticipationAnimCurve", curve, "flamePrefab", Flame(false), "spawnPoint", Child<Transform>(onOff, "Spawn Point"),
+            "flameBurst", Child<ParticleSystem>(onOff, "Flame Burst"), "visual", Child<Transform>(onOff, "Visual"));
+
+        GameObject gun = LevelGun("ProjectileGun");
+        Child<Transform>(gun, "Visual");
+        Child<Transform>(gun, "Spawnpoint").localPosition = new Vector3(0f, 0.5f, 1f);
+        Add<ProjectileGun>(gun, "projectile", Shot<SC_Main>(Prefab("Gun Shell"), "speed", 10f), "anticipationCurve", curve);
+
+        ElectricCanonPrefab = Prefab("Electric Canon");
+        Add<ElectricCanon>(ElectricCanonPrefab, "shotPrefab", Shot<SC_Main>(Prefab("Electric Shot"), "speed", 10f).GetComponent<BaseShot>(),
+            "spawnPoint", Child<Transform>(ElectricCanonPrefab, "Spawn Point"), "poolSize", 2);
+    }
+
+    public static GameObject ElectricCanonPrefab;
+
+    private static GameObject LevelGun(string id)
+    {
+        GameObject gun = Prefab(id);
+        Add<LevelEntity>(gun, "objectID", id, "type", ObjectType.HAZARD);
+        Resources.Register("LevelEntities/" + id, gun);
+        return gun;
+    }
+
+    // A flamethrower: a beam along its ray, or a volume that burns what stays in it.
+    private static Flamethrower Flame(bool rayCast)
+    {
+        GameObject flame = Prefab(rayCast ? "Flamethrower" : "Flame Volume");
+        Drawn(Add<LineRenderer>(flame));
+        Add<BoxCollider>(flame).isTrigger = true;
+        return Add<Flamethrower>(flame, "collisionMask", ShotMask, "rayCast", rayCast, "raycastFlames", Child<ParticleSystem>(flame, "Ray Flames"),
+            "aoeFlames", Child<ParticleSystem>(flame, "Area Flames"), "flames", Child<ParticleSystem>(flame, "Flames"));
+    }
+
+    // A scorch mark decal, and the debug scene that shows a hundred of them.
+    private static void BuildScorchmarkTest()
+    {
+        GameObject mark = Prefab("Scorch Mark");
+        Add<Projector>(mark).material = new Material((Shader)null);
+        Add<ScorchMark>(mark, "fadeSpeed", 10f);
+        GameObject test = Obj("Scorchmark Performance Test");
+        Add<ScorcmarkPerformanceTest>(test, "scorchmarkPainterPrefab", mark, "countText", Add<UnityEngine.UI.Text>(Obj("Count", test.transform)));
+        test.SetActive(true);
     }
 
     // A renderer with a material of its own, as a prefab's renderer has.

@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// Flamethrower cycling through Offset, Off and On. On the network the host drives the state
-/// through BoltSyncronizeTimer and everyone reacts to changes; offline, Update never changes state.
+/// through BoltSyncronizeTimer and everyone reacts to changes; offline, TurnOnOff runs the cycle.
 /// </summary>
 public class FlamethrowerOnOff : Saveable_Entity
 {
@@ -101,7 +101,10 @@ public class FlamethrowerOnOff : Saveable_Entity
 			flame.Active = false;
 
             if (independent)
+            {
                 ready = true;
+                StartCoroutine(TurnOnOff());
+            }
 		}
 		else
 		{
@@ -188,7 +191,6 @@ public class FlamethrowerOnOff : Saveable_Entity
     //Turn on off coroutine
     IEnumerator TurnOnOff()
     {
-        // This coroutine is never started from the code shown.
         yield return new WaitForSeconds(startDelay);
 
         while (true)

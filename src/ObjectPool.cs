@@ -41,8 +41,12 @@ public class ObjectPool : RuntimeSet<GameObject>
     {
         this.prefab = prefab;
         this.size = size;
-        
-        Initialize(parent);
+
+        // Initialize is a coroutine: run it to the end so the pool is filled at once.
+        IEnumerator filling = Initialize(parent);
+        while (filling.MoveNext())
+        {
+        }
     }
 
     public ObjectPool(GameObject prefab, int size)

@@ -41,7 +41,7 @@ public class ProjectileGun : Saveable_Entity
 
         spawnPoint = transform.Find("Spawnpoint");
 
-        pool = new ObjectPool(null, projectile, 3);
+        pool = new ObjectPool(transform, projectile, 3);
 
         rbody = gameObject.GetComponentInParent<Rigidbody>();
     }

@@ -20,6 +20,15 @@ public class ScorchMark : MonoBehaviour
 
     private void OnEnable()
     {
+        switch( scorchMarkType )
+        {
+            case ScorchMarkType.PROJECTOR:
+                OnEnableProjector();
+                break;
+            default:
+                OnEnableParticle();
+                break;
+        }
     }
 
     /// <summary>

@@ -125,6 +125,7 @@ public class SpinningFlamethrower : Saveable_Entity
                 if (indepentent)
                 {
                     flamethrowers[i].Active = true;
+                    paused = false;
                 }
                 else 
                 {

@@ -76,9 +76,8 @@ public class SpinningLaser : Saveable_Entity
 
     void Update()
     {
-        // Requires IsServer, so the offline path sets ready but never rotates. Clients never
-        // rotate here either.
-        if (!ready || !BoltNetwork.IsServer) {
+        // The server and the offline game rotate; clients never rotate here.
+        if (!ready || BoltNetwork.IsClient) {
             return;
         }
 
