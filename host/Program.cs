@@ -69,6 +69,13 @@ public static class Program
         GameInitializer.OnInitStateChanged += state => Console.WriteLine("Init state: " + state);
         Scenes.TankList.OnTankAdded += tank => Console.WriteLine("Tank joined: " + tank.Player);
         Scenes.TankList.OnTankRemoved += tank => Console.WriteLine("Tank left: " + tank.Player);
+        Scenes.TankList.OnTankAdded += tank =>
+        {
+            tank.Tank.OnHonk += () => Console.WriteLine("Honk: " + tank.Player);
+            tank.Tank.OnTankDeath += dead => Console.WriteLine("Tank destroyed: " + tank.Player);
+        };
+        LevelManager.OnThemeChanged += theme => Console.WriteLine("Theme: " + theme);
+        ControlSchemeDetecter.OnControlSchemeChanged += (scheme, type) => Console.WriteLine("Control scheme: " + scheme + " " + type);
         ColorMenu.OnColorChange += tank => Console.WriteLine("Colour of " + tank.Player + ": " + tank.ColorKey);
         LevelManager.OnLevelFinishLoading += (theme, level) => Console.WriteLine("Level loaded: " + theme + " " + level);
         Tanknarok_Achievements.OnUnlockAchievement += achievement => Console.WriteLine("Achievement unlocked: " + achievement);
