@@ -110,7 +110,8 @@ public static partial class Scenes
         {
             Part<ParticleSystem>(missile, part);
         }
-        Add<RandomTargetMissile>(missile, "collisionMask", hazardMask, "targets", TankList, "duration", 1f, "startSpeed", 10f, "targetSpeed", 10f);
+        Add<RandomTargetMissile>(missile, "collisionMask", hazardMask, "targets", TankList, "duration", 1f, "startSpeed", 10f, "targetSpeed", 10f,
+            "rotationSpeed", 2f, "rotationIncrease", 0.1f, "speedIncrease", 0.1f, "useTargetMarker", true, "targetMarker", Marker("Death Box Marker"));
         GameObject box = Hazard("DeathBox");
         Add<FMODUnity.StudioEventEmitter>(box);
         Add<DeathBox>(box, "seed", entitySeed, "tanks", TankList, "objectList", Asset<GameObjectRuntimeSet>(null, "list", new List<GameObject> { missile }),

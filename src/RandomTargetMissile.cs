@@ -71,7 +71,7 @@ public class RandomTargetMissile : BaseShot {
 
     private void OnDestroy() {
         if (activeMarker != null)
-            Destroy(activeMarker);
+            Destroy(activeMarker.gameObject);
         if (trail != null)
             Destroy(trail.gameObject);
     }

@@ -489,4 +489,52 @@ public class WeaponJobTests : GameTest
         Assert.Contains(AchievementsAndStatsStrings.Achievements.whoneedsthoseanyway, unlocked);
         Assert.Contains(AchievementsAndStatsStrings.Achievements.myrighttriggeraintworkin, unlocked);
     }
+
+    [Fact]
+    public void ADeathBoxMissileFallsThenHomesOnItsMarkedTargetFasterAndFasterAndItsMarkerGoesWithIt()
+    {
+        Transform level = new GameObject("Level").transform;
+        HazardTests.Spawn<DeathBox>(level, new Vector3(0, 0, 0), "startDelay", 0.0, "anticipationTime", 1.0, "shakingTime", 1.0, "downTime", 5.0);
+        EngineLoop.RunFrames(250);
+        RandomTargetMissile missile = Live<RandomTargetMissile>();
+        Transform aim = ((Transform)typeof(RandomTargetMissile).GetField("target", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(missile));
+        ParticleSystemPlayer marker = Object.FindObjectsOfType<ParticleSystemPlayer>().Single(player => player.name == "Death Box Marker(Clone)");
+        Assert.Equal(aim.position, marker.transform.position);
+
+        EngineLoop.RunFrames(60);
+        Assert.True(missile.transform.Find("Boosters").gameObject.activeSelf);
+        float speed = missile.GetComponent<Rigidbody>().velocity.magnitude;
+        float angle = Vector3.Angle(missile.transform.forward, aim.position - missile.transform.position);
+        EngineLoop.RunFrames(10);
+        Assert.True(missile.GetComponent<Rigidbody>().velocity.magnitude > speed);
+        Assert.True(Vector3.Angle(missile.transform.forward, aim.position - missile.transform.position) < angle);
+
+        Damage damage = null;
+        aim.GetComponent<TankBehaviour>().OnDamageTaken += hit => damage = hit;
+        Hit(missile, aim);
+        Assert.Equal((Players.NONE, Hazard.weaponID), (damage.Attacker, damage.WeaponID));
+        Assert.False(missile.gameObject.activeSelf);
+        GameObject markerObject = marker.gameObject;
+        Object.Destroy(level.gameObject);
+        EngineLoop.RunFrames(3);
+        Assert.True(markerObject == null);
+    }
+
+    [Fact]
+    public void AShellThatHitsASeekerDroneStunsItForTwoSecondsThenItChasesAgain()
+    {
+        Vector3 start = tank.transform.position + new Vector3(4f, 0f, 0f);
+        GameObject drone = Object.Instantiate(Scenes.SeekerDronePrefab, start, Quaternion.identity);
+        ParticleSystem stun = drone.GetComponentsInChildren<ParticleSystem>().Single(particles => particles.name == "Stunned");
+        EngineLoop.RunFrames(150);
+        Fire();
+        Hit(Live<SC_Main>(), drone.transform.Find("Stun Trigger"));
+        Assert.True(stun.isPlaying);
+        EngineLoop.RunFrames(60);
+        Assert.Equal(start, drone.transform.position);
+        EngineLoop.RunFrames(60);
+        Assert.False(stun.isPlaying);
+        EngineLoop.RunFrames(30);
+        Assert.True(Vector3.Distance(drone.transform.position, tank.transform.position) < 3f);
+    }
 }
