@@ -73,6 +73,8 @@ public static class Program
         {
             tank.Tank.OnHonk += () => Console.WriteLine("Honk: " + tank.Player);
             tank.Tank.OnTankDeath += dead => Console.WriteLine("Tank destroyed: " + tank.Player);
+            tank.Tank.GetComponent<TankShooting>().OnInstallNewWeapon += weapon => Console.WriteLine(tank.Player + " installs " + weapon.weaponName);
+            tank.Tank.OnDamageTaken += damage => Console.WriteLine(tank.Player + " hit by " + damage.Attacker + " (weapon " + damage.WeaponID + "), health " + tank.Health);
         };
         LevelManager.OnThemeChanged += theme => Console.WriteLine("Theme: " + theme);
         ControlSchemeDetecter.OnControlSchemeChanged += (scheme, type) => Console.WriteLine("Control scheme: " + scheme + " " + type);
