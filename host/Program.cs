@@ -7,7 +7,8 @@ using UnityEngine.SceneManagement;
 /// <summary>
 /// The engine's part: builds the scenes, runs frames and reads commands from standard input, one a
 /// line: frames N, press P ACTION, release P ACTION, key KEY (down, or up again), debug LEVEL (the
-/// debug feature level: ALL, INDIVIDUAL or NONE), quit. Besides what
+/// debug feature level: ALL, INDIVIDUAL or NONE), quit. The first scene is the one the build starts with,
+/// or the registered scene named by the first argument, as the Unity editor plays any scene. Besides what
 /// the game logs, it prints the states and events the game raises on its way.
 /// </summary>
 public static class Program
@@ -16,13 +17,14 @@ public static class Program
     private static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
     private static GameManager gameManager;
     private static string networkText;
+    private static string sceneName;
 
-    public static void Main()
+    public static void Main(string[] args)
     {
         Scenes.Register();
         Watch();
         EngineLoop.FixedStep += Triggers;
-        SceneManager.LoadScene(Scenes.FirstScene);
+        SceneManager.LoadScene(args.Length > 0 ? args[0] : Scenes.FirstScene);
 
         string line;
         while ((line = Console.ReadLine()) != null)
@@ -88,6 +90,11 @@ public static class Program
         InitBolt.OnInitBoltStateChanged += state => Console.WriteLine("Connection: " + state);
         EngineLoop.EndOfFrame += () =>
         {
+            if (SceneManager.GetActiveScene().name != sceneName)
+            {
+                sceneName = SceneManager.GetActiveScene().name;
+                Console.WriteLine("Scene: " + sceneName);
+            }
             // The connection text InitBoltUI sets.
             GameObject info = GameObject.Find("Network Info Text");
             string text = info != null ? info.GetComponent<TMPro.TextMeshProUGUI>().text : null;
