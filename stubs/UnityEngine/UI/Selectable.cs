@@ -73,27 +73,12 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable
     {
-        [System.Serializable]
-        public class ToggleEvent : UnityEvent<bool>
-        {
-        }
-
         [SerializeField] private bool on = true;
-
-        [field: SerializeField]
-        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
 
         public bool isOn
         {
             get { return on; }
-            set
-            {
-                if (on != value)
-                {
-                    on = value;
-                    onValueChanged.Invoke(value);
-                }
-            }
+            set { on = value; }
         }
     }
 
