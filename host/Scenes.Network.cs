@@ -92,6 +92,18 @@ public static partial class Scenes
         GameObject empty = Obj("Empty Lobby", network.transform);
         GameObject local = Obj("Local Lobby", network.transform);
         GameObject online = Obj("Online Lobby", network.transform);
+        // The online session's lobby shows the session privacy lever while online; shots of
+        // player one pull it.
+        GameObject lever = Obj("Session Privacy Lever", empty.transform);
+        GameObject handle = Obj("Lever", lever.transform);
+        handle.transform.rotation = Quaternion.Euler(0, 0, 30);
+        Add<BoxCollider>(handle);
+        Add<InteractableCollider>(handle);
+        handle.layer = LayerMask.NameToLayer("InteractableCollider");
+        Add<SessionSwitch>(lever, "rotationCurve", curve, "heatupCurve", curve, "lever", handle.transform,
+            "motorShake", Add<MotorShake>(lever), "yesText", Text("Yes", lever.transform), "noText", Text("No", lever.transform),
+            "selectedColor", Color.white, "deselectedColor", Color.gray, "icTrigger", Add<IC_GeneralTrigger>(handle));
+        Add<OnlineLobbyFunctionality>(empty, "sessionPrivacyToggle", lever);
 
         Add<Network_SessionManager>(initBolt);
         Add<BoltEntityLoadingCallbacks>(network);

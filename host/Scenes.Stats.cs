@@ -4,8 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// The main scene's Steam, stats, achievements, analytics and progression objects. Steam listens
-/// first, then the achievements, then the stats that raise them. Steam_GameInviteHandler is left
-/// out: a test resumes a host migration in single-player mode, where it finds no room properties.
+/// first, then the achievements, then the stats that raise them.
 /// </summary>
 public static partial class Scenes
 {
@@ -17,6 +16,7 @@ public static partial class Scenes
         Add<Steam_MySteamInfo>(steam);
         Add<Steam_RichPresenceHandler>(steam);
         Add<Steam_GameOverlayHandler>(steam);
+        Add<Steam_GameInviteHandler>(steam);
 
         GameObject stats = Obj("Stats And Achievements");
         Add<Tanknarok_Achievements>(stats);

@@ -279,6 +279,7 @@ public class CameraFXTests : GameTest
         Assert.Equal((InitBolt.BoltState.StartingSinglePlayer, true), seen[0]);
         Assert.Equal((InitBolt.BoltState.RunningSinglePlayer, false), seen[^1]);
 
+        HostOnce();
         Network_HostMigration.OnHostMigrationStart();
         UnityEngine.Object.FindObjectOfType<FaderController>().ToggleFader(false);
         Assert.Equal(true, parameters["Active"]);

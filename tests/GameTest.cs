@@ -51,6 +51,15 @@ public abstract class GameTest : EngineTest
         }
     }
 
+    // Hosts as the lobby's server pad does: no session can be made here, so it falls back to local
+    // play, keeping the room properties InitBolt made. Tests raising online states by hand in local
+    // play host first, so the listeners find what an online server has.
+    protected static void HostOnce()
+    {
+        UnityEngine.Object.FindObjectOfType<InitBolt>().CreateServer();
+        EngineLoop.RunFrames(10);
+    }
+
     protected static void Press(int player, string action)
     {
         ReInput.players.GetPlayer(player).Press(action);

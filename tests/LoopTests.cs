@@ -313,6 +313,7 @@ public class LoopTests : LoopTest
     public void AHostMigrationMidRoundLoadsTheNextLevelAndAClientRoleOnlyFollows()
     {
         Boot();
+        HostOnce();
         StartMatch();
         int resumed = 0;
         GameManager.OnGameResuming += () => resumed++;

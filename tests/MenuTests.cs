@@ -277,8 +277,10 @@ public class MenuTests : GameTest
         Assert.Equal((1f, 1f), (info.alpha, label.alpha));
         Assert.Equal("Europe", region.text);
 
-        InitBolt.OnInitBoltStateChanged(InitBolt.InitBoltState.OnRunningOnlineServer);
-        EngineLoop.RunFrames(31);
+        // Hosting shows the best region, then hides the labels.
+        HostOnce();
+        Assert.Equal("Russia East", region.text);
+        EngineLoop.RunFrames(21);
         Assert.Equal((0f, 0f), (info.alpha, label.alpha));
     }
 

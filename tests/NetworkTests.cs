@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using Bolt;
 using Rewired;
+using Steamworks;
 using TMPro;
 using UdpKit;
 using UnityEngine;
@@ -122,6 +123,8 @@ public class NetworkTests : GameTest
         Assert.Equal(NetworkState.ONLINE, GameManager.networkState);
         Assert.Equal("0", Find<TextMeshProUGUI>("Online Player Count").text);
 
+        string published = null;
+        InitBolt.OnInitBoltStateChanged += state => published ??= state == InitBolt.InitBoltState.OnRunningOnlineServer ? Connect : null;
         StandOnPad(Network_ModeSelection.SelectionMode.SERVER);
 
         Assert.Equal(new[] { InitBolt.InitBoltState.OnStartingOnlineServer, InitBolt.InitBoltState.OnRunningOnlineServer,
@@ -134,6 +137,10 @@ public class NetworkTests : GameTest
         string code = GUIUtility.systemCopyBuffer;
         Assert.Matches("^[1-9][0-9]{5}$", code);
         Assert.Equal(BoltRegions.BoltRegion.JAPAN, BoltRegions.GetRegionFromID(code));
+        // The invite handler gave friends the room's host name to join by while hosting, and
+        // withdrew it in local play.
+        Assert.Equal(InitBolt.ServerInfo["host"], published);
+        Assert.Equal("", Connect);
     }
 
     [Fact]
@@ -220,19 +227,29 @@ public class NetworkTests : GameTest
         Assert.True(BoltNetwork.IsClient);
     }
 
+    private static string Connect => SteamFriends.GetFriendRichPresence(SteamUser.GetSteamID(), "connect");
+
+    // A friend's join request as Steam gives it: the friend's "connect" rich presence names the
+    // match (the stand-in keeps only this user's rich presence, so the friend is this user).
+    private static void Invite(string match)
+    {
+        SteamFriends.SetRichPresence("connect", match);
+        Callback<GameRichPresenceJoinRequested_t>.Raise(new GameRichPresenceJoinRequested_t { m_steamIDFriend = SteamUser.GetSteamID() });
+    }
+
     [Fact]
     public void AnInviteJoinsByMatchNameFromTheLocalLobbyOnlyAndFallsBackWithConnectionFailed()
     {
         int denied = 0;
         InitBolt.OnRichPresenceDenied += () => denied++;
-        InitBolt.AttemptConnectionWithRichPressence("12" + Guid.NewGuid());
+        Invite("12" + Guid.NewGuid());
         EngineLoop.RunFrames(3);
         Assert.Equal(BoltRegions.BoltRegion.USAWEST, InitBolt.regionCode);
         Assert.Equal(InitBolt.BoltState.RunningClient, InitBolt.boltState);
         Assert.Equal("Finding game by ID", texts[0]);
 
         // Invites are taken from the local lobby only.
-        InitBolt.AttemptConnectionWithRichPressence("7" + Guid.NewGuid());
+        Invite("7" + Guid.NewGuid());
         Assert.Equal(1, denied);
 
         // The join is retried five times, each with the player's connection info, then given up.
@@ -241,6 +258,30 @@ public class NetworkTests : GameTest
         Assert.Equal(InitBolt.InitBoltState.OnConnectionFailed, states[^3]);
         Assert.Equal("Connection failed", texts[^3]);
         AssertBackInLocalPlay();
+    }
+
+    [Fact]
+    public void AHostSeesThePrivacyLeverClosedAndPlayerOnesShotHeatsItUntilTheSessionFails()
+    {
+        // Hosting, as the server pad does: the session fails here a frame after the server runs,
+        // too soon for the three shots that switch the lever.
+        EnterOnlineLobby();
+        InitBolt.CreateServer();
+        EngineLoop.RunFrames(2);
+        Assert.Equal(InitBolt.BoltState.RunningOnlineServer, InitBolt.boltState);
+        Transform lever = GameObject.Find("Session Privacy Lever").transform;
+        Assert.Equal((Color.gray, Color.white), (lever.Find("Yes").GetComponent<TMP_Text>().color, lever.Find("No").GetComponent<TMP_Text>().color));
+        Transform handle = lever.Find("Lever");
+        Quaternion closed = handle.rotation;
+
+        BaseShot shell = new GameObject("Shell").AddComponent<BaseShot>();
+        shell.Owner = Players.PLAYER1;
+        handle.GetComponent<InteractableCollider>().ExternalTrigger(shell.gameObject, false);
+        EngineLoop.RunFrame();
+        Assert.True(handle.rotation.z < closed.z);
+        AssertBackInLocalPlay();
+        Assert.Null(GameObject.Find("Session Privacy Lever"));
+        Assert.Equal(false, InitBolt.ServerInfo["open"]);
     }
 
     [Fact]

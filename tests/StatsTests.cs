@@ -208,7 +208,7 @@ public class StatsTests : GameTest, IDisposable
     }
 
     [Fact]
-    public void SteamGivesTheNameRichPresenceInvitesAndOverlayOpenings()
+    public void SteamGivesTheNameRichPresenceAndOverlayOpenings()
     {
         var names = new List<string>();
         Steam_MySteamInfo.OnNickNameSet += names.Add;
@@ -231,15 +231,6 @@ public class StatsTests : GameTest, IDisposable
         Callback<GameOverlayActivated_t>.Raise(new GameOverlayActivated_t { m_bActive = 1 });
         Callback<GameOverlayActivated_t>.Raise(new GameOverlayActivated_t { m_bActive = 0 });
         Assert.Equal(1, homePresses);
-
-        // A friend's join request joins the match their rich presence names.
-        new GameObject("Steam Invites").AddComponent<Steam_GameInviteHandler>();
-        EngineLoop.RunFrame();
-        string match = "12" + Guid.NewGuid();
-        SteamFriends.SetRichPresence("connect", match);
-        Callback<GameRichPresenceJoinRequested_t>.Raise(new GameRichPresenceJoinRequested_t { m_steamIDFriend = SteamUser.GetSteamID() });
-        Assert.Equal(match, InitBolt.matchName);
-        Assert.Equal(InitBolt.ConnectionState.ATTEMPTING_TO_CONNECT, InitBolt.connectionState);
     }
 
     // Runs the frames with the log captured and gives it.
