@@ -59,9 +59,9 @@ public class Network_WC_ControlledMissile : GlobalEventListener {
         }
         weapon.Initialized = true;
 
-        // Only clients get this event; the server already linked the shot through
-        // SetupShotInfoExternal.
-        SpawnedControlledMissileEvent newEvent = SpawnedControlledMissileEvent.Create(GlobalTargets.OnlyClients);
+        // Every peer, the server too, links the weapon to the shot and launches it on this event;
+        // the server set the shot's info through SetupShotInfoExternal above.
+        SpawnedControlledMissileEvent newEvent = SpawnedControlledMissileEvent.Create(GlobalTargets.Everyone);
         newEvent.Owner = controlledMissileEntity.NetworkId;
         newEvent.Player = (int)weapon.Owner;
         newEvent.Send();

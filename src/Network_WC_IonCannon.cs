@@ -62,7 +62,7 @@ public class Network_WC_IonCannon : GlobalEventListener {
         }
         weapon.Initialized = true;
 
-        SpawnedIonCannonEvent newEvent = SpawnedIonCannonEvent.Create(GlobalTargets.OnlyClients);
+        SpawnedIonCannonEvent newEvent = SpawnedIonCannonEvent.Create(GlobalTargets.Everyone);
         newEvent.Owner = ionCannonEntity.NetworkId;
         newEvent.Player = (int)weapon.Owner;
         newEvent.Send();

@@ -319,11 +319,6 @@ public class NpcTests : GameTest
         bot.GetComponent<TankShooting>().SetWeapon(Resources.Load<WeaponInstallation>(AssetPathsUtil.weaponInstallations + "/ControlledMissile"));
         SC_ControlledMissileBehaviour missile = null;
         RunUntil(() => (missile = System.Array.Find(Object.FindObjectsOfType<SC_ControlledMissileBehaviour>(), m => m.gameObject.activeSelf)) != null);
-        // Local play never raises the spawn event (it goes to clients only); it is raised here as on a client.
-        SpawnedControlledMissileEvent spawned = SpawnedControlledMissileEvent.Create(Bolt.GlobalTargets.Everyone);
-        spawned.Owner = missile.GetComponent<BoltEntity>().NetworkId;
-        spawned.Player = (int)Players.PLAYER2;
-        spawned.Send();
 
         Transform player = Tank(Players.PLAYER1).transform;
         float Apart() => Vector3.Distance(Vector3.Scale(missile.transform.position, new Vector3(1, 0, 1)), player.position);

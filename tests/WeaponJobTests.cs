@@ -328,10 +328,7 @@ public class WeaponJobTests : GameTest
         WC_IonCannon weapon = (WC_IonCannon)Install("Ion Cannon").CurrentAddonWeapon.Weapon;
         SC_IonCannonBehaviour cannon = Live<SC_IonCannonBehaviour>();
         Assert.Equal(17, cannon.shotInfo.weaponID);
-        // Bolt sends the spawn to clients only; here the host's own tank takes it as a client would.
-        SpawnedIonCannonEvent spawned = SpawnedIonCannonEvent.Create(Bolt.GlobalTargets.Everyone);
-        spawned.Owner = cannon.GetComponent<BoltEntity>().NetworkId;
-        spawned.Send();
+        Assert.Same(cannon, weapon.IonCannon);
         EngineLoop.RunFrames(30);
         Vector3 aim = weapon.transform.position + weapon.transform.forward * 10f;
         Assert.Equal(aim.x, cannon.transform.position.x, 1);
@@ -358,15 +355,12 @@ public class WeaponJobTests : GameTest
         Color rim = tank.TankProperties.PlayerMaterial.GetColor("_RimColor");
         Assert.Equal(rim, dummy.GetComponentInChildren<MeshRenderer>().material.GetColor("_RimColor"));
 
+        // The shot the tank fires is linked to its weapon and launched; the dummy goes back, hidden.
         Fire("tank_ShootAddon", 1);
-        Assert.Null(dummy.transform.parent);
         SC_ControlledMissileBehaviour missile = Live<SC_ControlledMissileBehaviour>();
-        Assert.Equal(18, missile.shotInfo.weaponID);
-        SpawnedControlledMissileEvent spawned = SpawnedControlledMissileEvent.Create(Bolt.GlobalTargets.Everyone);
-        spawned.Owner = missile.GetComponent<BoltEntity>().NetworkId;
-        spawned.Send();
-        EngineLoop.RunFrames(2);
+        Assert.Equal((18, true), (missile.shotInfo.weaponID, missile.transform.Find("Visual").gameObject.activeSelf));
         Assert.Same(missile, weapon.Missile);
+        Assert.Equal((weapon.transform.Find("Visual"), false), (dummy.transform.parent, dummy.gameObject.activeSelf));
 
         Steer(Vector3.right);
         Vector3 launched = missile.transform.position;
