@@ -27,10 +27,12 @@ public static partial class Scenes
         Add<AreaOfEffect>(aoe);
         AoePool = Pool("AreaOfEffect", aoe, 8);
 
+        // The IDs the code names (stats, achievements): 2 controlled missile, 4 main gun, 10 laser, 11 empty
+        // add-on, 24 krokogator, 25 minigun, 27 boomstick (the bio rifle); the others take free IDs.
         Barrel(4, "Main", Weapon<WC_Main, TankVisual>("Main", Shot<SC_Main>(Prefab("Shell"), "speed", 20f), int.MaxValue, 0.3f,
             "powerupType", PowerupType.MAIN));
         GameObject shell = Prefab("Explosive Shell");
-        Barrel(2, "Explosive", Weapon<WC_Explosive, TankVisual>("Explosive", Shot<SC_Explosive>(shell, "speed", 15f, "impactRadius", 3f,
+        Barrel(18, "Explosive", Weapon<WC_Explosive, TankVisual>("Explosive", Shot<SC_Explosive>(shell, "speed", 15f, "impactRadius", 3f,
             "trail", Child<ParticleSystem>(shell, "Trail"))));
         Barrel(3, "Grenades", Weapon<WC_Grenades, TankVisual>("Grenades", Grenade("Grenade", "speed", 10f, "warningTargetPrefab", Marker("Grenade Marker")), 3));
         shell = Prefab("Cluster Shell");
@@ -46,18 +48,18 @@ public static partial class Scenes
         GameObject krokogator = Weapon<WC_Krokogator, TV_Krokogator>("Krokogator", Shot<KrokogatorEggShot>(Prefab("Krokogator Egg"), "speed", 8f), 2);
         Set(krokogator.GetComponent<TV_Krokogator>(), "launcherArm", Child<Transform>(krokogator, "Launcher Arm"), "rotationCurve", curve,
             "dummyEgg", Child<Transform>(krokogator, "Dummy Egg"), "dummyEggScaleCurve", curve);
-        Addon(6, "Krokogator", krokogator);
+        Addon(24, "Krokogator", krokogator);
         GameObject bio = Prefab("Bio Blob");
         Add<SphereCollider>(bio).isTrigger = true;
         GameObject blob = Child<MeshRenderer>(bio, "Visual").gameObject;
-        Barrel(7, "Bio Rifle", Weapon<WC_BioRifle, TankVisual>("Bio Rifle", Shot<SC_BioRifle>(bio, "speed", 10f, "maxDuration", 5f,
+        Barrel(27, "Bio Rifle", Weapon<WC_BioRifle, TankVisual>("Bio Rifle", Shot<SC_BioRifle>(bio, "speed", 10f, "maxDuration", 5f,
             "collisionMask", Asset<LayermaskVariable>(null, "variable", (LayerMask)(1 << 8)),
             "stickMask", Asset<LayermaskVariable>(null, "variable", (LayerMask)(1 << 12 | 1 << 13)), "bubbleParticles", Child<ParticleSystem>(blob, "Bubbles"), "visual", blob.transform,
             "explosionsPerStage", new List<ParticleSystem> { Particles("Bio Explosion") }, "landingCurve", curve,
             "scaleIncreaseCurve", curve, "rejectedCurve", curve), 3));
         GameObject laser = Prefab("Laser Shot");
         Child<LineRenderer>(laser, "LaserVisual");
-        Barrel(8, "Laser", Weapon<WC_Laser, TV_Laser>("Laser", Shot<SC_Laser>(laser, "speed", 40f, "maxDistance", 4f,
+        Barrel(10, "Laser", Weapon<WC_Laser, TV_Laser>("Laser", Shot<SC_Laser>(laser, "speed", 40f, "maxDistance", 4f,
             "damageMask", ShotMask, "sparkPrefab", Particles("Laser Spark")), 3));
         CreateSpecialWeapons();
         CreateSuperWeaponsAndBuffs();
@@ -73,12 +75,12 @@ public static partial class Scenes
         GameObject minigun = Weapon<WC_Minigun, TV_Minigun>("Minigun", Shot<SC_Minigun>(Prefab("Minigun Burst"), "rngSeed", seed,
             "sparkExplosionPrefab", spark.GetComponent<ParticleSystem>(), "shotTrailPrefab", Drawn(Add<LineRenderer>(Prefab("Minigun Trail")))), 20, 0.3f);
         Set(minigun.GetComponent<TV_Minigun>(), "barrelRotatingPart", Child<Transform>(minigun, "Barrels"));
-        Barrel(9, "Minigun", minigun);
+        Barrel(25, "Minigun", minigun);
 
         GameObject volt = Prefab("Giga Volt Shot");
         Child<LineRenderer>(volt, "Core");
         Child<LineRenderer>(volt, "Squiggle");
-        Barrel(10, "Giga Volt", Weapon<WC_GigaVolt, TankVisual>("Giga Volt", Shot<SC_GigaVolt>(volt, "squiggleIntensityCurve", curve, "fadeCurve", curve,
+        Barrel(8, "Giga Volt", Weapon<WC_GigaVolt, TankVisual>("Giga Volt", Shot<SC_GigaVolt>(volt, "squiggleIntensityCurve", curve, "fadeCurve", curve,
             "damageMask", ShotMask, "sparkExplosionPool", Pool("Giga Volt Spark", Marker("Giga Volt Spark").gameObject)), 2));
 
         GameObject chain = Prefab("Chain Lightning Shot");
@@ -187,7 +189,7 @@ public static partial class Scenes
         Child<ParticleSystem>(dummy.gameObject, "Flame");
         Set(launcher.GetComponent<WC_ControlledMissile>(), "dummyMissile", dummy, "visualRoot", launcherVisual, "tanksList", TankList);
         Add<Network_WC_ControlledMissile>(launcher);
-        Addon(18, "ControlledMissile", launcher, PowerupSpawnerElement.PowerupTier.TIER3);
+        Addon(2, "ControlledMissile", launcher, PowerupSpawnerElement.PowerupTier.TIER3);
 
         GameObject shield = Weapon<Weapon, TV_Shield>("Shield", null, 1, 0f, "duration", 3f);
         Set(shield.GetComponent<TV_Shield>(), "shield", Add<Shield>(Child<MeshRenderer>(shield, "Shield").gameObject));

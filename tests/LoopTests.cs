@@ -515,7 +515,7 @@ public class LoopTests : LoopTest
         foreach (TankPropertiesContent tank in Scenes.TankList.Variable)
         {
             TankShooting shooting = tank.Tank.GetComponent<TankShooting>();
-            Assert.Equal(2, shooting.CurrentBarrelWeapon.ID);
+            Assert.Equal(18, shooting.CurrentBarrelWeapon.ID);
             Assert.Equal("Explosive", Get<WeaponInstallation>(shooting, "initialBarrelWeapon").weaponName);
         }
         Input.SetKey(KeyCode.LeftControl, false);

@@ -194,7 +194,7 @@ public class NpcTests : GameTest
 
         // The egg fired spawns its creature out of sight and places it where it lands.
         KrokogatorBehaviour krokogator = Object.FindObjectOfType<KrokogatorBehaviour>();
-        Assert.Equal((Players.PLAYER1, 6, new Vector3(200, 0, 200)), (krokogator.owner, krokogator.ShotInfo.weaponID, krokogator.transform.position));
+        Assert.Equal((Players.PLAYER1, 24, new Vector3(200, 0, 200)), (krokogator.owner, krokogator.ShotInfo.weaponID, krokogator.transform.position));
         KrokogatorEggShot egg = Object.FindObjectOfType<KrokogatorEggShot>();
         Call(egg, "CheckCollision", new RaycastHit { collider = new GameObject("Ground") { layer = 13 }.AddComponent<BoxCollider>(), point = new Vector3(0, 0, 3) });
         Assert.Equal(new Vector3(0, 0.3f, 3), krokogator.transform.position);

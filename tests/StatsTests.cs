@@ -116,7 +116,7 @@ public class StatsTests : GameTest, IDisposable
         Powerup powerup = Object.FindObjectOfType<Powerup>();
         powerup.SetPowerupType(Resources.Load<PowerupSpawnerElement>(AssetPathsUtil.powerupElements + "/Explosive"));
         Touch(powerup, Scenes.TankList.GetTank(Players.PLAYER2).Tank.GetComponent<Collider>());
-        Assert.Equal((2, Players.PLAYER2), installs[^1]);
+        Assert.Equal((18, Players.PLAYER2), installs[^1]);
         Kill(Players.PLAYER1);
         EngineLoop.RunFrames(700);
         Assert.Equal(new[] { Achv.participationaward, Achv.healthy, Achv.myrighttriggeraintworkin }, unlocked);

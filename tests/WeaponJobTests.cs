@@ -99,8 +99,8 @@ public class WeaponJobTests : GameTest
         Assert.Equal("Hull", shooting.CurrentAddonWeapon.Weapon.transform.parent.name);
 
         foreach (var (weapon, action, id) in new[] { ("Grenades", "tank_ShootBarrel", 3), ("Fragmenting", "tank_ShootBarrel", 5),
-            ("Krokogator", "tank_ShootAddon", 6), ("Bio Rifle", "tank_ShootBarrel", 7), ("Laser", "tank_ShootBarrel", 8),
-            ("Explosive", "tank_ShootBarrel", 2) })
+            ("Krokogator", "tank_ShootAddon", 24), ("Bio Rifle", "tank_ShootBarrel", 27), ("Laser", "tank_ShootBarrel", 10),
+            ("Explosive", "tank_ShootBarrel", 18) })
         {
             Install(weapon);
             Fire(action);
@@ -157,7 +157,7 @@ public class WeaponJobTests : GameTest
         Assert.Equal(2, first.CurrentStage);
 
         Raise(first.gameObject, "OnTriggerEnter", target.GetComponent<Collider>());
-        Assert.Equal((Players.PLAYER1, 7, 2f), (damages[0].Attacker, damages[0].WeaponID, damages[0].HitPoints));
+        Assert.Equal((Players.PLAYER1, 27, 2f), (damages[0].Attacker, damages[0].WeaponID, damages[0].HitPoints));
         Assert.False(first.gameObject.activeSelf);
     }
 
@@ -358,7 +358,7 @@ public class WeaponJobTests : GameTest
         // The shot the tank fires is linked to its weapon and launched; the dummy goes back, hidden.
         Fire("tank_ShootAddon", 1);
         SC_ControlledMissileBehaviour missile = Live<SC_ControlledMissileBehaviour>();
-        Assert.Equal((18, true), (missile.shotInfo.weaponID, missile.transform.Find("Visual").gameObject.activeSelf));
+        Assert.Equal((2, true), (missile.shotInfo.weaponID, missile.transform.Find("Visual").gameObject.activeSelf));
         Assert.Same(missile, weapon.Missile);
         Assert.Equal((weapon.transform.Find("Visual"), false), (dummy.transform.parent, dummy.gameObject.activeSelf));
 
@@ -370,7 +370,7 @@ public class WeaponJobTests : GameTest
 
         target.transform.position = missile.transform.position;
         Raise(missile.gameObject, "OnTriggerEnter", target.GetComponent<Collider>());
-        Assert.Equal((Players.PLAYER1, 18), (damages[0].Attacker, damages[0].WeaponID));
+        Assert.Equal((Players.PLAYER1, 2), (damages[0].Attacker, damages[0].WeaponID));
         EngineLoop.RunFrame();
         Assert.True(missile == null);
     }
