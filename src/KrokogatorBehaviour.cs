@@ -623,6 +623,10 @@ public class KrokogatorBehaviour : EntityBehaviour<IKrokogator>
 					var shotDidDamage = biteTargetTank.Damage(new Damage(damage, owner, ShotInfo.weaponID, Damage.DamageType.HITPOINT, Vector3.zero));
 					ImpactData.SingleData impact = new ImpactData.SingleData(owner, biteTargetTank.tag, shotDidDamage, damage);
 					ShotInfo.impactData.Add(impact);
+					// The egg's ShotInfo was reported when the creature hatched, so a deadly bite counts
+					// as the egg weapon's kill here.
+					if (shotDidDamage)
+						Tanknarok.Stats.Stats_Weapon.RegisterKill(ShotInfo, impact);
 				}
 				// Subtracting instead of zeroing keeps the leftover, so the hit rate does not
 				// drift with step size.

@@ -182,6 +182,30 @@ public class StatsTests : GameTest, IDisposable
     }
 
     [Fact]
+    public void AKrokogatorsDeadlyBiteIsItsEggWeaponsKillOnTheKrokogatorStatAndAchievement()
+    {
+        Saved("Krokogator", 19);
+        Boot();
+        StartMatch();
+        TankShooting shooting = Scenes.TankList.GetTank(Players.PLAYER1).Tank.GetComponent<TankShooting>();
+        shooting.SetWeapon(Resources.Load<WeaponInstallation>(AssetPathsUtil.weaponInstallations + "/Krokogator"));
+        EngineLoop.RunFrames(40);
+        shooting.FireAddonWeapon();
+        EngineLoop.RunFrame();
+
+        // The hatched creature bites the second tank, as its bite ray would find it.
+        KrokogatorBehaviour krokogator = Object.FindObjectOfType<KrokogatorBehaviour>();
+        TankBehaviour victim = Scenes.TankList.GetTank(Players.PLAYER2).Tank;
+        Set(krokogator, "biteTargetTank", victim);
+        Set(krokogator, "chaseTarget", victim.TankHull);
+        typeof(KrokogatorBehaviour).GetMethod("ChangeKrokogatorState", BindingFlags.Instance | BindingFlags.NonPublic)
+            .Invoke(krokogator, new object[] { KrokogatorBehaviour.KrokogatorState.BITING_TARGET });
+        EngineLoop.RunFrame();
+        Assert.Equal((0, 20, 20), (victim.TankProperties.Health, Stats_Weapon.GetKilledByWeaponStat(24), SteamStat("kills_krokogator")));
+        Assert.Contains(Achv.krokogatordundee, unlocked);
+    }
+
+    [Fact]
     public void BrokenInteractablesCountForTheLocalTankThatBrokeThem()
     {
         Boot();
