@@ -192,7 +192,9 @@ public class EditorTests : GameTest
     [Fact]
     public void ASavedLevelLoadsBackInTheEditorAndInAMatchWithTheSameObjects()
     {
-        string file = Scenes.CustomLevelsFolder + "Natural/EditorTest.json";
+        // A name of the run's own: the editor saves into the build's Resources folder, which runs share.
+        string name = "EditorTest" + System.Guid.NewGuid().ToString("N");
+        string file = Scenes.CustomLevelsFolder + "Natural/" + name + ".json";
         try
         {
             editor.EnterEditState("Natural");
@@ -213,7 +215,7 @@ public class EditorTests : GameTest
 
             editor.SaveButton();
             Text levelName = Field<GameObject>("saveLevelUI").AddComponent<Text>();
-            levelName.text = "EditorTest";
+            levelName.text = name;
             editor.SaveLevel(levelName);
             Assert.False(Shown("saveLevelUI"));
             Newtonsoft.Json.Linq.JObject json = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file));
@@ -223,16 +225,16 @@ public class EditorTests : GameTest
             editor.SelectTheme();
             editor.LoadButton();
             EngineLoop.RunFrame();
-            Object.FindObjectsOfType<CustomLevelLabel>().Single(label => label.GetComponentInChildren<Text>().text == "EditorTest").Clicked();
+            Object.FindObjectsOfType<CustomLevelLabel>().Single(label => label.GetComponentInChildren<Text>().text == name).Clicked();
             EngineLoop.RunFrame();
             Assert.True(Shown("objectListUI"));
             AssertLevel();
 
             Boot();
             StartMatch();
-            Object.FindObjectOfType<LevelManager>().DebugLoadLevel(Theme.Natural, "EditorLevels/Custom/Natural/EditorTest");
+            Object.FindObjectOfType<LevelManager>().DebugLoadLevel(Theme.Natural, "EditorLevels/Custom/Natural/" + name);
             EngineLoop.RunFrames(120);
-            Assert.Equal("EditorTest", LevelManager.CurrentLevel);
+            Assert.Equal(name, LevelManager.CurrentLevel);
             AssertLevel();
         }
         finally

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Reflection;
 using Tanknarok.Localization;
 using TMPro;
@@ -11,18 +10,6 @@ using Xunit;
 
 public class MenuTests : GameTest
 {
-    private static readonly string dataPath = Path.Combine(Path.GetTempPath(), "menu-tests");
-
-    // Saved settings start empty, in a folder of these tests' own.
-    public MenuTests()
-    {
-        if (Directory.Exists(dataPath))
-        {
-            Directory.Delete(dataPath, true);
-        }
-        Application.persistentDataPath = dataPath;
-    }
-
     // Boots to the lobby with player 1's tank in it, so the game is STARTED and the menu listens.
     private static void Join()
     {
@@ -210,7 +197,7 @@ public class MenuTests : GameTest
         EngineLoop.Reset();
         ResetGameStatics();
         Scenes.Register();
-        Application.persistentDataPath = dataPath;
+        Application.persistentDataPath = DataFolder;
         Boot();
         Assert.Equal(SystemLanguage.Norwegian, Localize.currentLanguage);
     }

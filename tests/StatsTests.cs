@@ -13,21 +13,13 @@ using Achv = AchievementsAndStatsStrings.Achievements;
 using Object = UnityEngine.Object;
 
 // Lifetime stats, achievements and their copies on Steam, with PlayerPrefs in a folder of the test's own.
-public class StatsTests : GameTest, IDisposable
+public class StatsTests : GameTest
 {
-    private readonly string folder = Path.Combine(Path.GetTempPath(), "stats-" + Guid.NewGuid());
     private readonly List<Achv> unlocked = new List<Achv>();
 
     public StatsTests()
     {
-        Application.persistentDataPath = folder;
         Tanknarok_Achievements.OnUnlockAchievement += unlocked.Add;
-    }
-
-    void IDisposable.Dispose()
-    {
-        Dispose();
-        Directory.Delete(folder, true);
     }
 
     private static int SteamStat(string name)
@@ -302,7 +294,7 @@ public class StatsTests : GameTest, IDisposable
         Assert.Equal(Players.PLAYER2, match.winner);
         Assert.Equal(1, match.playerKills);
         Assert.Equal(1, match.killsByWeapon[4]);
-        string report = File.ReadAllText(Path.Combine(folder, "TANKNAROK_MatchData_0.txt"));
+        string report = File.ReadAllText(Path.Combine(DataFolder, "TANKNAROK_MatchData_0.txt"));
         Assert.Contains("Rounds played: 3", report);
         Assert.Contains("Score: 0 | 1 | 0 | 0", report);
         Assert.Contains("1 kills with weapon Main (id 4)", report);
