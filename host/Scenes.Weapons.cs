@@ -31,6 +31,8 @@ public static partial class Scenes
         // add-on, 24 krokogator, 25 minigun, 27 boomstick (the bio rifle); the others take free IDs.
         Barrel(4, "Main", Weapon<WC_Main, TankVisual>("Main", Shot<SC_Main>(Prefab("Shell"), "speed", 20f), int.MaxValue, 0.3f,
             "powerupType", PowerupType.MAIN));
+        // Every tank starts with the main gun: the stations never hand it out.
+        Resources.Load<PowerupSpawnerElement>(AssetPathsUtil.powerupElements + "/Main").ignoredBySpawner = true;
         GameObject shell = Prefab("Explosive Shell");
         Barrel(18, "Explosive", Weapon<WC_Explosive, TankVisual>("Explosive", Shot<SC_Explosive>(shell, "speed", 15f, "impactRadius", 3f,
             "trail", Child<ParticleSystem>(shell, "Trail"))));
