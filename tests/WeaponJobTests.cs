@@ -449,6 +449,8 @@ public class WeaponJobTests : GameTest
             fieldValues = new List<object> { "", true, true, true, true, false, 0.0 } }, "PowerupSpawn");
         PowerupSpawn station = entity.GetComponent<PowerupSpawn>();
         var tiers = new List<PowerupSpawnerElement.PowerupTier>();
+        // The draws follow a seed of the test's own, not the one the level's clock-seeded theme draw left.
+        Random.InitState(0);
         for (int i = 0; i < 88; i++)
         {
             PowerupPickupEvent pickup = PowerupPickupEvent.Create(Bolt.GlobalTargets.Everyone, Bolt.ReliabilityModes.ReliableOrdered);
