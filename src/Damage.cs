@@ -17,7 +17,6 @@ public class Damage
     private float hitPoints;
     private Players attacker;
     private int weaponID;
-    private Vector3 direction;
 
     public Damage(float hitPoints, Players attacker, int weaponID, DamageType damageType, Vector3 direction)
     {
@@ -25,7 +24,6 @@ public class Damage
         this.attacker = attacker;
         this.weaponID = weaponID;
         this.damageType = damageType;
-        this.direction = direction;
     }
 
     /// <summary>
@@ -36,6 +34,4 @@ public class Damage
     public Players Attacker => attacker;
 
     public int WeaponID => weaponID;
-
-    public Vector3 Direction => direction;
 }
