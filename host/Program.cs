@@ -14,7 +14,6 @@ using UnityEngine.SceneManagement;
 public static class Program
 {
     private static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-    private static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
     private static GameManager gameManager;
     private static string networkText;
     private static string sceneName;
@@ -23,7 +22,6 @@ public static class Program
     {
         Scenes.Register();
         Watch();
-        EngineLoop.FixedStep += Triggers;
         SceneManager.LoadScene(args.Length > 0 ? args[0] : Scenes.FirstScene);
 
         string line;
@@ -111,46 +109,5 @@ public static class Program
                 gameManager.OnGameLoopStateChanged += state => Console.WriteLine("Game loop state: " + state);
             }
         };
-    }
-
-    // The physics engine's part for trigger spheres: one that overlaps a solid sphere raises
-    // OnTriggerEnter, then OnTriggerStay each fixed step, then OnTriggerExit, on the trigger's object.
-    private static void Triggers()
-    {
-        HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
-        SphereCollider[] spheres = UnityEngine.Object.FindObjectsOfType<SphereCollider>();
-        foreach (SphereCollider trigger in spheres)
-        {
-            foreach (SphereCollider body in spheres)
-            {
-                if (trigger.isTrigger && !body.isTrigger && trigger.enabled && body.enabled
-                    && Vector3.Distance(trigger.transform.position, body.transform.position) < trigger.radius + body.radius)
-                {
-                    now.Add((trigger, body));
-                    SendTrigger(trigger, touching.Contains((trigger, body)) ? "OnTriggerStay" : "OnTriggerEnter", body);
-                }
-            }
-        }
-        foreach ((Collider trigger, Collider body) in touching)
-        {
-            if (!now.Contains((trigger, body)) && trigger != null && trigger.gameObject.activeInHierarchy)
-            {
-                SendTrigger(trigger, "OnTriggerExit", body);
-            }
-        }
-        touching = now;
-    }
-
-    private static void SendTrigger(Collider trigger, string message, Collider other)
-    {
-        foreach (MonoBehaviour behaviour in trigger.GetComponentsInChildren<MonoBehaviour>())
-        {
-            System.Reflection.MethodInfo method = behaviour.GetType().GetMethod(message,
-                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-            if (behaviour.gameObject == trigger.gameObject && behaviour.isActiveAndEnabled && method != null)
-            {
-                method.Invoke(behaviour, new object[] { other });
-            }
-        }
     }
 }

@@ -26,6 +26,7 @@ public static partial class Scenes
         // Scenery every level holds: static meshes combined per material, props with random materials.
         GameObject scenery = EngineLoop.CreatePrefab("Scenery");
         Add<LevelEntity>(scenery, "objectID", "Scenery", "type", ObjectType.DEFAULT);
+        Ground(scenery.transform);
         Add<MaterialPropertyOverride>(SceneryMesh("Ground", scenery.transform, 40000), "offsetX", 0.5f, "offsetY", 0.25f);
         Material rock = new Material((Shader)null);
         Add<RandomMaterialVariant>(SceneryMesh("Rocks", scenery.transform, 30000, rock));

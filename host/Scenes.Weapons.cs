@@ -29,7 +29,7 @@ public static partial class Scenes
 
         // The IDs the code names (stats, achievements): 2 controlled missile, 4 main gun, 10 laser, 11 empty
         // add-on, 24 krokogator, 25 minigun, 27 boomstick (the bio rifle); the others take free IDs.
-        Barrel(4, "Main", Weapon<WC_Main, TankVisual>("Main", Shot<SC_Main>(Prefab("Shell"), "speed", 20f), int.MaxValue, 0.3f,
+        Barrel(4, "Main", Weapon<WC_Main, TankVisual>("Main", Shot<SC_Main>(Prefab("Shell"), "speed", 40f), int.MaxValue, 0.3f,
             "powerupType", PowerupType.MAIN));
         // Every tank starts with the main gun: the stations never hand it out.
         Resources.Load<PowerupSpawnerElement>(AssetPathsUtil.powerupElements + "/Main").ignoredBySpawner = true;
@@ -284,7 +284,8 @@ public static partial class Scenes
     private static GameObject Shot<T>(GameObject shot, params object[] fields) where T : BaseShot
     {
         shot.layer = 10;
-        Add<Rigidbody>(shot);
+        // Shots fly straight or add their own gravity (SC_Main, SC_Grenade, ...); those that fall by the body's set it on.
+        Add<Rigidbody>(shot).useGravity = false;
         Set(Add<T>(shot, "collisionMask", ShotMask, "explosionPool", explosions), fields);
         return shot;
     }

@@ -45,6 +45,16 @@ public class WeaponJobTests : GameTest
         return Object.FindObjectsOfType<T>().Single();
     }
 
+    // The target stands still the given distance ahead of the tank's turret.
+    private void Ahead(float distance)
+    {
+        Transform turret = tank.GetComponent<TankShooting>().Turret;
+        Vector3 forward = turret.forward;
+        forward.y = 0;
+        target.RigidBody.position = tank.transform.position + forward.normalized * distance;
+        EngineLoop.RunFrame();
+    }
+
     // What a shot's sweep reports when it meets the target.
     private static void Hit(BaseShot shot, Component target)
     {
@@ -73,19 +83,21 @@ public class WeaponJobTests : GameTest
     {
         Weapon cannon = tank.GetComponent<TankShooting>().CurrentBarrelWeapon.Weapon;
         Assert.IsType<WC_Main>(cannon);
+        Ahead(10f);
         Fire();
 
         SC_Main shell = Live<SC_Main>();
         Assert.Equal("PLAYER1", shell.tag);
         Assert.Equal(4, shell.shotInfo.weaponID);
-        Assert.Equal(20f, Vector3.Dot(shell.GetComponent<Rigidbody>().velocity, cannon.SpawnPoint.forward), 1);
+        Assert.Equal(40f, Vector3.Dot(shell.GetComponent<Rigidbody>().velocity, cannon.SpawnPoint.forward), 1);
 
-        Hit(shell, target);
+        EngineLoop.RunFrames(20);
         Damage damage = Assert.Single(damages);
         Assert.Equal((Players.PLAYER1, 4, 1f), (damage.Attacker, damage.WeaponID, damage.HitPoints));
         Assert.Equal(4, target.TankProperties.Health);
         Assert.False(shell.gameObject.activeSelf);
-        Assert.Equal(target.transform.position, Live<ParticleSystemPlayer>().transform.position);
+        // The shell bursts where it met the target's body, a sphere of radius 1 around its middle.
+        Assert.Equal(1f, Vector3.Distance(target.transform.position + Vector3.up * 0.5f, Live<ParticleSystemPlayer>().transform.position), 1);
     }
 
     [Fact]

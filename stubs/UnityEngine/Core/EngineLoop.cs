@@ -22,7 +22,7 @@ namespace UnityEngine
         private static double fixedTime;
         private static int suspended;
 
-        // Each fixed step, after FixedUpdate.
+        // Each fixed step, after FixedUpdate and the physics step.
         public static event Action FixedStep;
 
         // Each frame, before Update.
@@ -69,6 +69,7 @@ namespace UnityEngine
                 try
                 {
                     Broadcast("FixedUpdate");
+                    Physics.Simulate(Time.fixedDeltaTime);
                     FixedStep?.Invoke();
                 }
                 finally
@@ -171,6 +172,13 @@ namespace UnityEngine
                 Debug.LogException(e.InnerException);
                 return null;
             }
+        }
+
+        // A physics message: with its argument where the script's method takes one, else without, as Unity allows.
+        internal static void SendMessage(Object target, string method, object argument)
+        {
+            if (FindMethod(target.GetType(), method, 1) != null) Send(target, method, argument);
+            else Send(target, method);
         }
 
         private static MethodInfo FindMethod(Type type, string name, int argCount)

@@ -1,50 +1,8 @@
-// Stand-in for UnityEngine physics: colliders keep their shape settings; queries hit nothing (no physics world here) and collisions are raised only by whoever drives the loop.
+// Stand-in for UnityEngine physics: plain but real. Each fixed step non-kinematic bodies move by their velocity and overlapping colliders raise OnTrigger*/OnCollision*; queries (Raycast, Linecast, BoxCast, OverlapSphere) answer from the colliders of active objects by layer mask. No contact response, friction or joints.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
-    public class Collider : Component
-    {
-        [field: SerializeField]
-        public bool enabled { get; set; } = true;
-
-        [field: SerializeField]
-        public bool isTrigger { get; set; }
-
-        public Vector3 ClosestPoint(Vector3 position)
-        {
-            // No shapes are kept: the collider's centre stands for its surface.
-            return transform.position;
-        }
-    }
-
-    public class SphereCollider : Collider
-    {
-        [field: SerializeField]
-        public float radius { get; set; } = 0.5f;
-    }
-
-    public class BoxCollider : Collider
-    {
-    }
-
-    public class MeshCollider : Collider
-    {
-    }
-
-    public class Collision
-    {
-        public Collision(Collider collider)
-        {
-            this.collider = collider;
-        }
-
-        public Collider collider { get; }
-
-        public GameObject gameObject
-        {
-            get { return collider.gameObject; }
-        }
-    }
-
     public struct Ray
     {
         private Vector3 towards;
@@ -94,50 +52,159 @@ namespace UnityEngine
     {
         private const int DefaultRaycastLayers = -5;
 
+        // The pairs of colliders touching after the last step, and whether they touch as triggers.
+        private static Dictionary<(Collider, Collider), bool> touching = new Dictionary<(Collider, Collider), bool>();
+
         static Physics()
         {
-            EngineLoop.Resetting += () => gravity = new Vector3(0f, -9.81f, 0f);
+            EngineLoop.Resetting += () =>
+            {
+                gravity = new Vector3(0f, -9.81f, 0f);
+                touching.Clear();
+            };
         }
 
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
         {
-            hitInfo = new RaycastHit();
-            return false;
+            return Cast(ray.origin, ray.direction, maxDistance, layerMask, Vector3.zero, out hitInfo);
         }
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
         {
-            hitInfo = new RaycastHit();
-            return false;
+            return Cast(origin, direction.normalized, maxDistance, layerMask, Vector3.zero, out hitInfo);
         }
 
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
         {
-            return false;
+            return Cast(origin, direction.normalized, maxDistance, layerMask, Vector3.zero, out _);
         }
 
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers)
         {
-            hitInfo = new RaycastHit();
-            return false;
+            return Cast(start, (end - start).normalized, (end - start).magnitude, layerMask, Vector3.zero, out hitInfo);
         }
 
+        // A plain sweep: the ray against each collider grown by the half extents.
         public static bool BoxCast(Vector3 center, Vector3 halfExtents, Vector3 direction, out RaycastHit hitInfo, Quaternion orientation, float maxDistance, int layerMask)
         {
-            hitInfo = new RaycastHit();
-            return false;
+            return Cast(center, direction.normalized, maxDistance, layerMask, halfExtents, out hitInfo);
         }
 
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = -1)
         {
-            return new Collider[0];
+            List<Collider> found = new List<Collider>();
+            Shape sphere = new Shape { sphere = true, center = position, radius = radius };
+            foreach (Collider collider in Colliders(layerMask))
+            {
+                if (collider.Shape().Overlaps(sphere)) found.Add(collider);
+            }
+            return found.ToArray();
         }
 
         public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results)
         {
-            return 0;
+            Collider[] found = OverlapSphere(position, radius);
+            int count = Mathf.Min(found.Length, results.Length);
+            System.Array.Copy(found, results, count);
+            return count;
+        }
+
+        private static List<Collider> Colliders(int layerMask)
+        {
+            List<Collider> live = new List<Collider>();
+            Collider.all.RemoveAll(c => c.destroyed);
+            foreach (Collider collider in Collider.all)
+            {
+                if (collider.Live && (layerMask & (1 << collider.gameObject.layer)) != 0) live.Add(collider);
+            }
+            return live;
+        }
+
+        // The nearest collider the ray enters within maxDistance; triggers are hit, as with Unity's default setting.
+        private static bool Cast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask, Vector3 grow, out RaycastHit hitInfo)
+        {
+            hitInfo = new RaycastHit();
+            if (direction == Vector3.zero) return false;
+            foreach (Collider collider in Colliders(layerMask))
+            {
+                if (collider.Shape().Raycast(origin, direction, maxDistance, grow, out RaycastHit hit) && (hitInfo.collider == null || hit.distance < hitInfo.distance))
+                {
+                    hit.collider = collider;
+                    hitInfo = hit;
+                }
+            }
+            return hitInfo.collider != null;
+        }
+
+        // One fixed step, after FixedUpdate: bodies move, then the contacts of overlapping colliders are sent.
+        internal static void Simulate(float step)
+        {
+            Rigidbody.MoveAll(step);
+            List<Collider> live = Colliders(-1);
+            List<Shape> shapes = live.ConvertAll(c => c.Shape());
+            Dictionary<(Collider, Collider), bool> now = new Dictionary<(Collider, Collider), bool>();
+            for (int i = 0; i < live.Count; i++)
+            {
+                for (int j = i + 1; j < live.Count; j++)
+                {
+                    Collider a = live[i];
+                    Collider b = live[j];
+                    Rigidbody bodyA = a.Body;
+                    Rigidbody bodyB = b.Body;
+                    bool trigger = a.isTrigger || b.isTrigger;
+                    // Unity's rules: a Rigidbody on one side at least (a moving one for a collision), and none shared.
+                    if (bodyA == bodyB || (!trigger && (bodyA == null || bodyA.isKinematic) && (bodyB == null || bodyB.isKinematic)))
+                    {
+                        continue;
+                    }
+                    if ((shapes[i].center - shapes[j].center).magnitude > shapes[i].Reach + shapes[j].Reach || !shapes[i].Overlaps(shapes[j]))
+                    {
+                        continue;
+                    }
+                    (Collider, Collider) pair = a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a);
+                    now[pair] = trigger;
+                }
+            }
+            Dictionary<(Collider, Collider), bool> before = touching;
+            touching = now;
+            foreach (KeyValuePair<(Collider, Collider), bool> contact in now)
+            {
+                Send(contact.Key, contact.Value, before.ContainsKey(contact.Key) ? "Stay" : "Enter");
+            }
+            // Colliders that part send their exit; one disabled or destroyed inside another sends none, as in Unity.
+            foreach (KeyValuePair<(Collider, Collider), bool> contact in before)
+            {
+                if (!now.ContainsKey(contact.Key) && contact.Key.Item1.Live && contact.Key.Item2.Live)
+                {
+                    Send(contact.Key, contact.Value, "Exit");
+                }
+            }
+        }
+
+        private static void Send((Collider, Collider) pair, bool trigger, string phase)
+        {
+            string message = (trigger ? "OnTrigger" : "OnCollision") + phase;
+            Send(pair.Item1, pair.Item2, message, trigger);
+            Send(pair.Item2, pair.Item1, message, trigger);
+        }
+
+        // To every script on the collider's object, and on its Rigidbody's object, disabled ones included, as Unity sends them.
+        private static void Send(Collider to, Collider other, string message, bool trigger)
+        {
+            object argument = trigger ? other : new Collision(other);
+            Rigidbody body = to.Body;
+            foreach (GameObject target in body == null || body.gameObject == to.gameObject ? new[] { to.gameObject } : new[] { to.gameObject, body.gameObject })
+            {
+                foreach (Component script in target.components.ToArray())
+                {
+                    if (script is MonoBehaviour && to.Live && other.Live && !script.destroyed)
+                    {
+                        EngineLoop.SendMessage(script, message, argument);
+                    }
+                }
+            }
         }
     }
 }

@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine physics: Rigidbody keeps its settings and velocity; forces change the velocity as one physics step would, MovePosition moves the transform, nothing is simulated.
+// Stand-in for UnityEngine physics: Rigidbody keeps its settings; forces change the velocity as one physics step would; each fixed step a non-kinematic body of an active object moves by its velocity (gravity and drag first, frozen axes kept) and turns by its angular velocity; MovePosition moves the transform.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -14,13 +15,28 @@ namespace UnityEngine
     [Flags]
     public enum RigidbodyConstraints
     {
+        FreezePositionX = 2,
         FreezePositionY = 4,
+        FreezePositionZ = 8,
+        FreezeRotationY = 32,
         FreezeRotationX = 16,
         FreezeRotationZ = 64
     }
 
     public class Rigidbody : Component
     {
+        private static readonly List<Rigidbody> all = new List<Rigidbody>();
+
+        static Rigidbody()
+        {
+            EngineLoop.Resetting += () => all.Clear();
+        }
+
+        public Rigidbody()
+        {
+            all.Add(this);
+        }
+
         [field: SerializeField]
         public Vector3 velocity { get; set; }
 
@@ -97,6 +113,43 @@ namespace UnityEngine
             {
                 AddForce(away.normalized * explosionForce * (1f - distance / explosionRadius));
             }
+        }
+    
+        internal static void MoveAll(float step)
+        {
+            all.RemoveAll(b => b.destroyed);
+            foreach (Rigidbody body in all.ToArray())
+            {
+                if (!body.isKinematic && body.gameObject != null && body.gameObject.activeInHierarchy)
+                {
+                    body.Move(step);
+                }
+            }
+        }
+
+        private void Move(float step)
+        {
+            Vector3 v = velocity;
+            if (useGravity)
+            {
+                v += Physics.gravity * step;
+            }
+            v *= Mathf.Clamp01(1f - drag * step);
+            v = Freeze(v, RigidbodyConstraints.FreezePositionX, RigidbodyConstraints.FreezePositionY, RigidbodyConstraints.FreezePositionZ);
+            velocity = v;
+            transform.position += v * step;
+            Vector3 w = Vector3.ClampMagnitude(angularVelocity, maxAngularVelocity);
+            w = Freeze(w, RigidbodyConstraints.FreezeRotationX, RigidbodyConstraints.FreezeRotationY, RigidbodyConstraints.FreezeRotationZ);
+            angularVelocity = w;
+            if (w != Vector3.zero)
+            {
+                transform.rotation = Quaternion.AngleAxis(w.magnitude * step * Mathf.Rad2Deg, w.normalized) * transform.rotation;
+            }
+        }
+
+        private Vector3 Freeze(Vector3 v, RigidbodyConstraints x, RigidbodyConstraints y, RigidbodyConstraints z)
+        {
+            return new Vector3((constraints & x) != 0 ? 0f : v.x, (constraints & y) != 0 ? 0f : v.y, (constraints & z) != 0 ? 0f : v.z);
         }
     }
 }
