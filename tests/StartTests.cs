@@ -1,7 +1,12 @@
 using System.Collections.Generic;
+using System.Linq;
 using Rewired;
+using Tanknarok.Analytics;
+using Tanknarok.Progression;
+using Tanknarok.Stats;
 using UnityEngine;
 using Xunit;
+using Achv = AchievementsAndStatsStrings.Achievements;
 
 public class StartTests : GameTest
 {
@@ -96,5 +101,39 @@ public class StartTests : GameTest
         ReadyUp();
         Assert.NotEqual(Theme.WINLOBBY, LevelManager.ActiveTheme);
         Assert.Equal(new List<int> { 0, 0, 0, 0 }, Scenes.Scores.Variable);
+    }
+
+    [Fact]
+    public void FiveKillsWithTheMainGunWinTheMatchWithTheirStatsStreakMatchDataAndExperience()
+    {
+        List<Achv> unlocked = new List<Achv>();
+        Tanknarok_Achievements.OnUnlockAchievement += unlocked.Add;
+        MatchData match = null;
+        Analytics_Manager.OnMatchDataRegistered += data => match = data;
+        ExperienceData experience = null;
+        UnityEngine.Object.FindObjectOfType<ExperienceManager>().OnExperienceGathered += data => experience = data;
+        StartMatch();
+        TankBehaviour shooter = Scenes.TankList.GetTank(Players.PLAYER1).Tank;
+        TankBehaviour target = Scenes.TankList.GetTank(Players.PLAYER2).Tank;
+
+        for (int round = 1; round <= 5; round++)
+        {
+            // Player two stands ten units ahead of player one's turret; player one holds fire until it is destroyed.
+            Vector3 ahead = shooter.GetComponent<TankShooting>().Turret.forward;
+            ahead.y = 0;
+            target.RigidBody.position = shooter.transform.position + ahead.normalized * 10f;
+            ReInput.players.GetPlayer(0).Press(RewiredInputStrings.tankShootBarrel);
+            EngineLoop.RunFrames(100);
+            ReInput.players.GetPlayer(0).Release(RewiredInputStrings.tankShootBarrel);
+            EngineLoop.RunFrames(120);
+            Assert.Equal(new List<int> { round, 0, 0, 0 }, Scenes.Scores.Variable);
+            EngineLoop.RunFrames(500);
+        }
+
+        Assert.Equal(Theme.WINLOBBY, LevelManager.ActiveTheme);
+        Assert.Equal((5, 5), (Stats_Weapon.numberOfKills, Stats_Weapon.GetKilledByWeaponStat(4)));
+        Assert.Equal(new[] { true, true, true }, new[] { Achv.tanktastic, Achv.tankredible, Achv.tanktastrophy }.Select(unlocked.Contains));
+        Assert.Equal((5, Players.PLAYER1, 5), (match.roundsPlayed, match.winner, match.killsByWeapon[4]));
+        Assert.Equal(5 * ExperienceBank.kill, experience.kill);
     }
 }
