@@ -23,6 +23,10 @@ public static partial class Scenes
         Paint(Asset<ColorPalette>(AssetPathsUtil.colorPallettes + "rose", "paletteName", "rose", "paletteKey", "rose"), new Color(1f, 0.6f, 0.6f));
         Paint(Asset<ColorPalette>(AssetPathsUtil.colorPallettes + "orange", "paletteName", "orange", "paletteKey", "orange"), new Color(1f, 0.5f, 0.1f));
 
+        // The game camera's profile, which the options' ambient occlusion and bloom switch.
+        DefaultProfile = Profile();
+        DefaultProfile.AddSettings<Bloom>();
+
         // Scenery every level holds: static meshes combined per material, props with random materials.
         GameObject scenery = EngineLoop.CreatePrefab("Scenery");
         Add<LevelEntity>(scenery, "objectID", "Scenery", "type", ObjectType.DEFAULT);
@@ -67,24 +71,24 @@ public static partial class Scenes
         return part;
     }
 
-    // The tank's colour-change effect and the camera shake on its damage.
+    // The tank's colour-change effect with its splat on the ground, and the camera shake on its damage.
     private static void AddTankFX(GameObject tank)
     {
         GameObject particle = Obj("Color Change Particle", tank.transform);
         Add<ColorChangeListener>(particle);
         Add<ColorChanger>(particle);
+        Add<SplatTexturePainter>(particle, "splatTexture", Asset<SplatTextureVariable>(null, "brushTexture", new Texture2D(64, 64, TextureFormat.RGBA32, false)));
         Add<TankColorChangeEffect>(tank, "colorChangeParticle", Add<ParticleSystem>(particle), "colorChangeSnd", "event:/Tank/ColorChange");
         Add<ActorDamageCameraShake>(tank);
     }
 
     private static void BuildCameraFX(GameObject cameraRig, GameObject camera, GameObject managers, GameObject ui)
     {
-        Add<ScreenShaker>(cameraRig);
+        Add<ScreenShaker>(cameraRig, "screenShake", Settings.screenShake);
         Add<CameraStrategyManager>(cameraRig, "strategyMultipleTargets", Add<CameraStrategy_MultipleTargets>(cameraRig),
             "strategySingleTarget", Add<CameraStrategy_SingleTarget>(cameraRig, "cameraBounds", Add<CameraBounds>(cameraRig)),
             "strategyFreeCam", Add<CameraStrategy_FreeCam>(cameraRig), "tankList", TankList, "myCamera", camera.GetComponent<Camera>());
 
-        DefaultProfile = Profile();
         Add<PostProcessVolume>(camera).profile = DefaultProfile;
         Add<SuperWeaponPPPEffect>(camera, "defaultPostProcessing", DefaultProfile, "ionCannonPostProcessing", Profile(),
             "hyperBeamPostProcessing", Profile(), "lerpProfile", Profile());

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -54,7 +55,7 @@ public static partial class Scenes
 
     private static void PaletteEntry(string folder, GameObject prefab, params HeldObjectSettings[] settings)
     {
-        Asset<LevelEditorObject>("ScriptableObjects/LevelEditor/" + folder + "/" + prefab.name, "prefab", prefab, "cost", 1,
+        Asset<LevelEditorObject>("ScriptableObjects/LevelEditor/" + folder + "/" + prefab.name, "prefab", prefab, "image", new Sprite { name = prefab.name }, "cost", 1,
             "objectsettings", new List<HeldObjectSettings>(settings));
     }
 
@@ -62,6 +63,9 @@ public static partial class Scenes
     {
         GameObject editorCamera = Obj("LevelEditorCamera");
         editorCamera.tag = "MainCamera";
+        // High above the arena, looking straight down on it.
+        editorCamera.transform.position = new Vector3(0, 40, 0);
+        editorCamera.transform.rotation = Quaternion.Euler(90, 0, 0);
         Add<Camera>(editorCamera);
         Add<LevelEditorCamera>(editorCamera, "speed", 0.1f, "scrollSpeed", 1f);
         GameObject gameCamera = Obj("cameraholder");
@@ -70,8 +74,14 @@ public static partial class Scenes
         GameObject ui = Obj("LevelEditorUI");
         Add<GraphicRaycaster>(ui);
         Add<EventSystem>(ui);
+        GameObject welcome = Obj("Welcome", ui.transform);
+        GameObject themes = Obj("Theme Select", ui.transform);
         GameObject objectList = Obj("Object List", ui.transform);
+        GameObject toolTip = Obj("Tooltip", ui.transform);
+        GameObject newLevel = Obj("New Level", ui.transform);
+        GameObject saveLevel = Obj("Save Level", ui.transform);
         GameObject loadLevel = Obj("Load Level", ui.transform);
+        GameObject testLevel = Obj("Test Level", ui.transform);
         GameObject settings = Obj("Object Settings", ui.transform);
         GameObject transformPanel = Obj("Transform", settings.transform);
         Obj("Close Hint", settings.transform);
@@ -81,21 +91,23 @@ public static partial class Scenes
         Add<Text>(Obj("Label", hazardRow.transform));
         Add<InputField>(Obj("Value", hazardRow.transform));
 
+        // The palette's and the load list's entries are buttons whose clicks reach their own label.
         GameObject categoryTemplate = EngineLoop.CreatePrefab("Category");
         Add<CategoryLabel>(categoryTemplate, "label", Add<Text>(categoryTemplate));
         GameObject prefabTemplate = EngineLoop.CreatePrefab("Prefab");
-        Add<PrefabLabel>(prefabTemplate, "image", Add<Image>(prefabTemplate), "cost", Add<Text>(Obj("Cost", prefabTemplate.transform)));
+        PrefabLabel prefabLabel = Add<PrefabLabel>(prefabTemplate, "image", Add<Image>(prefabTemplate), "cost", Add<Text>(Obj("Cost", prefabTemplate.transform)));
+        Add<Button>(prefabTemplate).onClick.AddPersistentListener(prefabLabel.SpawnSelectedObject);
         GameObject levelTemplate = EngineLoop.CreatePrefab("Level");
         Add<Text>(Obj("Name", levelTemplate.transform));
-        Add<CustomLevelLabel>(levelTemplate);
+        Add<Button>(levelTemplate).onClick.AddPersistentListener(Add<CustomLevelLabel>(levelTemplate).Clicked);
 
-        Add<LevelEditorUI>(ui, "saveLevelPath", CustomLevelsFolder, "groundMask", (LayerMask)1,
+        LevelEditorUI editor = Add<LevelEditorUI>(ui, "saveLevelPath", CustomLevelsFolder, "groundMask", (LayerMask)1,
             "spawnLocationSettings", new List<HeldObjectSettings> { HeldObjectSettings.Spawnpoint },
-            "welcomeMessageUI", Obj("Welcome", ui.transform), "themeSelectUI", Obj("Theme Select", ui.transform),
+            "welcomeMessageUI", welcome, "themeSelectUI", themes,
             "prefabParent", Obj("Prefabs", objectList.transform).transform, "objectListUI", objectList,
-            "toolTipUI", Obj("Tooltip", ui.transform), "holdingRemovableObjectUI", Obj("Holding Removable", ui.transform),
-            "holdingNonRemovableObjectUI", Obj("Holding Non-Removable", ui.transform), "newLevelUI", Obj("New Level", ui.transform),
-            "saveLevelUI", Obj("Save Level", ui.transform), "loadLevelUI", loadLevel, "testLevelUI", Obj("Test Level", ui.transform),
+            "toolTipUI", toolTip, "holdingRemovableObjectUI", Obj("Holding Removable", ui.transform),
+            "holdingNonRemovableObjectUI", Obj("Holding Non-Removable", ui.transform), "newLevelUI", newLevel,
+            "saveLevelUI", saveLevel, "loadLevelUI", loadLevel, "testLevelUI", testLevel,
             "objectSettingsUI", settings, "levelParent", Obj("Levels", loadLevel.transform).transform,
             "categoryTemplate", categoryTemplate, "prefabTemplate", prefabTemplate, "levelTemplate", levelTemplate,
             "spawnLocations", Resources.Load<GameObject>("LevelEntities/SpawnLocations"),
@@ -107,7 +119,40 @@ public static partial class Scenes
             "hazardSettings", Add<LevelEditor_HazardSettings>(hazardPanel, "settingsParent", Obj("Rows", hazardPanel.transform).transform,
                 "intTemplate", hazardRow));
 
+        // The buttons of each panel, named after what they do.
+        EditorButton("Start", welcome, editor.SelectTheme);
+        foreach (Theme theme in Enum.GetValues(typeof(Theme)))
+        {
+            if (theme != Theme.MAINLOBBY && theme != Theme.WINLOBBY)
+            {
+                EditorButton(theme.ToString(), themes, () => editor.EnterEditState(theme.ToString()));
+            }
+        }
+        EditorButton("New", toolTip, editor.NewButton);
+        EditorButton("Save", toolTip, editor.SaveButton);
+        EditorButton("Load", toolTip, editor.LoadButton);
+        EditorButton("Test", toolTip, editor.TestButton);
+        EditorButton("Confirm New", newLevel, editor.SelectTheme);
+        EditorButton("Close New", newLevel, () => editor.CloseWindow(newLevel));
+        GameObject nameField = Obj("Level Name", saveLevel.transform);
+        InputField name = Add<InputField>(nameField);
+        Text shownName = Add<Text>(Obj("Text", nameField.transform));
+        // The field's text as its text component shows it.
+        EditorButton("Confirm Save", saveLevel, () =>
+        {
+            shownName.text = name.text;
+            editor.SaveLevel(shownName);
+        });
+        EditorButton("Close Save", saveLevel, () => editor.CloseWindow(saveLevel));
+        EditorButton("Close Load", loadLevel, () => editor.CloseWindow(loadLevel));
+        EditorButton("Exit Test", testLevel, editor.ExitTestMode);
+
         Activate(editorCamera, gameCamera, ui);
+    }
+
+    private static void EditorButton(string name, GameObject panel, UnityAction action)
+    {
+        Add<Button>(Obj(name, panel.transform)).onClick.AddListener(action);
     }
 
     private static Text[] Texts(GameObject panel, int count)

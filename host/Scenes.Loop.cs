@@ -1,8 +1,10 @@
+using System;
 using System.Collections.Generic;
 using Rewired;
 using Tanknarok.Localization;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.Video;
 
@@ -93,11 +95,21 @@ public static partial class Scenes
         GameObject hotkeys = Obj("Debug Hotkeys", ui.transform);
         GameObject stats = Obj("Network Stats", hotkeys.transform);
         GameObject hotkeyText = EngineLoop.CreatePrefab("Hotkey Text");
-        Add<Debug_Hotkeys>(hotkeys, "uiElement", Obj("Hotkey Panel", hotkeys.transform), "pingSimulation", ui.transform.Find("Simulated Ping And Loss").gameObject,
+        GameObject panel = Obj("Hotkey Panel", hotkeys.transform);
+        Debug_Hotkeys script = Add<Debug_Hotkeys>(hotkeys, "uiElement", panel, "pingSimulation", ui.transform.Find("Simulated Ping And Loss").gameObject,
             "globalUIToggler", Asset<BoolVariable>(null, "variable", true), "uiMasterGroup", Add<CanvasGroup>(ui), "lobbyController", Obj("Lobby Controller", hotkeys.transform),
             "networkStats", Add<NetworkStats>(stats, "statsUI", Obj("Stats UI", stats.transform)), "musicManager", managers.GetComponent<MusicManager>(),
             "cameraStrategyManager", Add<CameraStrategyManager>(cameraRig), "hotkeyUITextPrefab", Add<TextMeshProUGUI>(hotkeyText),
             "hotkeyHistoryPanel", Obj("Hotkey History", hotkeys.transform).transform);
+        // The panel's buttons for the actions that have no key, each named after its action.
+        foreach (string action in new[] { "RemovePlayerTank", "RemoveBotTank", "ToggleAllowBotShooting", "ToggleMusic", "ToggleDebugUIMessages",
+            "ToggleCompareWithCmdRecord", "ToggleRecordMode", "CameraSingleTargetWithoutBounds", "CameraSingleTargetWithBounds", "CameraSingleTargetNextTarget",
+            "CameraSingleTargetLock", "CameraFreeTargeted", "CameraFreeTargetNextTarget", "CameraFreeLock", "CameraFreeNoTarget", "CameraMultipleTargets" })
+        {
+            Add<Button>(Obj(action, panel.transform)).onClick.AddListener((UnityAction)Delegate.CreateDelegate(typeof(UnityAction), script, action));
+        }
+        Add<Button>(Obj("MotorShakeUp", panel.transform)).onClick.AddListener(() => script.ChangeGlobalMotorShake(0.1f));
+        Add<Button>(Obj("MotorShakeDown", panel.transform)).onClick.AddListener(() => script.ChangeGlobalMotorShake(-0.1f));
 
         GameObject themePanel = EngineLoop.CreatePrefab("Theme Panel");
         Add<RectTransform>(themePanel);

@@ -26,14 +26,11 @@ public static partial class Scenes
 
     private static void RegisterMenus()
     {
-        PostProcessProfile profile = Asset<PostProcessProfile>(null);
-        profile.AddSettings<AmbientOcclusion>();
-        profile.AddSettings<Bloom>();
         // The one settings asset, which the network part made for the match settings it syncs.
         Settings = gameSettings;
         Set(Settings, "masterVolume", Variable(100), "musicVolume", Variable(100), "sfxVolume", Variable(100),
             "screenShake", Variable(100), "graphics", Variable(0),
-            "powerupUI", Asset<BoolVariable>(null), "healthUI", Asset<BoolVariable>(null), "postProcessingProfile", profile);
+            "powerupUI", Asset<BoolVariable>(null), "healthUI", Asset<BoolVariable>(null), "postProcessingProfile", DefaultProfile);
         foreach (SystemLanguage language in new[] { SystemLanguage.English, SystemLanguage.Norwegian })
         {
             Asset<LanguageSelecterElement>(AssetPathsUtil.languageSelecterData + language, "language", language, "flag", new Sprite());
@@ -138,15 +135,16 @@ public static partial class Scenes
         Add<OptionsMenu>(pause, optionFields.ToArray());
         Add<AudioVolumeControl>(pause, "masterVolume", Settings.masterVolume, "musicVolume", Settings.musicVolume, "sfxVolume", Settings.sfxVolume);
 
+        // A row per player slot: the nickname and menu buttons "Kick N" and "Mute N" for player N.
         List<KickMuteUIElement> rows = new List<KickMuteUIElement>();
         for (int i = 0; i < 4; i++)
         {
             GameObject row = Obj("Row " + i, kickMutePanel);
-            TextMeshProUGUI kick = Text("Kick", row.transform);
+            Button kick = RowButton("Kick " + (i + 1), row.transform);
             Add<LocalizedText>(kick.gameObject, "textKey", "menu_kickmute_kick");
-            TextMeshProUGUI mute = Text("Mute", row.transform);
-            rows.Add(Add<KickMuteUIElement>(row, "nicknameText", Text("Nickname", row.transform), "kickButton", Add<Button>(kick.gameObject),
-                "muteButton", Add<Button>(mute.gameObject), "muteText", Add<LocalizedText>(mute.gameObject, "textKey", "")));
+            Button mute = RowButton("Mute " + (i + 1), row.transform);
+            rows.Add(Add<KickMuteUIElement>(row, "nicknameText", Text("Nickname", row.transform), "kickButton", kick,
+                "muteButton", mute, "muteText", Add<LocalizedText>(mute.gameObject, "textKey", "")));
         }
         SelectableCustom back = Entry(kickMutePanel, "menu_common_back", typeof(MenuButtonCustom));
         Add<MenuNavigationElement>(back.gameObject, "nextMenuTab", main);
@@ -217,6 +215,14 @@ public static partial class Scenes
             Set(selectable, "buttonText", Add<LocalizedText>(Text("Value", entry.transform).gameObject, "textKey", ""));
         }
         return selectable;
+    }
+
+    // A kick or mute button of the menu's own kind, its label on itself.
+    private static Button RowButton(string name, Transform row)
+    {
+        TextMeshProUGUI label = Text(name, row);
+        Add<MenuButtonCustom>(label.gameObject, "labels", new List<TMP_Text> { label }, "highlightColor", Color.yellow, "unEditableColor", Color.gray);
+        return label.GetComponent<Button>();
     }
 
     private static FlashingUI Arrow(string name, Transform parent)

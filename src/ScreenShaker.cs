@@ -18,15 +18,29 @@ public class ScreenShaker : MonoBehaviour
     /// </summary>
     [SerializeField]
     private float traumaDecay = 1f;
+    /// <summary>
+    /// The player's screen-shake setting in percent; 0 turns the shake off.
+    /// </summary>
+    [SerializeField]
+    private IntVariable screenShake;
 
     private static float trauma;
+    private static IntVariable strength;
 
     public Vector3 FinalPositionalShake { get; private set; }
     public Quaternion FinalRotationShake { get; private set; } = Quaternion.identity;
 
+    private void Awake()
+    {
+        strength = screenShake;
+    }
+
+    /// <summary>
+    /// The trauma added is scaled by the screen-shake setting.
+    /// </summary>
     public static void AddTrauma(float amount)
     {
-        trauma = Mathf.Clamp01(trauma + amount);
+        trauma = Mathf.Clamp01(trauma + amount * strength.Variable / 100f);
     }
 
     private void Update()

@@ -169,6 +169,20 @@ public class CameraFXTests : GameTest
     }
 
     [Fact]
+    public void WithScreenShakeSetToZeroAHitDoesNotShakeTheCamera()
+    {
+        Scenes.Settings.screenShake.Variable = 0;
+        Join(0);
+        EngineLoop.RunFrames(60);
+        Vector3 rest = Camera.main.transform.localPosition;
+
+        Scenes.TankList.GetTank(Players.PLAYER1).Tank.Damage(new Damage(1, Players.NONE, 0, Damage.DamageType.HITPOINT, Vector3.zero));
+        EngineLoop.RunFrames(3);
+        Assert.Equal(Vector3.zero, rig.GetComponent<ScreenShaker>().FinalPositionalShake);
+        AssertNear(rest, Camera.main.transform.localPosition, 0.001f);
+    }
+
+    [Fact]
     public void ASuperWeaponSwapsThePostProcessingUntilItEndsAndZTogglesAmbientOcclusion()
     {
         PostProcessVolume volume = Camera.main.GetComponent<PostProcessVolume>();

@@ -177,22 +177,28 @@ public class ChatTests : GameTest
         Assert.Null(GameObject.Find("Row 0"));
         Transform row = GameObject.Find("Row 1").transform;
         Assert.Equal("Remote", row.Find("Nickname").GetComponent<TMP_Text>().text);
-        Assert.True(row.Find("Kick").GetComponent<Button>().interactable);
+        Assert.True(row.Find("Kick 2").GetComponent<Button>().interactable);
 
-        row.Find("Mute").GetComponent<Button>().onClick.Invoke();
-        Assert.Equal("Unmute", row.Find("Mute").GetComponent<TMP_Text>().text);
+        // The rows are menu entries: down from the row reaches Back, up from Back its mute button.
+        Press(0, RewiredInputStrings.menuDown);
+        EngineLoop.RunFrame();
+        Press(0, RewiredInputStrings.menuUp);
+        Assert.Equal(Color.yellow, row.Find("Mute 2").GetComponent<TMP_Text>().color);
+
+        row.Find("Mute 2").GetComponent<Button>().onClick.Invoke();
+        Assert.Equal("Unmute", row.Find("Mute 2").GetComponent<TMP_Text>().text);
         ManualChatEvent message = ManualChatEvent.Create(Bolt.GlobalTargets.Others);
         message.PlayerID = 1;
         message.Message = "spam";
         Arrive(message);
         Assert.Empty(Lines());
 
-        row.Find("Mute").GetComponent<Button>().onClick.Invoke();
+        row.Find("Mute 2").GetComponent<Button>().onClick.Invoke();
         Arrive(message);
         Assert.Matches("^<color=#[0-9A-F]{6}>Remote:</color> spam$", Assert.Single(Lines()));
 
         // Kicking asks the connection manager to drop the player's connection, which no remote player has here.
-        row.Find("Kick").GetComponent<Button>().onClick.Invoke();
+        row.Find("Kick 2").GetComponent<Button>().onClick.Invoke();
         EngineLoop.RunFrames(5);
         Assert.Same(remote, Scenes.TankList.GetTank(Players.PLAYER2));
     }

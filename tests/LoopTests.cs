@@ -61,6 +61,32 @@ public class LoopTests : LoopTest
         Assert.True(Get<CanvasGroupAlphaAnimator>(ui, "loadingInfoPanel") == null);
     }
 
+    private static bool MusicPlaying(string path)
+    {
+        Type state = typeof(FMOD.Studio.EventInstance).GetNestedType("State", BindingFlags.NonPublic);
+        foreach (object instance in (System.Collections.IList)typeof(FMOD.Studio.EventInstance).GetField("all", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))
+        {
+            if ((string)state.GetField("path").GetValue(instance) == path && (bool)state.GetField("playing").GetValue(instance))
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
+    [Fact]
+    public void TheStartScreenPlaysTheFirstTrackAndTheGameTrackTakesOverWhenTheGameStarts()
+    {
+        Boot();
+        Assert.True(MusicPlaying("event:/Music/StartScreen"));
+        Assert.False(MusicPlaying("event:/Music/Game"));
+
+        Press(0, RewiredInputStrings.lobbyJoin);
+        EngineLoop.RunFrames(30);
+        Assert.False(MusicPlaying("event:/Music/StartScreen"));
+        Assert.True(MusicPlaying("event:/Music/Game"));
+    }
+
     [Fact]
     public void TheSavedLanguageIsAppliedBeforeLobbyIntroLoads()
     {

@@ -148,8 +148,10 @@ public class MenuTests : GameTest
         Assert.Equal(2, QualitySettings.antiAliasing);
         Assert.Equal(PostProcessLayer.Antialiasing.FastApproximateAntialiasing, UnityEngine.Object.FindObjectOfType<PostProcessLayer>().antialiasingMode);
         Assert.Equal(0, QualitySettings.vSyncCount);
-        Assert.False(Scenes.Settings.postProcessingProfile.GetSetting<AmbientOcclusion>().enabled.value);
-        Assert.False(Scenes.Settings.postProcessingProfile.GetSetting<Bloom>().enabled.value);
+        // Ambient occlusion and bloom go off in the profile the game camera renders with.
+        PostProcessProfile cameraProfile = Camera.main.GetComponent<PostProcessVolume>().profile;
+        Assert.False(cameraProfile.GetSetting<AmbientOcclusion>().enabled.value);
+        Assert.False(cameraProfile.GetSetting<Bloom>().enabled.value);
         Assert.False(QualitySettings.softParticles);
         Assert.False(InputManager.allowControllerForPlayer1);
         Assert.Equal("Off", Value("controls_setting_assigncontroller"));
@@ -159,8 +161,12 @@ public class MenuTests : GameTest
         Assert.Equal(50, Scenes.Settings.screenShake.Variable);
 
         Click("menu_options_vsync");
+        Click("menu_options_ambientocclusion");
+        Click("menu_options_bloom");
         Assert.Equal(1, QualitySettings.vSyncCount);
         Assert.Equal("On", Value("menu_options_vsync"));
+        Assert.True(cameraProfile.GetSetting<AmbientOcclusion>().enabled.value);
+        Assert.True(cameraProfile.GetSetting<Bloom>().enabled.value);
 
         // In a level the match settings are locked; quitting to the lobby leaves the level.
         Press(0, RewiredInputStrings.menuClose);
@@ -198,8 +204,11 @@ public class MenuTests : GameTest
         ResetGameStatics();
         Scenes.Register();
         Application.persistentDataPath = DataFolder;
-        Boot();
+        Join();
         Assert.Equal(SystemLanguage.Norwegian, Localize.currentLanguage);
+        Press(0, RewiredInputStrings.generalOpenMenu);
+        Assert.Equal("Fortsett", GameObject.Find("menu_main_resume").transform.Find("Label").GetComponent<TMP_Text>().text);
+        Assert.Equal("Gå til lobbyen", GameObject.Find("menu_exit_lobby").transform.Find("Label").GetComponent<TMP_Text>().text);
     }
 
     [Fact]

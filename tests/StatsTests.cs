@@ -224,7 +224,7 @@ public class StatsTests : GameTest
     }
 
     [Fact]
-    public void SteamGivesTheNameRichPresenceAndOverlayOpenings()
+    public void SteamGivesTheNameAvatarRichPresenceAndOverlayOpenings()
     {
         var names = new List<string>();
         Steam_MySteamInfo.OnNickNameSet += names.Add;
@@ -235,7 +235,8 @@ public class StatsTests : GameTest
         EngineLoop.RunFrames(30);
         Assert.Equal(new[] { "Player" }, names);
         Assert.Equal("Player", Steam_MySteamInfo.nickname);
-        Assert.Null(Steam_MySteamInfo.avatar);
+        // The avatar is built from Steam's image of the player.
+        Assert.NotNull(Steam_MySteamInfo.avatar);
         Assert.Equal("#Status_InLocalGame", SteamFriends.GetFriendRichPresence(SteamUser.GetSteamID(), "steam_display"));
 
         // A second info object leaves the name alone.

@@ -1,4 +1,4 @@
-// Stand-in for FMOD for Unity: RuntimeManager creates instances and keeps buses by path; emitters play and stop their event; nothing sounds.
+// Stand-in for FMOD for Unity: RuntimeManager creates instances (those the scripts keep log their starts and stops) and keeps buses by path; emitters play and stop their event; nothing sounds.
 using System;
 using System.Collections.Generic;
 using FMOD.Studio;
@@ -24,9 +24,12 @@ namespace FMODUnity
             };
         }
 
+        // An instance a script keeps (music, snapshots) tells when it starts and stops playing.
         public static EventInstance CreateInstance(string path)
         {
-            return new EventInstance(path);
+            EventInstance instance = new EventInstance(path);
+            instance.state.announced = true;
+            return instance;
         }
 
         public static void PlayOneShot(string path)
@@ -36,7 +39,7 @@ namespace FMODUnity
 
         public static void PlayOneShot(string path, Vector3 position)
         {
-            EventInstance instance = CreateInstance(path);
+            EventInstance instance = new EventInstance(path);
             instance.start();
             instance.Release();
         }
@@ -69,7 +72,7 @@ namespace FMODUnity
             if (!instance.playing)
             {
                 instance.Release();
-                instance = RuntimeManager.CreateInstance(Event);
+                instance = new EventInstance(Event);
             }
             instance.start();
         }

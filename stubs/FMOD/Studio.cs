@@ -1,4 +1,4 @@
-// Stand-in for FMOD Studio: event instances and buses keep volume, pitch, parameters and playing state; nothing sounds.
+// Stand-in for FMOD Studio: event instances and buses keep volume, pitch, parameters and playing state (a kept instance logs its starts and stops); nothing sounds.
 using System.Collections.Generic;
 
 namespace FMOD.Studio
@@ -15,6 +15,7 @@ namespace FMOD.Studio
         {
             public string path;
             public bool playing;
+            public bool announced;
             public float pitch = 1f;
             public readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
         }
@@ -35,6 +36,7 @@ namespace FMOD.Studio
         {
             if (state != null)
             {
+                Announce(true);
                 state.playing = true;
             }
         }
@@ -43,7 +45,16 @@ namespace FMOD.Studio
         {
             if (state != null)
             {
+                Announce(false);
                 state.playing = false;
+            }
+        }
+
+        private void Announce(bool playing)
+        {
+            if (state.announced && state.playing != playing)
+            {
+                UnityEngine.Debug.Log("FMOD: " + state.path + (playing ? " plays" : " stops"));
             }
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for Steamworks.NET: stats, achievements and rich presence kept in memory; answers to calls arrive as callbacks on the next frame.
+// Stand-in for Steamworks.NET: stats, achievements and rich presence kept in memory; answers to calls arrive as callbacks on the next frame; every avatar is one blank image.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -120,15 +120,26 @@ namespace Steamworks
 
         public static AppId_t GetAppID() => new AppId_t(1);
 
-        // No avatar images exist here.
+        // The one image here: every user's avatar, blank (all bytes 0) and 64 x 64, as missing art is a blank placeholder.
+        internal const int avatarImage = 1;
+        private const uint avatarSize = 64;
+
         public static bool GetImageSize(int image, out uint width, out uint height)
         {
-            width = 0;
-            height = 0;
-            return false;
+            width = image == avatarImage ? avatarSize : 0;
+            height = width;
+            return width > 0;
         }
 
-        public static bool GetImageRGBA(int image, byte[] dest, int destBufferSize) => false;
+        public static bool GetImageRGBA(int image, byte[] dest, int destBufferSize)
+        {
+            if (image != avatarImage || destBufferSize < avatarSize * avatarSize * 4)
+            {
+                return false;
+            }
+            Array.Clear(dest, 0, destBufferSize);
+            return true;
+        }
     }
 
     public static class SteamUser
@@ -147,8 +158,7 @@ namespace Steamworks
 
         public static string GetPersonaName() => "Player";
 
-        // 0: the user has no avatar.
-        public static int GetLargeFriendAvatar(CSteamID friend) => 0;
+        public static int GetLargeFriendAvatar(CSteamID friend) => SteamUtils.avatarImage;
 
         public static bool SetRichPresence(string key, string value)
         {
