@@ -22,8 +22,11 @@ public static partial class Scenes
 
     private static void RegisterLevelEditor()
     {
+        // The level's bounds hold the floor the editor moves held objects over (groundMask: Default); a click on it picks nothing.
         GameObject bounds = EngineLoop.CreatePrefab("LevelBounds");
-        Add<BoxCollider>(bounds);
+        BoxCollider floor = Add<BoxCollider>(Obj("Floor", bounds.transform));
+        floor.center = new Vector3(0, -0.5f, 0);
+        floor.size = new Vector3(60, 1, 60);
         foreach (Theme theme in Enum.GetValues(typeof(Theme)))
         {
             if (theme == Theme.MAINLOBBY || theme == Theme.WINLOBBY)
