@@ -14,7 +14,7 @@ public class ScoreList : ScriptableObject
     public Action<Players> OnScoreUpdated;
     public Action OnScoreReset;
     public Action<Players, int> OnScoreSet;
-    private Players lastRoundsWinner;
+    private Players lastRoundsWinner = Players.NONE;
     public ScoreRecord FinalScoreRecord { get; set; } = new ScoreRecord();
 
     public List<int> Variable
@@ -88,6 +88,7 @@ public class ScoreList : ScriptableObject
         // Keeps the passed list itself, then copies it into OldScores, so old and current scores
         // match afterwards.
         variable = resetTo;
+        lastRoundsWinner = Players.NONE;
         ResetOldScores();
         OnScoreReset?.Invoke();
     }

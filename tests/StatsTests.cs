@@ -132,6 +132,17 @@ public class StatsTests : GameTest
         Assert.Equal(1, SteamStat("local_matches_played"));
     }
 
+    [Fact]
+    public void QuittingToTheLobbyMidMatchCreditsNoOneWithTheRoundOrTheMatch()
+    {
+        Boot();
+        StartMatch();
+        OptionsMenu.OnQuitToLobby();
+        EngineLoop.RunFrames(60);
+        Assert.Equal(Theme.MAINLOBBY, LevelManager.ActiveTheme);
+        Assert.Equal(new[] { Achv.participationaward }, unlocked);
+    }
+
     // A main-cannon shell of the player whose impacts are given, as its explosion would find them.
     private static void Shot(Players shooter, params (string victim, bool deadly)[] impacts)
     {
