@@ -988,8 +988,8 @@ public class TankBehaviour : Actor
     
     public void Despawn()
     {
-        //used to cancel the death animation timer 
-        CancelInvoke("FullReset");
+        //used to cancel the death animation timer and a respawn under way
+        CancelInvoke();
 
         if (gameObject.activeSelf)
         {

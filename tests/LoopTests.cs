@@ -130,6 +130,23 @@ public class LoopTests : LoopTest
     }
 
     [Fact]
+    public void ATankDespawnedWhileItRespawnsStaysGone()
+    {
+        Boot();
+        Join(2);
+        TankBehaviour tank = Tank(Players.PLAYER1);
+        Kill(Players.PLAYER1);
+        // All ready 40 frames after the death: the despawn comes after the reset at one second,
+        // while the respawn is under way.
+        EngineLoop.RunFrames(40);
+        Press(0, RewiredInputStrings.lobbyReadyUp);
+        Press(1, RewiredInputStrings.lobbyReadyUp);
+        EngineLoop.RunFrames(80);
+        Assert.Equal(GameLoopState.LOADING_NEXT, GameManager.gameLoopState);
+        Assert.False(tank.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void ReadyMarkersShowEachJoinedTanksStateAndHideDuringLevels()
     {
         Boot();
