@@ -5,6 +5,7 @@
 public static class PlayerPrefsKeys
 {
     public const string matchesPlayedKey = "stats_matches_played";
+    public const string roundsPlayedKey = "stats_rounds_played";
     public const string localMatchesPlayed = "stats_local_matches_played";
     public const string onlineMatchesPlayed = "stats_online_matches_played";
     public const string onlineMatchesWon = "stats_online_matches_won";

@@ -128,7 +128,7 @@ public class StatsTests : GameTest
         // Steam gets the unlocks and the stats.
         Assert.True(SteamAchieved(Achv.perfection));
         Assert.True(SteamAchieved(Achv.healthy));
-        Assert.Equal(1, SteamStat("rounds_played"));
+        Assert.Equal(2, SteamStat("rounds_played"));
         Assert.Equal(1, SteamStat("local_matches_played"));
     }
 

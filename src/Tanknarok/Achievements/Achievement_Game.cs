@@ -81,7 +81,7 @@ namespace Tanknarok.Achievements
 
         static void OnMatchEnded(Stats.Stats_Game.GameType gameType, Players winningPlayer)
         {
-            OnStatUpdated?.Invoke(AchievementsAndStatsStrings.Stats.rounds_played, Stats.Stats_Game.matchesPlayed);
+            OnStatUpdated?.Invoke(AchievementsAndStatsStrings.Stats.rounds_played, Stats.Stats_Game.roundsPlayed);
 
             if (TanknarokDebug.IsLogLevelActive(TanknarokDebug.LogCategory.ACHIEVMENTS_AND_STATS))
                 Debug.Log("Winner of match is: <color=yellow>" + winningPlayer + "</color>");

@@ -11,6 +11,7 @@ namespace Tanknarok.Stats
     {
         #region TOTAL MATCHES PLAYED
         public static int matchesPlayed = 0;
+        public static int roundsPlayed = 0;
         public static int localMatchesPlayed = 0;
         public static int onlineMatchesPlayed = 0;
         public static int onlineMatchesWon = 0;
@@ -40,6 +41,7 @@ namespace Tanknarok.Stats
         public static void Initialize(ScoreList listOfScores, IntVariable maximumScore)
         {
             matchesPlayed = PlayerPrefsUtils.GetInt(PlayerPrefsKeys.matchesPlayedKey, 0);
+            roundsPlayed = PlayerPrefsUtils.GetInt(PlayerPrefsKeys.roundsPlayedKey, 0);
             localMatchesPlayed = PlayerPrefsUtils.GetInt(PlayerPrefsKeys.localMatchesPlayed, 0);
             onlineMatchesPlayed = PlayerPrefsUtils.GetInt(PlayerPrefsKeys.onlineMatchesPlayed, 0);
             onlineMatchesWon = PlayerPrefsUtils.GetInt(PlayerPrefsKeys.onlineMatchesWon, 0);
@@ -62,6 +64,7 @@ namespace Tanknarok.Stats
         public static void Terminate()
         {
             PlayerPrefsUtils.SetInt(PlayerPrefsKeys.matchesPlayedKey, matchesPlayed);
+            PlayerPrefsUtils.SetInt(PlayerPrefsKeys.roundsPlayedKey, roundsPlayed);
             PlayerPrefsUtils.SetInt(PlayerPrefsKeys.localMatchesPlayed, localMatchesPlayed);
             PlayerPrefsUtils.SetInt(PlayerPrefsKeys.onlineMatchesPlayed, onlineMatchesPlayed);
             PlayerPrefsUtils.SetInt(PlayerPrefsKeys.onlineMatchesWon, onlineMatchesWon);
@@ -80,6 +83,7 @@ namespace Tanknarok.Stats
         {
             if(TanknarokDebug.IsLogLevelActive(TanknarokDebug.LogCategory.STATS)) Debug.Log("<color=red> OnRoundOver </color>");
             Players winningPlayer = scoreList.GetLastRoundsWinner();
+            roundsPlayed++;
             // Any state other than single-player is reported as an online round.
             if (BoltNetwork.IsSinglePlayer)
             {
