@@ -487,6 +487,20 @@ public class WeaponJobTests : GameTest
     }
 
     [Fact]
+    public void KillingEveryOtherTankWithTheMainGunAndNoPickupUnlocksWeaponSpecialist()
+    {
+        var unlocked = new List<AchievementsAndStatsStrings.Achievements>();
+        Tanknarok.Achievements.Achievement_Weapon.OnAchievementUnlocked += unlocked.Add;
+        for (int i = 0; i < 5; i++)
+        {
+            Fire();
+            Hit(Live<SC_Main>(), target);
+            EngineLoop.RunFrames(30);
+        }
+        Assert.Contains(AchievementsAndStatsStrings.Achievements.weaponspecialist, unlocked);
+    }
+
+    [Fact]
     public void ADeathBoxMissileFallsThenHomesOnItsMarkedTargetFasterAndFasterAndItsMarkerGoesWithIt()
     {
         Transform level = new GameObject("Level").transform;

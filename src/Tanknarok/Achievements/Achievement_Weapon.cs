@@ -32,7 +32,8 @@ namespace Tanknarok.Achievements
 
         static void OnInstallNewWeapon(int weaponID, Players installedPlayer)
         {
-            KillsInARound.TankIInstalledNewWeapon(installedPlayer);
+            if (weaponID != 11 && weaponID != 4)
+                KillsInARound.TankIInstalledNewWeapon(installedPlayer);
         }
 
         static void OnTankKilled(bool shooterIsLocalPlayer, Players shooter, Players target, int weaponID)
