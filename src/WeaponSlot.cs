@@ -77,12 +77,12 @@ public class WeaponSlot
     }
 
     /// <summary>
-    /// Fires the weapon if it is armed and uses one ammo. velocityMultiplier is the share of shot
-    /// speed the tank's movement adds.
+    /// Fires the weapon if it is armed and has ammo, or time left for a buff, and uses one ammo.
+    /// velocityMultiplier is the share of shot speed the tank's movement adds.
     /// </summary>
     public void Shoot(Players owner, float velocityMultiplier, bool networkDummy)
     {
-        if (weapon == null || !weapon.ReadyToFire)
+        if (weapon == null || !weapon.ReadyToFire || IsEmpty() && duration <= 0)
         {
             return;
         }

@@ -292,6 +292,20 @@ public class WeaponJobTests : GameTest
     }
 
     [Fact]
+    public void WithFireHeldTheBhgAndTheChainLightningFireOncePerAmmo()
+    {
+        foreach (string weapon in new[] { "BHG", "Chain Lightning" })
+        {
+            int shots = 0;
+            Install(weapon).CurrentBarrelWeapon.Weapon.OnShoot += () => shots++;
+            // Held a second: past the fire rate of half a second, within the uninstall delay of one.
+            Fire(frames: 60);
+            EngineLoop.RunFrames(60);
+            Assert.Equal(1, shots);
+        }
+    }
+
+    [Fact]
     public void TheHyperBeamShieldsItsTankAndBurnsWhatStaysInItThenCoolsDownIntoItsPool()
     {
         Install("Hyper Beam");
