@@ -128,8 +128,19 @@ public class StatsTests : GameTest
         // Steam gets the unlocks and the stats.
         Assert.True(SteamAchieved(Achv.perfection));
         Assert.True(SteamAchieved(Achv.healthy));
-        Assert.Equal(1, SteamStat("rounds_played"));
+        Assert.Equal(2, SteamStat("rounds_played"));
         Assert.Equal(1, SteamStat("local_matches_played"));
+    }
+
+    [Fact]
+    public void QuittingToTheLobbyMidMatchCreditsNoOneWithTheRoundOrTheMatch()
+    {
+        Boot();
+        StartMatch();
+        OptionsMenu.OnQuitToLobby();
+        EngineLoop.RunFrames(60);
+        Assert.Equal(Theme.MAINLOBBY, LevelManager.ActiveTheme);
+        Assert.Equal(new[] { Achv.participationaward }, unlocked);
     }
 
     // A main-cannon shell of the player whose impacts are given, as its explosion would find them.

@@ -304,6 +304,20 @@ public class WeaponJobTests : GameTest
     }
 
     [Fact]
+    public void WithFireHeldTheBhgAndTheChainLightningFireOncePerAmmo()
+    {
+        foreach (string weapon in new[] { "BHG", "Chain Lightning" })
+        {
+            int shots = 0;
+            Install(weapon).CurrentBarrelWeapon.Weapon.OnShoot += () => shots++;
+            // Held a second: past the fire rate of half a second, within the uninstall delay of one.
+            Fire(frames: 60);
+            EngineLoop.RunFrames(60);
+            Assert.Equal(1, shots);
+        }
+    }
+
+    [Fact]
     public void TheHyperBeamShieldsItsTankAndBurnsWhatStaysInItThenCoolsDownIntoItsPool()
     {
         Install("Hyper Beam");
@@ -496,6 +510,20 @@ public class WeaponJobTests : GameTest
         EngineLoop.RunFrames(300);
         Assert.Contains(AchievementsAndStatsStrings.Achievements.whoneedsthoseanyway, unlocked);
         Assert.Contains(AchievementsAndStatsStrings.Achievements.myrighttriggeraintworkin, unlocked);
+    }
+
+    [Fact]
+    public void KillingEveryOtherTankWithTheMainGunAndNoPickupUnlocksWeaponSpecialist()
+    {
+        var unlocked = new List<AchievementsAndStatsStrings.Achievements>();
+        Tanknarok.Achievements.Achievement_Weapon.OnAchievementUnlocked += unlocked.Add;
+        for (int i = 0; i < 5; i++)
+        {
+            Fire();
+            Hit(Live<SC_Main>(), target);
+            EngineLoop.RunFrames(30);
+        }
+        Assert.Contains(AchievementsAndStatsStrings.Achievements.weaponspecialist, unlocked);
     }
 
     [Fact]
