@@ -343,8 +343,14 @@ public class WeaponJobTests : GameTest
         Raise(cannon.transform.Find("Damage Collider").gameObject, "OnTriggerStay", target.GetComponent<Collider>());
         Assert.Equal((Players.PLAYER1, 17), (damages[0].Attacker, damages[0].WeaponID));
 
+        // Its end releases the owner's colour from OnDestroy, while its sibling components still stand.
+        System.IO.TextWriter console = System.Console.Out;
+        System.IO.StringWriter log = new System.IO.StringWriter();
+        System.Console.SetOut(log);
         EngineLoop.RunFrames(300);
+        System.Console.SetOut(console);
         Assert.True(cannon == null);
+        Assert.DoesNotContain("Exception", log.ToString());
     }
 
     [Fact]

@@ -41,9 +41,21 @@ namespace UnityEngine
         {
         }
 
-        internal virtual void DestroyNow()
+        // Destroying: OnDisable, then OnDestroy, then marked destroyed; a GameObject runs each step over all its
+        // components before the next, as Unity does.
+        internal void DestroyNow()
         {
+            DisableToDestroy();
+            SendDestroy();
             destroyed = true;
+        }
+
+        internal virtual void DisableToDestroy()
+        {
+        }
+
+        internal virtual void SendDestroy()
+        {
         }
     }
 

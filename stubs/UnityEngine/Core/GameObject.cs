@@ -191,13 +191,27 @@ namespace UnityEngine
             return null;
         }
 
+        // As Unity does: every component of the hierarchy gets OnDisable, then every one OnDestroy, and only
+        // then are they marked destroyed, so each script still finds its siblings.
         internal void DestroyNow()
+        {
+            EachComponent(c => c.DisableToDestroy());
+            EachComponent(c => c.SendDestroy());
+            MarkDestroyed();
+        }
+
+        private void EachComponent(Action<Component> step)
         {
             foreach (Component c in components.ToArray())
             {
-                if (!c.destroyed && c is Behaviour) c.DestroyNow();
+                if (!c.destroyed) step(c);
             }
-            foreach (Transform child in transformValue.children.ToArray()) child.gameObject.DestroyNow();
+            foreach (Transform child in transformValue.children.ToArray()) child.gameObject.EachComponent(step);
+        }
+
+        private void MarkDestroyed()
+        {
+            foreach (Transform child in transformValue.children.ToArray()) child.gameObject.MarkDestroyed();
             foreach (Component c in components) c.destroyed = true;
             transformValue.Detach();
             destroyed = true;

@@ -34,17 +34,20 @@ namespace UnityEngine
             EngineLoop.Send(this, "OnDisable");
         }
 
-        internal override void DestroyNow()
+        internal override void DisableToDestroy()
         {
             if (enabledLive)
             {
                 enabledLive = false;
                 EngineLoop.Send(this, "OnDisable");
             }
+        }
+
+        internal override void SendDestroy()
+        {
             if (awoken) EngineLoop.Send(this, "OnDestroy");
             EngineLoop.StopCoroutines(this);
             EngineLoop.CancelInvokes(this, null);
-            base.DestroyNow();
         }
 
         public Coroutine StartCoroutine(IEnumerator routine)
