@@ -197,7 +197,6 @@ public class MenuTests : GameTest
         EngineLoop.Reset();
         ResetGameStatics();
         Scenes.Register();
-        Application.persistentDataPath = DataFolder;
         Boot();
         Assert.Equal(SystemLanguage.Norwegian, Localize.currentLanguage);
     }

@@ -82,6 +82,34 @@ public class StatsTests : GameTest
         Assert.Equal(2, Stats_InteractableCollider.GetStat(InteractableColliderType.URNE_COIN));
     }
 
+    [Fact]
+    public void HonksAndTheTankColourAreKeptOverUnitysQuitAndTheNextStart()
+    {
+        Boot();
+        Press(0, RewiredInputStrings.lobbyJoin);
+        EngineLoop.RunFrames(30);
+        Press(0, RewiredInputStrings.lobbyChangeColorRight);
+        for (int i = 0; i < 3; i++)
+        {
+            Honk();
+            EngineLoop.RunFrames(10);
+        }
+        string colour = Scenes.TankList.GetTank(Players.PLAYER1).ColorKey;
+        EngineLoop.Quit();
+        Assert.Equal(3, PlayerPrefs.GetInt(PlayerPrefsKeys.honkKey));
+
+        // The next start: a fresh engine and game, the same data folder.
+        EngineLoop.Reset();
+        ResetGameStatics();
+        Scenes.Register();
+        Boot();
+        Press(0, RewiredInputStrings.lobbyJoin);
+        EngineLoop.RunFrames(30);
+        Assert.Equal(3, Stats_Tank.honkCount);
+        Assert.NotEqual("red", colour);
+        Assert.Equal(colour, Scenes.TankList.GetTank(Players.PLAYER1).ColorKey);
+    }
+
     // A trigger entered, which physics would raise, on each script of the object.
     private static void Touch(Component target, Collider other)
     {

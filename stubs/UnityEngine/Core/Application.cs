@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine: Application, the player's facts; the data folder is set by the host or a test.
+// Stand-in for UnityEngine: Application, the player's facts; the data folder is the user's own, unless the host or a test sets one.
 using System;
 
 namespace UnityEngine
@@ -20,17 +20,9 @@ namespace UnityEngine
 
     public static class Application
     {
-        private static string dataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-data");
-
-        public static string persistentDataPath
-        {
-            get => dataPath;
-            set
-            {
-                dataPath = value;
-                PlayerPrefs.ReadFrom(value);
-            }
-        }
+        // Unity's folder on Linux, in the user's config folder; the host or a test may point it elsewhere.
+        public static string persistentDataPath { get; set; } = System.IO.Path.Combine(
+            Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify), "unity3d", "DefaultCompany", "TankGame");
 
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static bool isEditor => false;

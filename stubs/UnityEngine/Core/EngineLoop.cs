@@ -86,14 +86,22 @@ namespace UnityEngine
             RunDestroys();
         }
 
+        // Unity's quit: OnApplicationQuit to the scripts of active objects, then every loaded object and asset
+        // disabled and destroyed, then PlayerPrefs written to disk.
+        public static void Quit()
+        {
+            foreach (MonoBehaviour b in behaviours.ToArray())
+            {
+                if (!b.destroyed && b.gameObject.activeInHierarchy) Send(b, "OnApplicationQuit");
+            }
+            DestroyAll();
+            PlayerPrefs.Save();
+        }
+
         // Destroys everything and clears all stand-in state so a test can start fresh.
         public static void Reset()
         {
-            foreach (GameObject go in gameObjects.ToArray())
-            {
-                if (!go.destroyed && go.transform.parent == null) DestroyImmediate(go);
-            }
-            foreach (ScriptableObject so in scriptableObjects.ToArray()) DestroyImmediate(so);
+            DestroyAll();
             Resetting?.Invoke();
             gameObjects.Clear();
             behaviours.Clear();
@@ -106,6 +114,15 @@ namespace UnityEngine
             fixedTime = 0;
             suspended = 0;
             Time.Reset();
+        }
+
+        private static void DestroyAll()
+        {
+            foreach (GameObject go in gameObjects.ToArray())
+            {
+                if (!go.destroyed && go.transform.parent == null) DestroyImmediate(go);
+            }
+            foreach (ScriptableObject so in scriptableObjects.ToArray()) DestroyImmediate(so);
         }
 
         // A prefab: a GameObject outside every scene that gets no lifecycle calls; its clones live.
