@@ -1,13 +1,17 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Rewired;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The engine's part: builds the scenes, runs frames and reads commands from standard input, one a
-/// line: frames N, press P ACTION, release P ACTION, key KEY (down, or up again), debug LEVEL (the
-/// debug feature level: ALL, INDIVIDUAL or NONE), quit. The first scene is the one the build starts with,
+/// line: frames N, press P ACTION, release P ACTION, axis P ACTION VALUE, key KEY (down, or up again),
+/// click NAME, mouse X Y, scroll D, type TEXT, plug P KIND, unplug P, debug LEVEL (the debug feature
+/// level: ALL, INDIVIDUAL or NONE), quit (Unity's quit, as at the end of the input, or once the game
+/// calls Application.Quit). The first scene is the one the build starts with,
 /// or the registered scene named by the first argument, as the Unity editor plays any scene. Besides what
 /// the game logs, it prints the states and events the game raises on its way.
 /// </summary>
@@ -16,6 +20,9 @@ public static class Program
     private static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
     private static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
     private static GameManager gameManager;
+    private static Tanknarok.Chat.ManualChat chat;
+    private static bool errorShown;
+    private static Sprite controlIcon;
     private static string networkText;
     private static string sceneName;
 
@@ -27,13 +34,15 @@ public static class Program
         SceneManager.LoadScene(args.Length > 0 ? args[0] : Scenes.FirstScene);
 
         string line;
-        while ((line = Console.ReadLine()) != null)
+        while (!Application.quitRequested && (line = Console.ReadLine()) != null)
         {
             string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0)
             {
                 continue;
             }
+            // What follows the command word: a name or typed text, spaces inside kept.
+            string rest = line.TrimStart().Substring(words[0].Length).TrimStart();
             switch (words[0])
             {
                 case "frames":
@@ -44,6 +53,35 @@ public static class Program
                     break;
                 case "release":
                     ReInput.players.GetPlayer(int.Parse(words[1])).Release(words[2]);
+                    break;
+                case "axis":
+                    ReInput.players.GetPlayer(int.Parse(words[1])).SetAxis(words[2], Mathf.Clamp(float.Parse(words[3], CultureInfo.InvariantCulture), -1f, 1f));
+                    break;
+                case "plug":
+                    ReInput.controllers.Plug(ReInput.players.GetPlayer(int.Parse(words[1])), words[2]);
+                    break;
+                case "unplug":
+                    ReInput.controllers.Unplug(ReInput.players.GetPlayer(int.Parse(words[1])));
+                    break;
+                case "mouse":
+                    Input.SetMousePosition(new Vector3(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture), 0f));
+                    break;
+                case "scroll":
+                    Input.Scroll(float.Parse(words[1], CultureInfo.InvariantCulture));
+                    break;
+                case "type":
+                    Input.Type(rest);
+                    break;
+                case "click":
+                    GameObject clicked = Clicked(rest);
+                    if (clicked != null && EventSystem.current != null)
+                    {
+                        EventSystem.current.Click(clicked);
+                    }
+                    else
+                    {
+                        Console.WriteLine("Nothing to click: " + line);
+                    }
                     break;
                 case "key":
                     KeyCode key = Enum.Parse<KeyCode>(words[1]);
@@ -58,18 +96,35 @@ public static class Program
                     Debug_FeatureSelect.featureLevel = Enum.Parse<Debug_FeatureSelect.FeatureLevel>(words[1]);
                     break;
                 case "quit":
-                    return;
+                    Application.Quit();
+                    break;
                 default:
                     Console.WriteLine("Unknown command: " + line);
                     break;
             }
         }
+        EngineLoop.Quit();
+    }
+
+    // The active UI object a click lands on: the one of that name, or else the one whose text shows it.
+    private static GameObject Clicked(string name)
+    {
+        foreach (Transform candidate in UnityEngine.Object.FindObjectsOfType<Transform>())
+        {
+            bool shows = candidate.GetComponent<TMPro.TMP_Text>()?.text == name || candidate.GetComponent<UnityEngine.UI.Text>()?.text == name;
+            if ((candidate.name == name || shows) && candidate.GetComponentInParent<IEventSystemHandler>() != null)
+            {
+                return candidate.gameObject;
+            }
+        }
+        return null;
     }
 
     private static void Watch()
     {
         GameInitializer.OnInitStateChanged += state => Console.WriteLine("Init state: " + state);
-        Scenes.TankList.OnTankAdded += tank => Console.WriteLine("Tank joined: " + tank.Player);
+        Scenes.TankList.OnTankAdded += tank => Console.WriteLine("Tank joined: " + tank.Player + ", colour " + tank.ColorKey);
+        Tanknarok.Localization.Localize.OnLanguageChanged += () => Console.WriteLine("Language: " + Tanknarok.Localization.Localize.currentLanguage);
         Scenes.TankList.OnTankRemoved += tank => Console.WriteLine("Tank left: " + tank.Player);
         Scenes.TankList.OnTankAdded += tank =>
         {
@@ -109,6 +164,29 @@ public static class Program
             {
                 gameManager = current;
                 gameManager.OnGameLoopStateChanged += state => Console.WriteLine("Game loop state: " + state);
+            }
+            Tanknarok.Chat.ManualChat currentChat = UnityEngine.Object.FindObjectOfType<Tanknarok.Chat.ManualChat>();
+            if (currentChat != null && currentChat != chat)
+            {
+                chat = currentChat;
+                chat.OnNewMessage += (player, message, network) => Console.WriteLine("Chat message of " + player + ": " + message);
+            }
+            // The icon ControlUIIconChanger sets.
+            GameObject icon = GameObject.Find("Control Icon");
+            Sprite sprite = icon != null ? icon.GetComponent<UnityEngine.UI.Image>().sprite : null;
+            if (sprite != null && sprite != controlIcon)
+            {
+                controlIcon = sprite;
+                Console.WriteLine("Control icon: " + sprite.name);
+            }
+            // The error box ErrorBoxUI shows.
+            ErrorBoxUI errorBox = UnityEngine.Object.FindObjectOfType<ErrorBoxUI>();
+            Transform box = errorBox != null ? errorBox.transform.Find("Box") : null;
+            if ((box != null && box.gameObject.activeSelf) != errorShown)
+            {
+                errorShown = !errorShown;
+                Console.WriteLine(errorShown ? "Error box: " + box.transform.Find("Title").GetComponent<TMPro.TMP_Text>().text + " - "
+                    + box.transform.Find("Message").GetComponent<TMPro.TMP_Text>().text : "Error box hidden");
             }
         };
     }

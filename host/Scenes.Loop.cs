@@ -16,12 +16,25 @@ public static partial class Scenes
 {
     private static void BuildLoop(GameObject cameraRig, GameObject ui, GameObject lobbyFunctionality, GameObject managers, GameObject network)
     {
-        // The Rewired configuration gives every player the rule sets in InputManagerControlMapEnabler's order.
+        // The Rewired configuration gives every player the rule sets in InputManagerControlMapEnabler's order, each
+        // switching on map categories: PLAYING Default and Tank, LOBBY these and Lobby, IN_MENU Menu, the others
+        // (text chat, online search, ...) Default. The maps bind the menu actions in Menu, the tank's and the
+        // emotes' in Tank, the lobby's in Lobby, and the rest (general, chat text, online, debug) in Default.
+        string[][] ruleSets = { new[] { "Default", "Tank" }, new[] { "Default", "Tank", "Lobby" }, new[] { "Menu" } };
         foreach (Player player in ReInput.players.AllPlayers)
         {
-            while (player.controllers.maps.mapEnabler.ruleSets.Count < 7)
+            List<ControllerMapEnabler.RuleSet> playerRuleSets = player.controllers.maps.mapEnabler.ruleSets;
+            while (playerRuleSets.Count < 7)
             {
-                player.controllers.maps.mapEnabler.ruleSets.Add(new ControllerMapEnabler.RuleSet());
+                ControllerMapEnabler.RuleSet ruleSet = new ControllerMapEnabler.RuleSet();
+                ruleSet.categories.AddRange(playerRuleSets.Count < ruleSets.Length ? ruleSets[playerRuleSets.Count] : new[] { "Default" });
+                playerRuleSets.Add(ruleSet);
+            }
+            foreach (System.Reflection.FieldInfo action in typeof(RewiredConsts.Action).GetFields())
+            {
+                string name = action.Name;
+                player.controllers.maps.actionCategories[name] = name.StartsWith("menu_") ? "Menu"
+                    : name.StartsWith("tank_") || name.StartsWith("chat_emo_") ? "Tank" : name.StartsWith("lobby_") ? "Lobby" : "Default";
             }
         }
         Add<LobbyRespawner>(lobbyFunctionality, "tanks", TankList);

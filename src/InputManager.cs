@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Rewired;
 using UnityEngine;
 
@@ -117,15 +118,14 @@ public class InputManager
     }
 
     /// <summary>
-    /// Matches the Rewired player id, not a hardware controller id, against the disconnect event's
-    /// controllerId.
+    /// Finds the tank whose Rewired player holds the disconnected controller.
     /// </summary>
     public bool ControllerIdHasTank(int controllerID, out Players player)
     {
         player = Players.NONE;
         foreach (var keyValuePair in players)
         {
-            if (keyValuePair.Value.RewiredPlayer?.id == controllerID)
+            if (keyValuePair.Value.RewiredPlayer?.controllers.Controllers.Any(controller => controller.id == controllerID) == true)
             {
                 player = keyValuePair.Key;
                 return true;

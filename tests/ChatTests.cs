@@ -29,7 +29,8 @@ public class ChatTests : GameTest
     {
         Press(0, RewiredInputStrings.generalStartChat);
         EngineLoop.RunFrame();
-        GameObject.Find("Chat").GetComponentInChildren<TMP_InputField>().text = message;
+        Input.Type(message);
+        EngineLoop.RunFrame();
         Press(0, RewiredInputStrings.chatTextFinish);
     }
 

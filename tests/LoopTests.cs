@@ -5,6 +5,7 @@ using Rewired;
 using Tanknarok.Localization;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -406,16 +407,15 @@ public class LoopTests : LoopTest
         Join(1);
         Assert.True(TankSpawner.SpawnNPCTank());
         EngineLoop.RunFrame();
-        Controller stray = new Controller(3, ControllerType.Joystick, "Stray Pad");
-        Controller pad = new Controller(0, ControllerType.Joystick, "Pad");
-        ReInput.controllers.Connect(stray);
-        ReInput.controllers.Connect(pad);
+        // The first pad plugged in goes to a player with no tank, the second to the first tank's player.
+        ReInput.controllers.Plug(ReInput.players.GetPlayer(3), "PS4");
+        ReInput.controllers.Plug(ReInput.players.GetPlayer(0), "XboxOne");
         ErrorBoxUI errorBox = Find<ErrorBoxUI>();
         GameObject box = Get<GameObject>(errorBox, "box");
 
-        ReInput.controllers.Disconnect(stray);
+        ReInput.controllers.Unplug(ReInput.players.GetPlayer(3));
         Assert.False(box.activeSelf);
-        ReInput.controllers.Disconnect(pad);
+        ReInput.controllers.Unplug(ReInput.players.GetPlayer(0));
         Assert.True(box.activeSelf);
         Assert.Equal("error_controller_disconnected", Get<LocalizedText>(errorBox, "titleText").textKey);
         Assert.StartsWith("PLAYER1", Get<LocalizedText>(errorBox, "messageText").GetComponent<TMP_Text>().text);
@@ -425,6 +425,22 @@ public class LoopTests : LoopTest
         InitBolt.OnRichPresenceDenied();
         Assert.True(box.activeSelf);
         Assert.Equal("network_error_friendjoin", Get<LocalizedText>(errorBox, "titleText").textKey);
+    }
+
+    [Fact]
+    public void WhileThePauseMenuIsOpenReadyUpDoesNothing()
+    {
+        Boot();
+        Join(1);
+        int toggles = 0;
+        Find<ReadyUpManager>().OnReadyUpToggle += (player, ready, network) => toggles++;
+        Press(0, RewiredInputStrings.generalOpenMenu);
+        Press(0, RewiredInputStrings.lobbyReadyUp);
+        Assert.Equal(0, toggles);
+
+        Press(0, RewiredInputStrings.menuClose);
+        Press(0, RewiredInputStrings.lobbyReadyUp);
+        Assert.Equal(1, toggles);
     }
 
     [Fact]
@@ -497,7 +513,7 @@ public class LoopTests : LoopTest
         Transform levels = Get<Transform>(Find<Debug_LevelLoader>(), "levelPanel");
         Assert.True(levels.gameObject.activeSelf);
         Button dungeon = Array.Find(levels.GetComponentsInChildren<Button>(), button => button.GetComponentInChildren<TMP_Text>().text == "DungeonArena");
-        dungeon.onClick.Invoke();
+        EventSystem.current.Click(dungeon.gameObject);
         Input.SetKey(KeyCode.LeftShift, false);
         EngineLoop.RunFrames(60);
         Assert.Equal(Theme.Dungeon, LevelManager.ActiveTheme);
@@ -507,11 +523,11 @@ public class LoopTests : LoopTest
         EngineLoop.RunFrame();
         Transform weapons = Get<Transform>(Find<Debug_WeaponAssign>(), "weaponPanel");
         Assert.True(weapons.gameObject.activeSelf);
-        Array.Find(weapons.GetComponentsInChildren<Button>(), button => button.GetComponentInChildren<TMP_Text>().text == "Explosive").onClick.Invoke();
+        EventSystem.current.Click(Array.Find(weapons.GetComponentsInChildren<TMP_Text>(), label => label.text == "Explosive").gameObject);
         Debug_WeaponAssignSubMenu subMenu = Find<Debug_WeaponAssignSubMenu>();
         Assert.True(subMenu.transform.Find("Player 2").gameObject.activeSelf);
         Assert.False(subMenu.transform.Find("Player 3").gameObject.activeSelf);
-        subMenu.transform.Find("Set As Default").GetComponent<Button>().onClick.Invoke();
+        EventSystem.current.Click(subMenu.transform.Find("Set As Default").gameObject);
         foreach (TankPropertiesContent tank in Scenes.TankList.Variable)
         {
             TankShooting shooting = tank.Tank.GetComponent<TankShooting>();

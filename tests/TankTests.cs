@@ -176,12 +176,16 @@ public class TankTests : LoopTest
         TankBehaviour tank = JoinOne();
         Image icon = Find<ControlUIIconChanger>().GetComponent<Image>();
         Player player = ReInput.players.GetPlayer(0);
-        player.Press(RewiredInputStrings.tankHonk, new JoystickMap { hardwareGuid = new Guid("71dfe6c8-9e81-428f-a58e-c7e664b7fbed") });
-        EngineLoop.RunFrame();
+        ReInput.controllers.Plug(player, "XboxOne");
+        Press(0, RewiredInputStrings.tankHonk);
+        Assert.Equal("Xbox", icon.sprite.name);
+        ReInput.controllers.Plug(player, "PS4");
+        Press(0, RewiredInputStrings.tankHonk);
         Assert.Equal("PS4", icon.sprite.name);
         Assert.False(tank.InstantBarrelRotation);
 
-        player.Release(RewiredInputStrings.tankHonk);
+        ReInput.controllers.Unplug(player);
+        ReInput.controllers.Unplug(player);
         player.Press(RewiredInputStrings.tankShootBarrel);
         EngineLoop.RunFrame();
         Assert.Equal("Keyboard", icon.sprite.name);

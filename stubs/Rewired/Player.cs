@@ -1,4 +1,4 @@
-// Stand-in for Rewired: a player whose action values the host sets; reads see them from the next frame, and input-event delegates fire then.
+// Stand-in for Rewired: a player whose action values the host sets, from its last pad or else the keyboard; reads see them from the next frame, and input-event delegates fire then, save for actions whose map category the rule sets switch off.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -54,7 +54,7 @@ namespace Rewired
             this.id = id;
         }
 
-        // Host: holds the action down (value 1), from source or the keyboard.
+        // Host: holds the action down (value 1), from source, or the pad last given to the player, or the keyboard.
         public void Press(string action, ControllerMap source = null)
         {
             SetAxis(action, 1f, source);
@@ -77,17 +77,21 @@ namespace Rewired
             state.value = value;
             if (value != 0f || state.source == null)
             {
-                state.source = source ?? keyboardMap;
+                Controller pad = controllers.Controllers.Count > 0 ? controllers.Controllers[controllers.Controllers.Count - 1] : null;
+                state.source = source ?? (ControllerMap)pad?.map ?? keyboardMap;
             }
         }
 
-        public float GetAxis(string action) => actions.TryGetValue(action, out ActionState s) ? s.current : 0f;
+        // An action reads nothing while the maps of its category are switched off.
+        private bool Read(string action, out ActionState state) => actions.TryGetValue(action, out state) && controllers.maps.Enabled(action);
+
+        public float GetAxis(string action) => Read(action, out ActionState s) ? s.current : 0f;
 
         public bool GetButton(string action) => GetAxis(action) > 0f;
 
-        public bool GetButtonDown(string action) => actions.TryGetValue(action, out ActionState s) && s.current > 0f && s.previous <= 0f;
+        public bool GetButtonDown(string action) => Read(action, out ActionState s) && s.current > 0f && s.previous <= 0f;
 
-        public bool GetButtonUp(string action) => actions.TryGetValue(action, out ActionState s) && s.current <= 0f && s.previous > 0f;
+        public bool GetButtonUp(string action) => Read(action, out ActionState s) && s.current <= 0f && s.previous > 0f;
 
         public bool GetAnyButton() => Any(s => s.current > 0f);
 
@@ -126,9 +130,9 @@ namespace Rewired
 
         private bool Any(Predicate<ActionState> match)
         {
-            foreach (ActionState state in actions.Values)
+            foreach (KeyValuePair<string, ActionState> pair in actions)
             {
-                if (match(state))
+                if (controllers.maps.Enabled(pair.Key) && match(pair.Value))
                 {
                     return true;
                 }
@@ -138,10 +142,10 @@ namespace Rewired
 
         internal void NextFrame()
         {
-            foreach (ActionState state in actions.Values)
+            foreach (KeyValuePair<string, ActionState> pair in actions)
             {
-                state.previous = state.current;
-                state.current = state.value;
+                pair.Value.previous = pair.Value.current;
+                pair.Value.current = controllers.maps.Enabled(pair.Key) ? pair.Value.value : 0f;
             }
             var snapshot = delegates.ToArray();
             foreach (KeyValuePair<string, ActionState> pair in new List<KeyValuePair<string, ActionState>>(actions))
@@ -149,7 +153,7 @@ namespace Rewired
                 ActionState s = pair.Value;
                 foreach (var d in snapshot)
                 {
-                    if (Fires(d.type, s.current, s.previous))
+                    if (controllers.maps.Enabled(pair.Key) && Fires(d.type, s.current, s.previous))
                     {
                         try
                         {
@@ -210,6 +214,12 @@ namespace Rewired
             public class MapHelper
             {
                 public readonly ControllerMapEnabler mapEnabler = new ControllerMapEnabler();
+
+                // The Rewired configuration, set by the host: the map category whose maps bind each action.
+                public readonly Dictionary<string, string> actionCategories = new Dictionary<string, string>();
+
+                // An action of no category reads always.
+                internal bool Enabled(string action) => !actionCategories.TryGetValue(action, out string category) || mapEnabler.Enables(category);
             }
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for Rewired: four players whose actions the host presses, releases and sets; controllers kept as set.
+// Stand-in for Rewired: four players whose actions the host presses, releases and sets; pads the host plugs in and out; rule sets switch map categories.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -64,7 +64,15 @@ namespace Rewired
 
         public class ControllerHelper
         {
+            // The pads the host can plug in, by the hardware type their maps report.
+            private static readonly Dictionary<string, Guid> kinds = new Dictionary<string, Guid>
+            {
+                { "XboxOne", new Guid("19002688-7406-4f4a-8340-8d25335406c8") },
+                { "PS4", new Guid("71dfe6c8-9e81-428f-a58e-c7e664b7fbed") }
+            };
+
             private readonly List<Controller> connected = new List<Controller>();
+            private int joysticks;
 
             public bool GetAnyButtonDown()
             {
@@ -97,12 +105,33 @@ namespace Rewired
                 connected.Add(controller);
             }
 
-            // Host: unplugs a controller; it leaves every player and ControllerDisconnectedEvent is raised.
+            // Host: plugs in a pad of the kind named (XboxOne, PS4; any other name is a pad of no known type) and
+            // gives it to the player.
+            public Controller Plug(Player player, string kind)
+            {
+                kinds.TryGetValue(kind, out Guid hardware);
+                Controller pad = new Controller(joysticks++, ControllerType.Joystick, kind, hardware);
+                Connect(pad);
+                player.controllers.AddController(pad, true);
+                return pad;
+            }
+
+            // Host: unplugs the pad last given to the player, the one its input comes from.
+            public void Unplug(Player player)
+            {
+                if (player.controllers.Controllers.Count > 0)
+                {
+                    Disconnect(player.controllers.Controllers[player.controllers.Controllers.Count - 1]);
+                }
+            }
+
+            // Host: unplugs a controller; ControllerDisconnectedEvent is raised while the players still hold it,
+            // then it leaves them.
             public void Disconnect(Controller controller)
             {
                 connected.Remove(controller);
-                RemoveControllerFromAllPlayers(controller, true);
                 ControllerDisconnectedEvent?.Invoke(new ControllerStatusChangedEventArgs(controller));
+                RemoveControllerFromAllPlayers(controller, true);
             }
         }
     }
@@ -112,12 +141,14 @@ namespace Rewired
         public readonly int id;
         public readonly ControllerType type;
         public readonly string name;
+        internal readonly JoystickMap map;
 
-        public Controller(int id, ControllerType type, string name)
+        public Controller(int id, ControllerType type, string name, Guid hardwareTypeGuid = default)
         {
             this.id = id;
             this.type = type;
             this.name = name;
+            map = new JoystickMap { hardwareGuid = hardwareTypeGuid };
         }
     }
 
@@ -151,15 +182,30 @@ namespace Rewired
     public class ControllerMapEnabler
     {
         public List<RuleSet> ruleSets = new List<RuleSet>();
+        private HashSet<string> enabledCategories;
 
-        // No controller maps exist here for the rule sets to switch on or off.
+        // Switches on the maps of the categories the enabled rule sets name, and every other map off.
         public void Apply()
         {
+            enabledCategories = new HashSet<string>();
+            foreach (RuleSet ruleSet in ruleSets)
+            {
+                if (ruleSet.enabled)
+                {
+                    enabledCategories.UnionWith(ruleSet.categories);
+                }
+            }
         }
+
+        // Before the first Apply every map is on.
+        internal bool Enables(string category) => enabledCategories == null || enabledCategories.Contains(category);
 
         public class RuleSet
         {
             public bool enabled;
+
+            // The Rewired configuration, set by the host: the map categories this rule set switches on.
+            public readonly List<string> categories = new List<string>();
         }
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for TextMeshPro: the input field keeps its text, takes the selection when activated and tells onDeselect when the event system selects something else.
+// Stand-in for TextMeshPro: the input field keeps its text, is focused when selected or activated, takes the characters typed while focused and tells onDeselect when the event system selects something else.
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -12,6 +12,8 @@ namespace TMPro
         public class SelectionEvent : UnityEvent<string>
         {
         }
+
+        private bool focused;
 
         [field: SerializeField]
         public string text { get; set; } = "";
@@ -27,15 +29,36 @@ namespace TMPro
         public void ActivateInputField()
         {
             Select();
+            focused = true;
         }
 
         public void DeactivateInputField()
         {
+            focused = false;
+        }
+
+        public override void OnSelect(BaseEventData eventData)
+        {
+            focused = true;
         }
 
         public void OnDeselect(BaseEventData eventData)
         {
+            focused = false;
             onDeselect.Invoke(text);
+        }
+
+        private void Update()
+        {
+            if (focused)
+            {
+                text += Input.inputString;
+            }
+        }
+
+        private void OnDisable()
+        {
+            focused = false;
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine: Input reads the keys and mouse position the host sets; Cursor keeps its state.
+// Stand-in for UnityEngine: Input reads the keys, mouse position, wheel and typed characters the host gives; Cursor keeps its state.
 using System;
 using System.Collections.Generic;
 
@@ -52,8 +52,14 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> released = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> pending = new HashSet<KeyCode>();
+        private static float pendingScroll;
+        private static float scroll;
+        private static string pendingText = "";
 
         public static Vector3 mousePosition { get; private set; }
+
+        // The characters typed since the last frame.
+        public static string inputString { get; private set; } = "";
 
         static Input()
         {
@@ -65,6 +71,8 @@ namespace UnityEngine
                 released.Clear();
                 pending.Clear();
                 mousePosition = Vector3.zero;
+                pendingScroll = scroll = 0f;
+                pendingText = inputString = "";
             };
         }
 
@@ -84,6 +92,12 @@ namespace UnityEngine
 
         public static void SetMousePosition(Vector3 position) => mousePosition = position;
 
+        // The host turns the mouse wheel (the "Mouse ScrollWheel" axis, for one frame).
+        public static void Scroll(float delta) => pendingScroll += delta;
+
+        // The host types characters on the keyboard.
+        public static void Type(string text) => pendingText += text;
+
         // Called by the engine loop at the start of each frame: what the host set since shows from now on.
         internal static void NextFrame()
         {
@@ -91,6 +105,10 @@ namespace UnityEngine
             released.Clear();
             pressed.UnionWith(pending);
             pending.Clear();
+            scroll = pendingScroll;
+            pendingScroll = 0f;
+            inputString = pendingText;
+            pendingText = "";
             foreach (KeyCode key in heldThisFrame)
             {
                 if (!held.Contains(key) && !pressed.Contains(key)) released.Add(key);
@@ -105,6 +123,6 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) => pressed.Contains(key);
         public static bool GetKeyDown(string name) => GetKeyDown((KeyCode)Enum.Parse(typeof(KeyCode), name.Replace(" ", ""), true));
         public static bool GetKeyUp(KeyCode key) => released.Contains(key);
-        public static float GetAxis(string axisName) => 0f;
+        public static float GetAxis(string axisName) => axisName == "Mouse ScrollWheel" ? scroll : 0f;
     }
 }

@@ -48,6 +48,11 @@ namespace UnityEngine.EventSystems
         void OnPointerDown(PointerEventData eventData);
     }
 
+    public interface IPointerClickHandler : IEventSystemHandler
+    {
+        void OnPointerClick(PointerEventData eventData);
+    }
+
     public interface ISelectHandler : IEventSystemHandler
     {
         void OnSelect(BaseEventData eventData);

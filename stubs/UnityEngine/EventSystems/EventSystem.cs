@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine EventSystems: the current EventSystem keeps the selected object and tells it and the old one of the change.
+// Stand-in for UnityEngine EventSystems: the current EventSystem keeps the selected object and tells it and the old one of the change; it sends the host's clicks.
 namespace UnityEngine.EventSystems
 {
     public class UIBehaviour : MonoBehaviour
@@ -8,6 +8,7 @@ namespace UnityEngine.EventSystems
     public class EventSystem : UIBehaviour
     {
         private GameObject selected;
+        private GameObject hovered;
 
         public static EventSystem current { get; set; }
 
@@ -45,11 +46,61 @@ namespace UnityEngine.EventSystems
             }
         }
 
+        // Host: a pointer click on target, as the input module sends it: the pointer leaves the object it was
+        // over and enters this one, the selection is dropped unless this object holds it, then down and click,
+        // each to the nearest object up from target that takes the event.
+        public void Click(GameObject target)
+        {
+            PointerEventData data = new PointerEventData(this) { position = Input.mousePosition, button = PointerEventData.InputButton.Left };
+            if (target != hovered)
+            {
+                foreach (IPointerExitHandler handler in Handlers<IPointerExitHandler>(Taker<IPointerExitHandler>(hovered)))
+                {
+                    handler.OnPointerExit(data);
+                }
+                hovered = target;
+                foreach (IPointerEnterHandler handler in Handlers<IPointerEnterHandler>(Taker<IPointerEnterHandler>(target)))
+                {
+                    handler.OnPointerEnter(data);
+                }
+            }
+            if (Taker<ISelectHandler>(target) != selected)
+            {
+                SetSelectedGameObject(null);
+            }
+            foreach (IPointerDownHandler handler in Handlers<IPointerDownHandler>(Taker<IPointerDownHandler>(target)))
+            {
+                handler.OnPointerDown(data);
+            }
+            foreach (IPointerClickHandler handler in Handlers<IPointerClickHandler>(Taker<IPointerClickHandler>(target)))
+            {
+                handler.OnPointerClick(data);
+            }
+        }
+
+        // The nearest object from target up its parents with an active script that takes the event.
+        private static GameObject Taker<T>(GameObject target)
+        {
+            for (Transform t = target != null ? target.transform : null; t != null; t = t.parent)
+            {
+                foreach (T handler in Handlers<T>(t.gameObject))
+                {
+                    return t.gameObject;
+                }
+            }
+            return null;
+        }
+
+        // The active and enabled scripts on target that take the event.
         private static System.Collections.Generic.IEnumerable<T> Handlers<T>(GameObject target)
         {
-            foreach (T handler in target.GetComponentsInChildren<T>(true))
+            if (target == null)
             {
-                if (((Component)(object)handler).gameObject == target)
+                yield break;
+            }
+            foreach (T handler in target.GetComponentsInChildren<T>())
+            {
+                if (((Component)(object)handler).gameObject == target && ((Behaviour)(object)handler).isActiveAndEnabled)
                 {
                     yield return handler;
                 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine UI: selectables keep navigation, colours and values; value changes and clicks invoke their listeners; a focused input field takes typed digits.
+// Stand-in for UnityEngine UI: selectables keep navigation, colours and values and take the selection when pressed; value changes and clicks invoke their listeners; a focused input field takes typed digits and characters.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -20,7 +20,7 @@ namespace UnityEngine.UI
         public Color normalColor { get; set; }
     }
 
-    public class Selectable : UIBehaviour
+    public class Selectable : UIBehaviour, IPointerDownHandler, ISelectHandler
     {
         [field: SerializeField]
         public Navigation navigation { get; set; }
@@ -37,6 +37,18 @@ namespace UnityEngine.UI
             {
                 EventSystem.current.SetSelectedGameObject(gameObject);
             }
+        }
+
+        public virtual void OnPointerDown(PointerEventData eventData)
+        {
+            if (interactable)
+            {
+                Select();
+            }
+        }
+
+        public virtual void OnSelect(BaseEventData eventData)
+        {
         }
 
         public Selectable FindSelectableOnUp()
@@ -60,7 +72,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Button : Selectable
+    public class Button : Selectable, IPointerClickHandler
     {
         [System.Serializable]
         public class ButtonClickedEvent : UnityEvent
@@ -69,6 +81,14 @@ namespace UnityEngine.UI
 
         [field: SerializeField]
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            if (isActiveAndEnabled && interactable)
+            {
+                onClick.Invoke();
+            }
+        }
     }
 
     public class Toggle : Selectable
@@ -157,7 +177,12 @@ namespace UnityEngine.UI
             focused = true;
         }
 
-        // A focused field takes the digits typed on the keyboard (the host's keys).
+        public override void OnSelect(BaseEventData eventData)
+        {
+            focused = true;
+        }
+
+        // A focused field takes the digits typed on the keyboard (the host's keys) and the characters typed.
         private void Update()
         {
             for (KeyCode key = KeyCode.Alpha0; focused && key <= KeyCode.Alpha9; key++)
@@ -166,6 +191,10 @@ namespace UnityEngine.UI
                 {
                     text += (char)('0' + (key - KeyCode.Alpha0));
                 }
+            }
+            if (focused)
+            {
+                text += Input.inputString;
             }
         }
 
