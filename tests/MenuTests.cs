@@ -203,7 +203,6 @@ public class MenuTests : GameTest
         EngineLoop.Reset();
         ResetGameStatics();
         Scenes.Register();
-        Application.persistentDataPath = DataFolder;
         Join();
         Assert.Equal(SystemLanguage.Norwegian, Localize.currentLanguage);
         Press(0, RewiredInputStrings.generalOpenMenu);
