@@ -29,7 +29,10 @@ public static partial class Scenes
         Add<Network_ConveyorManager>(conveyor);
 
         GameObject node = EngineLoop.CreatePrefab("Electric Tower");
-        Add<ElectricTower>(node, "particles", Part<ParticleSystem>(node, "Particles"), "emissionPoint", Part<Transform>(node, "Emission Point"));
+        // The manager sets a node half a unit below its point; the beam leaves the top, half a unit above the floor, as the editor's preview draws it.
+        Transform emission = Part<Transform>(node, "Emission Point");
+        emission.localPosition = Vector3.up;
+        Add<ElectricTower>(node, "particles", Part<ParticleSystem>(node, "Particles"), "emissionPoint", emission);
         GameObject beam = EngineLoop.CreatePrefab("Electric Connection");
         Add<FMODUnity.StudioEventEmitter>(beam);
         Add<ElectricConnection>(beam, "line1", Part<LineRenderer>(beam, "Line 1"), "line2", Part<LineRenderer>(beam, "Line 2"),
@@ -40,10 +43,13 @@ public static partial class Scenes
 
         GameObject segment = EngineLoop.CreatePrefab("Ring Connection");
         Add<LineRenderer>(segment);
+        // A segment breaks on blockers and the ground and hurts tanks.
         Add<RingConnection>(segment, "trail", Part<ParticleSystem>(segment, "Trail"), "death", Part<ParticleSystem>(segment, "Death"),
-            "sizeOverTime", curve.Variable, "worldCollisionMask", hazardMask.Variable, "playerCollisionMask", hazardMask.Variable);
+            "sizeOverTime", curve.Variable, "worldCollisionMask", (LayerMask)(1 << 12 | 1 << 13), "playerCollisionMask", (LayerMask)(1 << 8));
         GameObject ring = Hazard("ElectricRing");
+        // The pulsator's collider is an interactable (shots report their hits to it on that layer).
         GameObject trigger = Part<SphereCollider>(ring, "Trigger").gameObject;
+        trigger.layer = 14;
         Add<InteractableCollider>(trigger);
         Add<IC_GeneralTrigger>(trigger);
         Add<ElectricRing>(ring, "density", 8, "ringConnectionPrefab", segment.GetComponent<RingConnection>(), "emissionPoint", Part<Transform>(ring, "Emission Point"),
@@ -58,7 +64,8 @@ public static partial class Scenes
         ObjectPool explosions = new ObjectPool(Effect("Bomb Explosion").gameObject, 2) { DisplayName = "Bomb Explosion" };
         Resources.Register(AssetPathsUtil.objectPools + "/Bomb Explosion", explosions);
         GameObject bomb = EngineLoop.CreatePrefab("Time Bomb");
-        Add<Rigidbody>(bomb);
+        // The bomb adds its own gravity (FallingTimeBomb.FixedUpdate).
+        Add<Rigidbody>(bomb).useGravity = false;
         Add<SphereCollider>(bomb);
         Add<FallingTimeBomb>(bomb, "visual", Part<MeshRenderer>(bomb, "Visual").transform, "scaleCurve", curve, "bounceCurve", fall,
             "explosionPool", explosions, "landingParticle", Part<ParticleSystem>(bomb, "Landing"));
@@ -91,6 +98,8 @@ public static partial class Scenes
         Add<Network_MeteorController>(meteors);
 
         GameObject stone = EngineLoop.CreatePrefab("Volcano Stone");
+        // A shot: on the projectile layer, which its collision mask leaves out, so stones in flight don't hit each other.
+        stone.layer = 10;
         Add<SphereCollider>(stone);
         Add<Rigidbody>(stone);
         Add<VolcanoStone>(stone, "targetMarker", Part<Transform>(stone, "Target Marker").gameObject, "trail", Part<ParticleSystem>(stone, "Trail"),
@@ -178,13 +187,15 @@ public static partial class Scenes
         {
             Part<Transform>(floor, "Tile").localPosition = new Vector3(i * 2 - 2, 0, 0);
         }
-        Add<Dungeon_AliveTiles>(floor);
+        Add<Dungeon_AliveTiles>(floor, "triggerMask", (LayerMask)(1 << 8));
         Add<Network_AliveTiles>(floor);
         GameObject tile = EngineLoop.CreatePrefab("dungeon_FlyingTiles_Single");
+        tile.layer = 14;
         Part<RotationAroundAxis>(tile, "Visual").enabled = false;
         Add<BoltEntity>(tile);
         Add<BoxCollider>(tile).enabled = false;
-        Add<Rigidbody>(tile);
+        // The tile is lifted by its transform and flies level (dungeon_SingleAliveTile.Init).
+        Add<Rigidbody>(tile).useGravity = false;
         Add<InteractableCollider>(tile);
         Add<dungeon_SingleAliveTile>(tile, "destructable", Add<IC_Destructible>(tile), "particle", Add<IC_Particle>(tile, "particlePrefab", Effect("Tile Break")),
             "rbodySync", Add<BoltSyncronizeRigidbody>(tile));
@@ -221,9 +232,15 @@ public static partial class Scenes
         {
             Part<Transform>(holesParent.gameObject, "Hole");
         }
-        // The spikes start lowered, their collider off.
+        // A tank that drives onto the tile starts trigger spikes (FloorSpikes.OnTriggerEnter).
+        Add<BoxCollider>(spikes).isTrigger = true;
+        // The spikes start lowered, their collider off; raised, they hurt what stands in them.
         BoxCollider spikeCollider = Part<BoxCollider>(spikes, "Spikes");
+        spikeCollider.gameObject.layer = 14;
+        spikeCollider.isTrigger = true;
         spikeCollider.enabled = false;
+        Add<InteractableCollider>(spikeCollider.gameObject);
+        Add<IC_Damage>(spikeCollider.gameObject);
         Add<FloorSpikes>(spikes, "spikeHolesParent", holesParent, "timedSpikeParticles", Effect("Timed Spike Dust"), "triggerSpikeParticles", Effect("Trigger Spike Dust"),
             "activateParticle", Part<ParticleSystem>(spikes, "Activate"), "spikeCollider", spikeCollider);
         return spikes;
@@ -234,7 +251,7 @@ public static partial class Scenes
         GameObject beam = EngineLoop.CreatePrefab("Laser Beam");
         Add<LineRenderer>(beam);
         Add<FMODUnity.StudioEventEmitter>(beam);
-        return Add<LaserBeam>(beam, "collisionMask", hazardMask, "damageMask", hazardMask, "spark", Part<ParticleSystem>(beam, "Spark"),
+        return Add<LaserBeam>(beam, "range", 20f, "collisionMask", hazardMask, "damageMask", hazardMask, "spark", Part<ParticleSystem>(beam, "Spark"),
             "muzzleFlash", Part<Transform>(beam, "Muzzle Flash").gameObject, "scorchmarkPainter", Part<SplatTexturePainter>(beam, "Scorch Marks"));
     }
 }
