@@ -25,11 +25,12 @@ public class TankTests : LoopTest
         TankBehaviour tank = JoinOne();
         Vector3 start = tank.transform.position;
         Player player = ReInput.players.GetPlayer(0);
-        player.SetAxis(RewiredInputStrings.tankMoveVertical, 1, Pad);
+        // Backwards, away from the lobby's mode pads ahead.
+        player.SetAxis(RewiredInputStrings.tankMoveVertical, -1, Pad);
         player.SetAxis(RewiredInputStrings.tankAimHorizontal, 1, Pad);
         EngineLoop.RunFrames(60);
 
-        Assert.True(tank.transform.position.z > start.z + 0.5f);
+        Assert.True(tank.transform.position.z < start.z - 0.5f);
         Assert.Equal(start.x, tank.transform.position.x, 3);
         Assert.Equal(tank.transform.position, tank.TankVisualParent.position);
         Assert.Equal(TankBehaviour.TankState.MOVING, tank.CurrentTankState);

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.SceneManagement: scenes built in code by builders the host registers.
+// Stand-in for UnityEngine.SceneManagement: scenes built in code by builders the host registers; a scene created with local 3D physics has a physics world of its own.
 using System;
 using System.Collections.Generic;
 
@@ -32,7 +32,7 @@ namespace UnityEngine.SceneManagement
 
         public string name => SceneManager.Describe(handle).name;
         public int buildIndex => SceneManager.Describe(handle).buildIndex;
-        public PhysicsScene GetPhysicsScene() => new PhysicsScene();
+        public PhysicsScene GetPhysicsScene() => new PhysicsScene(SceneManager.PhysicsWorld(handle));
     }
 
     public static class SceneManager
@@ -40,6 +40,7 @@ namespace UnityEngine.SceneManagement
         internal const int DontDestroyOnLoadHandle = -1;
         private static readonly List<(string name, Action build)> registered = new List<(string, Action)>();
         private static readonly Dictionary<int, (string name, int buildIndex)> scenes = new Dictionary<int, (string, int)>();
+        private static readonly HashSet<int> localPhysics = new HashSet<int>();
         private static int nextHandle = 2;
         private static (int index, AsyncOperation operation)? pending;
 
@@ -51,6 +52,7 @@ namespace UnityEngine.SceneManagement
             {
                 registered.Clear();
                 scenes.Clear();
+                localPhysics.Clear();
                 pending = null;
                 ActiveHandle = 1;
             };
@@ -88,8 +90,12 @@ namespace UnityEngine.SceneManagement
         {
             int handle = nextHandle++;
             scenes[handle] = (sceneName, -1);
+            if (parameters.localPhysicsMode == LocalPhysicsMode.Physics3D) localPhysics.Add(handle);
             return new Scene(handle);
         }
+
+        // The physics world an object of this scene is in: the scene's own with local physics, else the main one (0).
+        internal static int PhysicsWorld(int handle) => localPhysics.Contains(handle) ? handle : 0;
 
         public static void MoveGameObjectToScene(GameObject go, Scene scene) => go.SetScene(scene.handle);
 

@@ -40,10 +40,19 @@ namespace UnityEngine
         }
     }
 
+    // A physics world: the main one (0), or a scene's own, stepped only by its Simulate.
     public struct PhysicsScene
     {
+        private readonly int world;
+
+        internal PhysicsScene(int world)
+        {
+            this.world = world;
+        }
+
         public bool Simulate(float step)
         {
+            Physics.Simulate(step, world);
             return true;
         }
     }
@@ -52,8 +61,8 @@ namespace UnityEngine
     {
         private const int DefaultRaycastLayers = -5;
 
-        // The pairs of colliders touching after the last step, and whether they touch as triggers.
-        private static Dictionary<(Collider, Collider), bool> touching = new Dictionary<(Collider, Collider), bool>();
+        // The pairs of colliders touching after the last step of each world, and whether they touch as triggers.
+        private static Dictionary<int, Dictionary<(Collider, Collider), bool>> touching = new Dictionary<int, Dictionary<(Collider, Collider), bool>>();
 
         static Physics()
         {
@@ -111,15 +120,21 @@ namespace UnityEngine
             return count;
         }
 
-        private static List<Collider> Colliders(int layerMask)
+        // The live colliders of a physics world (queries ask the main one) in the layer mask.
+        private static List<Collider> Colliders(int layerMask, int world = 0)
         {
             List<Collider> live = new List<Collider>();
             Collider.all.RemoveAll(c => c.destroyed);
             foreach (Collider collider in Collider.all)
             {
-                if (collider.Live && (layerMask & (1 << collider.gameObject.layer)) != 0) live.Add(collider);
+                if (collider.Live && (layerMask & (1 << collider.gameObject.layer)) != 0 && World(collider) == world) live.Add(collider);
             }
             return live;
+        }
+
+        internal static int World(Component component)
+        {
+            return SceneManagement.SceneManager.PhysicsWorld(component.transform.root.gameObject.sceneHandle);
         }
 
         // The nearest collider the ray enters within maxDistance; triggers are hit, as with Unity's default setting.
@@ -138,11 +153,12 @@ namespace UnityEngine
             return hitInfo.collider != null;
         }
 
-        // One fixed step, after FixedUpdate: bodies move, then the contacts of overlapping colliders are sent.
-        internal static void Simulate(float step)
+        // One step of a world (the main one each fixed step, after FixedUpdate): bodies move, then the contacts of
+        // overlapping colliders are sent.
+        internal static void Simulate(float step, int world = 0)
         {
-            Rigidbody.MoveAll(step);
-            List<Collider> live = Colliders(-1);
+            Rigidbody.MoveAll(step, world);
+            List<Collider> live = Colliders(-1, world);
             List<Shape> shapes = live.ConvertAll(c => c.Shape());
             Dictionary<(Collider, Collider), bool> now = new Dictionary<(Collider, Collider), bool>();
             for (int i = 0; i < live.Count; i++)
@@ -167,8 +183,9 @@ namespace UnityEngine
                     now[pair] = trigger;
                 }
             }
-            Dictionary<(Collider, Collider), bool> before = touching;
-            touching = now;
+            touching.TryGetValue(world, out Dictionary<(Collider, Collider), bool> before);
+            before = before ?? new Dictionary<(Collider, Collider), bool>();
+            touching[world] = now;
             foreach (KeyValuePair<(Collider, Collider), bool> contact in now)
             {
                 Send(contact.Key, contact.Value, before.ContainsKey(contact.Key) ? "Stay" : "Enter");

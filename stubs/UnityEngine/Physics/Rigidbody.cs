@@ -115,12 +115,12 @@ namespace UnityEngine
             }
         }
     
-        internal static void MoveAll(float step)
+        internal static void MoveAll(float step, int world)
         {
             all.RemoveAll(b => b.destroyed);
             foreach (Rigidbody body in all.ToArray())
             {
-                if (!body.isKinematic && body.gameObject != null && body.gameObject.activeInHierarchy)
+                if (!body.isKinematic && body.gameObject != null && body.gameObject.activeInHierarchy && Physics.World(body) == world)
                 {
                     body.Move(step);
                 }
