@@ -73,9 +73,11 @@ public static partial class Scenes
         Add<IC_Damage>(DamageZonePrefab);
 
         PushButtonPrefab = Interactable("Push Button");
+        PushButtonPrefab.GetComponent<BoxCollider>().isTrigger = true;
         Add<ICV_Button>(PushButtonPrefab, "buttonAnimator", Add<Animator>(Obj("Button", PushButtonPrefab.transform)));
 
         PinballBumperPrefab = Interactable("Pinball Bumper");
+        PinballBumperPrefab.GetComponent<BoxCollider>().isTrigger = true;
         Transform frame = Obj("Frame", PinballBumperPrefab.transform).transform;
         Transform bumper = Obj("Bumper", PinballBumperPrefab.transform).transform;
         Material glow = new Material((Shader)null);
@@ -86,36 +88,47 @@ public static partial class Scenes
             "bumperVisual", bumper, "bumperRimVisual", bumper.Find("Bumper Rim"), "bumperAnimation", Asset<AnimationCurveVariable>(null,
                 "variable", new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0))));
 
+        // Tanks push the block through its trigger; it slides on the floor, upright.
         SlipperyBlockPrefab = Interactable("Slippery Block");
-        Add<Rigidbody>(SlipperyBlockPrefab);
+        SlipperyBlockPrefab.GetComponent<BoxCollider>().isTrigger = true;
+        Add<Rigidbody>(SlipperyBlockPrefab).constraints = RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezeRotationX
+            | RigidbodyConstraints.FreezeRotationY | RigidbodyConstraints.FreezeRotationZ;
         Add<Triggerable_Slippery>(SlipperyBlockPrefab);
-        Add<SlipperyBlock>(SlipperyBlockPrefab, "movementMultiplierCurve", curve.Variable, "movementMultiplier", 1f);
+        // The push is the tank's travel in a step (a tenth of a unit or so) times the curve: a few units a second.
+        Add<SlipperyBlock>(SlipperyBlockPrefab, "movementMultiplierCurve", new AnimationCurve(new Keyframe(0, 50), new Keyframe(1, 50)), "movementMultiplier", 1f);
     }
 
     private static void CreateDecorations()
     {
-        // A tank or a shot breaks the tree; it lands on the ground or a blocker.
+        // A tank or a shot breaks the tree; it lands on the ground or a blocker. Its triggers are on a
+        // kinematic body: the top falls by its transform.
         FallingTreePrefab = EngineLoop.CreatePrefab("Falling Tree");
         Transform pivot = Obj("Pivot", FallingTreePrefab.transform).transform;
         GameObject top = Obj("Top", FallingTreePrefab.transform);
         top.transform.localPosition = new Vector3(0, 3, 0);
         Add<MeshRenderer>(top);
+        Add<Rigidbody>(FallingTreePrefab).isKinematic = true;
+        Add<SphereCollider>(FallingTreePrefab).isTrigger = true;
+        Add<BoxCollider>(top).isTrigger = true;
         Add<FallingTree>(FallingTreePrefab, "visualTop", top.transform, "visualBottom", Obj("Bottom", FallingTreePrefab.transform).transform,
-            "pivotPoint", pivot, "rbody", Add<Rigidbody>(FallingTreePrefab), "stun", true,
+            "pivotPoint", pivot, "rbody", FallingTreePrefab.GetComponent<Rigidbody>(), "stun", true,
             "layers", Asset<LayermaskVariable>(null, "variable", (LayerMask)(1 << 8 | 1 << 10)),
-            "startCollider", Add<SphereCollider>(FallingTreePrefab), "fallingCollider", Add<BoxCollider>(top),
+            "startCollider", FallingTreePrefab.GetComponent<SphereCollider>(), "fallingCollider", top.GetComponent<BoxCollider>(),
             "breakParticle", ParticlesPrefab("Tree Break"), "landingParticle", ParticlesPrefab("Tree Landing"));
 
-        // The skull shatters into shards; each shard puffs dust once it reaches the ground.
+        // The skull falls and shatters on what it hits into shards that fall in turn; each shard's
+        // trigger puffs dust once it reaches the ground.
         GameObject shards = EngineLoop.CreatePrefab("Skull Shards");
         for (int i = 0; i < 3; i++)
         {
             GameObject shard = Obj("Shard " + i, shards.transform);
-            Add<SphereCollider>(shard);
+            Add<Rigidbody>(shard);
+            Add<SphereCollider>(shard).isTrigger = true;
             Add<ParticleOnCollision>(shard, "collisionParticlePrefab", ParticlesPrefab("Dust").GetComponent<ParticleSystem>(),
                 "collisionMask", (LayerMask)(1 << 13));
         }
         SkullPrefab = EngineLoop.CreatePrefab("Skull");
+        Add<Rigidbody>(SkullPrefab);
         Add<SphereCollider>(SkullPrefab);
         Add<ShatterOnCollision>(SkullPrefab, "shatteredPrefab", shards);
     }
@@ -128,7 +141,8 @@ public static partial class Scenes
         KrokogatorPrefab = EngineLoop.CreatePrefab("Krokogator");
         Transform root = KrokogatorPrefab.transform;
         Add<BoltEntity>(KrokogatorPrefab);
-        Add<Rigidbody>(KrokogatorPrefab);
+        // It moves by its body's velocity and adds its own gravity.
+        Add<Rigidbody>(KrokogatorPrefab).useGravity = false;
         Add<BoxCollider>(KrokogatorPrefab);
         Transform visual = Obj("Visual", root).transform;
         Transform jump = Obj("Jump", visual).transform;
@@ -170,7 +184,7 @@ public static partial class Scenes
 
     // The factory's seeker drone, a network entity that levels place, with the strategy assets it
     // can be given: it chases (or follows the trail of) what its targeting finds, behind blockers
-    // nothing is found, and a hit on its stun trigger stuns it.
+    // nothing is found, and what enters or hits its stun trigger stuns it.
     private static void CreateSeekerDrone()
     {
         LayermaskVariable blockers = Asset<LayermaskVariable>(null, "variable", (LayerMask)(1 << 12));
@@ -181,9 +195,12 @@ public static partial class Scenes
 
         SeekerDronePrefab = EngineLoop.CreatePrefab("Seeker Drone");
         Add<BoltEntity>(SeekerDronePrefab);
-        Add<Rigidbody>(SeekerDronePrefab);
+        // It hovers and moves its body itself.
+        Add<Rigidbody>(SeekerDronePrefab).useGravity = false;
         Add<FMODUnity.StudioEventEmitter>(SeekerDronePrefab);
+        // The stun trigger is the drone's body, floating over the ground at a turret's height.
         GameObject stunTrigger = Obj("Stun Trigger", SeekerDronePrefab.transform);
+        stunTrigger.transform.localPosition = new Vector3(0, 0.6f, 0);
         stunTrigger.layer = 14;
         Add<SphereCollider>(stunTrigger).isTrigger = true;
         Add<InteractableCollider>(stunTrigger);

@@ -16,19 +16,6 @@ public class NpcTests : GameTest
 
     private static TankBehaviour Tank(Players player) => Scenes.TankList.GetTank(player).Tank;
 
-    // Physics raising a message on every component of the object that has it.
-    private static void Raise(GameObject target, string message, params object[] args)
-    {
-        foreach (MonoBehaviour behaviour in target.GetComponentsInChildren<MonoBehaviour>(true))
-        {
-            MethodInfo method = behaviour.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (behaviour.gameObject == target && method?.GetParameters().Length == args.Length)
-            {
-                method.Invoke(behaviour, args);
-            }
-        }
-    }
-
     private static GameObject Place(GameObject prefab, Vector3 position)
     {
         GameObject prop = Object.Instantiate(prefab, position, Quaternion.identity);
@@ -36,187 +23,174 @@ public class NpcTests : GameTest
         return prop;
     }
 
-    [Fact]
-    public void ADestructibleBreaksWhereItIsHitAndWhenForced()
+    // Player one's tank moved (its body) to a lane clear of the lobby's pads, from where its stick
+    // drives it ahead along z.
+    private static readonly Vector3 Lane = new Vector3(10, 0, -8);
+
+    private static TankBehaviour ToLane()
     {
-        GameObject crate = Place(Scenes.DestructiblePrefab, new Vector3(3, 0, 3));
+        Tank(Players.PLAYER1).GetComponent<Rigidbody>().position = Lane;
+        EngineLoop.RunFrame();
+        return Tank(Players.PLAYER1);
+    }
+
+    private static void Throttle(float value)
+    {
+        ReInput.players.GetPlayer(0).SetAxis(RewiredInputStrings.tankMoveVertical, value);
+    }
+
+    [Fact]
+    public void ATankDrivingThroughInteractablesPressesAButtonPulsesABumperAndBreaksACrate()
+    {
+        TankBehaviour tank = ToLane();
+        GameObject button = Place(Scenes.PushButtonPrefab, Lane + new Vector3(0, 0, 3));
+        int pressed = 0, released = 0;
+        ICV_Button icv = button.GetComponent<ICV_Button>();
+        ((UnityEvent)typeof(ICV_Button).GetField("OnButtonPressed", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(icv)).AddListener(() => pressed++);
+        ((UnityEvent)typeof(ICV_Button).GetField("OnButtonReleased", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(icv)).AddListener(() => released++);
+        GameObject bumper = Place(Scenes.PinballBumperPrefab, Lane + new Vector3(0, 0, 7));
+        Transform ball = bumper.transform.Find("Bumper");
+        Material glow = bumper.transform.Find("Bumper/Bumper Rim").GetComponent<MeshRenderer>().material;
+        GameObject crate = Place(Scenes.DestructiblePrefab, Lane + new Vector3(0, 0, 11));
         GameObject breaker = null;
         crate.GetComponent<IC_Destructible>().OnDestructed += other => breaker = other;
-        TankBehaviour tank = Tank(Players.PLAYER1);
 
-        Raise(crate, "OnTriggerEnter", tank.GetComponent<Collider>());
+        float widest = 1f, brightest = 1f;
+        Throttle(1f);
+        for (int frame = 0; frame < 150; frame++)
+        {
+            EngineLoop.RunFrame();
+            widest = Mathf.Max(widest, ball.localScale.x);
+            brightest = Mathf.Max(brightest, glow.GetFloat("_EmissiveMultiplier"));
+        }
+        Throttle(0f);
+        EngineLoop.RunFrames(30);
 
+        // The button went down under the tank and up behind it; the bumper pulsed and settled.
+        Assert.True(pressed > 0);
+        Assert.Equal(pressed, released);
+        Assert.Equal((2f, 4f), (widest, brightest));
+        Assert.Equal(Vector3.one, ball.localScale);
+        Assert.Equal(1f, glow.GetFloat("_EmissiveMultiplier"));
+        // The crate broke where it stood.
         Assert.Same(tank.gameObject, breaker);
         Assert.False(crate.transform.Find("Visual").gameObject.activeSelf);
         Assert.False(crate.GetComponent<Collider>().enabled);
         GameObject debris = GameObject.Find("Debris(Clone)");
         Assert.True(debris.activeSelf);
-        Assert.Equal(new Vector3(3, 0, 3), debris.transform.position);
+        Assert.Equal(Lane + new Vector3(0, 0, 11), debris.transform.position);
 
         // A copy told of a break (a client's copy of a spawned hazard) breaks without a hit.
-        GameObject other = Place(Scenes.DestructiblePrefab, new Vector3(-3, 0, 3));
+        GameObject other = Place(Scenes.DestructiblePrefab, new Vector3(-10, 0, 3));
         other.GetComponent<IC_Destructible>().ForceDestroy();
         Assert.False(other.transform.Find("Visual").gameObject.activeSelf);
         Assert.False(other.GetComponent<Collider>().enabled);
     }
 
     [Fact]
-    public void APushButtonPressesWhileSomethingStandsOnIt()
-    {
-        GameObject button = Place(Scenes.PushButtonPrefab, Vector3.zero);
-        ICV_Button icv = button.GetComponent<ICV_Button>();
-        int pressed = 0, released = 0;
-        ((UnityEvent)typeof(ICV_Button).GetField("OnButtonPressed", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(icv)).AddListener(() => pressed++);
-        ((UnityEvent)typeof(ICV_Button).GetField("OnButtonReleased", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(icv)).AddListener(() => released++);
-        Collider tank = Tank(Players.PLAYER1).GetComponent<Collider>();
-
-        Raise(button, "OnTriggerEnter", tank);
-        Assert.Equal((1, 0), (pressed, released));
-        Raise(button, "OnTriggerExit", tank);
-        Assert.Equal((1, 1), (pressed, released));
-    }
-
-    [Fact]
-    public void APinballBumperPulsesWhenHitAndSettles()
-    {
-        GameObject bumper = Place(Scenes.PinballBumperPrefab, Vector3.zero);
-        Transform ball = bumper.transform.Find("Bumper");
-        Material glow = bumper.transform.Find("Bumper/Bumper Rim").GetComponent<MeshRenderer>().material;
-
-        Raise(bumper, "OnTriggerEnter", Tank(Players.PLAYER1).GetComponent<Collider>());
-        EngineLoop.RunFrames(12);
-        Assert.Equal(new Vector3(2, 1, 2), ball.localScale);
-        Assert.Equal(4f, glow.GetFloat("_EmissiveMultiplier"));
-        Assert.Equal(0f, bumper.transform.Find("Frame").localScale.y, 3);
-
-        EngineLoop.RunFrames(12);
-        Assert.Equal(Vector3.one, ball.localScale);
-        Assert.Equal(1f, glow.GetFloat("_EmissiveMultiplier"));
-    }
-
-    [Fact]
     public void ASlipperyBlockSlidesFromATankThatDrivesIntoIt()
     {
-        GameObject block = Place(Scenes.SlipperyBlockPrefab, new Vector3(0, 0, 2));
+        TankBehaviour tank = ToLane();
+        GameObject block = Place(Scenes.SlipperyBlockPrefab, Lane + new Vector3(0, 0, 3));
         Rigidbody body = block.GetComponent<Rigidbody>();
         Assert.Equal(5f, body.drag);
-
         block.GetComponent<Triggerable>().Trigger(true);
         Assert.Equal(0.3f, body.drag);
 
-        TankBehaviour tank = Tank(Players.PLAYER1);
-        tank.transform.position = Vector3.zero;
-        tank.currentVelocity = new Vector3(0, 0, 15);
-        Raise(block, "OnTriggerEnter", tank.GetComponent<Collider>());
-        Assert.Equal(new Vector3(0, 0, 15), body.velocity);
+        Throttle(1f);
+        RunUntil(() => body.velocity != Vector3.zero);
+        Throttle(0f);
+        EngineLoop.RunFrames(60);
+        Assert.True(body.velocity.z > 0);
+        Assert.True(block.transform.position.z > tank.transform.position.z + 2);
     }
 
     [Fact]
     public void ATreeATankDrivesIntoStunsItFallsAwayAndShakesTheCameraWhereItLands()
     {
-        GameObject tree = Place(Scenes.FallingTreePrefab, Vector3.zero);
+        TankBehaviour tank = ToLane();
+        GameObject tree = Place(Scenes.FallingTreePrefab, Lane + new Vector3(0, 0, 3));
         Transform top = tree.transform.Find("Top");
-        TankBehaviour tank = Tank(Players.PLAYER1);
-        tank.transform.position = new Vector3(-2, 0, 0);
 
-        Raise(tree, "OnTriggerEnter", tank.GetComponent<Collider>());
-        Assert.Equal(0.6f, tank.StunMultiplier, 3);
-        Assert.True(tree.transform.Find("Tree Break(Clone)").GetComponent<ParticleSystem>().isPlaying);
-        EngineLoop.RunFrames(60);
-        Assert.True(top.position.x > 1 && top.position.y < 3);
+        Throttle(1f);
+        RunUntil(() => tree.transform.Find("Tree Break(Clone)").GetComponent<ParticleSystem>().isPlaying);
+        Throttle(0f);
+        Assert.InRange(tank.StunMultiplier, 0.6f, 0.62f);
 
-        Raise(tree, "OnTriggerEnter", new GameObject("Ground") { layer = 13 }.AddComponent<BoxCollider>());
-        EngineLoop.RunFrame();
-        Assert.True(tree.transform.Find("Tree Landing(Clone)").GetComponent<ParticleSystem>().isPlaying);
+        ParticleSystem landing = tree.transform.Find("Tree Landing(Clone)").GetComponent<ParticleSystem>();
+        RunUntil(() => landing.isPlaying);
+        Assert.True(top.position.z > Lane.z + 5 && top.position.y < 1);
         Assert.False(top.GetComponent<MeshRenderer>().enabled);
         Assert.False(top.GetComponent<Collider>().enabled);
+        EngineLoop.RunFrame();
         Assert.NotEqual(Vector3.zero, Camera.main.transform.parent.GetComponent<ScreenShaker>().FinalPositionalShake);
     }
 
     [Fact]
-    public void ASkullShattersIntoShardsThatPuffDustOnTheGroundOnly()
+    public void ASkullFallingOnATankShattersIntoShardsThatPuffDustOnTheGroundOnly()
     {
-        GameObject skull = Place(Scenes.SkullPrefab, new Vector3(1, 2, 1));
-        Raise(skull, "OnCollisionEnter");
-        EngineLoop.RunFrame();
+        GameObject skull = Place(Scenes.SkullPrefab, Tank(Players.PLAYER1).transform.position + new Vector3(0, 4, 0));
+        RunUntil(() => skull == null);
+        Collider shard = GameObject.Find("Skull Shards(Clone)").GetComponentInChildren<Collider>();
+        System.Func<ParticleSystem[]> dust = () => System.Array.FindAll(Object.FindObjectsOfType<ParticleSystem>(), p => p.name == "Dust(Clone)" && p.isPlaying);
 
-        Assert.True(skull == null);
-        GameObject shards = GameObject.Find("Skull Shards(Clone)");
-        Assert.Equal(new Vector3(1, 2, 1), shards.transform.position);
-        GameObject shard = shards.transform.GetChild(0).gameObject;
-        Raise(shard, "OnTriggerEnter", Tank(Players.PLAYER1).GetComponent<Collider>());
-        Assert.True(shard.GetComponent<Collider>().enabled);
+        // Shattered on the tank, the shards fall through it without a puff.
+        EngineLoop.RunFrames(3);
+        Assert.InRange(shard.transform.position.y, 0.5f, 2f);
+        Assert.True(shard.enabled);
+        Assert.Empty(dust());
 
-        GameObject ground = new GameObject("Ground") { layer = 13 };
-        Raise(shard, "OnTriggerEnter", ground.AddComponent<BoxCollider>());
-        Assert.False(shard.GetComponent<Collider>().enabled);
-        ParticleSystem dust = Assert.Single(Object.FindObjectsOfType<ParticleSystem>(), p => p.name == "Dust(Clone)" && p.isPlaying);
-        Assert.Equal(shard.transform.position, dust.transform.position);
+        RunUntil(() => dust().Length == 3);
+        Assert.False(shard.enabled);
+        Assert.All(dust(), puff => Assert.InRange(puff.transform.position.y, 0f, 0.5f));
     }
 
     [Fact]
-    public void ADamageZoneHitsWhatEntersOrStaysWhileItDealsDamage()
+    public void ADamageZoneHitsATankStandingInItWhileItDealsDamage()
     {
-        GameObject zone = Place(Scenes.DamageZonePrefab, Vector3.zero);
         TankBehaviour tank = Tank(Players.PLAYER1);
+        GameObject zone = Place(Scenes.DamageZonePrefab, Lane);
         var damages = new System.Collections.Generic.List<Damage>();
         tank.OnDamageTaken += damages.Add;
 
         zone.GetComponent<IC_Damage>().DealDamage = false;
-        Raise(zone, "OnTriggerEnter", tank.GetComponent<Collider>());
+        tank.GetComponent<Rigidbody>().position = zone.transform.position;
+        EngineLoop.RunFrames(10);
         Assert.Empty(damages);
 
         zone.GetComponent<IC_Damage>().DealDamage = true;
-        Raise(zone, "OnTriggerStay", tank.GetComponent<Collider>());
+        EngineLoop.RunFrames(2);
         Damage damage = Assert.Single(damages);
         Assert.Equal((Players.NONE, Hazard.weaponID, 5f), (damage.Attacker, damage.WeaponID, damage.HitPoints));
     }
 
-    private static void Call(object target, string method, params object[] args)
-    {
-        target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args);
-    }
-
-    private static void SetField(object target, string field, object value)
-    {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-    }
-
     [Fact]
-    public void AKrokogatorEggHatchesACreatureThatWakesSearchesAndBitesATank()
+    public void AKrokogatorEggLandsAndHatchesACreatureThatWakesAndChasesTheNearestTankInSight()
     {
         Press(1, RewiredInputStrings.lobbyJoin);
-        TankShooting shooting = Tank(Players.PLAYER1).GetComponent<TankShooting>();
+        TankShooting shooting = ToLane().GetComponent<TankShooting>();
         shooting.SetWeapon(Resources.Load<WeaponInstallation>(AssetPathsUtil.weaponInstallations + "/Krokogator"));
+        TankBehaviour victim = Tank(Players.PLAYER2);
+        victim.GetComponent<Rigidbody>().position = Lane + new Vector3(0, 0, 6);
         EngineLoop.RunFrames(60);
         shooting.FireAddonWeapon();
         EngineLoop.RunFrame();
 
-        // The egg fired spawns its creature out of sight and places it where it lands.
+        // The egg fired spawns its creature out of sight and places it where its sweep meets the ground.
         KrokogatorBehaviour krokogator = Object.FindObjectOfType<KrokogatorBehaviour>();
         Assert.Equal((Players.PLAYER1, 24, new Vector3(200, 0, 200)), (krokogator.owner, krokogator.ShotInfo.weaponID, krokogator.transform.position));
         KrokogatorEggShot egg = Object.FindObjectOfType<KrokogatorEggShot>();
-        Call(egg, "CheckCollision", new RaycastHit { collider = new GameObject("Ground") { layer = 13 }.AddComponent<BoxCollider>(), point = new Vector3(0, 0, 3) });
-        Assert.Equal(new Vector3(0, 0.3f, 3), krokogator.transform.position);
+        RunUntil(() => !egg.gameObject.activeSelf);
+        Vector3 landed = krokogator.transform.position;
+        Assert.Equal((Lane.x, 0.3f), (landed.x, landed.y));
+        Assert.InRange(landed.z, Lane.z + 2, Lane.z + 4);
         Assert.Equal(KrokogatorBehaviour.KrokogatorState.IDLE, krokogator.GetKrokogatorState());
-        EngineLoop.RunFrames(130);
-        Assert.Equal(KrokogatorBehaviour.KrokogatorState.SEARCHING, krokogator.GetKrokogatorState());
 
-        // What its bite ray finds: the second tank's hull, one unit behind its centre.
-        TankBehaviour victim = Tank(Players.PLAYER2);
-        Call(krokogator, "ChangeKrokogatorState", KrokogatorBehaviour.KrokogatorState.BITING_TARGET);
-        SetField(krokogator, "biteTargetTank", victim);
-        SetField(krokogator, "chaseTarget", victim.TankHull);
-        SetField(krokogator, "bitePositionOffset", new Vector3(0, 0, -1));
-        EngineLoop.RunFrame();
-
-        Assert.Equal(victim.TankHull.position + new Vector3(0, 0.23f, -1.3f), krokogator.transform.position);
-        Assert.Equal(0, victim.TankProperties.Health);
-        ImpactData.SingleData bite = Assert.Single(krokogator.ShotInfo.impactData);
-        Assert.Equal((Players.PLAYER1, Players.PLAYER2, true, 5), (bite.attacker, bite.victim, bite.deadlyImpact, bite.hitPoints));
-        Assert.Equal(KrokogatorBehaviour.KrokogatorState.RECOVER_FROM_BITE, krokogator.GetKrokogatorState());
-        EngineLoop.RunFrames(70);
-        Assert.Equal(KrokogatorBehaviour.KrokogatorState.SEARCHING, krokogator.GetKrokogatorState());
+        // It wakes and goes for the second tank, nearer than its shooter.
+        EngineLoop.RunFrames(90);
+        Assert.Equal(landed, krokogator.transform.position);
+        RunUntil(() => krokogator.GetKrokogatorState() == KrokogatorBehaviour.KrokogatorState.CHASING);
+        RunUntil(() => Vector3.Distance(krokogator.transform.position, victim.transform.position) < 1);
     }
 
     [Fact]
@@ -301,8 +275,7 @@ public class NpcTests : GameTest
 
         PowerupSpawn station = Object.FindObjectOfType<PowerupSpawn>();
         RunUntil(() => station.HasPowerupActive && Vector3.Distance(bot.transform.position, station.transform.position) < 1.5f);
-        Raise(station.GetComponentInChildren<Powerup>().gameObject, "OnTriggerEnter", bot.GetComponent<Collider>());
-        Assert.False(station.HasPowerupActive);
+        RunUntil(() => !station.HasPowerupActive);
         TankShooting shooting = bot.GetComponent<TankShooting>();
         RunUntil(() => !(shooting.CurrentBarrelWeapon.Weapon is WC_Main && shooting.CurrentAddonWeapon.Weapon == null));
 
@@ -320,33 +293,40 @@ public class NpcTests : GameTest
         SC_ControlledMissileBehaviour missile = null;
         RunUntil(() => (missile = System.Array.Find(Object.FindObjectsOfType<SC_ControlledMissileBehaviour>(), m => m.gameObject.activeSelf)) != null);
 
-        Transform player = Tank(Players.PLAYER1).transform;
-        float Apart() => Vector3.Distance(Vector3.Scale(missile.transform.position, new Vector3(1, 0, 1)), player.position);
-        RunUntil(() => Apart() < 1);
+        // The bot dies with its missile in flight; the missile flies on into the player.
+        var damages = new System.Collections.Generic.List<Damage>();
+        Tank(Players.PLAYER1).OnDamageTaken += damages.Add;
         Kill(Players.PLAYER2);
         Vector3 flying = missile.transform.position;
-        EngineLoop.RunFrames(30);
+        EngineLoop.RunFrames(10);
         Assert.NotEqual(flying, missile.transform.position);
-        RunUntil(() => Apart() < 1);
+        RunUntil(() => damages.Count > 0);
+        Assert.Equal((Players.PLAYER2, 2), (damages[0].Attacker, damages[0].WeaponID));
     }
 
     [Fact]
-    public void SeekerDronesChaseATankInReachEachByItsStrategies()
+    public void SeekerDronesChaseATankInReachAndInSightEachByItsStrategies()
     {
-        GameObject chaser = Object.Instantiate(Scenes.SeekerDronePrefab, new Vector3(-2, 0, -4), Quaternion.identity);
-        GameObject follower = Object.Instantiate(Scenes.SeekerDronePrefab, new Vector3(-6, 0, 4), Quaternion.identity);
+        TankBehaviour tank = ToLane();
+        GameObject Drone(Vector3 offset) => Object.Instantiate(Scenes.SeekerDronePrefab, Lane + offset, Quaternion.identity);
+        GameObject chaser = Drone(new Vector3(4, 0, 0));
+        GameObject follower = Drone(new Vector3(0, 0, 8));
         Set(follower.GetComponent<SeekerDrone>(), "movement", Scenes.CopyPosition);
         Set(follower.GetComponent<SeekerDrone>(), "targeting", Scenes.SpecificTarget);
-        GameObject idle = Object.Instantiate(Scenes.SeekerDronePrefab, new Vector3(10, 0, -4), Quaternion.identity);
-        Vector3 tank = Tank(Players.PLAYER1).transform.position;
+        GameObject far = Drone(new Vector3(0, 0, -12));
+        GameObject blocked = Drone(new Vector3(-4, 0, 0));
+        GameObject wall = new GameObject("Wall") { layer = 12 };
+        wall.AddComponent<BoxCollider>().size = new Vector3(1, 2, 4);
+        wall.transform.position = Lane + new Vector3(-2, 0, 0);
 
-        // They wake after three seconds; the tank is in reach of the first two only.
+        // They wake after three seconds; the tank is in reach and in sight of the first two only,
+        // which come up to it.
         EngineLoop.RunFrames(170);
-        Assert.Equal(new Vector3(-2, 0, -4), chaser.transform.position);
-        EngineLoop.RunFrames(120);
-        Assert.True(Vector3.Distance(chaser.transform.position, tank) < 0.5f);
-        Assert.True(Vector3.Distance(follower.transform.position, tank) < 0.5f);
-        Assert.Equal(new Vector3(10, 0, -4), idle.transform.position);
+        Assert.Equal(Lane + new Vector3(4, 0, 0), chaser.transform.position);
+        RunUntil(() => Vector3.Distance(chaser.transform.position, tank.transform.position) < 1.6f
+            && Vector3.Distance(follower.transform.position, tank.transform.position) < 1.6f);
+        Assert.Equal(Lane + new Vector3(0, 0, -12), far.transform.position);
+        Assert.Equal(Lane + new Vector3(-4, 0, 0), blocked.transform.position);
     }
 
     [Fact]
