@@ -321,28 +321,34 @@ public class CameraFXTests : GameTest
     public void TheWarningSignShowsWhileATrainIsOnTheCrossingAlsoAfterBeingReenabled()
     {
         GameObject crossing = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("LevelEntities/TrainCrossing"));
+        // The crossing's trigger zone over the rails, which the host's prefab does not give it yet.
+        BoxCollider zone = crossing.AddComponent<BoxCollider>();
+        zone.isTrigger = true;
+        zone.size = new Vector3(2, 2, 8);
         GameObject sign = crossing.transform.Find("Warning Sign").gameObject;
         CanvasGroup group = sign.GetComponent<CanvasGroup>();
+        // A train car, moved along the rails by its transform on a kinematic body.
         GameObject train = new GameObject("Train Car") { tag = TagsAndLayersUtil.train };
-        Collider car = train.AddComponent<BoxCollider>();
-        MethodInfo enter = typeof(TrainCrossing).GetMethod("OnTriggerEnter", BindingFlags.Instance | BindingFlags.NonPublic);
-        MethodInfo exit = typeof(TrainCrossing).GetMethod("OnTriggerExit", BindingFlags.Instance | BindingFlags.NonPublic);
+        train.AddComponent<BoxCollider>();
+        train.AddComponent<Rigidbody>().isKinematic = true;
+        void TrainAt(float z) => train.transform.position = new Vector3(0, 0, z);
+        TrainAt(-20);
         EngineLoop.RunFrame();
         Assert.Equal(0f, group.alpha);
         Assert.Equal(Screen.width * 0.05f, sign.transform.position.x);
 
-        enter.Invoke(crossing.GetComponent<TrainCrossing>(), new object[] { car });
+        TrainAt(0);
         EngineLoop.RunFrames(40);
         Assert.Equal(1f, sign.transform.localScale.x, 2);
         Assert.True(group.alpha < 1f);
 
-        exit.Invoke(crossing.GetComponent<TrainCrossing>(), new object[] { car });
+        TrainAt(20);
         EngineLoop.RunFrames(240);
         Assert.Equal(0f, sign.transform.localScale.x, 2);
 
         sign.SetActive(false);
         sign.SetActive(true);
-        enter.Invoke(crossing.GetComponent<TrainCrossing>(), new object[] { car });
+        TrainAt(0);
         EngineLoop.RunFrames(40);
         Assert.Equal(1f, sign.transform.localScale.x, 2);
     }

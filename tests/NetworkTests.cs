@@ -49,34 +49,26 @@ public class NetworkTests : GameTest
 
     private static bool Active(Animator animator) => (bool)Get<Dictionary<string, object>>(animator, "parameters")["Active"];
 
-    // Player one's tank drives onto a pad: physics raises the pad's triggers, the inner one each
-    // fixed step while the tank stands in it.
+    // Player one's tank moved (its body) onto a pad, standing there while the pad's triggers see it.
     private static void StandOnPad(Network_ModeSelection.SelectionMode mode)
     {
         Network_ModeSelection pad = Array.Find(UnityEngine.Object.FindObjectsOfType<Network_ModeSelection>(), each => each.Mode == mode);
-        Collider tank = Tank.GetComponent<Collider>();
-        Trigger(Get<InteractableCollider>(pad, "activationTrigger"), "OnTriggerEnter", tank);
-        InteractableCollider selection = Get<InteractableCollider>(pad, "trigger");
-        Trigger(selection, "OnTriggerEnter", tank);
-        EngineLoop.FixedStep += Stay;
+        Tank.GetComponent<Rigidbody>().position = pad.transform.position;
         EngineLoop.RunFrames(70);
-        EngineLoop.FixedStep -= Stay;
-
-        void Stay() => Trigger(selection, "OnTriggerStay", tank);
     }
 
-    private static void Trigger(InteractableCollider collider, string message, Collider other)
-    {
-        if (collider.gameObject.activeInHierarchy)
-        {
-            typeof(InteractableCollider).GetMethod(message, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(collider, new object[] { other });
-        }
-    }
-
+    // Player one's tank drives ahead from its spawn onto the pad into the online lobby, and stops
+    // once it is there (the lobby's change puts the tank back on its spawn).
     private static void EnterOnlineLobby()
     {
-        StandOnPad(Network_ModeSelection.SelectionMode.ENTERONLINELOBBY);
-        EngineLoop.RunFrames(60);
+        Player player = ReInput.players.GetPlayer(0);
+        player.SetAxis(RewiredInputStrings.tankMoveVertical, 1f);
+        for (int frame = 0; frame < 300 && GameManager.networkState != NetworkState.ONLINE; frame++)
+        {
+            EngineLoop.RunFrame();
+        }
+        player.SetAxis(RewiredInputStrings.tankMoveVertical, 0f);
+        EngineLoop.RunFrames(10);
     }
 
     private static void Type(params KeyCode[] keys)

@@ -82,13 +82,11 @@ public class StatsTests : GameTest
         Assert.Equal(2, Stats_InteractableCollider.GetStat(InteractableColliderType.URNE_COIN));
     }
 
-    // A trigger entered, which physics would raise, on each script of the object.
-    private static void Touch(Component target, Collider other)
+    // Moves a body there, as it would drive or fall, and runs frames for physics to see it.
+    private static void MoveTo(Rigidbody body, Vector3 position)
     {
-        foreach (MonoBehaviour script in target.GetComponentsInChildren<MonoBehaviour>(true))
-        {
-            if (script.gameObject == target.gameObject) script.GetType().GetMethod("OnTriggerEnter", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(script, new object[] { other });
-        }
+        body.position = position;
+        EngineLoop.RunFrames(2);
     }
 
     [Fact]
@@ -103,11 +101,11 @@ public class StatsTests : GameTest
         StartMatch();
         Theme level = LevelManager.ActiveTheme;
 
-        // Player 2 picks up a weapon (a counted install), then wins the round at full health without
-        // firing its cannon.
+        // Player 2 drives onto the powerup and picks up its weapon (a counted install), then wins the
+        // round at full health without firing its cannon.
         Powerup powerup = Object.FindObjectOfType<Powerup>();
         powerup.SetPowerupType(Resources.Load<PowerupSpawnerElement>(AssetPathsUtil.powerupElements + "/Explosive"));
-        Touch(powerup, Scenes.TankList.GetTank(Players.PLAYER2).Tank.GetComponent<Collider>());
+        MoveTo(Scenes.TankList.GetTank(Players.PLAYER2).Tank.GetComponent<Rigidbody>(), powerup.transform.position);
         Assert.Equal((18, Players.PLAYER2), installs[^1]);
         Kill(Players.PLAYER1);
         EngineLoop.RunFrames(700);
@@ -185,7 +183,9 @@ public class StatsTests : GameTest
         shooting.FireAddonWeapon();
         EngineLoop.RunFrame();
 
-        // The hatched creature bites the second tank, as its bite ray would find it.
+        // The hatched creature bites the second tank, its bite ray's find set here: bodies pass through
+        // each other in the physics stand-in, so the creature runs through a tank and never stays
+        // against one for the two seconds it chases before it may bite.
         KrokogatorBehaviour krokogator = Object.FindObjectOfType<KrokogatorBehaviour>();
         TankBehaviour victim = Scenes.TankList.GetTank(Players.PLAYER2).Tank;
         Set(krokogator, "biteTargetTank", victim);
@@ -203,20 +203,25 @@ public class StatsTests : GameTest
         Boot();
         Press(0, RewiredInputStrings.lobbyJoin);
         EngineLoop.RunFrames(30);
-        Collider tank = Scenes.TankList.GetTank(Players.PLAYER1).Tank.GetComponent<Collider>();
-        var interactables = new Dictionary<InteractableColliderType, InteractableCollider>();
-        foreach (InteractableColliderType type in new[] { InteractableColliderType.URNE_COIN, InteractableColliderType.OUTHOUSE })
+        Rigidbody tank = Scenes.TankList.GetTank(Players.PLAYER1).Tank.GetComponent<Rigidbody>();
+        Vector3 urn = new Vector3(10, 0, -8);
+        Vector3 outhouse = new Vector3(14, 0, -8);
+        foreach ((InteractableColliderType type, Vector3 position) in new[] { (InteractableColliderType.URNE_COIN, urn), (InteractableColliderType.OUTHOUSE, outhouse) })
         {
             GameObject thing = new GameObject(type.ToString());
+            thing.transform.position = position;
             thing.AddComponent<BoxCollider>();
-            interactables[type] = thing.AddComponent<InteractableCollider>();
-            Set(interactables[type], "countStat", true);
-            Set(interactables[type], "statType", type);
+            InteractableCollider interactable = thing.AddComponent<InteractableCollider>();
+            Set(interactable, "countStat", true);
+            Set(interactable, "statType", type);
         }
 
-        Touch(interactables[InteractableColliderType.URNE_COIN], tank);
-        Touch(interactables[InteractableColliderType.URNE_COIN], new GameObject("Rock").AddComponent<BoxCollider>());
-        Touch(interactables[InteractableColliderType.OUTHOUSE], tank);
+        // The tank runs into the urn, a rock falls on it, the tank runs into the outhouse.
+        MoveTo(tank, urn);
+        GameObject rock = new GameObject("Rock");
+        rock.AddComponent<BoxCollider>();
+        MoveTo(rock.AddComponent<Rigidbody>(), urn + Vector3.up);
+        MoveTo(tank, outhouse);
         Assert.Equal(1, Stats_InteractableCollider.GetStat(InteractableColliderType.URNE_COIN));
         Assert.Equal(1, SteamStat("coin_urnes_broken"));
         Assert.Contains(Achv.ohpoop, unlocked);
@@ -305,24 +310,12 @@ public class StatsTests : GameTest
         Assert.EndsWith("Total: <color=yellow>+ " + experience.GetTotal() + "XP</color>", GameObject.Find("Experience Text").GetComponent<TMPro.TMP_Text>().text);
     }
 
-    // Player one's tank drives onto a lobby pad: physics raises the pad's triggers, the inner one
-    // each fixed step while the tank stands in it.
+    // Player one's tank moved onto a lobby pad, standing there while the pad's triggers see it.
     private static void StandOnPad(Network_ModeSelection.SelectionMode mode)
     {
         Network_ModeSelection pad = Array.Find(Object.FindObjectsOfType<Network_ModeSelection>(), each => each.Mode == mode);
-        Collider tank = Scenes.TankList.GetTank(Players.PLAYER1).Tank.GetComponent<Collider>();
-        Touch(Field<InteractableCollider>(pad, "activationTrigger"), tank);
-        InteractableCollider selection = Field<InteractableCollider>(pad, "trigger");
-        Touch(selection, tank);
-        Action stay = () => typeof(InteractableCollider).GetMethod("OnTriggerStay", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(selection, new object[] { tank });
-        EngineLoop.FixedStep += stay;
+        MoveTo(Scenes.TankList.GetTank(Players.PLAYER1).Tank.GetComponent<Rigidbody>(), pad.transform.position);
         EngineLoop.RunFrames(70);
-        EngineLoop.FixedStep -= stay;
-    }
-
-    private static T Field<T>(object target, string name)
-    {
-        return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
     }
 
     [Fact]
