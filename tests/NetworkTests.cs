@@ -54,7 +54,7 @@ public class NetworkTests : GameTest
     {
         Network_ModeSelection pad = Array.Find(UnityEngine.Object.FindObjectsOfType<Network_ModeSelection>(), each => each.Mode == mode);
         Tank.GetComponent<Rigidbody>().position = pad.transform.position;
-        EngineLoop.RunFrames(70);
+        EngineLoop.RunFrames(130);
     }
 
     // Player one's tank drives ahead from its spawn onto the pad into the online lobby, and stops
@@ -62,12 +62,17 @@ public class NetworkTests : GameTest
     private static void EnterOnlineLobby()
     {
         Player player = ReInput.players.GetPlayer(0);
+        Vector3 pad = Array.Find(UnityEngine.Object.FindObjectsOfType<Network_ModeSelection>(), each => each.Mode == Network_ModeSelection.SelectionMode.ENTERONLINELOBBY).transform.position;
         player.SetAxis(RewiredInputStrings.tankMoveVertical, 1f);
-        for (int frame = 0; frame < 300 && GameManager.networkState != NetworkState.ONLINE; frame++)
+        for (int frame = 0; frame < 300 && Tank.transform.position.z < pad.z; frame++)
         {
             EngineLoop.RunFrame();
         }
         player.SetAxis(RewiredInputStrings.tankMoveVertical, 0f);
+        for (int frame = 0; frame < 300 && GameManager.networkState != NetworkState.ONLINE; frame++)
+        {
+            EngineLoop.RunFrame();
+        }
         EngineLoop.RunFrames(10);
     }
 
