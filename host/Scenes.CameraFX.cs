@@ -47,6 +47,10 @@ public static partial class Scenes
 
         // A railway crossing with the warning sign that follows its train.
         GameObject crossing = EngineLoop.CreatePrefab("TrainCrossing");
+        // Its trigger zone over the rails.
+        BoxCollider zone = Add<BoxCollider>(crossing);
+        zone.isTrigger = true;
+        zone.size = new Vector3(2, 2, 8);
         GameObject sign = Obj("Warning Sign", crossing.transform);
         Add<RectTransform>(sign);
         Add<CanvasGroup>(sign);

@@ -335,10 +335,6 @@ public class CameraFXTests : GameTest
     public void TheWarningSignShowsWhileATrainIsOnTheCrossingAlsoAfterBeingReenabled()
     {
         GameObject crossing = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("LevelEntities/TrainCrossing"));
-        // The crossing's trigger zone over the rails, which the host's prefab does not give it yet.
-        BoxCollider zone = crossing.AddComponent<BoxCollider>();
-        zone.isTrigger = true;
-        zone.size = new Vector3(2, 2, 8);
         GameObject sign = crossing.transform.Find("Warning Sign").gameObject;
         CanvasGroup group = sign.GetComponent<CanvasGroup>();
         // A train car, moved along the rails by its transform on a kinematic body.
