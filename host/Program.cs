@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
+using System.Reflection;
 using Rewired;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -24,6 +26,10 @@ public static class Program
     private static Sprite controlIcon;
     private static string networkText;
     private static string sceneName;
+    private static string editorView;
+    private static CameraStrategyManager cameraStrategies;
+    private static string mutedPlayers = "";
+    private static string splatPaint;
 
     public static void Main(string[] args)
     {
@@ -104,12 +110,13 @@ public static class Program
         EngineLoop.Quit();
     }
 
-    // The active UI object a click lands on: the one of that name, or else the one whose text shows it.
-    private static GameObject Clicked(string name)
+    // The active UI object a click lands on: the one of that name, or else the one whose text or picture (its sprite) shows it.
+    public static GameObject Clicked(string name)
     {
         foreach (Transform candidate in UnityEngine.Object.FindObjectsOfType<Transform>())
         {
-            bool shows = candidate.GetComponent<TMPro.TMP_Text>()?.text == name || candidate.GetComponent<UnityEngine.UI.Text>()?.text == name;
+            bool shows = candidate.GetComponent<TMPro.TMP_Text>()?.text == name || candidate.GetComponent<UnityEngine.UI.Text>()?.text == name
+                || candidate.GetComponent<UnityEngine.UI.Image>()?.sprite?.name == name;
             if ((candidate.name == name || shows) && candidate.GetComponentInParent<IEventSystemHandler>() != null)
             {
                 return candidate.gameObject;
@@ -176,6 +183,41 @@ public static class Program
             {
                 controlIcon = sprite;
                 Console.WriteLine("Control icon: " + sprite.name);
+            }
+            // The camera style (the debug hotkey panel's camera buttons choose it): the camera rig's event is watched once it exists.
+            CameraStrategyManager currentCameras = UnityEngine.Object.FindObjectOfType<CameraStrategyManager>();
+            if (currentCameras != null && currentCameras != cameraStrategies)
+            {
+                cameraStrategies = currentCameras;
+                cameraStrategies.OnTargetStyleChanged += style => Console.WriteLine("Camera style: " + style);
+            }
+            // The players muted in the chat (the kick and mute menu's Mute buttons).
+            string muted = ChatMuting.script == null ? "" : string.Join(", ", Scenes.TankList.Variable.Where(tank => ChatMuting.script.IsPlayerMuted(tank.Nickname)).Select(tank => tank.Player));
+            if (muted != mutedPlayers)
+            {
+                mutedPlayers = muted;
+                Console.WriteLine("Muted: " + (muted == "" ? "nobody" : muted));
+            }
+            // The splat map's last paint, which draws nothing here: the brush's place on the map and its tint, as DrawToTexture set them on its draw material.
+            Material brush = (Material)typeof(DrawToTexture).GetField("drawMaterialStatic", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            Dictionary<int, object> brushValues = brush == null ? null : (Dictionary<int, object>)typeof(Material).GetField("values", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(brush);
+            string paint = brushValues != null && brushValues.TryGetValue(Shader.PropertyToID("_BrushPos"), out object place)
+                ? "at " + place + ", tint " + brushValues[Shader.PropertyToID("_BrushTint")] : splatPaint;
+            if (paint != splatPaint)
+            {
+                splatPaint = paint;
+                Console.WriteLine("Splat map painted " + paint);
+            }
+            // The level editor's screen: its open panels, the cameras on, the objects placed (spawn points aside) and the fields shown.
+            LevelEditorUI editor = UnityEngine.Object.FindObjectOfType<LevelEditorUI>();
+            string view = editor == null ? null : string.Join(", ", editor.transform.Cast<Transform>().Where(panel => panel.gameObject.activeSelf).Select(panel => panel.name))
+                + "; cameras: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<Camera>().Select(camera => camera.name))
+                + "; placed: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<LevelEntity>().Where(entity => entity.Type != ObjectType.SPAWNPOINT).Select(entity => entity.ObjectID + " at " + entity.transform.position))
+                + "; fields: " + string.Join(", ", editor.GetComponentsInChildren<UnityEngine.UI.InputField>().Select(field => (field.transform.parent.Find("Label")?.GetComponent<UnityEngine.UI.Text>().text ?? field.name) + " " + field.text));
+            if (view != editorView)
+            {
+                editorView = view;
+                Console.WriteLine("Level editor: " + view);
             }
             // The error box ErrorBoxUI shows.
             ErrorBoxUI errorBox = UnityEngine.Object.FindObjectOfType<ErrorBoxUI>();

@@ -235,6 +235,13 @@ public class CameraFXTests : GameTest
         Assert.True(effect.isPlaying);
         Assert.Equal(orange.EnergyColor, effect.main.startColor.color);
         Assert.Equal("orange", PlayerPrefs_TankSettings.GetStoredTankColor());
+        // The effect paints the splat map under the tank in its colour: the splat map's draw material gets the tint
+        // and the brush's place on the ground's splat plane (60 units square about the origin).
+        EngineLoop.RunFrame();
+        Dictionary<int, object> brush = Get<Dictionary<int, object>>(Get<Material>(UnityEngine.Object.FindObjectOfType<DrawToTexture>(), "drawMaterialStatic"), "values");
+        Assert.Equal((Vector4)orange.EnergyColor, brush[Shader.PropertyToID("_BrushTint")]);
+        Vector3 spot = Tank(Players.PLAYER1).position;
+        AssertNear(new Vector3((spot.x + 30f) / 60f, (spot.z + 30f) / 60f, 0f), (Vector4)brush[Shader.PropertyToID("_BrushPos")], 0.001f);
 
         // Left steps back past red to rose, then wraps round past the second player's blue to green.
         Join(1);

@@ -5,6 +5,7 @@ using Rewired;
 using Tanknarok.Chat;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -165,9 +166,20 @@ public class ChatTests : GameTest
     }
 
     [Fact]
-    public void KickMuteListsRemotePlayersAndMutingDropsTheirChat()
+    public void KickMuteListsRemotePlayersAndBotsMutingDropsTheirChatAndKickingABotRemovesIt()
     {
         TankPropertiesContent remote = RemoteTank();
+        // A bot from the host's server menu, once its cooldown from the start is over: hold its button and let go of add-bot.
+        EngineLoop.RunFrames(30);
+        Player host = ReInput.players.GetPlayer(0);
+        host.Press(RewiredInputStrings.lobbyServerMenu);
+        EngineLoop.RunFrame();
+        Press(0, RewiredInputStrings.lobbyAddBot);
+        EngineLoop.RunFrame();
+        host.Release(RewiredInputStrings.lobbyServerMenu);
+        EngineLoop.RunFrames(5);
+        Assert.NotNull(Scenes.TankList.GetTank(Players.PLAYER3));
+
         Press(0, RewiredInputStrings.generalOpenMenu);
         Press(0, RewiredInputStrings.menuDown);
         EngineLoop.RunFrame();
@@ -179,14 +191,18 @@ public class ChatTests : GameTest
         Transform row = GameObject.Find("Row 1").transform;
         Assert.Equal("Remote", row.Find("Nickname").GetComponent<TMP_Text>().text);
         Assert.True(row.Find("Kick 2").GetComponent<Button>().interactable);
+        Transform botRow = GameObject.Find("Row 2").transform;
+        Assert.Equal(Scenes.TankList.GetTank(Players.PLAYER3).Nickname, botRow.Find("Nickname").GetComponent<TMP_Text>().text);
 
-        // The rows are menu entries: down from the row reaches Back, up from Back its mute button.
+        // The rows are menu entries: down from the last row reaches Back, up from Back its mute button.
+        Press(0, RewiredInputStrings.menuDown);
+        EngineLoop.RunFrame();
         Press(0, RewiredInputStrings.menuDown);
         EngineLoop.RunFrame();
         Press(0, RewiredInputStrings.menuUp);
-        Assert.Equal(Color.yellow, row.Find("Mute 2").GetComponent<TMP_Text>().color);
+        Assert.Equal(Color.yellow, botRow.Find("Mute 3").GetComponent<TMP_Text>().color);
 
-        row.Find("Mute 2").GetComponent<Button>().onClick.Invoke();
+        EventSystem.current.Click(row.Find("Mute 2").gameObject);
         Assert.Equal("Unmute", row.Find("Mute 2").GetComponent<TMP_Text>().text);
         ManualChatEvent message = ManualChatEvent.Create(Bolt.GlobalTargets.Others);
         message.PlayerID = 1;
@@ -194,13 +210,16 @@ public class ChatTests : GameTest
         Arrive(message);
         Assert.Empty(Lines());
 
-        row.Find("Mute 2").GetComponent<Button>().onClick.Invoke();
+        EventSystem.current.Click(row.Find("Mute 2").gameObject);
         Arrive(message);
         Assert.Matches("^<color=#[0-9A-F]{6}>Remote:</color> spam$", Assert.Single(Lines()));
 
-        // Kicking asks the connection manager to drop the player's connection, which no remote player has here.
-        row.Find("Kick 2").GetComponent<Button>().onClick.Invoke();
+        // Kicking asks the connection manager to drop the player's connection, which no remote player has here;
+        // a bot has no connection, and its tank goes.
+        EventSystem.current.Click(row.Find("Kick 2").gameObject);
+        EventSystem.current.Click(botRow.Find("Kick 3").gameObject);
         EngineLoop.RunFrames(5);
         Assert.Same(remote, Scenes.TankList.GetTank(Players.PLAYER2));
+        Assert.Null(Scenes.TankList.GetTank(Players.PLAYER3));
     }
 }

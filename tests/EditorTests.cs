@@ -1,8 +1,8 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -37,17 +37,18 @@ public class EditorTests : GameTest
         EngineLoop.RunFrame();
     }
 
-    // The palette button of the object: its label raises the pick, as the button's click would.
-    private GameObject Place(string prefabName)
+    // A left click on the UI object of that name or showing it, as the host's click command gives it.
+    private static void Click(string name)
     {
-        Object.FindObjectsOfType<PrefabLabel>().First(label => Get(label, "levelEditorObject").Prefab.name == prefabName).SpawnSelectedObject();
+        EventSystem.current.Click(Program.Clicked(name));
         EngineLoop.RunFrame();
-        return editor.selectedObj;
     }
 
-    private static LevelEditorObject Get(PrefabLabel label, string field)
+    // The mouse moved over a point of the arena and a button pressed there, in one frame.
+    private static void MouseAt(Vector3 point, KeyCode button)
     {
-        return (LevelEditorObject)typeof(PrefabLabel).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(label);
+        Input.SetMousePosition(Camera.main.WorldToScreenPoint(point));
+        Key(button);
     }
 
     [Fact]
@@ -56,18 +57,17 @@ public class EditorTests : GameTest
         Assert.True(Shown("welcomeMessageUI"));
         Assert.False(Shown("themeSelectUI"));
 
-        editor.SelectTheme();
+        Click("Start");
         Assert.True(Shown("themeSelectUI"));
         Assert.False(Shown("welcomeMessageUI"));
 
-        editor.EnterEditState("Factory");
-        EngineLoop.RunFrame();
+        Click("Factory");
         Assert.True(Shown("objectListUI"));
         Assert.True(Shown("toolTipUI"));
         Assert.False(Shown("themeSelectUI"));
         Assert.Equal(new[] { "Common", "Blockers", "Destructables", "Hazards", "Props", "Misc" },
             Object.FindObjectsOfType<CategoryLabel>().Select(label => label.GetComponent<Text>().text));
-        Assert.Contains(Object.FindObjectsOfType<PrefabLabel>(), label => Get(label, "levelEditorObject").Prefab.name == "PowerupSpawn");
+        Assert.Contains(Object.FindObjectsOfType<PrefabLabel>(), label => label.GetComponent<Image>().sprite.name == "PowerupSpawn");
         Assert.Equal(2, editor.spawnedObjects.Count);
         Assert.NotNull(Object.FindObjectOfType<SpawnLocations>());
         Assert.True(GameObject.Find("LevelEditorCamera").activeSelf);
@@ -80,28 +80,28 @@ public class EditorTests : GameTest
         Assert.Equal(0f, camera.position.x);
 
         // New and save dialogs open; closing a window lets the camera move again.
-        editor.NewButton();
+        Click("New");
         Assert.True(Shown("newLevelUI"));
-        editor.SaveButton();
+        Click("Save");
         Assert.False(LevelEditorUI.moveCamera);
-        editor.CloseWindow(Field<GameObject>("saveLevelUI"));
+        Click("Close Save");
         Assert.False(Shown("saveLevelUI"));
         Assert.True(LevelEditorUI.moveCamera);
 
-        // Back to the theme select, the placed objects and the palette are cleared.
-        editor.SelectTheme();
-        EngineLoop.RunFrame();
+        // A new level goes back to the theme select, and the placed objects and the palette are cleared.
+        Click("Confirm New");
         Assert.Empty(Object.FindObjectsOfType<PrefabLabel>());
         Assert.Null(Object.FindObjectOfType<SpawnLocations>());
     }
 
     [Fact]
-    public void APlacedObjectIsHeldTurnedScaledAndDroppedOrDeleted()
+    public void APlacedObjectIsHeldTurnedScaledAndDropped()
     {
-        editor.EnterEditState("Factory");
-        EngineLoop.RunFrame();
+        Click("Start");
+        Click("Factory");
 
-        GameObject station = Place("PowerupSpawn");
+        Click("PowerupSpawn");
+        GameObject station = editor.selectedObj;
         Assert.Equal("Spawned Level", station.transform.parent.name);
         Assert.Contains(station, editor.spawnedObjects);
         Assert.True(editor.holdingObject.removable);
@@ -115,124 +115,107 @@ public class EditorTests : GameTest
         Assert.Null(editor.selectedObj);
         Assert.False(editor.holdingObject.variable);
         Assert.False(Shown("holdingRemovableObjectUI"));
-
-        GameObject second = Place("PowerupSpawn");
-        Key(KeyCode.Escape);
-        Assert.True(second == null);
-        Assert.False(editor.holdingObject.variable);
-        Assert.Single(Object.FindObjectsOfType<PowerupSpawn>());
     }
 
-    // A right click on the object: its raycast hit (which physics would give) selects it and opens
-    // the panels for its kind.
-    private void RightClick(GameObject target, string kind)
+    // Where an object stands, to float precision (the mouse ray gives it back through the screen).
+    private static void AssertAt(Vector3 expected, Component placed)
     {
-        editor.selectedObj = target;
-        typeof(LevelEditorUI).GetMethod("ConfigureSettings", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(editor, new object[] { kind });
+        Assert.True(expected == placed.transform.position, "at " + placed.transform.position.ToString("F4"));
     }
 
-    [Fact]
-    public void SettingsPanelsShowAnObjectsValuesAndTheCKeyAppliesTheEditedOnes()
-    {
-        editor.EnterEditState("Factory");
-        EngineLoop.RunFrame();
-        GameObject station = Place("PowerupSpawn");
-        Key(KeyCode.R);
-        Key(KeyCode.Mouse0);
-
-        RightClick(station, "Powerup");
-        Assert.True(Shown("objectSettingsUI"));
-        Transform panels = Field<GameObject>("objectSettingsUI").transform;
-        Assert.Equal(new[] { true, true, true, false }, Enumerable.Range(0, 4).Select(i => panels.GetChild(i).gameObject.activeSelf));
-        Assert.Equal(45f, float.Parse(panels.GetChild(0).GetComponentsInChildren<Text>()[4].text), 3);
-        Toggle random = panels.GetComponentInChildren<Toggle>();
-        InputField respawn = panels.GetChild(2).GetComponentInChildren<InputField>();
-        Assert.True(random.isOn);
-        Assert.Equal("6", respawn.text);
-
-        respawn.text = "8";
-        Key(KeyCode.C);
-        PowerupSpawn spawn = station.GetComponent<PowerupSpawn>();
-        Assert.True(spawn.setRandomWithinCategory);
-        Assert.Equal(8f, spawn.respawnTime);
-        Assert.Equal(45f, station.transform.eulerAngles.y, 3);
-        Assert.False(Shown("objectSettingsUI"));
-
-        // A hazard from the theme's palette gets one row per number field, labelled with its name.
-        editor.EnterEditState("Natural");
-        EngineLoop.RunFrame();
-        GameObject volcano = Place("Volcano");
-        Key(KeyCode.Mouse0);
-        RightClick(volcano, "Hazard");
-        Assert.True(panels.GetChild(3).gameObject.activeSelf);
-        InputField[] rows = panels.GetChild(3).GetComponentsInChildren<InputField>();
-        Assert.Equal(new[] { "5", "20", "3", "10", "3" }, rows.Select(row => row.text));
-        Assert.Equal(new[] { "minRadius", "maxRadius", "startDelay", "spawnRate", "volcanostonesPerSecond" },
-            panels.GetChild(3).GetComponentsInChildren<Text>().Select(text => text.text));
-
-        rows[1].text = "12";
-        Key(KeyCode.C);
-        Assert.Equal(12.0, volcano.GetComponent<Volcano>().maxRadius);
-        Assert.Equal(5.0, volcano.GetComponent<Volcano>().minRadius);
-    }
-
-    // The level's objects as they were placed: a turned, scaled powerup station with a longer
-    // respawn and a volcano with a shorter reach.
+    // The level's objects as they were placed and set: the moved powerup station with a longer
+    // respawn and the laser turret turning faster.
     private static void AssertLevel()
     {
-        PowerupSpawn station = Object.FindObjectOfType<PowerupSpawn>();
-        Assert.Equal(new Vector3(3, 0, 2), station.transform.position);
-        Assert.Equal(45f, station.transform.eulerAngles.y, 3);
-        Assert.Equal(Vector3.one * 1.5f, station.transform.localScale);
-        Assert.Equal(8f, station.respawnTime);
-        Assert.Equal(12.0, Object.FindObjectOfType<Volcano>().maxRadius);
+        PowerupSpawn station = Assert.Single(Object.FindObjectsOfType<PowerupSpawn>());
+        AssertAt(new Vector3(5, 0, -3), station);
+        Assert.Equal(68f, station.respawnTime);
+        LaserTurret turret = Object.FindObjectOfType<LaserTurret>();
+        AssertAt(new Vector3(-8, 0, -4), turret);
+        Assert.Equal(500.0, turret.seekingRotationSpeed);
         Assert.Single(Object.FindObjectsOfType<SpawnLocations>(), spawns => spawns.GetComponent<LevelEntity>() != null);
     }
 
     [Fact]
-    public void ASavedLevelLoadsBackInTheEditorAndInAMatchWithTheSameObjects()
+    public void ALevelBuiltWithTheMouseIsSavedUnderATypedNameLoadsBackInTheEditorAndInAMatch()
     {
         // A name of the run's own: the editor saves into the build's Resources folder, which runs share.
         string name = "EditorTest" + System.Guid.NewGuid().ToString("N");
-        string file = Scenes.CustomLevelsFolder + "Natural/" + name + ".json";
+        string file = Scenes.CustomLevelsFolder + "Laser/" + name + ".json";
         try
         {
-            editor.EnterEditState("Natural");
+            Click("Start");
+            Click("Laser");
+            // Two palette objects dropped where the mouse is; a third one is placed, picked up again and deleted.
+            Click("PowerupSpawn");
+            MouseAt(new Vector3(3, 0, 2), KeyCode.Mouse0);
+            Click("LaserTurret");
+            MouseAt(new Vector3(-8, 0, -4), KeyCode.Mouse0);
+            Click("PowerupSpawn");
+            MouseAt(new Vector3(8, 0, 4), KeyCode.Mouse0);
+            MouseAt(new Vector3(8, 0, 4), KeyCode.Mouse0);
+            Key(KeyCode.Escape);
             EngineLoop.RunFrame();
-            GameObject station = Place("PowerupSpawn");
-            station.transform.position = new Vector3(3, 0, 2);
-            Key(KeyCode.R);
-            Key(KeyCode.X);
-            Key(KeyCode.Mouse0);
-            RightClick(station, "Powerup");
-            Field<GameObject>("objectSettingsUI").GetComponentsInChildren<InputField>()[0].text = "8";
-            Key(KeyCode.C);
-            GameObject volcano = Place("Volcano");
-            Key(KeyCode.Mouse0);
-            RightClick(volcano, "Hazard");
-            Field<GameObject>("objectSettingsUI").transform.GetChild(3).GetComponentsInChildren<InputField>()[1].text = "12";
-            Key(KeyCode.C);
+            PowerupSpawn station = Assert.Single(Object.FindObjectsOfType<PowerupSpawn>());
+            AssertAt(new Vector3(3, 0, 2), station);
+            // The station is picked up and dropped further on.
+            MouseAt(new Vector3(3, 0, 2), KeyCode.Mouse0);
+            MouseAt(new Vector3(5, 0, -3), KeyCode.Mouse0);
+            Assert.False(editor.holdingObject.variable);
 
-            editor.SaveButton();
-            Text levelName = Field<GameObject>("saveLevelUI").AddComponent<Text>();
-            levelName.text = name;
-            editor.SaveLevel(levelName);
+            // A right click opens the station's panels; its typed respawn time is written back by C.
+            MouseAt(new Vector3(5, 0, -3), KeyCode.Mouse1);
+            Transform panels = Field<GameObject>("objectSettingsUI").transform;
+            Assert.Equal(new[] { true, true, true, false }, Enumerable.Range(0, 4).Select(i => panels.GetChild(i).gameObject.activeSelf));
+            Click("Respawn");
+            // The field keeps the 6 it shows and the typed 8 follows it.
+            Input.Type("8");
+            EngineLoop.RunFrame();
+            Key(KeyCode.C);
+            Assert.Equal(68f, station.respawnTime);
+            Assert.False(Shown("objectSettingsUI"));
+
+            // The turret's panel has a row per number field, labelled with its name.
+            MouseAt(new Vector3(-8, 0, -4), KeyCode.Mouse1);
+            Assert.True(panels.GetChild(3).gameObject.activeSelf);
+            Assert.Equal("seekingRotationSpeed", panels.GetChild(3).GetComponentInChildren<Text>().text);
+            Click("Value");
+            Input.Type("0");
+            EngineLoop.RunFrame();
+            Key(KeyCode.C);
+            Assert.Equal(500.0, Object.FindObjectOfType<LaserTurret>().seekingRotationSpeed);
+
+            Click("Save");
+            Click("Level Name");
+            Input.Type(name);
+            EngineLoop.RunFrame();
+            Click("Confirm Save");
             Assert.False(Shown("saveLevelUI"));
             Newtonsoft.Json.Linq.JObject json = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file));
-            Assert.Equal("Natural", (string)json["Theme"]);
-            Assert.Equal(new[] { "PowerupSpawn", "SpawnLocations", "Volcano" }, json["objectsDataID"].Select(id => (string)id).OrderBy(id => id));
+            Assert.Equal("Laser", (string)json["Theme"]);
+            Assert.Equal(new[] { "LaserTurret", "PowerupSpawn", "SpawnLocations" }, json["objectsDataID"].Select(id => (string)id).OrderBy(id => id));
 
-            editor.SelectTheme();
-            editor.LoadButton();
-            EngineLoop.RunFrame();
-            Object.FindObjectsOfType<CustomLevelLabel>().Single(label => label.GetComponentInChildren<Text>().text == name).Clicked();
+            // Test play swaps to the game camera; its end swaps back.
+            Click("Test");
+            Assert.NotNull(GameObject.Find("cameraholder"));
+            Assert.Null(GameObject.Find("LevelEditorCamera"));
+            Click("Exit Test");
+            Assert.NotNull(GameObject.Find("LevelEditorCamera"));
+
+            Click("New");
+            Click("Confirm New");
+            Click("Laser");
+            Assert.Null(Object.FindObjectOfType<PowerupSpawn>());
+            Assert.Null(Object.FindObjectOfType<LaserTurret>());
+            Click("Load");
+            Click(name);
             EngineLoop.RunFrame();
             Assert.True(Shown("objectListUI"));
             AssertLevel();
 
             Boot();
             StartMatch();
-            Object.FindObjectOfType<LevelManager>().DebugLoadLevel(Theme.Natural, "EditorLevels/Custom/Natural/" + name);
+            Object.FindObjectOfType<LevelManager>().DebugLoadLevel(Theme.Laser, "EditorLevels/Custom/Laser/" + name);
             EngineLoop.RunFrames(120);
             Assert.Equal(name, LevelManager.CurrentLevel);
             AssertLevel();
@@ -244,24 +227,22 @@ public class EditorTests : GameTest
     }
 
     [Fact]
-    public void TestModeSwapsToTheGameCameraAndStopsTheEditingKeysUntilItEnds()
+    public void WhileTestPlayingTheEditingKeysDoNothing()
     {
-        editor.EnterEditState("Factory");
-        EngineLoop.RunFrame();
-        GameObject station = Place("PowerupSpawn");
+        Click("Start");
+        Click("Factory");
+        Click("PowerupSpawn");
+        GameObject station = editor.selectedObj;
 
-        editor.TestButton();
+        Click("Test");
         Assert.True(Shown("testLevelUI"));
         Assert.False(Shown("toolTipUI"));
-        Assert.NotNull(GameObject.Find("cameraholder"));
-        Assert.Null(GameObject.Find("LevelEditorCamera"));
         Key(KeyCode.R);
         Assert.Equal(0f, station.transform.eulerAngles.y);
 
-        editor.ExitTestMode();
+        Click("Exit Test");
         Assert.False(Shown("testLevelUI"));
         Assert.True(Shown("toolTipUI"));
-        Assert.NotNull(GameObject.Find("LevelEditorCamera"));
         Key(KeyCode.R);
         Assert.Equal(45f, station.transform.eulerAngles.y, 3);
     }

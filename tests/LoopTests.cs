@@ -586,6 +586,30 @@ public class LoopTests : LoopTest
     }
 
     [Fact]
+    public void TheHotkeyPanelsCameraButtonsSwitchTheCameraMode()
+    {
+        Boot();
+        Join(1);
+        Debug_FeatureSelect.featureLevel = Debug_FeatureSelect.FeatureLevel.ALL;
+        Input.SetKey(KeyCode.L, true);
+        EngineLoop.RunFrame();
+        CameraStrategyManager cameras = Find<CameraStrategyManager>();
+        foreach ((string button, Type strategy, CameraStrategyManager.TargetStyle style) in new[]
+        {
+            ("CameraFreeNoTarget", typeof(CameraStrategy_FreeCam), CameraStrategyManager.TargetStyle.FREE_CAM_NO_TARGET),
+            ("CameraSingleTargetWithBounds", typeof(CameraStrategy_SingleTarget), CameraStrategyManager.TargetStyle.SINGLE_TARGET_WITH_BOUNDS),
+            ("CameraFreeTargeted", typeof(CameraStrategy_FreeCam), CameraStrategyManager.TargetStyle.FREE_CAM_TARGETED),
+            ("CameraMultipleTargets", typeof(CameraStrategy_MultipleTargets), CameraStrategyManager.TargetStyle.MULTIPLE)
+        })
+        {
+            EventSystem.current.Click(GameObject.Find(button));
+            EngineLoop.RunFrame();
+            Assert.IsType(strategy, Get<CameraStrategy>(cameras, "currentStrategy"));
+            Assert.Equal(style, Get<CameraStrategyManager.TargetStyle>(cameras, "targetStyle"));
+        }
+    }
+
+    [Fact]
     public void AKillStreakCountsANewShootersFirstKill()
     {
         KillStreak streak = new KillStreak(Players.NONE);
