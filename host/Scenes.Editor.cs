@@ -22,9 +22,11 @@ public static partial class Scenes
 
     private static void RegisterLevelEditor()
     {
-        // The level's bounds hold the floor the editor moves held objects over (groundMask: Default); a click on it picks nothing.
+        // The level's bounds hold the floor the editor moves held objects over (groundMask: Ground); a click on it picks nothing.
         GameObject bounds = EngineLoop.CreatePrefab("LevelBounds");
-        BoxCollider floor = Add<BoxCollider>(Obj("Floor", bounds.transform));
+        GameObject ground = Obj("Floor", bounds.transform);
+        ground.layer = LayerMask.NameToLayer("Ground");
+        BoxCollider floor = Add<BoxCollider>(ground);
         floor.center = new Vector3(0, -0.5f, 0);
         floor.size = new Vector3(60, 1, 60);
         foreach (Theme theme in Enum.GetValues(typeof(Theme)))
@@ -104,7 +106,7 @@ public static partial class Scenes
         Add<Text>(Obj("Name", levelTemplate.transform));
         Add<Button>(levelTemplate).onClick.AddPersistentListener(Add<CustomLevelLabel>(levelTemplate).Clicked);
 
-        LevelEditorUI editor = Add<LevelEditorUI>(ui, "saveLevelPath", CustomLevelsFolder, "groundMask", (LayerMask)1,
+        LevelEditorUI editor = Add<LevelEditorUI>(ui, "saveLevelPath", CustomLevelsFolder, "groundMask", (LayerMask)(1 << LayerMask.NameToLayer("Ground")),
             "spawnLocationSettings", new List<HeldObjectSettings> { HeldObjectSettings.Spawnpoint },
             "welcomeMessageUI", welcome, "themeSelectUI", themes,
             "prefabParent", Obj("Prefabs", objectList.transform).transform, "objectListUI", objectList,

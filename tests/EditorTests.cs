@@ -129,10 +129,10 @@ public class EditorTests : GameTest
     {
         PowerupSpawn station = Assert.Single(Object.FindObjectsOfType<PowerupSpawn>());
         AssertAt(new Vector3(5, 0, -3), station);
-        Assert.Equal(68f, station.respawnTime);
+        Assert.Equal(8f, station.respawnTime);
         LaserTurret turret = Object.FindObjectOfType<LaserTurret>();
         AssertAt(new Vector3(-8, 0, -4), turret);
-        Assert.Equal(500.0, turret.seekingRotationSpeed);
+        Assert.Equal(120.0, turret.seekingRotationSpeed);
         Assert.Single(Object.FindObjectsOfType<SpawnLocations>(), spawns => spawns.GetComponent<LevelEntity>() != null);
     }
 
@@ -168,11 +168,11 @@ public class EditorTests : GameTest
             Transform panels = Field<GameObject>("objectSettingsUI").transform;
             Assert.Equal(new[] { true, true, true, false }, Enumerable.Range(0, 4).Select(i => panels.GetChild(i).gameObject.activeSelf));
             Click("Respawn");
-            // The field keeps the 6 it shows and the typed 8 follows it.
+            // The click selects the 6 the field shows; the typed 8 replaces it.
             Input.Type("8");
             EngineLoop.RunFrame();
             Key(KeyCode.C);
-            Assert.Equal(68f, station.respawnTime);
+            Assert.Equal(8f, station.respawnTime);
             Assert.False(Shown("objectSettingsUI"));
 
             // The turret's panel has a row per number field, labelled with its name.
@@ -180,10 +180,10 @@ public class EditorTests : GameTest
             Assert.True(panels.GetChild(3).gameObject.activeSelf);
             Assert.Equal("seekingRotationSpeed", panels.GetChild(3).GetComponentInChildren<Text>().text);
             Click("Value");
-            Input.Type("0");
+            Input.Type("120");
             EngineLoop.RunFrame();
             Key(KeyCode.C);
-            Assert.Equal(500.0, Object.FindObjectOfType<LaserTurret>().seekingRotationSpeed);
+            Assert.Equal(120.0, Object.FindObjectOfType<LaserTurret>().seekingRotationSpeed);
 
             Click("Save");
             Click("Level Name");

@@ -1,4 +1,4 @@
-// Stand-in for TextMeshPro: the input field keeps its text, is focused when selected or activated, takes the characters typed while focused and tells onDeselect when the event system selects something else.
+// Stand-in for TextMeshPro: the input field keeps its text, is focused when selected or activated (all of its text selected, so the first characters typed replace it), takes the characters typed while focused and tells onDeselect when the event system selects something else.
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -14,6 +14,7 @@ namespace TMPro
         }
 
         private bool focused;
+        private bool allSelected;
 
         [field: SerializeField]
         public string text { get; set; } = "";
@@ -29,7 +30,7 @@ namespace TMPro
         public void ActivateInputField()
         {
             Select();
-            focused = true;
+            Focus();
         }
 
         public void DeactivateInputField()
@@ -39,6 +40,12 @@ namespace TMPro
 
         public override void OnSelect(BaseEventData eventData)
         {
+            Focus();
+        }
+
+        private void Focus()
+        {
+            allSelected |= !focused;
             focused = true;
         }
 
@@ -50,9 +57,10 @@ namespace TMPro
 
         private void Update()
         {
-            if (focused)
+            if (focused && Input.inputString.Length > 0)
             {
-                text += Input.inputString;
+                text = allSelected ? Input.inputString : text + Input.inputString;
+                allSelected = false;
             }
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine UI: selectables keep navigation, colours and values and take the selection when pressed; value changes and clicks invoke their listeners; a focused input field takes typed digits and characters.
+// Stand-in for UnityEngine UI: selectables keep navigation, colours and values and take the selection when pressed; value changes and clicks invoke their listeners; a focused input field takes typed digits and characters, the first replacing the text it had on gaining focus.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -168,33 +168,47 @@ namespace UnityEngine.UI
     public class InputField : Selectable
     {
         private bool focused;
+        private bool allSelected;
 
         [field: SerializeField]
         public string text { get; set; } = "";
 
         public void ActivateInputField()
         {
-            focused = true;
+            Focus();
         }
 
         public override void OnSelect(BaseEventData eventData)
         {
+            Focus();
+        }
+
+        // Gaining focus selects all of the text, so what is typed first replaces it.
+        private void Focus()
+        {
+            allSelected |= !focused;
             focused = true;
         }
 
         // A focused field takes the digits typed on the keyboard (the host's keys) and the characters typed.
         private void Update()
         {
+            string typed = "";
             for (KeyCode key = KeyCode.Alpha0; focused && key <= KeyCode.Alpha9; key++)
             {
                 if (Input.GetKeyDown(key))
                 {
-                    text += (char)('0' + (key - KeyCode.Alpha0));
+                    typed += (char)('0' + (key - KeyCode.Alpha0));
                 }
             }
             if (focused)
             {
-                text += Input.inputString;
+                typed += Input.inputString;
+            }
+            if (typed.Length > 0)
+            {
+                text = allSelected ? typed : text + typed;
+                allSelected = false;
             }
         }
 
