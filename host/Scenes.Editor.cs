@@ -141,13 +141,9 @@ public static partial class Scenes
         EditorButton("Close New", newLevel, () => editor.CloseWindow(newLevel));
         GameObject nameField = Obj("Level Name", saveLevel.transform);
         InputField name = Add<InputField>(nameField);
-        Text shownName = Add<Text>(Obj("Text", nameField.transform));
-        // The field's text as its text component shows it.
-        EditorButton("Confirm Save", saveLevel, () =>
-        {
-            shownName.text = name.text;
-            editor.SaveLevel(shownName);
-        });
+        name.textComponent = Add<Text>(Obj("Text", nameField.transform));
+        // The name as the field's text component shows it.
+        EditorButton("Confirm Save", saveLevel, () => editor.SaveLevel(name.textComponent));
         EditorButton("Close Save", saveLevel, () => editor.CloseWindow(saveLevel));
         EditorButton("Close Load", loadLevel, () => editor.CloseWindow(loadLevel));
         EditorButton("Exit Test", testLevel, editor.ExitTestMode);

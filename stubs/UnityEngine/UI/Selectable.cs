@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine UI: selectables keep navigation, colours and values and take the selection when pressed; value changes and clicks invoke their listeners; a focused input field takes typed digits and characters, the first replacing the text it had on gaining focus.
+// Stand-in for UnityEngine UI: selectables keep navigation, colours and values and take the selection when pressed; value changes and clicks invoke their listeners; a focused input field takes typed digits and characters, the first replacing the text it had on gaining focus, and shows its text in its text component.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -170,8 +170,25 @@ namespace UnityEngine.UI
         private bool focused;
         private bool allSelected;
 
+        [SerializeField]
+        private string m_Text = "";
+
+        // The Text that shows the field's text.
         [field: SerializeField]
-        public string text { get; set; } = "";
+        public Text textComponent { get; set; }
+
+        public string text
+        {
+            get => m_Text;
+            set
+            {
+                m_Text = value;
+                if (textComponent != null)
+                {
+                    textComponent.text = value;
+                }
+            }
+        }
 
         public void ActivateInputField()
         {
