@@ -14,13 +14,20 @@ public static partial class Scenes
 
     private static ObjectPool explosions;
     private static IntVariable seed;
+    private static SplatTextureVariable scorch;
 
     private static void CreateWeapons()
     {
         // Shots hit tanks (Player), blockers, the ground and interactable colliders.
         ShotMask = Asset<LayermaskVariable>(null, "variable", (LayerMask)(1 << 8 | 1 << 12 | 1 << 13 | 1 << 14));
         seed = Asset<IntVariable>(null);
-        explosions = Pool("Explosion", Marker("Explosion").gameObject);
+        scorch = Asset<SplatTextureVariable>(null);
+        // An explosion leaves a scorch mark (its particles) on the ground under it.
+        GameObject explosion = Marker("Explosion").gameObject;
+        Add<ScorchMark>(Child<ParticleSystem>(explosion, "Scorch Mark").gameObject,
+            "scorchMarkType", System.Enum.Parse(typeof(ScorchMark).GetNestedType("ScorchMarkType", System.Reflection.BindingFlags.NonPublic), "PARTICLE"),
+            "searchMask", Asset<LayermaskVariable>(null, "variable", (LayerMask)(1 << 13)));
+        explosions = Pool("Explosion", explosion);
         GameObject aoe = Prefab("AreaOfEffect");
         aoe.layer = 11;
         Add<SphereCollider>(aoe);
@@ -51,13 +58,14 @@ public static partial class Scenes
         Set(krokogator.GetComponent<TV_Krokogator>(), "launcherArm", Child<Transform>(krokogator, "Launcher Arm"), "rotationCurve", curve,
             "dummyEgg", Child<Transform>(krokogator, "Dummy Egg"), "dummyEggScaleCurve", curve);
         Addon(24, "Krokogator", krokogator);
+        // A blob a unit wide that grows by one unit with each blob it takes in.
         GameObject bio = Prefab("Bio Blob");
         Add<SphereCollider>(bio).isTrigger = true;
         GameObject blob = Child<MeshRenderer>(bio, "Visual").gameObject;
         Barrel(27, "Bio Rifle", Weapon<WC_BioRifle, TankVisual>("Bio Rifle", Shot<SC_BioRifle>(bio, "speed", 10f, "maxDuration", 5f,
             "collisionMask", Asset<LayermaskVariable>(null, "variable", (LayerMask)(1 << 8)),
             "stickMask", Asset<LayermaskVariable>(null, "variable", (LayerMask)(1 << 12 | 1 << 13)), "bubbleParticles", Child<ParticleSystem>(blob, "Bubbles"), "visual", blob.transform,
-            "explosionsPerStage", new List<ParticleSystem> { Particles("Bio Explosion") }, "landingCurve", curve,
+            "maxScaleMultiplier", 3f, "explosionsPerStage", new List<ParticleSystem> { Particles("Bio Explosion") }, "landingCurve", curve,
             "scaleIncreaseCurve", curve, "rejectedCurve", curve), 3));
         GameObject laser = Prefab("Laser Shot");
         Child<LineRenderer>(laser, "LaserVisual");
@@ -73,7 +81,7 @@ public static partial class Scenes
     {
         GameObject spark = Prefab("Minigun Spark");
         Add<ParticleSystem>(spark);
-        Child<SplatTexturePainter>(spark, "Scorch Mark");
+        Painter(spark);
         GameObject minigun = Weapon<WC_Minigun, TV_Minigun>("Minigun", Shot<SC_Minigun>(Prefab("Minigun Burst"), "rngSeed", seed,
             "sparkExplosionPrefab", spark.GetComponent<ParticleSystem>(), "shotTrailPrefab", Drawn(Add<LineRenderer>(Prefab("Minigun Trail")))), 20, 0.3f);
         Set(minigun.GetComponent<TV_Minigun>(), "barrelRotatingPart", Child<Transform>(minigun, "Barrels"));
@@ -146,24 +154,36 @@ public static partial class Scenes
         Set(bhg.GetComponent<TV_BHG>(), "chargeUpParticle", Child<ParticleSystem>(bhg, "Charge Up"));
         Barrel(15, "BHG", bhg, PowerupSpawnerElement.PowerupTier.TIER3);
 
+        // The beam burns what stays in its volume, 20 units ahead of the barrel and clear of the ground; the
+        // weapon carries it with the turret.
         GameObject beam = Prefab("Hyper Beam Shot");
-        GameObject damage = Child<BoxCollider>(beam, "Damage Collider").gameObject;
+        BoxCollider volume = Child<BoxCollider>(beam, "Damage Collider");
+        volume.isTrigger = true;
+        volume.center = new Vector3(0f, 0f, 10f);
+        volume.size = new Vector3(2f, 1.5f, 20f);
+        GameObject damage = volume.gameObject;
         Shot<SC_HyperBeam>(beam, "damageCollider", damage.transform, "interactableCollider", Add<InteractableCollider>(damage),
             "anticipationParticle", Child<ParticleSystem>(beam, "Anticipation"), "beamParticle", Child<ParticleSystem>(beam, "Beam"),
-            "scorchmarkPainter", Child<SplatTexturePainter>(beam, "Scorch Mark"));
+            "scorchmarkPainter", Painter(beam));
+        beam.GetComponent<Rigidbody>().isKinematic = true;
         GameObject hyperBeam = Weapon<WC_HyperBeam, TankVisual>("Hyper Beam", beam, 1, 0.5f, "recoil", 1f, "uninstallDuration", 5f,
             "allowNewInstallationDuringUse", false);
         Set(hyperBeam.GetComponent<WC_HyperBeam>(), "shieldParticles", Child<ParticleSystem>(hyperBeam, "Shield Particles"),
             "shieldVisual", Child<MeshRenderer>(hyperBeam, "Shield"), "shieldExpandCurve", curve);
         Barrel(16, "Hyper Beam", hyperBeam, PowerupSpawnerElement.PowerupTier.TIER3);
 
+        // The ion beam stands on the ground and burns what stays in its column (a sphere over the ground).
         GameObject ion = Prefab("Shot Ion Cannon");
+        SphereCollider column = Child<SphereCollider>(ion, "Damage Collider");
+        column.isTrigger = true;
+        column.center = new Vector3(0f, 1.2f, 0f);
+        column.radius = 1f;
         Add<BoltEntity>(ion);
         Add<FMODUnity.StudioEventEmitter>(ion);
         Shot<SC_IonCannonBehaviour>(ion, "speed", 10f, "maxDuration", 4f, "impactRadius", 2f, "tanks", TankList, "colorChanger", Add<ColorChangeListener>(ion),
             "anticipationParticle", Child<ParticleSystem>(ion, "Anticipation"), "activeParticle", Child<ParticleSystem>(ion, "Beam"),
-            "damageCollider", Add<InteractableCollider>(Child<SphereCollider>(ion, "Damage Collider").gameObject), "raycastMask", ShotMask,
-            "scorchmarkPainter", Child<SplatTexturePainter>(ion, "Scorch Mark"));
+            "damageCollider", Add<InteractableCollider>(column.gameObject), "raycastMask", ShotMask,
+            "scorchmarkPainter", Painter(ion));
         Add<IonCannonController>(ion);
         Add<Network_IonCannonBehaviour>(ion, "tanks", TankList);
         BoltNetwork.RegisterPrefab(BoltPrefabs.Shot_IonCannon, ion);
@@ -213,7 +233,7 @@ public static partial class Scenes
         Drawn(Add<LineRenderer>(beam));
         Add<FMODUnity.StudioEventEmitter>(beam);
         Add<LaserBeam>(beam, "collisionMask", ShotMask, "damageMask", ShotMask, "spark", Child<ParticleSystem>(beam, "Spark"),
-            "muzzleFlash", Child<Transform>(beam, "Muzzle Flash").gameObject, "scorchmarkPainter", Child<SplatTexturePainter>(beam, "Scorch Mark"));
+            "muzzleFlash", Child<Transform>(beam, "Muzzle Flash").gameObject, "scorchmarkPainter", Painter(beam));
         GameObject laser = LevelGun("SpinningLaser");
         Add<SpinningLaser>(laser, "spawnPoints", new[] { Child<Transform>(laser, "Spawn Point") }, "laserBeamPrefab", beam.GetComponent<LaserBeam>());
 
@@ -232,8 +252,10 @@ public static partial class Scenes
         Add<ProjectileGun>(gun, "projectile", Shot<SC_Main>(Prefab("Gun Shell"), "speed", 10f), "anticipationCurve", curve);
 
         ElectricCanonPrefab = Prefab("Electric Canon");
+        Transform muzzle = Child<Transform>(ElectricCanonPrefab, "Spawn Point");
+        muzzle.localPosition = new Vector3(0f, 0.5f, 1f);
         Add<ElectricCanon>(ElectricCanonPrefab, "shotPrefab", Shot<SC_Main>(Prefab("Electric Shot"), "speed", 10f).GetComponent<BaseShot>(),
-            "spawnPoint", Child<Transform>(ElectricCanonPrefab, "Spawn Point"), "poolSize", 2);
+            "spawnPoint", muzzle, "poolSize", 2);
     }
 
     public static GameObject ElectricCanonPrefab;
@@ -251,7 +273,11 @@ public static partial class Scenes
     {
         GameObject flame = Prefab(rayCast ? "Flamethrower" : "Flame Volume");
         Drawn(Add<LineRenderer>(flame));
-        Add<BoxCollider>(flame).isTrigger = true;
+        // The flames' volume: 4 units ahead of the nozzle, a tank high.
+        BoxCollider volume = Add<BoxCollider>(flame);
+        volume.isTrigger = true;
+        volume.center = new Vector3(0f, 0.5f, 2f);
+        volume.size = new Vector3(2f, 1f, 4f);
         return Add<Flamethrower>(flame, "collisionMask", ShotMask, "rayCast", rayCast, "raycastFlames", Child<ParticleSystem>(flame, "Ray Flames"),
             "aoeFlames", Child<ParticleSystem>(flame, "Area Flames"), "flames", Child<ParticleSystem>(flame, "Flames"));
     }
@@ -267,6 +293,12 @@ public static partial class Scenes
         test.SetActive(true);
     }
 
+    // What paints a shot's scorch marks onto the ground's splat map.
+    private static SplatTexturePainter Painter(GameObject shot)
+    {
+        return Add<SplatTexturePainter>(Child<Transform>(shot, "Scorch Mark").gameObject, "splatTexture", scorch);
+    }
+
     // A renderer with a material of its own, as a prefab's renderer has.
     private static T Drawn<T>(T renderer) where T : Renderer
     {
@@ -280,13 +312,14 @@ public static partial class Scenes
     }
 
     // A pooled shot: the shot on a rigidbody in the projectile layer, with the shared collision mask
-    // and explosion pool.
+    // and explosion pool. Its blast reaches the hitbox at a tank's feet from any point of the tank's
+    // body (a sphere of radius 1 around its middle) that the shot meets.
     private static GameObject Shot<T>(GameObject shot, params object[] fields) where T : BaseShot
     {
         shot.layer = 10;
         // Shots fly straight or add their own gravity (SC_Main, SC_Grenade, ...); those that fall by the body's set it on.
         Add<Rigidbody>(shot).useGravity = false;
-        Set(Add<T>(shot, "collisionMask", ShotMask, "explosionPool", explosions), fields);
+        Set(Add<T>(shot, "collisionMask", ShotMask, "explosionPool", explosions, "impactRadius", 1.5f), fields);
         return shot;
     }
 
@@ -340,7 +373,8 @@ public static partial class Scenes
     {
         GameObject weapon = EngineLoop.CreatePrefab(name);
         Transform visual = Child<Transform>(weapon, "Visual");
-        Transform spawnPoint = Child<Transform>(visual.gameObject, "SpawnPoint");
+        // The muzzle is beside the visual, which pops up from nothing at install while the weapon measures the muzzle's height.
+        Transform spawnPoint = Child<Transform>(weapon, "SpawnPoint");
         spawnPoint.localPosition = new Vector3(0f, 0.5f, 1f);
         WeaponSettings weaponSettings = Asset<WeaponSettings>(null, "shotPool", shot == null ? null : Pool(name, shot), "ammo", ammo,
             "fireRate", fireRate, "uninstallDuration", 0.5f, "weaponFireType", WeaponFireType.SINGLE_SHOT_SINGLE_AOE);

@@ -5,8 +5,8 @@ using UnityEngine;
 using Xunit;
 
 // The weapons as a match runs them: a tank installs a weapon from its installation asset, fires it
-// through its Rewired player, and the shot flies, hits and explodes. Physics finds nothing here, so a
-// test raises the hit a shot's sweep would have found.
+// through its Rewired player, and the shot flies, meets what stands in its way through the physics
+// queries and contacts, and explodes.
 public class WeaponJobTests : GameTest
 {
     private readonly TankBehaviour tank;
@@ -45,37 +45,28 @@ public class WeaponJobTests : GameTest
         return Object.FindObjectsOfType<T>().Single();
     }
 
-    // The target stands still the given distance ahead of the tank's turret.
-    private void Ahead(float distance)
+    // The target stands still the given distance ahead of the weapon's muzzle (the turret's by default).
+    private void Ahead(float distance, Weapon weapon = null)
     {
-        Transform turret = tank.GetComponent<TankShooting>().Turret;
-        Vector3 forward = turret.forward;
+        Vector3 forward = weapon == null ? tank.GetComponent<TankShooting>().Turret.forward : weapon.SpawnPoint.forward;
         forward.y = 0;
-        target.RigidBody.position = tank.transform.position + forward.normalized * distance;
-        EngineLoop.RunFrame();
+        Place(target, tank.transform.position + forward.normalized * distance);
     }
 
-    // What a shot's sweep reports when it meets the target.
-    private static void Hit(BaseShot shot, Component target)
+    // A tank driven to the spot, and a physics step.
+    private static void Place(TankBehaviour tank, Vector3 position)
     {
-        typeof(BaseShot).GetMethod("CheckCollision", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(shot,
-            new object[] { new RaycastHit { collider = target.GetComponent<Collider>(), point = target.transform.position } });
+        tank.RigidBody.position = new Vector3(position.x, 0f, position.z);
+        EngineLoop.RunFrames(2);
     }
 
-    // A physics message (OnTriggerEnter, ...) to every script on the object, as the engine sends it.
-    private static void Raise(GameObject to, string message, object argument)
+    private static void RunUntil(System.Func<bool> condition, int frames = 300)
     {
-        foreach (MonoBehaviour script in to.GetComponentsInChildren<MonoBehaviour>().Where(script => script.gameObject == to))
+        for (int frame = 0; frame < frames && !condition(); frame++)
         {
-            script.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(script, new[] { argument });
+            EngineLoop.RunFrame();
         }
-    }
-
-    private static Collider Ground()
-    {
-        GameObject ground = new GameObject("Ground");
-        ground.layer = LayerMask.NameToLayer("Ground");
-        return ground.AddComponent<BoxCollider>();
+        Assert.True(condition());
     }
 
     [Fact]
@@ -84,6 +75,7 @@ public class WeaponJobTests : GameTest
         Weapon cannon = tank.GetComponent<TankShooting>().CurrentBarrelWeapon.Weapon;
         Assert.IsType<WC_Main>(cannon);
         Ahead(10f);
+        Vector3 middle = target.transform.position + Vector3.up * 0.5f;
         Fire();
 
         SC_Main shell = Live<SC_Main>();
@@ -97,7 +89,90 @@ public class WeaponJobTests : GameTest
         Assert.Equal(4, target.TankProperties.Health);
         Assert.False(shell.gameObject.activeSelf);
         // The shell bursts where it met the target's body, a sphere of radius 1 around its middle.
-        Assert.Equal(1f, Vector3.Distance(target.transform.position + Vector3.up * 0.5f, Live<ParticleSystemPlayer>().transform.position), 1);
+        Assert.Equal(1f, Vector3.Distance(middle, Live<ParticleSystemPlayer>().transform.position), 1);
+    }
+
+    [Fact]
+    public void EachWeaponFiredAtATankAheadReachesItAndDamagesIt()
+    {
+        // The debug tools' invulnerable tanks: hits land and are reported, health stays.
+        TankBehaviour.debugTakeDamage = false;
+        foreach (var (name, action, distance, id) in new[] { ("Grenades", "tank_ShootBarrel", 3f, 3), ("Fragmenting", "tank_ShootBarrel", 6f, 5),
+            ("Krokogator", "tank_ShootAddon", 3f, 24), ("Laser", "tank_ShootBarrel", 6f, 10), ("Minigun", "tank_ShootBarrel", 6f, 25),
+            ("Giga Volt", "tank_ShootBarrel", 6f, 8), ("Chain Lightning", "tank_ShootBarrel", 6f, 1) })
+        {
+            TankShooting shooting = Install(name);
+            Ahead(distance, (action == "tank_ShootAddon" ? shooting.CurrentAddonWeapon : shooting.CurrentBarrelWeapon).Weapon);
+            damages.Clear();
+            Fire(action);
+            EngineLoop.RunFrames(90);
+            Assert.True(damages.Exists(damage => (damage.Attacker, damage.WeaponID) == (Players.PLAYER1, id)), name);
+        }
+    }
+
+    [Fact]
+    public void AnExplosionDamagesTheTankItHitsAndPushesTheBodiesAroundIt()
+    {
+        Install("Explosive");
+        Ahead(6f);
+        Vector3 side = Vector3.Cross(Vector3.up, target.transform.position - tank.transform.position).normalized;
+        Rigidbody block = Object.Instantiate(Scenes.SlipperyBlockPrefab, target.transform.position + side * 2f, Quaternion.identity).GetComponent<Rigidbody>();
+        Fire();
+        EngineLoop.RunFrames(20);
+        Assert.Equal((Players.PLAYER1, 18), (damages[0].Attacker, damages[0].WeaponID));
+        Assert.True(Vector3.Dot(block.velocity, side) > 1f);
+    }
+
+    [Fact]
+    public void WithTheMouseTheTurretTurnsToTheCursorAndItsShellHitsWhatItPointsAt()
+    {
+        Transform turret = tank.GetComponent<TankShooting>().Turret;
+        Place(target, tank.transform.position + Quaternion.Euler(0f, 90f, 0f) * turret.forward * 8f);
+        EngineLoop.RunFrames(60);
+        Point(target.transform.position);
+        EngineLoop.RunFrames(10);
+        Vector3 toTarget = target.transform.position - turret.position;
+        Assert.True(Vector3.Angle(turret.forward, new Vector3(toTarget.x, 0f, toTarget.z)) < 3f);
+        Fire();
+        EngineLoop.RunFrames(10);
+        Assert.Equal((Players.PLAYER1, 4), (damages[0].Attacker, damages[0].WeaponID));
+    }
+
+    [Fact]
+    public void ABotFromTheDebugToolsShootsAPlayerWithItsMainGun()
+    {
+        var hits = new List<Damage>(damages);
+        tank.OnDamageTaken += hits.Add;
+        target.OnDamageTaken += hits.Add;
+        Debug_FeatureSelect.featureLevel = Debug_FeatureSelect.FeatureLevel.ALL;
+        Input.SetKey(KeyCode.L, true);
+        EngineLoop.RunFrame();
+        Input.SetKey(KeyCode.Y, true);
+        EngineLoop.RunFrame();
+        Input.SetKey(KeyCode.Y, false);
+        Input.SetKey(KeyCode.L, false);
+        Players bot = TankSpawner.NPCTanks[^1].Player;
+        RunUntil(() => hits.Exists(hit => hit.Attacker == bot), 1800);
+        Assert.Equal(4, hits.Find(hit => hit.Attacker == bot).WeaponID);
+    }
+
+    [Fact]
+    public void AShellsBlastLeavesAScorchMarkOnTheGroundAndTheMinigunsTracersPaintTheSplatMap()
+    {
+        Fire();
+        EngineLoop.RunFrames(30);
+        ScorchMark mark = Object.FindObjectsOfType<ScorchMark>().Single(scorch => scorch.GetComponent<ParticleSystem>().isPlaying);
+        Assert.Equal(0.15f, mark.transform.position.y, 2);
+
+        Install("Minigun");
+        Fire();
+        EngineLoop.RunFrames(2);
+        // The ground's splat map is painted where a tracer landed: the ground's 60 by 60 top maps onto it.
+        Material paint = (Material)typeof(DrawToTexture).GetField("drawMaterialStatic", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        var values = (Dictionary<int, object>)typeof(Material).GetField("values", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(paint);
+        Vector4 brush = (Vector4)values[Shader.PropertyToID("_BrushPos")];
+        Assert.Contains(Object.FindObjectsOfType<SplatTexturePainter>(true), painter =>
+            Vector3.Distance(brush, new Vector3(painter.transform.position.x + 30f, painter.transform.position.z + 30f, 0f) / 60f) < 0.001f);
     }
 
     [Fact]
@@ -127,21 +202,8 @@ public class WeaponJobTests : GameTest
     }
 
     [Fact]
-    public void TheClusterShellBurstsIntoGrenadesAndTheFragmentingShellIntoFragmentsThatCountAsItsSubShots()
+    public void TheFragmentingShellBurstsIntoFragmentsAndTheClusterShellIntoGrenadesThatCountAsItsSubShots()
     {
-        Install("Cluster");
-        Fire();
-        SC_Cluster cluster = Live<SC_Cluster>();
-        Hit(cluster, Ground());
-        SC_Grenade[] grenades = Object.FindObjectsOfType<SC_Grenade>();
-        Assert.Equal(5, grenades.Length);
-        Assert.All(grenades, grenade => Assert.Equal((Players.PLAYER1, 0, WeaponFireType.NESTED),
-            (grenade.shotInfo.player, grenade.shotInfo.weaponID, grenade.shotInfo.weaponFireType)));
-        Hit(grenades[0], target);
-        Assert.Equal((Players.PLAYER1, 0), (damages[0].Attacker, damages[0].WeaponID));
-        Hit(grenades[1], tank);
-        Assert.Equal(5, tank.TankProperties.Health);
-
         Install("Fragmenting");
         Fire();
         EngineLoop.RunFrames(30);
@@ -151,24 +213,39 @@ public class WeaponJobTests : GameTest
         Assert.Equal(5, fragments.Select(fragment => fragment.MaxDuration).Distinct().Count());
         EngineLoop.RunFrames(90);
         Assert.Empty(Object.FindObjectsOfType<SC_Fragment>());
+
+        // The cluster shell lands on the target and bursts; its grenades fall around, some back by the shooter.
+        Install("Cluster");
+        Ahead(3f);
+        Fire();
+        EngineLoop.RunFrames(10);
+        SC_Grenade[] grenades = Object.FindObjectsOfType<SC_Grenade>();
+        Assert.Equal(5, grenades.Length);
+        Assert.All(grenades, grenade => Assert.Equal((Players.PLAYER1, 0, WeaponFireType.NESTED),
+            (grenade.shotInfo.player, grenade.shotInfo.weaponID, grenade.shotInfo.weaponFireType)));
+        Assert.Equal((Players.PLAYER1, 0), (damages[0].Attacker, damages[0].WeaponID));
+        EngineLoop.RunFrames(60);
+        Assert.Empty(Object.FindObjectsOfType<SC_Grenade>());
+        Assert.Equal(5, tank.TankProperties.Health);
     }
 
     [Fact]
-    public void BioBlobsStickMergeAndExplodeWithTheirStagesDamage()
+    public void BioBlobsStickToTheGroundMergeAndExplodeWithTheirStagesDamageOnATankThatDrivesIn()
     {
         Install("Bio Rifle");
         Fire();
         SC_BioRifle first = Live<SC_BioRifle>();
-        Raise(first.gameObject, "OnTriggerEnter", Ground());
-        Assert.True(first.Active);
         EngineLoop.RunFrames(40);
-        Fire();
-        SC_BioRifle second = Object.FindObjectsOfType<SC_BioRifle>().Single(blob => blob != first);
-        Raise(second.gameObject, "OnTriggerEnter", first.GetComponent<Collider>());
-        Assert.False(second.gameObject.activeSelf);
-        Assert.Equal(2, first.CurrentStage);
+        Assert.True(first.Active);
+        Vector3 stuck = first.transform.position;
 
-        Raise(first.gameObject, "OnTriggerEnter", target.GetComponent<Collider>());
+        // The second blob flies the same way and lands on the first, which takes it in.
+        Fire();
+        EngineLoop.RunFrames(40);
+        Assert.Same(first, Live<SC_BioRifle>());
+        Assert.Equal((2, stuck), (first.CurrentStage, first.transform.position));
+
+        Place(target, stuck);
         Assert.Equal((Players.PLAYER1, 27, 2f), (damages[0].Attacker, damages[0].WeaponID, damages[0].HitPoints));
         Assert.False(first.gameObject.activeSelf);
     }
@@ -221,17 +298,13 @@ public class WeaponJobTests : GameTest
         TankShooting shooting = Install("Rapid Missiles");
         Weapon launcher = shooting.CurrentAddonWeapon.Weapon;
         Fire("tank_ShootAddon", 1);
-        Assert.Single(Object.FindObjectsOfType<SC_Missile>());
-        EngineLoop.RunFrames(30);
-        SC_Missile[] missiles = Object.FindObjectsOfType<SC_Missile>();
-        Assert.Equal(4, missiles.Length);
+        SC_Missile first = Live<SC_Missile>();
+        // The target drives to where the first missile is aimed.
+        Place(target, first.endPos);
+        EngineLoop.RunFrames(40);
+        Assert.Equal(4, Object.FindObjectsOfType<SC_Missile>(true).Count(missile => missile.shotInfo != null));
         Assert.False(launcher.Active);
-
-        // The flight physics would make: the missile reaches its aim point, next to the target.
-        target.transform.position = missiles[0].endPos;
-        missiles[0].transform.position = missiles[0].endPos;
-        EngineLoop.RunFrames(2);
-        Assert.False(missiles[0].gameObject.activeSelf);
+        Assert.False(first.gameObject.activeSelf);
         Assert.Equal((Players.PLAYER1, 12), (damages[0].Attacker, damages[0].WeaponID));
     }
 
@@ -245,21 +318,14 @@ public class WeaponJobTests : GameTest
         Assert.Equal(10f, plane.transform.position.y - airstrike.SpawnPoint.position.y, 1);
         Assert.True(plane.transform.localScale.x < 1f);
 
-        // The flight physics would make, 5 units a step.
-        for (int i = 0; i < 10; i++)
-        {
-            plane.transform.position += plane.transform.forward * 5f;
-            EngineLoop.RunFrames(2);
-        }
-        SC_AirstrikeBomb[] bombs = Object.FindObjectsOfType<SC_AirstrikeBomb>();
-        Assert.Equal(6, bombs.Length);
-        Hit(bombs[0], target);
+        // The target stands where the first bomb falls.
+        RunUntil(() => Object.FindObjectsOfType<SC_AirstrikeBomb>().Length == 1);
+        Place(target, Live<SC_AirstrikeBomb>().transform.position);
+        EngineLoop.RunFrames(60);
         Assert.Equal((Players.PLAYER1, 13), (damages[0].Attacker, damages[0].WeaponID));
 
         // Past its run the plane goes back to its pool; the next strike takes it and grows in again.
-        plane.transform.position += plane.transform.forward * 40f;
-        EngineLoop.RunFrames(4);
-        Assert.False(plane.gameObject.activeSelf);
+        RunUntil(() => !plane.gameObject.activeSelf);
         Install("Airstrike");
         Fire("tank_ShootAddon", 1);
         Assert.True(Live<SC_Airstrike>().transform.localScale.x < 1f);
@@ -268,13 +334,12 @@ public class WeaponJobTests : GameTest
     [Fact]
     public void AnOrbitalStrikeSticksToWhatItHitsAndDropsItsSeededBeamsThere()
     {
-        Install("Orbital Strike");
+        Ahead(3f, Install("Orbital Strike").CurrentAddonWeapon.Weapon);
         Fire("tank_ShootAddon", 1);
         SC_OrbitalStrike strike = Live<SC_OrbitalStrike>();
-        strike.transform.position = target.transform.position;
-        Hit(strike, target);
-        EngineLoop.RunFrames(3);
-        Assert.Equal(target.transform.position, Live<SC_OrbitalBeam>().transform.position);
+        RunUntil(() => Object.FindObjectsOfType<SC_OrbitalBeam>().Length > 0);
+        Vector3 apart = Live<SC_OrbitalBeam>().transform.position - target.transform.position;
+        Assert.True(new Vector3(apart.x, 0f, apart.z).magnitude < 1f);
         EngineLoop.RunFrames(40);
         Assert.Equal((Players.PLAYER1, 14), (damages[0].Attacker, damages[0].WeaponID));
         EngineLoop.RunFrames(90);
@@ -286,6 +351,7 @@ public class WeaponJobTests : GameTest
     public void TheBhgChargesThenItsBoltEntityFliesAndItsBlastDamagesAfterADelay()
     {
         TankShooting shooting = Install("BHG");
+        Ahead(6f);
         Fire();
         Assert.True(shooting.CurrentBarrelWeapon.Weapon.transform.Find("Charge Up").GetComponent<ParticleSystem>().isPlaying);
         Assert.Empty(Object.FindObjectsOfType<SC_BHG>());
@@ -294,10 +360,10 @@ public class WeaponJobTests : GameTest
         Assert.True(hole.GetComponent<BoltEntity>().IsAttached);
         Assert.Equal(15, hole.shotInfo.weaponID);
 
-        hole.transform.position = target.transform.position;
-        Hit(hole, target);
+        // It stops where it meets the target and blows up there a while later.
+        RunUntil(() => hole.GetComponent<Rigidbody>().velocity == Vector3.zero);
         Assert.Empty(damages);
-        EngineLoop.RunFrames(30);
+        RunUntil(() => damages.Count > 0);
         Assert.Equal((Players.PLAYER1, 15), (damages[0].Attacker, damages[0].WeaponID));
         EngineLoop.RunFrames(200);
         Assert.True(hole == null);
@@ -307,6 +373,7 @@ public class WeaponJobTests : GameTest
     public void TheHyperBeamShieldsItsTankAndBurnsWhatStaysInItThenCoolsDownIntoItsPool()
     {
         Install("Hyper Beam");
+        Ahead(4f);
         Fire();
         SC_HyperBeam beam = Live<SC_HyperBeam>();
         bool destroyed = false;
@@ -315,10 +382,10 @@ public class WeaponJobTests : GameTest
         Assert.False(damageCollider.enabled);
         Kill(Players.PLAYER1);
         Assert.Equal(5, tank.TankProperties.Health);
+        Assert.Empty(damages);
 
         EngineLoop.RunFrames(65);
         Assert.True(damageCollider.enabled);
-        Raise(damageCollider.gameObject, "OnTriggerStay", target.GetComponent<Collider>());
         Assert.Equal((Players.PLAYER1, 16), (damages[0].Attacker, damages[0].WeaponID));
 
         EngineLoop.RunFrames(260);
@@ -334,8 +401,14 @@ public class WeaponJobTests : GameTest
         player.SetAxis("tank_AimVertical", direction.z, new Rewired.JoystickMap());
     }
 
+    // The mouse pointing at the ground there: the cursor over the point's spot on the screen.
+    private static void Point(Vector3 position)
+    {
+        Input.SetMousePosition(Camera.main.WorldToScreenPoint(position));
+    }
+
     [Fact]
-    public void TheIonCannonAimsAheadFiresAfterItsAnticipationAndIsSteeredByTheRightStick()
+    public void TheIonCannonAimsAheadFiresAfterItsAnticipationAndFollowsTheMouseOntoWhatItBurns()
     {
         WC_IonCannon weapon = (WC_IonCannon)Install("Ion Cannon").CurrentAddonWeapon.Weapon;
         SC_IonCannonBehaviour cannon = Live<SC_IonCannonBehaviour>();
@@ -345,14 +418,14 @@ public class WeaponJobTests : GameTest
         Vector3 aim = weapon.transform.position + weapon.transform.forward * 10f;
         Assert.Equal(aim.x, cannon.transform.position.x, 1);
 
+        // The target stands aside; once the beam is on, the mouse points at the target.
+        Place(target, cannon.transform.position + Vector3.right * 4f);
         Fire("tank_ShootAddon", 1);
         Assert.True(cannon.Active);
         EngineLoop.RunFrames(65);
-        Vector3 fired = cannon.transform.position;
-        Steer(Vector3.right);
-        EngineLoop.RunFrames(30);
-        Assert.True(cannon.transform.position.x > fired.x + 1f);
-        Raise(cannon.transform.Find("Damage Collider").gameObject, "OnTriggerStay", target.GetComponent<Collider>());
+        Assert.Empty(damages);
+        Point(target.transform.position);
+        RunUntil(() => damages.Count > 0, 60);
         Assert.Equal((Players.PLAYER1, 17), (damages[0].Attacker, damages[0].WeaponID));
 
         EngineLoop.RunFrames(300);
@@ -380,11 +453,10 @@ public class WeaponJobTests : GameTest
         Assert.True(missile.transform.position.x > launched.x + 1f);
         Assert.True(missile.transform.position.y < launched.y);
 
-        target.transform.position = missile.transform.position;
-        Raise(missile.gameObject, "OnTriggerEnter", target.GetComponent<Collider>());
+        // It flies into the target standing in its way.
+        Place(target, missile.transform.position + Vector3.right * 3f);
+        RunUntil(() => missile == null, 60);
         Assert.Equal((Players.PLAYER1, 2), (damages[0].Attacker, damages[0].WeaponID));
-        EngineLoop.RunFrame();
-        Assert.True(missile == null);
     }
 
     [Fact]
@@ -421,10 +493,13 @@ public class WeaponJobTests : GameTest
         Assert.Equal(20, ((List<int>)typeof(PowerupSpawn).GetField("weights", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(station)).Count);
         WeaponInstallation picked = station.PowerupType.weapon;
 
-        Raise(box.gameObject, "OnTriggerEnter", tank.GetComponent<Collider>());
+        // The tank drives onto the box and on.
+        Vector3 start = tank.transform.position;
+        Place(tank, box.transform.position);
         Assert.Equal(picked.weaponID, tank.GetComponent<TankShooting>().CurrentBarrelWeapon.ID);
         Assert.False(box.gameObject.activeSelf);
         Assert.Equal(new[] { PowerupSpawn.PowerupState.RESPAWNING, PowerupSpawn.PowerupState.STARTING_RESPAWN }, states);
+        Place(tank, start);
 
         EngineLoop.RunFrames(361);
         Assert.True(box.gameObject.activeSelf);
@@ -440,7 +515,7 @@ public class WeaponJobTests : GameTest
         Fire();
         PowerupSpawn station = Live<PowerupSpawn>();
         Transform visual = station.MyPowerup.transform.Find("Visual");
-        Raise(station.MyPowerup.gameObject, "OnTriggerEnter", tank.GetComponent<Collider>());
+        Place(tank, station.MyPowerup.transform.position);
         Assert.Equal(16, tank.GetComponent<TankShooting>().CurrentBarrelWeapon.ID);
         Assert.True(station.HasPowerupActive);
         EngineLoop.RunFrames(15);
@@ -481,8 +556,8 @@ public class WeaponJobTests : GameTest
     {
         var unlocked = new List<AchievementsAndStatsStrings.Achievements>();
         Tanknarok.Achievements.Achievement_Game.OnAchievementUnlocked += unlocked.Add;
+        Ahead(10f);
         Fire();
-        Hit(Live<SC_Main>(), target);
         target.GetComponent<TankShooting>().SetWeapon(Resources.Load<WeaponInstallation>(AssetPathsUtil.weaponInstallations + "/Explosive"), true, false);
         EngineLoop.RunFrames(120);
         Kill(Players.PLAYER2);
@@ -502,7 +577,7 @@ public class WeaponJobTests : GameTest
     public void ADeathBoxMissileFallsThenHomesOnItsMarkedTargetFasterAndFasterAndItsMarkerGoesWithIt()
     {
         Transform level = new GameObject("Level").transform;
-        HazardTests.Spawn<DeathBox>(level, new Vector3(0, 0, 0), "startDelay", 0.0, "anticipationTime", 1.0, "shakingTime", 1.0, "downTime", 5.0);
+        HazardTests.Spawn<DeathBox>(level, new Vector3(6, 0, 0), "startDelay", 0.0, "anticipationTime", 1.0, "shakingTime", 1.0, "downTime", 5.0);
         EngineLoop.RunFrames(250);
         RandomTargetMissile missile = Live<RandomTargetMissile>();
         Transform aim = ((Transform)typeof(RandomTargetMissile).GetField("target", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(missile));
@@ -517,11 +592,11 @@ public class WeaponJobTests : GameTest
         Assert.True(missile.GetComponent<Rigidbody>().velocity.magnitude > speed);
         Assert.True(Vector3.Angle(missile.transform.forward, aim.position - missile.transform.position) < angle);
 
-        Damage damage = null;
-        aim.GetComponent<TankBehaviour>().OnDamageTaken += hit => damage = hit;
-        Hit(missile, aim);
-        Assert.Equal((Players.NONE, Hazard.weaponID), (damage.Attacker, damage.WeaponID));
-        Assert.False(missile.gameObject.activeSelf);
+        // It lands on its target.
+        Vector3 burst = Vector3.zero;
+        missile.OnShotDestroyed += shot => burst = shot.transform.position;
+        RunUntil(() => !missile.gameObject.activeSelf);
+        Assert.True(Vector3.Distance(aim.position + Vector3.up * 0.5f, burst) < 1.1f);
         GameObject markerObject = marker.gameObject;
         Object.Destroy(level.gameObject);
         EngineLoop.RunFrames(3);
@@ -531,13 +606,13 @@ public class WeaponJobTests : GameTest
     [Fact]
     public void AShellThatHitsASeekerDroneStunsItForTwoSecondsThenItChasesAgain()
     {
-        Vector3 start = tank.transform.position + new Vector3(4f, 0f, 0f);
+        Vector3 forward = tank.GetComponent<TankShooting>().Turret.forward;
+        Vector3 start = tank.transform.position + new Vector3(forward.x, 0f, forward.z).normalized * 4f;
         GameObject drone = Object.Instantiate(Scenes.SeekerDronePrefab, start, Quaternion.identity);
         ParticleSystem stun = drone.GetComponentsInChildren<ParticleSystem>().Single(particles => particles.name == "Stunned");
         EngineLoop.RunFrames(150);
         Fire();
-        Hit(Live<SC_Main>(), drone.transform.Find("Stun Trigger"));
-        Assert.True(stun.isPlaying);
+        RunUntil(() => stun.isPlaying, 10);
         EngineLoop.RunFrames(60);
         Assert.Equal(start, drone.transform.position);
         EngineLoop.RunFrames(60);
