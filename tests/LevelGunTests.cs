@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -15,7 +16,19 @@ public class LevelGunTests : GameTest
 
     private T Spawn<T>(params object[] fields) where T : Saveable_Entity
     {
-        return HazardTests.Spawn<T>(level, new Vector3(0, 0, 6), fields);
+        return Spawn<T>(new Vector3(0, 0, 6), fields);
+    }
+
+    private T Spawn<T>(Vector3 position, params object[] fields) where T : Saveable_Entity
+    {
+        return HazardTests.Spawn<T>(level, position, fields);
+    }
+
+    // The tank driven to the spot, and a physics step.
+    private static void Drive(TankBehaviour tank, Vector3 position)
+    {
+        tank.RigidBody.position = new Vector3(position.x, 0f, position.z);
+        EngineLoop.RunFrames(2);
     }
 
     private TankBehaviour Join()
@@ -47,26 +60,34 @@ public class LevelGunTests : GameTest
     }
 
     [Fact]
-    public void InAGameTheTimedFlamethrowerBurnsWhatStaysInItsFlamesAndTheGunsShootTheirPooledShells()
+    public void InAGameTheGunsShellsHitATankAheadAndTheTimedFlamethrowerBurnsATankInItsFlames()
     {
         TankBehaviour tank = Join();
-        Damage damage = null;
-        tank.OnDamageTaken += hit => damage = hit;
-        FlamethrowerOnOff onOff = Spawn<FlamethrowerOnOff>("startDelay", 0.5, "onTime", 1.0, "anticipationTime", 0.5);
-        ProjectileGun gun = Spawn<ProjectileGun>("startDelay", 1.0, "shotRate", 1.0, "shotForce", 10.0);
-        GameObject canon = Object.Instantiate(Scenes.ElectricCanonPrefab);
-        EngineLoop.RunFrames(200);
-        Flamethrower flame = onOff.GetComponentInChildren<Flamethrower>();
-        Assert.True(flame.Active);
-        typeof(Flamethrower).GetMethod("OnTriggerStay", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-            .Invoke(flame, new object[] { tank.GetComponent<Collider>() });
-        Assert.Equal((Players.NONE, Hazard.weaponID), (damage.Attacker, damage.WeaponID));
+        var hits = new List<Damage>();
+        tank.OnDamageTaken += hits.Add;
+        // The debug tools' invulnerable tanks: hits land and are reported, health stays.
+        TankBehaviour.debugTakeDamage = false;
+        ProjectileGun gun = Spawn<ProjectileGun>(new Vector3(6, 0, 6), "startDelay", 1.0, "shotRate", 1.0, "shotForce", 10.0);
+        Transform canon = Object.Instantiate(Scenes.ElectricCanonPrefab, new Vector3(-8, 0, 6), Quaternion.identity).transform;
+        FlamethrowerOnOff onOff = Spawn<FlamethrowerOnOff>(new Vector3(0, 0, 6), "startDelay", 5.0, "onTime", 1.0, "anticipationTime", 0.5);
+        foreach (Transform shooter in new[] { gun.transform, canon })
+        {
+            Drive(tank, shooter.position + shooter.forward * 4f);
+            EngineLoop.RunFrames(130);
+            Assert.Contains(hits, hit => hit.Attacker == Players.NONE && hit.WeaponID == Hazard.weaponID);
+            hits.Clear();
+        }
+        Assert.Equal(3, gun.GetComponentsInChildren<SC_Main>(true).Length);
 
-        SC_Main[] shells = Object.FindObjectsOfType<SC_Main>();
-        Assert.Equal(3, shells.Count(shell => shell.transform.IsChildOf(gun.transform)));
-        Assert.Equal(3, shells.Count(shell => shell.transform.IsChildOf(canon.transform)));
-        Vector3 velocity = shells.First(shell => shell.transform.IsChildOf(gun.transform)).GetComponent<Rigidbody>().velocity;
-        Assert.Equal(10f, new Vector3(velocity.x, 0f, velocity.z).magnitude, 1);
+        Flamethrower flame = onOff.GetComponentInChildren<Flamethrower>();
+        Drive(tank, flame.transform.position + flame.transform.forward * 2f);
+        Assert.Empty(hits);
+        for (int frame = 0; frame < 200 && !flame.Active; frame++)
+        {
+            EngineLoop.RunFrame();
+        }
+        EngineLoop.RunFrames(2);
+        Assert.Contains(hits, hit => hit.Attacker == Players.NONE && hit.WeaponID == Hazard.weaponID);
     }
 
     [Fact]
