@@ -147,6 +147,9 @@ public class WeaponJobTests : GameTest
         Debug_FeatureSelect.featureLevel = Debug_FeatureSelect.FeatureLevel.ALL;
         Input.SetKey(KeyCode.L, true);
         EngineLoop.RunFrame();
+        // The bot draws the frames it looks for targets on from a seed of the test's own, not the clock's: with
+        // frames of a sixtieth of a second and physics steps of a fiftieth, one draw in six never meets a step.
+        Random.InitState(0);
         Input.SetKey(KeyCode.Y, true);
         EngineLoop.RunFrame();
         Input.SetKey(KeyCode.Y, false);
