@@ -456,9 +456,13 @@ public class WeaponJobTests : GameTest
         Assert.True(missile.transform.position.x > launched.x + 1f);
         Assert.True(missile.transform.position.y < launched.y);
 
-        // It flies into the target standing in its way.
-        Place(target, missile.transform.position + Vector3.right * 3f);
-        RunUntil(() => missile == null, 60);
+        // Back on keyboard and mouse, the mouse steers it into the target standing off its way.
+        Steer(Vector3.zero);
+        Fire("tank_Honk", 1);
+        Place(target, missile.transform.position + new Vector3(3f, 0f, 3f));
+        EngineLoop.RunFrames(10);
+        Point(target.transform.position);
+        RunUntil(() => missile == null, 120);
         Assert.Equal((Players.PLAYER1, 2), (damages[0].Attacker, damages[0].WeaponID));
     }
 
