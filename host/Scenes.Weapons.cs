@@ -312,14 +312,13 @@ public static partial class Scenes
     }
 
     // A pooled shot: the shot on a rigidbody in the projectile layer, with the shared collision mask
-    // and explosion pool. Its blast reaches the hitbox at a tank's feet from any point of the tank's
-    // body (a sphere of radius 1 around its middle) that the shot meets.
+    // and explosion pool.
     private static GameObject Shot<T>(GameObject shot, params object[] fields) where T : BaseShot
     {
         shot.layer = 10;
         // Shots fly straight or add their own gravity (SC_Main, SC_Grenade, ...); those that fall by the body's set it on.
         Add<Rigidbody>(shot).useGravity = false;
-        Set(Add<T>(shot, "collisionMask", ShotMask, "explosionPool", explosions, "impactRadius", 1.5f), fields);
+        Set(Add<T>(shot, "collisionMask", ShotMask, "explosionPool", explosions), fields);
         return shot;
     }
 

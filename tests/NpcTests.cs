@@ -300,8 +300,9 @@ public class NpcTests : GameTest
         Vector3 flying = missile.transform.position;
         EngineLoop.RunFrames(10);
         Assert.NotEqual(flying, missile.transform.position);
-        RunUntil(() => damages.Count > 0);
-        Assert.Equal((Players.PLAYER2, 2), (damages[0].Attacker, damages[0].WeaponID));
+        // Shells the bot fired before may land first; the missile's hit is the bot's too.
+        RunUntil(() => damages.Exists(damage => damage.WeaponID == 2));
+        Assert.Equal(Players.PLAYER2, damages.Find(damage => damage.WeaponID == 2).Attacker);
     }
 
     [Fact]

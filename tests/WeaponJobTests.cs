@@ -605,10 +605,10 @@ public class WeaponJobTests : GameTest
     {
         var unlocked = new List<AchievementsAndStatsStrings.Achievements>();
         Tanknarok.Achievements.Achievement_Weapon.OnAchievementUnlocked += unlocked.Add;
+        Ahead(10f);
         for (int i = 0; i < 5; i++)
         {
             Fire();
-            Hit(Live<SC_Main>(), target);
             EngineLoop.RunFrames(30);
         }
         Assert.Contains(AchievementsAndStatsStrings.Achievements.weaponspecialist, unlocked);

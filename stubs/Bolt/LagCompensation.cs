@@ -1,4 +1,4 @@
-// Stand-in for Bolt lag compensation: no hitbox history is kept, so an overlap finds the hitboxes inside the sphere where they are now.
+// Stand-in for Bolt lag compensation: a hitbox is a sphere on its object; no hitbox history is kept, so an overlap finds the hitboxes that reach into the sphere where they are now.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -8,6 +8,9 @@ public class BoltHitboxBody : MonoBehaviour
 
 public class BoltHitbox : MonoBehaviour
 {
+    // The hitbox's sphere, in the object's space.
+    public Vector3 center;
+    public float radius;
 }
 
 namespace Bolt.LagCompensation
@@ -29,7 +32,7 @@ namespace Bolt.LagCompensation
             foreach (BoltHitbox hitbox in Object.FindObjectsOfType<BoltHitbox>())
             {
                 BoltHitboxBody body = hitbox.GetComponentInParent<BoltHitboxBody>();
-                float distance = Vector3.Distance(hitbox.transform.position, origin);
+                float distance = Mathf.Max(0f, Vector3.Distance(hitbox.transform.TransformPoint(hitbox.center), origin) - hitbox.radius);
                 if (body != null && distance <= radius)
                 {
                     found.hits.Add(new BoltPhysicsHit { body = body, hitbox = hitbox, distance = distance });

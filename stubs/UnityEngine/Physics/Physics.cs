@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine physics: plain but real. Each fixed step non-kinematic bodies move by their velocity and overlapping colliders raise OnTrigger*/OnCollision*; queries (Raycast, Linecast, BoxCast, OverlapSphere) answer from the colliders of active objects by layer mask. No contact response, friction or joints.
+// Stand-in for UnityEngine physics: plain but real. Each fixed step non-kinematic bodies move by their velocity and overlapping colliders raise OnTrigger*/OnCollision* unless the layer collision matrix (IgnoreLayerCollision) leaves their layers out; queries (Raycast, Linecast, BoxCast, OverlapSphere) answer from the colliders of active objects by layer mask. No contact response, friction or joints.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -61,6 +61,9 @@ namespace UnityEngine
     {
         private const int DefaultRaycastLayers = -5;
 
+        // The layer collision matrix of the project's settings: the pairs of layers whose colliders raise no contacts.
+        private static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
+
         // The pairs of colliders touching after the last step of each world, and whether they touch as triggers.
         private static Dictionary<int, Dictionary<(Collider, Collider), bool>> touching = new Dictionary<int, Dictionary<(Collider, Collider), bool>>();
 
@@ -70,10 +73,25 @@ namespace UnityEngine
             {
                 gravity = new Vector3(0f, -9.81f, 0f);
                 touching.Clear();
+                ignoredLayers.Clear();
             };
         }
 
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore)
+            {
+                ignoredLayers.Add((layer1, layer2));
+                ignoredLayers.Add((layer2, layer1));
+            }
+            else
+            {
+                ignoredLayers.Remove((layer1, layer2));
+                ignoredLayers.Remove((layer2, layer1));
+            }
+        }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
         {
@@ -171,7 +189,8 @@ namespace UnityEngine
                     Rigidbody bodyB = b.Body;
                     bool trigger = a.isTrigger || b.isTrigger;
                     // Unity's rules: a Rigidbody on one side at least (a moving one for a collision), and none shared.
-                    if (bodyA == bodyB || (!trigger && (bodyA == null || bodyA.isKinematic) && (bodyB == null || bodyB.isKinematic)))
+                    if (bodyA == bodyB || (!trigger && (bodyA == null || bodyA.isKinematic) && (bodyB == null || bodyB.isKinematic))
+                        || ignoredLayers.Contains((a.gameObject.layer, b.gameObject.layer)))
                     {
                         continue;
                     }

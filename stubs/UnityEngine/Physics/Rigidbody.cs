@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine physics: Rigidbody keeps its settings; forces change the velocity as one physics step would; each fixed step a non-kinematic body of an active object moves by its velocity (gravity and drag first, frozen axes kept) and turns by its angular velocity; MovePosition moves the transform.
+// Stand-in for UnityEngine physics: Rigidbody keeps its settings; forces add up and change the velocity in the next physics step, as in Unity; each fixed step a non-kinematic body of an active object moves by its velocity (gravity and drag first, frozen axes kept) and turns by its angular velocity; MovePosition moves the transform.
 using System;
 using System.Collections.Generic;
 
@@ -31,6 +31,10 @@ namespace UnityEngine
         {
             EngineLoop.Resetting += () => all.Clear();
         }
+
+        // The forces and torques added since the last step, as the velocity they add.
+        private Vector3 addedVelocity;
+        private Vector3 addedAngularVelocity;
 
         public Rigidbody()
         {
@@ -86,23 +90,23 @@ namespace UnityEngine
             switch (mode)
             {
                 case ForceMode.Force:
-                    velocity += force / mass * Time.fixedDeltaTime;
+                    addedVelocity += force / mass * Time.fixedDeltaTime;
                     break;
                 case ForceMode.Acceleration:
-                    velocity += force * Time.fixedDeltaTime;
+                    addedVelocity += force * Time.fixedDeltaTime;
                     break;
                 case ForceMode.Impulse:
-                    velocity += force / mass;
+                    addedVelocity += force / mass;
                     break;
                 default:
-                    velocity += force;
+                    addedVelocity += force;
                     break;
             }
         }
 
         public void AddTorque(Vector3 torque)
         {
-            angularVelocity += torque * Time.fixedDeltaTime;
+            addedAngularVelocity += torque * Time.fixedDeltaTime;
         }
 
         public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius)
@@ -120,16 +124,22 @@ namespace UnityEngine
             all.RemoveAll(b => b.destroyed);
             foreach (Rigidbody body in all.ToArray())
             {
-                if (!body.isKinematic && body.gameObject != null && body.gameObject.activeInHierarchy && Physics.World(body) == world)
+                if (body.gameObject != null && body.gameObject.activeInHierarchy && Physics.World(body) == world)
                 {
-                    body.Move(step);
+                    // A kinematic body takes no forces.
+                    if (!body.isKinematic)
+                    {
+                        body.Move(step);
+                    }
+                    body.addedVelocity = Vector3.zero;
+                    body.addedAngularVelocity = Vector3.zero;
                 }
             }
         }
 
         private void Move(float step)
         {
-            Vector3 v = velocity;
+            Vector3 v = velocity + addedVelocity;
             if (useGravity)
             {
                 v += Physics.gravity * step;
@@ -138,7 +148,7 @@ namespace UnityEngine
             v = Freeze(v, RigidbodyConstraints.FreezePositionX, RigidbodyConstraints.FreezePositionY, RigidbodyConstraints.FreezePositionZ);
             velocity = v;
             transform.position += v * step;
-            Vector3 w = Vector3.ClampMagnitude(angularVelocity, maxAngularVelocity);
+            Vector3 w = Vector3.ClampMagnitude(angularVelocity + addedAngularVelocity, maxAngularVelocity);
             w = Freeze(w, RigidbodyConstraints.FreezeRotationX, RigidbodyConstraints.FreezeRotationY, RigidbodyConstraints.FreezeRotationZ);
             angularVelocity = w;
             if (w != Vector3.zero)
