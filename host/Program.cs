@@ -25,6 +25,7 @@ public static class Program
     private static bool errorShown;
     private static Sprite controlIcon;
     private static string networkText;
+    private static string experienceText;
     private static string sceneName;
     private static string editorView;
     private static CameraStrategyManager cameraStrategies;
@@ -162,6 +163,14 @@ public static class Program
             {
                 networkText = text;
                 Console.WriteLine("Network text: " + text);
+            }
+            // The experience a match earned, as ExperienceUI shows it.
+            GameObject experience = GameObject.Find("Experience Text");
+            string earned = experience != null ? experience.GetComponent<TMPro.TMP_Text>().text : null;
+            if (!string.IsNullOrEmpty(earned) && earned != experienceText)
+            {
+                experienceText = earned;
+                Console.WriteLine("Experience: " + earned.Replace("\n", " "));
             }
             // The game manager lives in a scene: its loop-state event is watched once it exists.
             GameManager current = UnityEngine.Object.FindObjectOfType<GameManager>();
