@@ -45,12 +45,14 @@ public static partial class Scenes
         Add<MaterialChanger>(barrel, "materials", woods);
         Resources.Register("StreamingAssets/Common/Scenery", scenery);
 
-        // A railway crossing with the warning sign that follows its train.
+        // A railway crossing, a level entity of the traffic theme, with the warning sign that follows its train.
         GameObject crossing = EngineLoop.CreatePrefab("TrainCrossing");
-        // Its trigger zone over the rails.
+        Add<LevelEntity>(crossing, "objectID", "TrainCrossing", "type", ObjectType.DEFAULT);
+        // Its trigger zone over the rails, on a kinematic body, so the vehicles passing through it are seen.
         BoxCollider zone = Add<BoxCollider>(crossing);
         zone.isTrigger = true;
         zone.size = new Vector3(2, 2, 8);
+        Add<Rigidbody>(crossing).isKinematic = true;
         GameObject sign = Obj("Warning Sign", crossing.transform);
         Add<RectTransform>(sign);
         Add<CanvasGroup>(sign);

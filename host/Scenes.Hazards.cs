@@ -22,7 +22,8 @@ public static partial class Scenes
         GameObject conveyor = Hazard("ConveyorManager");
         GameObject belt = EngineLoop.CreatePrefab("conveyor segment");
         Add<BoxCollider>(belt).isTrigger = true;
-        Add<MeshRenderer>(belt);
+        // The belt's material, whose texture the scroller moves.
+        Add<MeshRenderer>(belt).sharedMaterial = new Material((Shader)null);
         Add<MaterialScroller>(belt).enabled = false;
         Add<FMODUnity.StudioEventEmitter>(conveyor, "Event", "event:/Hazards/Conveyor");
         Add<ConveyorManager>(conveyor, "smallObjectPrefab", Add<ConveyorSegment>(belt, "layerMask", hazardMask), "largeObjectPrefab", belt.GetComponent<ConveyorSegment>());
@@ -76,6 +77,8 @@ public static partial class Scenes
 
         GameObject roller = EngineLoop.CreatePrefab("Rolling Hazard");
         roller.layer = LayerMask.NameToLayer("HazardLayer");
+        // The traffic's vehicles: a level crossing closes while one is on it.
+        roller.tag = TagsAndLayersUtil.train;
         Add<SphereCollider>(roller).isTrigger = true;
         Add<RollingHazard>(roller, "visual", Part<Transform>(roller, "Visual"), "deathParticle", Effect("Rolling Hazard Death").gameObject, "impactRadius", 2f);
         GameObject rolling = Hazard("RollingHazardManager");
@@ -85,7 +88,8 @@ public static partial class Scenes
 
         GameObject crusher = Hazard("Crusher");
         Transform piston = Part<Transform>(crusher, "Piston");
-        Part<BoxCollider>(piston.gameObject, "Piston Head");
+        // The head hurts what it hits once the crusher turns its collider on.
+        Hurts(Part<BoxCollider>(piston.gameObject, "Piston Head").gameObject);
         Add<Crusher>(crusher, "interval", 5f, "crushers", new List<Transform> { piston }, "explosionParticle", Part<ParticleSystem>(crusher, "Explosion"),
             "anticipationCurve", curve, "retractCurve", fall);
         Add<Network_Crusher>(crusher);
@@ -110,9 +114,10 @@ public static partial class Scenes
         Add<BoltSyncronizeTimer>(volcano);
         Add<Volcano>(volcano, "seed", entitySeed, "spawnpoint", Part<Transform>(volcano, "Spawnpoint"), "vulcanoStonePrefab", stone.GetComponent<VolcanoStone>(),
             "spitParticles", new[] { Part<ParticleSystem>(volcano, "Spit"), Part<ParticleSystem>(volcano, "Smoke") }, "vulcanoAnticipationAnimCurve", Asset<AnimationCurveVariable>(null, "variable", new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 1.3f))),
-            "motorShake", Part<MotorShake>(volcano, "Visual"));
+            "motorShake", Part<MotorShake>(volcano, "Visual"), "volcanoSpitAnimPath", "ScriptableObjects/Curves/VolcanoAfterSpit");
 
         GameObject missile = EngineLoop.CreatePrefab("Death Box Missile");
+        missile.layer = 10;
         Add<Rigidbody>(missile);
         Part<MeshFilter>(missile, "Mesh").mesh = new Mesh();
         foreach (string part in new[] { "LaunchTrail", "Boosters", "Burst" })
@@ -120,7 +125,7 @@ public static partial class Scenes
             Part<ParticleSystem>(missile, part);
         }
         Add<RandomTargetMissile>(missile, "collisionMask", hazardMask, "targets", TankList, "duration", 1f, "startSpeed", 10f, "targetSpeed", 10f,
-            "rotationSpeed", 2f, "rotationIncrease", 0.1f, "speedIncrease", 0.1f, "useTargetMarker", true, "targetMarker", Marker("Death Box Marker"));
+            "rotationSpeed", 2f, "rotationIncrease", 0.1f, "speedIncrease", 0.1f, "impactRadius", 1.5f, "useTargetMarker", true, "targetMarker", Marker("Death Box Marker"));
         GameObject box = Hazard("DeathBox");
         Add<FMODUnity.StudioEventEmitter>(box);
         Add<DeathBox>(box, "seed", entitySeed, "tanks", TankList, "objectList", Asset<GameObjectRuntimeSet>(null, "list", new List<GameObject> { missile }),
@@ -131,16 +136,20 @@ public static partial class Scenes
 
         GameObject barrel = EngineLoop.CreatePrefab("Barrel");
         Add<BoxCollider>(barrel);
-        Add<Rigidbody>(barrel);
+        // Nothing holds a body up here: the barrel stays where it is put, or where a conveyor carries it.
+        Add<Rigidbody>(barrel).useGravity = false;
         Resources.Register("Hazards/Barrel", barrel);
-        Add<Network_HazardSpawner>(Add<HazardSpawner>(Hazard("HazardSpawner")).gameObject);
+        Add<Network_HazardSpawner>(Add<HazardSpawner>(Hazard("HazardSpawner"), "objectPath", "Hazards/Barrel").gameObject);
 
         GameObject onOff = Hazard("LaserOnOff");
         Add<BoltEntity>(onOff);
         Add<BoltSyncronizeTimer>(onOff);
         Add<LaserOnOff>(onOff, "laserPrefab", laser, "spawnPoint", Part<Transform>(onOff, "Spawn Point"), "anticipationAnimCurve", curve, "visual", Part<Transform>(onOff, "Visual"));
 
-        GameObject turret = Hazard("LaserTurret");
+        // Its range is a volume no ray stops at, so other beams pass through it; its base is what the editor picks.
+        GameObject turret = Hazard("LaserTurret", false);
+        turret.layer = LayerMask.NameToLayer("Ignore Raycast");
+        PickBox(Part<Transform>(turret, "Base").gameObject);
         SphereCollider range = Add<SphereCollider>(turret);
         range.isTrigger = true;
         range.radius = 6f;
@@ -162,11 +171,13 @@ public static partial class Scenes
             Part<Transform>(waypoints.gameObject, "Waypoint").localPosition = corner;
         }
         pillar.localPosition = new Vector3(-2, 0, -2);
+        Object.Instantiate(DamageZonePrefab, pillar).name = "Damage Zone";
         Add<MovingSpikePillar>(pillars, "pathingObjectParent", pillar.parent, "waypointParent", waypoints);
 
         GameObject saw = Hazard("PingPongObstacle");
         Transform blade = Part<RotationAroundAxis>(saw, "Sawblade").transform;
         Part<RotateForever>(blade.gameObject, "Blade");
+        Object.Instantiate(DamageZonePrefab, blade).name = "Damage Zone";
         Part<ParticleSystem>(blade.gameObject, "Sparks");
         Add<PingPongObstacle>(saw, "obstacle", blade, "audioSource", Add<FMODUnity.StudioEventEmitter>(saw));
         Add<Network_MovingSawblade>(saw);
@@ -178,14 +189,20 @@ public static partial class Scenes
         open.localPosition = new Vector3(0, 2.5f, 0);
         Add<DungeonBars>(bars, "blockingMask", hazardMask, "visual", Part<Transform>(bars, "Visual"), "openPos", open, "closePos", Part<Transform>(bars, "Closed Position"));
 
-        GameObject plate = Hazard("DungeonTriggerButton");
+        GameObject plate = Hazard("DungeonTriggerButton", false);
         Add<BoxCollider>(plate).isTrigger = true;
         Add<DungeonTriggerButton>(plate, "visual", Part<Transform>(plate, "Visual"), "ableToActivate", hazardMask);
 
-        GameObject floor = Hazard("Dungeon_AliveTiles");
+        // The floor tiles are what the level editor's click picks: flat, below the tile that lifts from each.
+        GameObject floor = Hazard("Dungeon_AliveTiles", false);
         for (int i = 0; i < 3; i++)
         {
-            Part<Transform>(floor, "Tile").localPosition = new Vector3(i * 2 - 2, 0, 0);
+            BoxCollider floorTile = Part<BoxCollider>(floor, "Tile");
+            floorTile.transform.localPosition = new Vector3(i * 2 - 2, 0, 0);
+            floorTile.gameObject.layer = LayerMask.NameToLayer("InvisibleForCamera");
+            floorTile.isTrigger = true;
+            floorTile.center = new Vector3(0, 0.05f, 0);
+            floorTile.size = new Vector3(2, 0.1f, 2);
         }
         Add<Dungeon_AliveTiles>(floor, "triggerMask", (LayerMask)(1 << 8));
         Add<Network_AliveTiles>(floor);
@@ -200,15 +217,42 @@ public static partial class Scenes
         Add<dungeon_SingleAliveTile>(tile, "destructable", Add<IC_Destructible>(tile), "particle", Add<IC_Particle>(tile, "particlePrefab", Effect("Tile Break")),
             "rbodySync", Add<BoltSyncronizeRigidbody>(tile));
         BoltNetwork.RegisterPrefab(BoltPrefabs.dungeon_FlyingTiles_Single, tile);
+
+        // The electric canon on its stand, a level entity of the electric theme.
+        GameObject canon = Hazard("ElectricCanon", true, ObjectType.DEFAULT);
+        Object.Instantiate(ElectricCanonPrefab, canon.transform).transform.localPosition = Vector3.up;
     }
 
-    // A level entity prefab, registered where the loader finds it by its id.
-    private static GameObject Hazard(string id)
+    // A level entity prefab, registered where the loader finds it by its id. Unless its own collider
+    // is there to be clicked, it holds the box the level editor's click picks it by: a trigger on the
+    // InvisibleForCamera layer, which no hazard, shot or tank looks for.
+    private static GameObject Hazard(string id, bool pickBox = true, ObjectType type = ObjectType.HAZARD)
     {
         GameObject prefab = EngineLoop.CreatePrefab(id);
-        Add<LevelEntity>(prefab, "objectID", id, "type", ObjectType.HAZARD);
+        Add<LevelEntity>(prefab, "objectID", id, "type", type);
+        if (pickBox)
+        {
+            PickBox(prefab);
+        }
         Resources.Register("LevelEntities/" + id, prefab);
         return prefab;
+    }
+
+    private static void PickBox(GameObject target)
+    {
+        BoxCollider pick = Add<BoxCollider>(target);
+        pick.isTrigger = true;
+        pick.center = Vector3.up;
+        pick.size = new Vector3(2, 2, 2);
+        target.layer = LayerMask.NameToLayer("InvisibleForCamera");
+    }
+
+    // A part that hurts what it touches: an interactable collider with its damage.
+    private static void Hurts(GameObject part)
+    {
+        part.layer = 14;
+        Add<InteractableCollider>(part);
+        Add<IC_Damage>(part);
     }
 
     private static T Part<T>(GameObject parent, string name) where T : Component
@@ -236,11 +280,9 @@ public static partial class Scenes
         Add<BoxCollider>(spikes).isTrigger = true;
         // The spikes start lowered, their collider off; raised, they hurt what stands in them.
         BoxCollider spikeCollider = Part<BoxCollider>(spikes, "Spikes");
-        spikeCollider.gameObject.layer = 14;
         spikeCollider.isTrigger = true;
         spikeCollider.enabled = false;
-        Add<InteractableCollider>(spikeCollider.gameObject);
-        Add<IC_Damage>(spikeCollider.gameObject);
+        Hurts(spikeCollider.gameObject);
         Add<FloorSpikes>(spikes, "spikeHolesParent", holesParent, "timedSpikeParticles", Effect("Timed Spike Dust"), "triggerSpikeParticles", Effect("Trigger Spike Dust"),
             "activateParticle", Part<ParticleSystem>(spikes, "Activate"), "spikeCollider", spikeCollider);
         return spikes;
@@ -252,6 +294,7 @@ public static partial class Scenes
         Add<LineRenderer>(beam);
         Add<FMODUnity.StudioEventEmitter>(beam);
         return Add<LaserBeam>(beam, "range", 20f, "collisionMask", hazardMask, "damageMask", hazardMask, "spark", Part<ParticleSystem>(beam, "Spark"),
-            "muzzleFlash", Part<Transform>(beam, "Muzzle Flash").gameObject, "scorchmarkPainter", Part<SplatTexturePainter>(beam, "Scorch Marks"));
+            "muzzleFlash", Part<Transform>(beam, "Muzzle Flash").gameObject, "scorchmarkPainter", Add<SplatTexturePainter>(Part<Transform>(beam, "Scorch Marks").gameObject,
+            "splatTexture", Asset<SplatTextureVariable>(null)));
     }
 }

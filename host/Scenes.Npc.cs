@@ -4,8 +4,8 @@ using UnityEngine;
 /// <summary>
 /// The bots' and the level props' part: the NPC tank prefab (the player tank with a Seeker), and in
 /// "Lobby Intro" the host's bot menu and the A* object that rescans the grid when a level has
-/// loaded; the interactables and decorations levels hold, the Krokogator the egg hatches and the
-/// seeker drone with its strategy assets.
+/// loaded; the interactables and decorations levels hold (those the themes' levels place are level
+/// entities), the Krokogator the egg hatches and the seeker drone with its strategy assets.
 /// </summary>
 public static partial class Scenes
 {
@@ -61,12 +61,34 @@ public static partial class Scenes
         return particles;
     }
 
+    // A prop the themes' levels place, a level entity of its own; what a tank's or a shot's hit on it
+    // counts for, if anything.
+    private static GameObject LevelProp(GameObject prop, string id, InteractableColliderType? stat = null)
+    {
+        Add<LevelEntity>(prop, "objectID", id, "type", ObjectType.DEFAULT);
+        if (stat != null)
+        {
+            Set(prop.GetComponentInChildren<InteractableCollider>(true), "countStat", true, "statType", stat.Value);
+        }
+        Resources.Register("LevelEntities/" + id, prop);
+        return prop;
+    }
+
+    private static GameObject Destructible(string name)
+    {
+        GameObject prop = Interactable(name);
+        Add<IC_Particle>(prop, "particlePrefab", ParticlesPrefab("Break Particles").GetComponent<ParticleSystem>());
+        Add<IC_Destructible>(prop, "visual", Obj("Visual", prop.transform).transform, "debrisPrefab", EngineLoop.CreatePrefab("Debris"));
+        return prop;
+    }
+
     private static void CreateInteractables()
     {
-        DestructiblePrefab = Interactable("Destructible");
-        Add<IC_Particle>(DestructiblePrefab, "particlePrefab", ParticlesPrefab("Break Particles").GetComponent<ParticleSystem>());
-        Add<IC_Destructible>(DestructiblePrefab, "visual", Obj("Visual", DestructiblePrefab.transform).transform,
-            "debrisPrefab", EngineLoop.CreatePrefab("Debris"));
+        DestructiblePrefab = Destructible("Destructible");
+        // The dungeon's urn of coins, the natural theme's outhouse and the ice theme's snowman.
+        LevelProp(Destructible("Urn"), "Urn", InteractableColliderType.URNE_COIN);
+        LevelProp(Destructible("Outhouse"), "Outhouse", InteractableColliderType.OUTHOUSE);
+        LevelProp(Destructible("Snowman"), "Snowman", InteractableColliderType.FROSTY);
 
         DamageZonePrefab = Interactable("Damage Zone");
         DamageZonePrefab.GetComponent<BoxCollider>().isTrigger = true;
@@ -75,6 +97,7 @@ public static partial class Scenes
         PushButtonPrefab = Interactable("Push Button");
         PushButtonPrefab.GetComponent<BoxCollider>().isTrigger = true;
         Add<ICV_Button>(PushButtonPrefab, "buttonAnimator", Add<Animator>(Obj("Button", PushButtonPrefab.transform)));
+        LevelProp(PushButtonPrefab, "PushButton");
 
         PinballBumperPrefab = Interactable("Pinball Bumper");
         PinballBumperPrefab.GetComponent<BoxCollider>().isTrigger = true;
@@ -87,6 +110,7 @@ public static partial class Scenes
         Add<PinballBumperVisual>(PinballBumperPrefab, "frameVisual", frame, "frameStarVisual", frame.Find("Frame Star"),
             "bumperVisual", bumper, "bumperRimVisual", bumper.Find("Bumper Rim"), "bumperAnimation", Asset<AnimationCurveVariable>(null,
                 "variable", new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0))));
+        LevelProp(PinballBumperPrefab, "PinballBumper", InteractableColliderType.BUMPER);
 
         // Tanks push the block through its trigger; it slides on the floor, upright.
         SlipperyBlockPrefab = Interactable("Slippery Block");
@@ -96,6 +120,7 @@ public static partial class Scenes
         Add<Triggerable_Slippery>(SlipperyBlockPrefab);
         // The push is the tank's travel in a step (a tenth of a unit or so) times the curve: a few units a second.
         Add<SlipperyBlock>(SlipperyBlockPrefab, "movementMultiplierCurve", new AnimationCurve(new Keyframe(0, 50), new Keyframe(1, 50)), "movementMultiplier", 1f);
+        LevelProp(SlipperyBlockPrefab, "SlipperyBlock");
     }
 
     private static void CreateDecorations()
@@ -115,6 +140,7 @@ public static partial class Scenes
             "layers", Asset<LayermaskVariable>(null, "variable", (LayerMask)(1 << 8 | 1 << 10)),
             "startCollider", FallingTreePrefab.GetComponent<SphereCollider>(), "fallingCollider", top.GetComponent<BoxCollider>(),
             "breakParticle", ParticlesPrefab("Tree Break"), "landingParticle", ParticlesPrefab("Tree Landing"));
+        LevelProp(FallingTreePrefab, "FallingTree");
 
         // The skull falls and shatters on what it hits into shards that fall in turn; each shard's
         // trigger puffs dust once it reaches the ground.
@@ -127,10 +153,18 @@ public static partial class Scenes
             Add<ParticleOnCollision>(shard, "collisionParticlePrefab", ParticlesPrefab("Dust").GetComponent<ParticleSystem>(),
                 "collisionMask", (LayerMask)(1 << 13));
         }
-        SkullPrefab = EngineLoop.CreatePrefab("Skull");
-        Add<Rigidbody>(SkullPrefab);
-        Add<SphereCollider>(SkullPrefab);
-        Add<ShatterOnCollision>(SkullPrefab, "shatteredPrefab", shards);
+        SkullPrefab = Skull(shards);
+        // The dungeon's skull rests where it is put till a tank or a shot knocks it.
+        LevelProp(Skull(shards), "Skull").GetComponent<Rigidbody>().isKinematic = true;
+    }
+
+    private static GameObject Skull(GameObject shards)
+    {
+        GameObject skull = EngineLoop.CreatePrefab("Skull");
+        Add<Rigidbody>(skull);
+        Add<SphereCollider>(skull);
+        Add<ShatterOnCollision>(skull, "shatteredPrefab", shards);
+        return skull;
     }
 
     // The creature the Krokogator egg hatches: the server's brain and the clients' dummy on one
@@ -211,5 +245,6 @@ public static partial class Scenes
             "movement", FollowDirection, "targeting", TargetWithinRange, "visual", visual,
             "foundTargetParticle", Add<ParticleSystem>(Obj("Found Target", visual)), "lostTargetParticle", Add<ParticleSystem>(Obj("Lost Target", visual)),
             "stunParticle", Add<ParticleSystem>(Obj("Stunned", visual)));
+        LevelProp(SeekerDronePrefab, "SeekerDrone", InteractableColliderType.DRONE);
     }
 }
