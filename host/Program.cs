@@ -20,6 +20,7 @@ public static class Program
     private static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
     private static GameManager gameManager;
     private static Tanknarok.Chat.ManualChat chat;
+    private static TrainCrossing crossing;
     private static bool errorShown;
     private static Sprite controlIcon;
     private static string networkText;
@@ -162,6 +163,14 @@ public static class Program
             {
                 gameManager = current;
                 gameManager.OnGameLoopStateChanged += state => Console.WriteLine("Game loop state: " + state);
+            }
+            // A level's crossing, whose warning sign shows while a vehicle crosses.
+            TrainCrossing currentCrossing = UnityEngine.Object.FindObjectOfType<TrainCrossing>();
+            if (currentCrossing != null && currentCrossing != crossing)
+            {
+                crossing = currentCrossing;
+                crossing.OnClose += () => Console.WriteLine("Level crossing closed: the warning sign shows");
+                crossing.OnOpen += () => Console.WriteLine("Level crossing open");
             }
             Tanknarok.Chat.ManualChat currentChat = UnityEngine.Object.FindObjectOfType<Tanknarok.Chat.ManualChat>();
             if (currentChat != null && currentChat != chat)
