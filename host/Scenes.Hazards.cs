@@ -208,13 +208,14 @@ public static partial class Scenes
         Add<Network_AliveTiles>(floor);
         GameObject tile = EngineLoop.CreatePrefab("dungeon_FlyingTiles_Single");
         tile.layer = 14;
-        Part<RotationAroundAxis>(tile, "Visual").enabled = false;
+        RotationAroundAxis tileVisual = Part<RotationAroundAxis>(tile, "Visual");
+        tileVisual.enabled = false;
         Add<BoltEntity>(tile);
         Add<BoxCollider>(tile).enabled = false;
         // The tile is lifted by its transform and flies level (dungeon_SingleAliveTile.Init).
         Add<Rigidbody>(tile).useGravity = false;
         Add<InteractableCollider>(tile);
-        Add<dungeon_SingleAliveTile>(tile, "destructable", Add<IC_Destructible>(tile), "particle", Add<IC_Particle>(tile, "particlePrefab", Effect("Tile Break")),
+        Add<dungeon_SingleAliveTile>(tile, "destructable", Add<IC_Destructible>(tile, "visual", tileVisual.transform), "particle", Add<IC_Particle>(tile, "particlePrefab", Effect("Tile Break")),
             "rbodySync", Add<BoltSyncronizeRigidbody>(tile));
         BoltNetwork.RegisterPrefab(BoltPrefabs.dungeon_FlyingTiles_Single, tile);
 

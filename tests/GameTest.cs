@@ -1,7 +1,9 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
+using Newtonsoft.Json.Linq;
 using Rewired;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -13,6 +15,33 @@ public abstract class GameTest : EngineTest
     {
         ResetGameStatics();
         Scenes.Register();
+        if (!RealLevels)
+        {
+            QuietLevels();
+        }
+    }
+
+    // Whether matches play the arenas with their hazards, level guns and props (LevelTests); the
+    // other tests play them without, so nothing but what a test sets up meets its tanks.
+    protected virtual bool RealLevels => false;
+
+    // Each theme's arena as it loads from the level files, holding only its spawn points, powerup
+    // station and scenery, registered where the game loads it.
+    private static void QuietLevels()
+    {
+        string[] kept = { "SpawnLocations", "PowerupSpawn", "Scenery" };
+        foreach (Theme theme in Enum.GetValues(typeof(Theme)))
+        {
+            string path = "EditorLevels/" + theme + "/" + theme + "Arena";
+            TextAsset level = Resources.Load<TextAsset>(path);
+            if (level != null)
+            {
+                JObject data = JObject.Parse(level.text);
+                data["objectInfo"] = new JArray(data["objectInfo"].Where(entity => kept.Contains((string)entity["ObjectID"])));
+                data["objectsDataID"] = new JArray(data["objectsDataID"].Where(id => kept.Contains((string)id)));
+                Resources.Register(path, new TextAsset(data.ToString()));
+            }
+        }
     }
 
     // Loads the first scene as the host does and runs to the start screen (WAITING_TO_START).

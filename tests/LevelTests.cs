@@ -11,6 +11,8 @@ using Xunit;
 // or driven in its way. Physics acts: the contact pass and the queries do the rest.
 public class LevelTests : GameTest
 {
+    protected override bool RealLevels => true;
+
     private TankBehaviour tank;
 
     private void Play(Theme theme)

@@ -633,11 +633,12 @@ public class WeaponJobTests : GameTest
         Assert.True(missile.GetComponent<Rigidbody>().velocity.magnitude > speed);
         Assert.True(Vector3.Angle(missile.transform.forward, aim.position - missile.transform.position) < angle);
 
-        // It lands on its target.
+        // It lands on its target (where the target stood when it burst: the blast pushes it).
         Vector3 burst = Vector3.zero;
-        missile.OnShotDestroyed += shot => burst = shot.transform.position;
+        Vector3 aimed = Vector3.zero;
+        missile.OnShotDestroyed += shot => (burst, aimed) = (shot.transform.position, aim.position);
         RunUntil(() => !missile.gameObject.activeSelf);
-        Assert.True(Vector3.Distance(aim.position + Vector3.up * 0.5f, burst) < 1.1f);
+        Assert.True(Vector3.Distance(aimed + Vector3.up * 0.5f, burst) < 1.1f);
         GameObject markerObject = marker.gameObject;
         Object.Destroy(level.gameObject);
         EngineLoop.RunFrames(3);
