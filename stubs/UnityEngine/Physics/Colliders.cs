@@ -155,7 +155,7 @@ namespace UnityEngine
             Vector3 between = other.center - center;
             foreach (Vector3 axis in axes)
             {
-                if (axis.sqrMagnitude > 1e-8f && Mathf.Abs(Vector3.Dot(between, axis)) > Extent(axis) + other.Extent(axis))
+                if (axis.sqrMagnitude > 1e-8f && Mathf.Abs(Vector3.Dot(between, axis)) > Extent(axis, mine) + other.Extent(axis, theirs))
                 {
                     return false;
                 }
@@ -168,9 +168,9 @@ namespace UnityEngine
             return new[] { rotation * Vector3.right, rotation * Vector3.up, rotation * Vector3.forward };
         }
 
-        private float Extent(Vector3 axis)
+        // Half the box's length along the axis, given the box's own axes.
+        private float Extent(Vector3 axis, Vector3[] axes)
         {
-            Vector3[] axes = Axes();
             return half.x * Mathf.Abs(Vector3.Dot(axes[0], axis)) + half.y * Mathf.Abs(Vector3.Dot(axes[1], axis))
                 + half.z * Mathf.Abs(Vector3.Dot(axes[2], axis));
         }

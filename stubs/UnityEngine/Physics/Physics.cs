@@ -178,6 +178,7 @@ namespace UnityEngine
             Rigidbody.MoveAll(step, world);
             List<Collider> live = Colliders(-1, world);
             List<Shape> shapes = live.ConvertAll(c => c.Shape());
+            List<Rigidbody> bodies = live.ConvertAll(c => c.Body);
             Dictionary<(Collider, Collider), bool> now = new Dictionary<(Collider, Collider), bool>();
             for (int i = 0; i < live.Count; i++)
             {
@@ -185,8 +186,8 @@ namespace UnityEngine
                 {
                     Collider a = live[i];
                     Collider b = live[j];
-                    Rigidbody bodyA = a.Body;
-                    Rigidbody bodyB = b.Body;
+                    Rigidbody bodyA = bodies[i];
+                    Rigidbody bodyB = bodies[j];
                     bool trigger = a.isTrigger || b.isTrigger;
                     // Unity's rules: a Rigidbody on one side at least (a moving one for a collision), and none shared.
                     if (bodyA == bodyB || (!trigger && (bodyA == null || bodyA.isKinematic) && (bodyB == null || bodyB.isKinematic))
