@@ -169,14 +169,7 @@ public class ChatTests : GameTest
     public void KickMuteListsRemotePlayersAndBotsMutingDropsTheirChatAndKickingABotRemovesIt()
     {
         TankPropertiesContent remote = RemoteTank();
-        // A bot from the host's server menu, once its cooldown from the start is over: hold its button and let go of add-bot.
-        EngineLoop.RunFrames(30);
-        Player host = ReInput.players.GetPlayer(0);
-        host.Press(RewiredInputStrings.lobbyServerMenu);
-        EngineLoop.RunFrame();
-        Press(0, RewiredInputStrings.lobbyAddBot);
-        EngineLoop.RunFrame();
-        host.Release(RewiredInputStrings.lobbyServerMenu);
+        AddBot();
         EngineLoop.RunFrames(5);
         Assert.NotNull(Scenes.TankList.GetTank(Players.PLAYER3));
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
@@ -26,10 +27,19 @@ public abstract class GameTest : EngineTest
     protected virtual bool RealLevels => false;
 
     // Each theme's arena as it loads from the level files, holding only its spawn points, powerup
-    // station and scenery, registered where the game loads it.
+    // station and scenery, registered where the game loads it. The files are read once for all tests.
     private static void QuietLevels()
     {
+        foreach (var (path, text) in quietLevels.Value)
+        {
+            Resources.Register(path, new TextAsset(text));
+        }
+    }
+
+    private static readonly Lazy<List<(string, string)>> quietLevels = new Lazy<List<(string, string)>>(() =>
+    {
         string[] kept = { "SpawnLocations", "PowerupSpawn", "Scenery" };
+        List<(string, string)> levels = new List<(string, string)>();
         foreach (Theme theme in Enum.GetValues(typeof(Theme)))
         {
             string path = "EditorLevels/" + theme + "/" + theme + "Arena";
@@ -39,10 +49,11 @@ public abstract class GameTest : EngineTest
                 JObject data = JObject.Parse(level.text);
                 data["objectInfo"] = new JArray(data["objectInfo"].Where(entity => kept.Contains((string)entity["ObjectID"])));
                 data["objectsDataID"] = new JArray(data["objectsDataID"].Where(id => kept.Contains((string)id)));
-                Resources.Register(path, new TextAsset(data.ToString()));
+                levels.Add((path, data.ToString()));
             }
         }
-    }
+        return levels;
+    });
 
     // Loads the first scene as the host does and runs to the start screen (WAITING_TO_START).
     protected static void Boot()
@@ -94,6 +105,20 @@ public abstract class GameTest : EngineTest
         ReInput.players.GetPlayer(player).Press(action);
         EngineLoop.RunFrame();
         ReInput.players.GetPlayer(player).Release(action);
+    }
+
+    // A bot from the host's server menu, once its cooldown from the start is over: hold the
+    // server-menu button and let go of add-bot.
+    protected static TankBehaviour AddBot()
+    {
+        EngineLoop.RunFrames(30);
+        Player host = ReInput.players.GetPlayer(0);
+        host.Press(RewiredInputStrings.lobbyServerMenu);
+        EngineLoop.RunFrame();
+        Press(0, RewiredInputStrings.lobbyAddBot);
+        EngineLoop.RunFrame();
+        host.Release(RewiredInputStrings.lobbyServerMenu);
+        return TankSpawner.NPCTanks[^1];
     }
 
     protected static void StartMatch()

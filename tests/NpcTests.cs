@@ -226,19 +226,6 @@ public class NpcTests : GameTest
         Assert.False(biting.gameObject.activeSelf);
     }
 
-    // The host's bot menu: hold the server-menu button and let go of add-bot.
-    private static TankBehaviour AddBot()
-    {
-        EngineLoop.RunFrames(30);
-        Player host = ReInput.players.GetPlayer(0);
-        host.Press(RewiredInputStrings.lobbyServerMenu);
-        EngineLoop.RunFrame();
-        Press(0, RewiredInputStrings.lobbyAddBot);
-        EngineLoop.RunFrame();
-        host.Release(RewiredInputStrings.lobbyServerMenu);
-        return TankSpawner.NPCTanks[^1];
-    }
-
     // Runs frames until the condition holds (bots draw from a generator the game seeds from the clock).
     private static void RunUntil(System.Func<bool> condition)
     {
