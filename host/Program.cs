@@ -127,6 +127,18 @@ public static class Program
         return null;
     }
 
+    // The text shown on the named object, printed on one line after the label when it changes.
+    private static void ShownText(string name, string label, ref string last)
+    {
+        GameObject shown = GameObject.Find(name);
+        string text = shown != null ? shown.GetComponent<TMPro.TMP_Text>().text : null;
+        if (!string.IsNullOrEmpty(text) && text != last)
+        {
+            last = text;
+            Console.WriteLine(label + text.Replace("\n", " "));
+        }
+    }
+
     private static void Watch()
     {
         GameInitializer.OnInitStateChanged += state => Console.WriteLine("Init state: " + state);
@@ -157,22 +169,9 @@ public static class Program
                 sceneName = SceneManager.GetActiveScene().name;
                 Console.WriteLine("Scene: " + sceneName);
             }
-            // The connection text InitBoltUI sets.
-            GameObject info = GameObject.Find("Network Info Text");
-            string text = info != null ? info.GetComponent<TMPro.TextMeshProUGUI>().text : null;
-            if (!string.IsNullOrEmpty(text) && text != networkText)
-            {
-                networkText = text;
-                Console.WriteLine("Network text: " + text);
-            }
-            // The experience a match earned, as ExperienceUI shows it.
-            GameObject experience = GameObject.Find("Experience Text");
-            string earned = experience != null ? experience.GetComponent<TMPro.TMP_Text>().text : null;
-            if (!string.IsNullOrEmpty(earned) && earned != experienceText)
-            {
-                experienceText = earned;
-                Console.WriteLine("Experience: " + earned.Replace("\n", " "));
-            }
+            // The connection text InitBoltUI sets, and the experience a match earned, as ExperienceUI shows it.
+            ShownText("Network Info Text", "Network text: ", ref networkText);
+            ShownText("Experience Text", "Experience: ", ref experienceText);
             // The game manager lives in a scene: its loop-state event is watched once it exists.
             GameManager current = UnityEngine.Object.FindObjectOfType<GameManager>();
             if (current != null && current != gameManager)
