@@ -44,7 +44,6 @@ namespace UdpKit
     public struct UdpEndPoint
     {
         public uint Address;
-        public ushort Port;
     }
 
     public class Map<K, V> : IEnumerable<KeyValuePair<K, V>>

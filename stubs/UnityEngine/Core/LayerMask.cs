@@ -24,19 +24,6 @@ namespace UnityEngine
 
         public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(layers, layerName);
 
-        public static string LayerToName(int layer) => layer >= 0 && layer < layers.Length ? layers[layer] : "";
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string name in layerNames)
-            {
-                int layer = NameToLayer(name);
-                if (layer >= 0) mask |= 1 << layer;
-            }
-            return mask;
-        }
-
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
         public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
     }

@@ -156,8 +156,6 @@ namespace UnityEngine
             return new Vector3(Divide(p.x, localScaleValue.x), Divide(p.y, localScaleValue.y), Divide(p.z, localScaleValue.z));
         }
 
-        public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-
         public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
 
         public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
@@ -181,8 +179,6 @@ namespace UnityEngine
             position = point + q * (position - point);
             rotation = q * rotation;
         }
-
-        public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
 
         public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
 
@@ -215,8 +211,6 @@ namespace UnityEngine
 
         public Transform GetChild(int index) => children[index];
 
-        public int GetSiblingIndex() => parentValue == null ? 0 : parentValue.children.IndexOf(this);
-
         public void SetSiblingIndex(int index)
         {
             if (parentValue == null) return;
@@ -228,15 +222,6 @@ namespace UnityEngine
         public void SetAsFirstSibling() => SetSiblingIndex(0);
 
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; t != null; t = t.parentValue)
-            {
-                if (t == parent) return true;
-            }
-            return false;
-        }
 
         public IEnumerator GetEnumerator() => new List<Transform>(children).GetEnumerator();
 
