@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.Reflection;
 using Rewired;
 using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;
@@ -17,20 +15,6 @@ public class CameraFXTests : GameTest
         Boot();
         rig = Camera.main.transform.parent;
         cameras = rig.GetComponent<CameraStrategyManager>();
-    }
-
-    // Reads a private field (stand-in state the game keeps no getter for).
-    private static T Get<T>(object target, string field)
-    {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                return (T)f.GetValue(target);
-            }
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
     }
 
     private static void Join(int player)

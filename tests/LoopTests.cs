@@ -15,19 +15,6 @@ public abstract class LoopTest : GameTest
 {
     protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
-    protected static T Get<T>(object target, string field)
-    {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                return (T)f.GetValue(target);
-            }
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
-    }
-
     protected static TankBehaviour Tank(Players player) => Scenes.TankList.GetTank(player).Tank;
 
     protected static void Join(int players)

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using Bolt;
 using Rewired;
 using Steamworks;
@@ -34,18 +33,6 @@ public class NetworkTests : GameTest
     private static InitBolt InitBolt => UnityEngine.Object.FindObjectOfType<InitBolt>();
 
     private static TankBehaviour Tank => Scenes.TankList.GetTank(Players.PLAYER1).Tank;
-
-    private static T Get<T>(object target, string field)
-    {
-        for (Type type = target.GetType(); ; type = type.BaseType)
-        {
-            FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-            if (info != null)
-            {
-                return (T)info.GetValue(target);
-            }
-        }
-    }
 
     private static bool Active(Animator animator) => (bool)Get<Dictionary<string, object>>(animator, "parameters")["Active"];
 
