@@ -53,7 +53,10 @@ public static partial class Scenes
         trigger.layer = 14;
         Add<InteractableCollider>(trigger);
         Add<IC_GeneralTrigger>(trigger);
-        Add<ElectricRing>(ring, "density", 8, "ringConnectionPrefab", segment.GetComponent<RingConnection>(), "emissionPoint", Part<Transform>(ring, "Emission Point"),
+        // Its ring spreads half a unit above the floor, as the towers' beams run.
+        Transform ringEmission = Part<Transform>(ring, "Emission Point");
+        ringEmission.localPosition = new Vector3(0, 0.5f, 0);
+        Add<ElectricRing>(ring, "density", 8, "ringConnectionPrefab", segment.GetComponent<RingConnection>(), "emissionPoint", ringEmission,
             "pulsatorRetractionAnimCurve", curve, "slammer", Part<Transform>(ring, "Slammer"));
         Add<Network_ElectricRing>(ring);
 
@@ -79,7 +82,9 @@ public static partial class Scenes
         roller.layer = LayerMask.NameToLayer("HazardLayer");
         // The traffic's vehicles: a level crossing closes while one is on it.
         roller.tag = TagsAndLayersUtil.train;
-        Add<SphereCollider>(roller).isTrigger = true;
+        SphereCollider ball = Add<SphereCollider>(roller);
+        ball.isTrigger = true;
+        ball.center = new Vector3(0, 0.5f, 0);
         Add<RollingHazard>(roller, "visual", Part<Transform>(roller, "Visual"), "deathParticle", Effect("Rolling Hazard Death").gameObject, "impactRadius", 2f);
         GameObject rolling = Hazard("RollingHazardManager");
         Add<RollingHazardManager>(rolling, "seed", entitySeed, "objectPrefab", roller, "poolCount", 3, "poolParent", Part<Transform>(rolling, "Pool"),
@@ -104,7 +109,8 @@ public static partial class Scenes
         GameObject stone = EngineLoop.CreatePrefab("Volcano Stone");
         // A shot: on the projectile layer, which its collision mask leaves out, so stones in flight don't hit each other.
         stone.layer = 10;
-        Add<SphereCollider>(stone);
+        // It finds what it hits by its own sweep; the stones spat one after another from one point pass each other.
+        Add<SphereCollider>(stone).isTrigger = true;
         Add<Rigidbody>(stone);
         Add<VolcanoStone>(stone, "targetMarker", Part<Transform>(stone, "Target Marker").gameObject, "trail", Part<ParticleSystem>(stone, "Trail"),
             "stoneExplosionPrefab", Effect("Stone Explosion").gameObject, "collisionMask", hazardMask);
@@ -135,8 +141,8 @@ public static partial class Scenes
         Add<Network_DeathBox>(box);
 
         GameObject barrel = EngineLoop.CreatePrefab("Barrel");
-        Add<BoxCollider>(barrel);
-        // Nothing holds a body up here: the barrel stays where it is put, or where a conveyor carries it.
+        Add<BoxCollider>(barrel).center = new Vector3(0, 0.5f, 0);
+        // Its body takes no gravity: the barrel stays where it is put, or where a conveyor carries it.
         Add<Rigidbody>(barrel).useGravity = false;
         Resources.Register("Hazards/Barrel", barrel);
         Add<Network_HazardSpawner>(Add<HazardSpawner>(Hazard("HazardSpawner"), "objectPath", "Hazards/Barrel").gameObject);

@@ -177,7 +177,8 @@ public static partial class Scenes
         Add<BoltEntity>(KrokogatorPrefab);
         // It moves by its body's velocity and adds its own gravity.
         Add<Rigidbody>(KrokogatorPrefab).useGravity = false;
-        Add<BoxCollider>(KrokogatorPrefab);
+        // It runs 0.3 up (KrokogatorBehaviour.ApplyGravity); its body rests on the ground.
+        Add<BoxCollider>(KrokogatorPrefab).center = new Vector3(0, 0.2f, 0);
         Transform visual = Obj("Visual", root).transform;
         Transform jump = Obj("Jump", visual).transform;
         GameObject body = Obj("Body", jump);

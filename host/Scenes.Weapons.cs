@@ -30,7 +30,8 @@ public static partial class Scenes
         explosions = Pool("Explosion", explosion);
         GameObject aoe = Prefab("AreaOfEffect");
         aoe.layer = 11;
-        Add<SphereCollider>(aoe);
+        // The blast's area pushes nothing out of it: it adds its explosion force (AreaOfEffect.Blow).
+        Add<SphereCollider>(aoe).isTrigger = true;
         Add<AreaOfEffect>(aoe);
         AoePool = Pool("AreaOfEffect", aoe, 8);
 

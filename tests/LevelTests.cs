@@ -84,7 +84,7 @@ public class LevelTests : GameTest
     }
 
     [Fact]
-    public void IceTheSlipperyBlockSlidesAheadOfATankDrivenIntoIt()
+    public void IceTheSlipperyBlockSlidesAheadOfATankDrivenIntoItAndATimeBombBurstsWhereItLies()
     {
         Play(Theme.Ice);
         Transform block = UnityEngine.Object.FindObjectOfType<SlipperyBlock>().transform;
@@ -92,6 +92,17 @@ public class LevelTests : GameTest
         ReInput.players.GetPlayer(0).SetAxis(RewiredInputStrings.tankMoveHorizontal, 1f);
         RunUntil(() => block.position.x > -6f);
         Assert.True(block.position.x > tank.transform.position.x);
+
+        // A bomb lands on the floor and lies there through its countdown; the tank put beside it is hurt when it bursts.
+        ReInput.players.GetPlayer(0).SetAxis(RewiredInputStrings.tankMoveVertical, 0f);
+        ReInput.players.GetPlayer(0).SetAxis(RewiredInputStrings.tankMoveHorizontal, 0f);
+        FallingTimeBomb bomb = null;
+        RunUntil(() => (bomb = Array.Find(UnityEngine.Object.FindObjectsOfType<FallingTimeBomb>(), b => b.transform.position.y < 0.55f)) != null);
+        Vector3 landed = bomb.transform.position;
+        MoveTo(landed.x + 1.5f, landed.z);
+        EngineLoop.RunFrames(30);
+        Assert.True(Vector3.Distance(landed, bomb.transform.position) < 0.01f);
+        RunUntil(Hurt);
     }
 
     [Fact]

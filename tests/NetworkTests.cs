@@ -44,14 +44,14 @@ public class NetworkTests : GameTest
         EngineLoop.RunFrames(130);
     }
 
-    // Player one's tank drives ahead from its spawn onto the pad into the online lobby, and stops
-    // once it is there (the lobby's change puts the tank back on its spawn).
+    // Player one's tank drives ahead from its spawn and rolls onto the pad into the online lobby,
+    // where it stops (the lobby's change puts the tank back on its spawn).
     private static void EnterOnlineLobby()
     {
         Player player = ReInput.players.GetPlayer(0);
         Vector3 pad = Array.Find(UnityEngine.Object.FindObjectsOfType<Network_ModeSelection>(), each => each.Mode == Network_ModeSelection.SelectionMode.ENTERONLINELOBBY).transform.position;
         player.SetAxis(RewiredInputStrings.tankMoveVertical, 1f);
-        for (int frame = 0; frame < 300 && Tank.transform.position.z < pad.z; frame++)
+        for (int frame = 0; frame < 300 && Tank.transform.position.z < pad.z - 2; frame++)
         {
             EngineLoop.RunFrame();
         }

@@ -190,7 +190,8 @@ public class NpcTests : GameTest
         EngineLoop.RunFrames(90);
         Assert.Equal(landed, krokogator.transform.position);
         RunUntil(() => krokogator.GetKrokogatorState() == KrokogatorBehaviour.KrokogatorState.CHASING);
-        RunUntil(() => Vector3.Distance(krokogator.transform.position, victim.transform.position) < 1);
+        // It runs up against the tank's body and stops there.
+        RunUntil(() => Vector3.Distance(krokogator.transform.position, victim.transform.position) < 1.5f);
     }
 
     [Fact]

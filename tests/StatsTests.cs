@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using Steamworks;
 using Tanknarok.Analytics;
 using Tanknarok.Progression;
@@ -219,19 +218,18 @@ public class StatsTests : GameTest
         TankShooting shooting = Scenes.TankList.GetTank(Players.PLAYER1).Tank.GetComponent<TankShooting>();
         shooting.SetWeapon(Resources.Load<WeaponInstallation>(AssetPathsUtil.weaponInstallations + "/Krokogator"));
         EngineLoop.RunFrames(40);
-        shooting.FireAddonWeapon();
-        EngineLoop.RunFrame();
-
-        // The hatched creature bites the second tank, its bite ray's find set here: bodies pass through
-        // each other in the physics stand-in, so the creature runs through a tank and never stays
-        // against one for the two seconds it chases before it may bite.
-        KrokogatorBehaviour krokogator = Object.FindObjectOfType<KrokogatorBehaviour>();
+        // The second tank stands six units ahead of the add-on, beyond where the egg lands.
         TankBehaviour victim = Scenes.TankList.GetTank(Players.PLAYER2).Tank;
-        Set(krokogator, "biteTargetTank", victim);
-        Set(krokogator, "chaseTarget", victim.TankHull);
-        typeof(KrokogatorBehaviour).GetMethod("ChangeKrokogatorState", BindingFlags.Instance | BindingFlags.NonPublic)
-            .Invoke(krokogator, new object[] { KrokogatorBehaviour.KrokogatorState.BITING_TARGET });
-        EngineLoop.RunFrame();
+        Vector3 ahead = shooting.CurrentAddonWeapon.Weapon.SpawnPoint.forward;
+        ahead.y = 0;
+        victim.RigidBody.position = shooting.transform.position + ahead.normalized * 6f;
+        shooting.FireAddonWeapon();
+
+        // The hatched creature chases the second tank, stops against it and bites it down.
+        for (int frame = 0; frame < 1800 && victim.TankProperties.Health > 0; frame++)
+        {
+            EngineLoop.RunFrame();
+        }
         Assert.Equal((0, 20, 20), (victim.TankProperties.Health, Stats_Weapon.GetKilledByWeaponStat(24), SteamStat("kills_krokogator")));
         Assert.Contains(Achv.krokogatordundee, unlocked);
     }

@@ -75,7 +75,7 @@ public class WeaponJobTests : GameTest
         Weapon cannon = tank.GetComponent<TankShooting>().CurrentBarrelWeapon.Weapon;
         Assert.IsType<WC_Main>(cannon);
         Ahead(10f);
-        Vector3 middle = target.transform.position + Vector3.up * 0.5f;
+        Vector3 middle = target.transform.position + Vector3.up * 0.75f;
         Fire();
 
         SC_Main shell = Live<SC_Main>();
@@ -88,8 +88,8 @@ public class WeaponJobTests : GameTest
         Assert.Equal((Players.PLAYER1, 4, 1f), (damage.Attacker, damage.WeaponID, damage.HitPoints));
         Assert.Equal(4, target.TankProperties.Health);
         Assert.False(shell.gameObject.activeSelf);
-        // The shell bursts where it met the target's body, a sphere of radius 1 around its middle.
-        Assert.Equal(1f, Vector3.Distance(middle, Live<ParticleSystemPlayer>().transform.position), 1);
+        // The shell bursts where it met the target's body, a sphere of radius 0.75 around its middle.
+        Assert.Equal(0.75f, Vector3.Distance(middle, Live<ParticleSystemPlayer>().transform.position), 2);
     }
 
     [Fact]
@@ -227,7 +227,7 @@ public class WeaponJobTests : GameTest
         Assert.All(grenades, grenade => Assert.Equal((Players.PLAYER1, 0, WeaponFireType.NESTED),
             (grenade.shotInfo.player, grenade.shotInfo.weaponID, grenade.shotInfo.weaponFireType)));
         Assert.Equal((Players.PLAYER1, 0), (damages[0].Attacker, damages[0].WeaponID));
-        EngineLoop.RunFrames(60);
+        EngineLoop.RunFrames(80);
         Assert.Empty(Object.FindObjectsOfType<SC_Grenade>());
         Assert.Equal(5, tank.TankProperties.Health);
     }

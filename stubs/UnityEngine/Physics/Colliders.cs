@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine physics: colliders with real shapes (a sphere; a box; a mesh collider as its mesh's bounds, or a unit box), placed by their transform's position, rotation and lossy scale.
+// Stand-in for UnityEngine physics: colliders with real shapes (a sphere; a box; a mesh collider as its mesh's bounds, or a unit box), placed by their transform's position, rotation and lossy scale, and how deep two of them overlap.
 using System;
 using System.Collections.Generic;
 
@@ -161,6 +161,71 @@ namespace UnityEngine
                 }
             }
             return true;
+        }
+
+        // How deep this shape reaches into the other (0 or less where they don't overlap), and the shortest way out
+        // of it for this shape: sphere-sphere along the centres, sphere-box from the box's nearest point (or its nearest
+        // face when the centre is inside), box-box along the axis of least overlap.
+        public float Penetration(Shape other, out Vector3 outward)
+        {
+            if (sphere && other.sphere)
+            {
+                Vector3 between = center - other.center;
+                outward = between.magnitude > 1e-6f ? between.normalized : Vector3.up;
+                return radius + other.radius - between.magnitude;
+            }
+            if (!sphere && other.sphere)
+            {
+                float depth = other.Penetration(this, out Vector3 back);
+                outward = -back;
+                return depth;
+            }
+            if (sphere)
+            {
+                Vector3 away = center - other.ClosestPoint(center);
+                if (away.magnitude > 1e-6f)
+                {
+                    outward = away.normalized;
+                    return radius - away.magnitude;
+                }
+                Vector3 local = Quaternion.Inverse(other.rotation) * (center - other.center);
+                int nearest = 0;
+                for (int i = 1; i < 3; i++)
+                {
+                    if (other.half[i] - Mathf.Abs(local[i]) < other.half[nearest] - Mathf.Abs(local[nearest])) nearest = i;
+                }
+                Vector3 face = Vector3.zero;
+                face[nearest] = local[nearest] < 0f ? -1f : 1f;
+                outward = other.rotation * face;
+                return other.half[nearest] - Mathf.Abs(local[nearest]) + radius;
+            }
+            Vector3[] mine = Axes();
+            Vector3[] theirs = other.Axes();
+            List<Vector3> axes = new List<Vector3>(mine);
+            axes.AddRange(theirs);
+            foreach (Vector3 a in mine)
+            {
+                foreach (Vector3 b in theirs)
+                {
+                    axes.Add(Vector3.Cross(a, b));
+                }
+            }
+            Vector3 apart = center - other.center;
+            float least = Mathf.Infinity;
+            outward = Vector3.up;
+            foreach (Vector3 axis in axes)
+            {
+                if (axis.sqrMagnitude < 1e-8f) continue;
+                Vector3 unit = axis.normalized;
+                float along = Vector3.Dot(apart, unit);
+                float overlap = Extent(unit, mine) + other.Extent(unit, theirs) - Mathf.Abs(along);
+                if (overlap < least)
+                {
+                    least = overlap;
+                    outward = along < 0f ? -unit : unit;
+                }
+            }
+            return least;
         }
 
         private Vector3[] Axes()

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine physics: plain but real. Each fixed step non-kinematic bodies move by their velocity and overlapping colliders raise OnTrigger*/OnCollision* unless the layer collision matrix (IgnoreLayerCollision) leaves their layers out; queries (Raycast, Linecast, BoxCast, OverlapSphere) answer from the colliders of active objects by layer mask. No contact response, friction or joints.
+// Stand-in for UnityEngine physics: plain but real. Each fixed step non-kinematic bodies move by their velocity and overlapping colliders raise OnTrigger*/OnCollision* unless the layer collision matrix (IgnoreLayerCollision) leaves their layers out; solid colliders that overlap are pushed apart, the moving side losing the velocity that heads into the other; queries (Raycast, Linecast, BoxCast, OverlapSphere) answer from the colliders of active objects by layer mask. No bounce, friction or joints.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -60,6 +60,9 @@ namespace UnityEngine
     public static class Physics
     {
         private const int DefaultRaycastLayers = -5;
+
+        // How deep solid colliders stay in each other once pushed apart, so that they still touch.
+        private const float Skin = 0.001f;
 
         // The layer collision matrix of the project's settings: the pairs of layers whose colliders raise no contacts.
         private static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
@@ -199,6 +202,10 @@ namespace UnityEngine
                     {
                         continue;
                     }
+                    if (!trigger)
+                    {
+                        Separate(live, shapes, bodies, i, j);
+                    }
                     (Collider, Collider) pair = a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a);
                     now[pair] = trigger;
                 }
@@ -216,6 +223,27 @@ namespace UnityEngine
                 if (!now.ContainsKey(contact.Key) && contact.Key.Item1.Live && contact.Key.Item2.Live)
                 {
                     Send(contact.Key, contact.Value, "Exit");
+                }
+            }
+        }
+
+        // Two solid colliders that overlap are pushed apart along the shortest way out, all the way onto the moving side
+        // where the other is static or kinematic, half each where both move; a skin's depth stays, so they still touch
+        // (resting on the floor is a collision that stays). No bounce, friction or joints.
+        private static void Separate(List<Collider> live, List<Shape> shapes, List<Rigidbody> bodies, int i, int j)
+        {
+            float depth = shapes[i].Penetration(shapes[j], out Vector3 outward) - Skin;
+            if (depth <= 0f) return;
+            bool movesA = bodies[i] != null && !bodies[i].isKinematic;
+            bool movesB = bodies[j] != null && !bodies[j].isKinematic;
+            float share = movesA && movesB ? 0.5f : 1f;
+            if (movesA) bodies[i].Push(outward * depth * share);
+            if (movesB) bodies[j].Push(-outward * depth * share);
+            for (int k = 0; k < live.Count; k++)
+            {
+                if (bodies[k] != null && ((movesA && bodies[k] == bodies[i]) || (movesB && bodies[k] == bodies[j])))
+                {
+                    shapes[k] = live[k].Shape();
                 }
             }
         }

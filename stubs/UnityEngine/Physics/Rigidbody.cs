@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine physics: Rigidbody keeps its settings; forces add up and change the velocity in the next physics step, as in Unity; each fixed step a non-kinematic body of an active object moves by its velocity (gravity and drag first, frozen axes kept) and turns by its angular velocity; MovePosition moves the transform.
+// Stand-in for UnityEngine physics: Rigidbody keeps its settings; forces add up and change the velocity in the next physics step, as in Unity; each fixed step a non-kinematic body of an active object moves by its velocity (gravity and drag first, frozen axes kept) and turns by its angular velocity; pushed out of a solid collider, it loses the velocity that heads back into it; MovePosition moves the transform.
 using System;
 using System.Collections.Generic;
 
@@ -154,6 +154,19 @@ namespace UnityEngine
             if (w != Vector3.zero)
             {
                 transform.rotation = Quaternion.AngleAxis(w.magnitude * step * Mathf.Rad2Deg, w.normalized) * transform.rotation;
+            }
+        }
+
+        // Pushed out of a solid collider: moved by the push (frozen axes kept), and the part of its velocity that heads
+        // back into the collider lost.
+        internal void Push(Vector3 by)
+        {
+            transform.position += Freeze(by, RigidbodyConstraints.FreezePositionX, RigidbodyConstraints.FreezePositionY, RigidbodyConstraints.FreezePositionZ);
+            Vector3 back = -by.normalized;
+            float heading = Vector3.Dot(velocity, back);
+            if (heading > 0f)
+            {
+                velocity -= back * heading;
             }
         }
 
