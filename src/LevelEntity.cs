@@ -55,7 +55,8 @@ public class LevelEntity : MonoBehaviour
 
                 foreach (var val in saveableEntity.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
                 {
-                    Values.Add((val.GetValue(saveableEntity)));
+                    // A delegate holds other scripts' handlers, no setting: its place is kept empty.
+                    Values.Add(typeof(System.Delegate).IsAssignableFrom(val.FieldType) ? null : val.GetValue(saveableEntity));
                 }
             }
         }
