@@ -49,64 +49,72 @@ public static class Program
             }
             // What follows the command word: a name or typed text, spaces inside kept.
             string rest = line.TrimStart().Substring(words[0].Length).TrimStart();
-            switch (words[0])
+            // A handler that throws is logged, as Unity's console logs it, and the next command is read.
+            try
             {
-                case "frames":
-                    EngineLoop.RunFrames(int.Parse(words[1]));
-                    break;
-                case "press":
-                    ReInput.players.GetPlayer(int.Parse(words[1])).Press(words[2]);
-                    break;
-                case "release":
-                    ReInput.players.GetPlayer(int.Parse(words[1])).Release(words[2]);
-                    break;
-                case "axis":
-                    ReInput.players.GetPlayer(int.Parse(words[1])).SetAxis(words[2], Mathf.Clamp(float.Parse(words[3], CultureInfo.InvariantCulture), -1f, 1f));
-                    break;
-                case "plug":
-                    ReInput.controllers.Plug(ReInput.players.GetPlayer(int.Parse(words[1])), words[2]);
-                    break;
-                case "unplug":
-                    ReInput.controllers.Unplug(ReInput.players.GetPlayer(int.Parse(words[1])));
-                    break;
-                case "mouse":
-                    Input.SetMousePosition(new Vector3(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture), 0f));
-                    break;
-                case "scroll":
-                    Input.Scroll(float.Parse(words[1], CultureInfo.InvariantCulture));
-                    break;
-                case "type":
-                    Input.Type(rest);
-                    break;
-                case "click":
-                    GameObject clicked = Clicked(rest);
-                    if (clicked != null && EventSystem.current != null)
-                    {
-                        EventSystem.current.Click(clicked);
-                    }
-                    else
-                    {
-                        Console.WriteLine("Nothing to click: " + line);
-                    }
-                    break;
-                case "key":
-                    KeyCode key = Enum.Parse<KeyCode>(words[1]);
-                    bool down = keysDown.Add(key);
-                    if (!down)
-                    {
-                        keysDown.Remove(key);
-                    }
-                    Input.SetKey(key, down);
-                    break;
-                case "debug":
-                    Debug_FeatureSelect.featureLevel = Enum.Parse<Debug_FeatureSelect.FeatureLevel>(words[1]);
-                    break;
-                case "quit":
-                    Application.Quit();
-                    break;
-                default:
-                    Console.WriteLine("Unknown command: " + line);
-                    break;
+                switch (words[0])
+                {
+                    case "frames":
+                        EngineLoop.RunFrames(int.Parse(words[1]));
+                        break;
+                    case "press":
+                        ReInput.players.GetPlayer(int.Parse(words[1])).Press(words[2]);
+                        break;
+                    case "release":
+                        ReInput.players.GetPlayer(int.Parse(words[1])).Release(words[2]);
+                        break;
+                    case "axis":
+                        ReInput.players.GetPlayer(int.Parse(words[1])).SetAxis(words[2], Mathf.Clamp(float.Parse(words[3], CultureInfo.InvariantCulture), -1f, 1f));
+                        break;
+                    case "plug":
+                        ReInput.controllers.Plug(ReInput.players.GetPlayer(int.Parse(words[1])), words[2]);
+                        break;
+                    case "unplug":
+                        ReInput.controllers.Unplug(ReInput.players.GetPlayer(int.Parse(words[1])));
+                        break;
+                    case "mouse":
+                        Input.SetMousePosition(new Vector3(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture), 0f));
+                        break;
+                    case "scroll":
+                        Input.Scroll(float.Parse(words[1], CultureInfo.InvariantCulture));
+                        break;
+                    case "type":
+                        Input.Type(rest);
+                        break;
+                    case "click":
+                        GameObject clicked = Clicked(rest);
+                        if (clicked != null && EventSystem.current != null)
+                        {
+                            EventSystem.current.Click(clicked);
+                        }
+                        else
+                        {
+                            Console.WriteLine("Nothing to click: " + line);
+                        }
+                        break;
+                    case "key":
+                        KeyCode key = Enum.Parse<KeyCode>(words[1]);
+                        bool down = keysDown.Add(key);
+                        if (!down)
+                        {
+                            keysDown.Remove(key);
+                        }
+                        Input.SetKey(key, down);
+                        break;
+                    case "debug":
+                        Debug_FeatureSelect.featureLevel = Enum.Parse<Debug_FeatureSelect.FeatureLevel>(words[1]);
+                        break;
+                    case "quit":
+                        Application.Quit();
+                        break;
+                    default:
+                        Console.WriteLine("Unknown command: " + line);
+                        break;
+                }
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
             }
         }
         EngineLoop.Quit();
