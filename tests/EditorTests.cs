@@ -227,6 +227,49 @@ public class EditorTests : GameTest
     }
 
     [Fact]
+    public void ALevelHoldingACrusherAGunAndAMovedSpawnPointIsSavedAndLoadsBackInTheEditor()
+    {
+        string name = "EditorTest" + System.Guid.NewGuid().ToString("N");
+        string file = Scenes.CustomLevelsFolder + "Factory/" + name + ".json";
+        try
+        {
+            Click("Start");
+            Click("Factory");
+            // The crusher's script holds its network script's handler in a public delegate.
+            Click("Crusher");
+            MouseAt(new Vector3(6, 0, 2), KeyCode.Mouse0);
+            Click("ProjectileGun");
+            MouseAt(new Vector3(-8, 0, 4), KeyCode.Mouse0);
+            // The first spawn point is picked where the shipped levels put it and dropped further in.
+            MouseAt(new Vector3(-12, 0, -8), KeyCode.Mouse0);
+            MouseAt(new Vector3(-10, 0, -6), KeyCode.Mouse0);
+            Assert.False(editor.holdingObject.variable);
+
+            Click("Save");
+            Click("Level Name");
+            Input.Type(name);
+            EngineLoop.RunFrame();
+            Click("Confirm Save");
+
+            Click("New");
+            Click("Confirm New");
+            Click("Factory");
+            Click("Load");
+            Click(name);
+            EngineLoop.RunFrame();
+            AssertAt(new Vector3(6, 0, 2), Assert.Single(Object.FindObjectsOfType<Crusher>()));
+            AssertAt(new Vector3(-8, 0, 4), Assert.Single(Object.FindObjectsOfType<ProjectileGun>()));
+            Transform spawns = Assert.Single(Object.FindObjectsOfType<SpawnLocations>()).transform;
+            AssertAt(new Vector3(-10, 0, -6), spawns.GetChild(0));
+            AssertAt(new Vector3(12, 0, 8), spawns.GetChild(1));
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+    }
+
+    [Fact]
     public void WhileTestPlayingTheEditingKeysDoNothing()
     {
         Click("Start");
