@@ -131,41 +131,15 @@ namespace UnityEngine
             return center + rotation * local;
         }
 
+        // Touching counts as overlapping.
         public bool Overlaps(Shape other)
         {
-            if (sphere || other.sphere)
-            {
-                Shape round = sphere ? this : other;
-                Shape rest = sphere ? other : this;
-                return (rest.ClosestPoint(round.center) - round.center).magnitude <= round.radius;
-            }
-            // Two boxes: separated along one of their 15 axes, or overlapping.
-            List<Vector3> axes = new List<Vector3>();
-            Vector3[] mine = Axes();
-            Vector3[] theirs = other.Axes();
-            axes.AddRange(mine);
-            axes.AddRange(theirs);
-            foreach (Vector3 a in mine)
-            {
-                foreach (Vector3 b in theirs)
-                {
-                    axes.Add(Vector3.Cross(a, b));
-                }
-            }
-            Vector3 between = other.center - center;
-            foreach (Vector3 axis in axes)
-            {
-                if (axis.sqrMagnitude > 1e-8f && Mathf.Abs(Vector3.Dot(between, axis)) > Extent(axis, mine) + other.Extent(axis, theirs))
-                {
-                    return false;
-                }
-            }
-            return true;
+            return Penetration(other, out _) >= 0f;
         }
 
-        // How deep this shape reaches into the other (0 or less where they don't overlap), and the shortest way out
-        // of it for this shape: sphere-sphere along the centres, sphere-box from the box's nearest point (or its nearest
-        // face when the centre is inside), box-box along the axis of least overlap.
+        // How deep this shape reaches into the other (0 where they touch, below 0 where they are apart), and the shortest
+        // way out of it for this shape: sphere-sphere along the centres, sphere-box from the box's nearest point (or its
+        // nearest face when the centre is inside), box-box along the axis of least overlap.
         public float Penetration(Shape other, out Vector3 outward)
         {
             if (sphere && other.sphere)

@@ -198,13 +198,18 @@ namespace UnityEngine
                     {
                         continue;
                     }
-                    if ((shapes[i].center - shapes[j].center).magnitude > shapes[i].Reach + shapes[j].Reach || !shapes[i].Overlaps(shapes[j]))
+                    if ((shapes[i].center - shapes[j].center).magnitude > shapes[i].Reach + shapes[j].Reach)
+                    {
+                        continue;
+                    }
+                    float depth = shapes[i].Penetration(shapes[j], out Vector3 outward);
+                    if (depth < 0f)
                     {
                         continue;
                     }
                     if (!trigger)
                     {
-                        Separate(live, shapes, bodies, i, j);
+                        Separate(live, shapes, bodies, i, j, depth, outward);
                     }
                     (Collider, Collider) pair = a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a);
                     now[pair] = trigger;
@@ -229,10 +234,11 @@ namespace UnityEngine
 
         // Two solid colliders that overlap are pushed apart along the shortest way out, all the way onto the moving side
         // where the other is static or kinematic, half each where both move; a skin's depth stays, so they still touch
-        // (resting on the floor is a collision that stays). No bounce, friction or joints.
-        private static void Separate(List<Collider> live, List<Shape> shapes, List<Rigidbody> bodies, int i, int j)
+        // (resting on the floor is a collision that stays). No bounce, friction or joints. depth and outward: how deep
+        // shape i reaches into shape j, and its way out.
+        private static void Separate(List<Collider> live, List<Shape> shapes, List<Rigidbody> bodies, int i, int j, float depth, Vector3 outward)
         {
-            float depth = shapes[i].Penetration(shapes[j], out Vector3 outward) - Skin;
+            depth -= Skin;
             if (depth <= 0f) return;
             bool movesA = bodies[i] != null && !bodies[i].isKinematic;
             bool movesB = bodies[j] != null && !bodies[j].isKinematic;
