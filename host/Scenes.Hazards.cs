@@ -49,7 +49,9 @@ public static partial class Scenes
             "sizeOverTime", curve.Variable, "worldCollisionMask", (LayerMask)(1 << 12 | 1 << 13), "playerCollisionMask", (LayerMask)(1 << 8));
         GameObject ring = Hazard("ElectricRing");
         // The pulsator's collider is an interactable (shots report their hits to it on that layer).
-        GameObject trigger = Part<SphereCollider>(ring, "Trigger").gameObject;
+        SphereCollider pulsator = Part<SphereCollider>(ring, "Trigger");
+        pulsator.isTrigger = true;
+        GameObject trigger = pulsator.gameObject;
         trigger.layer = 14;
         Add<InteractableCollider>(trigger);
         Add<IC_GeneralTrigger>(trigger);
@@ -150,7 +152,10 @@ public static partial class Scenes
         GameObject onOff = Hazard("LaserOnOff");
         Add<BoltEntity>(onOff);
         Add<BoltSyncronizeTimer>(onOff);
-        Add<LaserOnOff>(onOff, "laserPrefab", laser, "spawnPoint", Part<Transform>(onOff, "Spawn Point"), "anticipationAnimCurve", curve, "visual", Part<Transform>(onOff, "Visual"));
+        // Its beam runs half a unit above the floor, as the ring spreads, through a tank's body.
+        Transform onOffSpawn = Part<Transform>(onOff, "Spawn Point");
+        onOffSpawn.localPosition = new Vector3(0, 0.5f, 0);
+        Add<LaserOnOff>(onOff, "laserPrefab", laser, "spawnPoint", onOffSpawn, "anticipationAnimCurve", curve, "visual", Part<Transform>(onOff, "Visual"));
 
         // Its range is a volume no ray stops at, so other beams pass through it; its base is what the editor picks.
         GameObject turret = Hazard("LaserTurret", false);
@@ -163,7 +168,9 @@ public static partial class Scenes
             "anticipationAnim", curve);
 
         GameObject sweeper = Hazard("LaserTurretVacillating");
-        Add<LaserTurretVacillating>(sweeper, "rotationFieldAngle", 60f, "delay", 0.5f, "laserBeamPrefab", laser, "spawnPoint", Part<Transform>(sweeper, "Spawn Point"));
+        Transform sweeperSpawn = Part<Transform>(sweeper, "Spawn Point");
+        sweeperSpawn.localPosition = new Vector3(0, 0.5f, 0);
+        Add<LaserTurretVacillating>(sweeper, "rotationFieldAngle", 60f, "delay", 0.5f, "laserBeamPrefab", laser, "spawnPoint", sweeperSpawn);
 
         GameObject magnet = Hazard("Magnet");
         Part<ParticleSystem>(magnet, "Magnetic Particles");

@@ -236,7 +236,10 @@ public static partial class Scenes
         Add<LaserBeam>(beam, "collisionMask", ShotMask, "damageMask", ShotMask, "spark", Child<ParticleSystem>(beam, "Spark"),
             "muzzleFlash", Child<Transform>(beam, "Muzzle Flash").gameObject, "scorchmarkPainter", Painter(beam));
         GameObject laser = LevelGun("SpinningLaser");
-        Add<SpinningLaser>(laser, "spawnPoints", new[] { Child<Transform>(laser, "Spawn Point") }, "laserBeamPrefab", beam.GetComponent<LaserBeam>());
+        // Its beam runs half a unit above the floor, through a tank's body.
+        Transform laserSpawn = Child<Transform>(laser, "Spawn Point");
+        laserSpawn.localPosition = new Vector3(0, 0.5f, 0);
+        Add<SpinningLaser>(laser, "spawnPoints", new[] { laserSpawn }, "laserBeamPrefab", beam.GetComponent<LaserBeam>());
 
         GameObject flamethrower = LevelGun("SpinningFlamethrower");
         Add<SpinningFlamethrower>(flamethrower, "spawnPoints", new[] { Child<Transform>(flamethrower, "Spawn Point") }, "flameThrowerPrefab", Flame(true));
