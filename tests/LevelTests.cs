@@ -98,6 +98,13 @@ public class LevelTests : GameTest
         ReInput.players.GetPlayer(0).SetAxis(RewiredInputStrings.tankMoveHorizontal, 0f);
         FallingTimeBomb bomb = null;
         RunUntil(() => (bomb = Array.Find(UnityEngine.Object.FindObjectsOfType<FallingTimeBomb>(), b => b.transform.position.y < 0.55f)) != null);
+        // A tank driven into it is held back on the floor, not lifted onto it.
+        MoveTo(bomb.transform.position.x + 2f, bomb.transform.position.z);
+        ReInput.players.GetPlayer(0).SetAxis(RewiredInputStrings.tankMoveHorizontal, -1f);
+        EngineLoop.RunFrames(30);
+        ReInput.players.GetPlayer(0).SetAxis(RewiredInputStrings.tankMoveHorizontal, 0f);
+        EngineLoop.RunFrames(60);
+        Assert.Equal(0f, tank.transform.position.y, 3);
         Vector3 landed = bomb.transform.position;
         MoveTo(landed.x + 1.5f, landed.z);
         EngineLoop.RunFrames(30);
@@ -106,11 +113,16 @@ public class LevelTests : GameTest
     }
 
     [Fact]
-    public void LaserTheTimedLaserHurtsATankInItsLine()
+    public void LaserTheTimedLaserHurtsATankInItsLineAndTheTurretSweepsBetweenItsLimits()
     {
+        // Off the middle of the beam's line (z -2), out of the turrets' reach: the beam runs through the tank's body.
         Play(Theme.Laser);
-        MoveTo(-6, -2);
+        MoveTo(-8, -2.3f);
         RunUntil(Hurt);
+
+        // The sweeping turret, turned a right angle in the level, swings to 120 degrees and back towards 60.
+        Transform sweeper = UnityEngine.Object.FindObjectOfType<LaserTurretVacillating>().transform;
+        RunUntil(() => sweeper.eulerAngles.y < 70f);
     }
 
     [Fact]

@@ -61,22 +61,23 @@ namespace UnityEngine
 
         private static Vector3 ToEuler(Quaternion q)
         {
-            // Inverse of Euler above: rotation matrix R = Ry * Rx * Rz.
-            float sinX = 2f * (q.w * q.x - q.y * q.z);
-            float ex, ey, ez;
-            if (Math.Abs(sinX) >= 0.9999f)
+            // Inverse of Euler above: rotation matrix R = Ry * Rx * Rz, worked in doubles so a right angle comes back whole.
+            double w = q.w, x = q.x, y = q.y, z = q.z;
+            double sinX = 2d * (w * x - y * z);
+            double ex, ey, ez;
+            if (Math.Abs(sinX) >= 0.9999d)
             {
-                ex = Math.Sign(sinX) * 90f;
-                ey = (float)Math.Atan2(2f * (q.w * q.y - q.x * q.z), 1f - 2f * (q.y * q.y + q.z * q.z)) * Mathf.Rad2Deg;
-                ez = 0f;
+                ex = Math.Sign(sinX) * 90d;
+                ey = Math.Atan2(2d * (w * y - x * z), 1d - 2d * (y * y + z * z)) * (180d / Math.PI);
+                ez = 0d;
             }
             else
             {
-                ex = (float)Math.Asin(sinX) * Mathf.Rad2Deg;
-                ey = (float)Math.Atan2(2f * (q.w * q.y + q.x * q.z), 1f - 2f * (q.x * q.x + q.y * q.y)) * Mathf.Rad2Deg;
-                ez = (float)Math.Atan2(2f * (q.w * q.z + q.x * q.y), 1f - 2f * (q.x * q.x + q.z * q.z)) * Mathf.Rad2Deg;
+                ex = Math.Asin(sinX) * (180d / Math.PI);
+                ey = Math.Atan2(2d * (w * y + x * z), 1d - 2d * (x * x + y * y)) * (180d / Math.PI);
+                ez = Math.Atan2(2d * (w * z + x * y), 1d - 2d * (x * x + z * z)) * (180d / Math.PI);
             }
-            return new Vector3(Wrap(ex), Wrap(ey), Wrap(ez));
+            return new Vector3(Wrap((float)ex), Wrap((float)ey), Wrap((float)ez));
         }
 
         private static float Wrap(float angle)
