@@ -147,6 +147,17 @@ public static class Program
         }
     }
 
+    // An object that lives in a scene: its events are watched once it exists, and again for each new one.
+    private static void Hook<T>(ref T watched, Action<T> watch) where T : UnityEngine.Object
+    {
+        T current = UnityEngine.Object.FindObjectOfType<T>();
+        if (current != null && current != watched)
+        {
+            watched = current;
+            watch(current);
+        }
+    }
+
     private static void Watch()
     {
         GameInitializer.OnInitStateChanged += state => Console.WriteLine("Init state: " + state);
@@ -181,26 +192,14 @@ public static class Program
             ShownText("Network Info Text", "Network text: ", ref networkText);
             ShownText("Experience Text", "Experience: ", ref experienceText);
             // The game manager lives in a scene: its loop-state event is watched once it exists.
-            GameManager current = UnityEngine.Object.FindObjectOfType<GameManager>();
-            if (current != null && current != gameManager)
-            {
-                gameManager = current;
-                gameManager.OnGameLoopStateChanged += state => Console.WriteLine("Game loop state: " + state);
-            }
+            Hook(ref gameManager, manager => manager.OnGameLoopStateChanged += state => Console.WriteLine("Game loop state: " + state));
             // A level's crossing, whose warning sign shows while a vehicle crosses.
-            TrainCrossing currentCrossing = UnityEngine.Object.FindObjectOfType<TrainCrossing>();
-            if (currentCrossing != null && currentCrossing != crossing)
+            Hook(ref crossing, current =>
             {
-                crossing = currentCrossing;
-                crossing.OnClose += () => Console.WriteLine("Level crossing closed: the warning sign shows");
-                crossing.OnOpen += () => Console.WriteLine("Level crossing open");
-            }
-            Tanknarok.Chat.ManualChat currentChat = UnityEngine.Object.FindObjectOfType<Tanknarok.Chat.ManualChat>();
-            if (currentChat != null && currentChat != chat)
-            {
-                chat = currentChat;
-                chat.OnNewMessage += (player, message, network) => Console.WriteLine("Chat message of " + player + ": " + message);
-            }
+                current.OnClose += () => Console.WriteLine("Level crossing closed: the warning sign shows");
+                current.OnOpen += () => Console.WriteLine("Level crossing open");
+            });
+            Hook(ref chat, current => current.OnNewMessage += (player, message, network) => Console.WriteLine("Chat message of " + player + ": " + message));
             // The icon ControlUIIconChanger sets.
             GameObject icon = GameObject.Find("Control Icon");
             Sprite sprite = icon != null ? icon.GetComponent<UnityEngine.UI.Image>().sprite : null;
@@ -210,12 +209,7 @@ public static class Program
                 Console.WriteLine("Control icon: " + sprite.name);
             }
             // The camera style (the debug hotkey panel's camera buttons choose it): the camera rig's event is watched once it exists.
-            CameraStrategyManager currentCameras = UnityEngine.Object.FindObjectOfType<CameraStrategyManager>();
-            if (currentCameras != null && currentCameras != cameraStrategies)
-            {
-                cameraStrategies = currentCameras;
-                cameraStrategies.OnTargetStyleChanged += style => Console.WriteLine("Camera style: " + style);
-            }
+            Hook(ref cameraStrategies, current => current.OnTargetStyleChanged += style => Console.WriteLine("Camera style: " + style));
             // The players muted in the chat (the kick and mute menu's Mute buttons).
             string muted = ChatMuting.script == null ? "" : string.Join(", ", Scenes.TankList.Variable.Where(tank => ChatMuting.script.IsPlayerMuted(tank.Nickname)).Select(tank => tank.Player));
             if (muted != mutedPlayers)
