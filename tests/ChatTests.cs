@@ -48,7 +48,7 @@ public class ChatTests : GameTest
 
     private static bool Parameter(Animator animator, string name)
     {
-        var parameters = (Dictionary<string, object>)typeof(Animator).GetField("parameters", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(animator);
+        var parameters = Get<Dictionary<string, object>>(animator, "parameters");
         return parameters.TryGetValue(name, out object value) && (bool)value;
     }
 

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -19,14 +18,9 @@ public class EditorTests : GameTest
         editor = Object.FindObjectOfType<LevelEditorUI>();
     }
 
-    private T Field<T>(string name)
-    {
-        return (T)typeof(LevelEditorUI).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(editor);
-    }
-
     private bool Shown(string panel)
     {
-        return Field<GameObject>(panel).activeSelf;
+        return Get<GameObject>(editor, panel).activeSelf;
     }
 
     private static void Key(KeyCode key, int frames = 1)
@@ -165,7 +159,7 @@ public class EditorTests : GameTest
 
             // A right click opens the station's panels; its typed respawn time is written back by C.
             MouseAt(new Vector3(5, 0, -3), KeyCode.Mouse1);
-            Transform panels = Field<GameObject>("objectSettingsUI").transform;
+            Transform panels = Get<GameObject>(editor, "objectSettingsUI").transform;
             Assert.Equal(new[] { true, true, true, false }, Enumerable.Range(0, 4).Select(i => panels.GetChild(i).gameObject.activeSelf));
             Click("Respawn");
             // The click selects the 6 the field shows; the typed 8 replaces it.

@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using Tanknarok.Localization;
 using TMPro;
 using UnityEngine;
@@ -61,8 +60,7 @@ public class MenuTests : GameTest
 
     private static float BusVolume(string path)
     {
-        object state = typeof(FMOD.Studio.Bus).GetField("state", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(FMODUnity.RuntimeManager.GetBus(path));
-        return (float)state.GetType().GetField("volume").GetValue(state);
+        return Get<float>(Get<object>(FMODUnity.RuntimeManager.GetBus(path), "state"), "volume");
     }
 
     [Fact]

@@ -1,4 +1,3 @@
-using System.Reflection;
 using Rewired;
 using UnityEngine;
 using UnityEngine.Events;
@@ -46,8 +45,8 @@ public class NpcTests : GameTest
         GameObject button = Place(Scenes.PushButtonPrefab, Lane + new Vector3(0, 0, 3));
         int pressed = 0, released = 0;
         ICV_Button icv = button.GetComponent<ICV_Button>();
-        ((UnityEvent)typeof(ICV_Button).GetField("OnButtonPressed", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(icv)).AddListener(() => pressed++);
-        ((UnityEvent)typeof(ICV_Button).GetField("OnButtonReleased", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(icv)).AddListener(() => released++);
+        Get<UnityEvent>(icv, "OnButtonPressed").AddListener(() => pressed++);
+        Get<UnityEvent>(icv, "OnButtonReleased").AddListener(() => released++);
         GameObject bumper = Place(Scenes.PinballBumperPrefab, Lane + new Vector3(0, 0, 7));
         Transform ball = bumper.transform.Find("Bumper");
         Material glow = bumper.transform.Find("Bumper/Bumper Rim").GetComponent<MeshRenderer>().material;

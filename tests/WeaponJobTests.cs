@@ -172,7 +172,7 @@ public class WeaponJobTests : GameTest
         EngineLoop.RunFrames(2);
         // The ground's splat map is painted where a tracer landed: the ground's 60 by 60 top maps onto it.
         Material paint = (Material)typeof(DrawToTexture).GetField("drawMaterialStatic", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-        var values = (Dictionary<int, object>)typeof(Material).GetField("values", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(paint);
+        var values = Get<Dictionary<int, object>>(paint, "values");
         Vector4 brush = (Vector4)values[Shader.PropertyToID("_BrushPos")];
         Assert.Contains(Object.FindObjectsOfType<SplatTexturePainter>(true), painter =>
             Vector3.Distance(brush, new Vector3(painter.transform.position.x + 30f, painter.transform.position.z + 30f, 0f) / 60f) < 0.001f);
@@ -517,7 +517,7 @@ public class WeaponJobTests : GameTest
         station.OnPowerupStateChanged += states.Add;
         station.OnRecharge += charges.Add;
         Assert.True(station.HasPowerupActive);
-        Assert.Equal(20, ((List<int>)typeof(PowerupSpawn).GetField("weights", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(station)).Count);
+        Assert.Equal(20, Get<List<int>>(station, "weights").Count);
         WeaponInstallation picked = station.PowerupType.weapon;
 
         // The tank drives onto the box and on.
@@ -621,7 +621,7 @@ public class WeaponJobTests : GameTest
         HazardTests.Spawn<DeathBox>(level, new Vector3(6, 0, 0), "startDelay", 0.0, "anticipationTime", 1.0, "shakingTime", 1.0, "downTime", 5.0);
         EngineLoop.RunFrames(250);
         RandomTargetMissile missile = Live<RandomTargetMissile>();
-        Transform aim = ((Transform)typeof(RandomTargetMissile).GetField("target", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(missile));
+        Transform aim = Get<Transform>(missile, "target");
         ParticleSystemPlayer marker = Object.FindObjectsOfType<ParticleSystemPlayer>().Single(player => player.name == "Death Box Marker(Clone)");
         Assert.Equal(aim.position, marker.transform.position);
 
