@@ -22,6 +22,7 @@ public class BounceBeat : MonoBehaviour
     void OnDisable()
     {
         Metronome.BeatAction -= Beat;
+        transform.localScale = originScale;
     }
 
     /// <summary>
