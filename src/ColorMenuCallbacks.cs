@@ -39,7 +39,7 @@ public class ColorMenuCallbacks : GlobalEventListener
 
     /// <summary>
     /// One free flag is added per palette; the host then takes the lowest free index and announces
-    /// it to all clients.
+    /// it to everyone, itself included.
     /// </summary>
     public override void BoltStartDone()
     {
@@ -57,13 +57,18 @@ public class ColorMenuCallbacks : GlobalEventListener
 
         usedMaterials[index] = true;
 
-        ColorAssignEvent e = ColorAssignEvent.Create(GlobalTargets.AllClients, ReliabilityModes.ReliableOrdered);
+        ColorAssignEvent e = ColorAssignEvent.Create(GlobalTargets.Everyone, ReliabilityModes.ReliableOrdered);
         e.Key = ColorMenu.Instance.GetKeyFromIndex(index);
         e.Send();
     }
 
     public void HandleNewConnection(BoltConnection connection)
     {
+        if (!usedMaterials.Contains(false))
+        {
+            return;
+        }
+
         int index = 0;
         while (usedMaterials[index])
         {
@@ -87,10 +92,11 @@ public class ColorMenuCallbacks : GlobalEventListener
         int index = ColorMenu.Instance.GetIndexOfKey(key);
         int previousIndex = index;
 
+        // Freed before the search; the search reaches the player's own color only after every other one.
+        usedMaterials[previousIndex] = false;
+
         int updatedIndex = FindNextAvailable(index, dir);
 
-        // Freed only after the search, so the search steps past the player's own color.
-        usedMaterials[previousIndex] = false;
         usedMaterials[updatedIndex] = true;
 
         key = ColorMenu.Instance.GetKeyFromIndex(updatedIndex);
