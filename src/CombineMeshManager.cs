@@ -41,6 +41,7 @@ public class CombineMeshManager : MonoBehaviour
             return;
         }
 
+        initialized = true;
         DontDestroyOnLoad(gameObject);
 
         meshFilter = GetComponent<MeshFilter>();
