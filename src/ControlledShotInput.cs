@@ -5,8 +5,8 @@ using UnityEngine;
 // UTILITY SCRIPT
 public class ControlledShotInput : MonoBehaviour {
     /// <summary>
-    /// Shared by every instance and filled once by GlobalInit, so a camera swapped after the first
-    /// Activate is not picked up.
+    /// Shared by every instance and filled by GlobalInit, which fetches it again once the old
+    /// camera has been destroyed.
     /// </summary>
     private static Camera mainCamera;
     private Player rewiredPlayer;
@@ -16,6 +16,8 @@ public class ControlledShotInput : MonoBehaviour {
 
     private static bool globallyInitialized = false;
     private void GlobalInit() {
+        if (mainCamera == null)
+            mainCamera = Camera.main;
         if (globallyInitialized)
             return;
 
@@ -34,7 +36,7 @@ public class ControlledShotInput : MonoBehaviour {
 
     //set rewired player and sub to their input
     public void Activate(Player rewiredPlayer, ControllableShot controllableShot) {
-        // Must run before anything reads mainCamera or the mask; later calls return at once.
+        // Must run before anything reads mainCamera or the mask; later calls only refresh a destroyed camera.
         GlobalInit();
         this.rewiredPlayer = rewiredPlayer;
         //if these is no rewired player, the AI is controlling this UGV
