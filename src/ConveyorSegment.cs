@@ -136,10 +136,9 @@ public class ConveyorSegment : MonoBehaviour
 
                 for (int j = 0; j < neighbours.Count; j++)
                 {
-                    // prevController and nextController are read through without null checks, so
-                    // an orphan whose previous or next segment was null throws here once a
-                    // neighbour exists.
-                    if (this == conveyorObjects[i].prevController || this == conveyorObjects[i].prevController.prevSegment)
+                    // prevController and nextController are only read through when they are set,
+                    // since an orphan from an end piece may have a null previous or next segment.
+                    if (this == conveyorObjects[i].prevController || (conveyorObjects[i].prevController != null && this == conveyorObjects[i].prevController.prevSegment))
                     {
                         if (conveyorObjects[i].prevController != this &&
                             conveyorObjects[i].prevController != prevSegment &&
@@ -148,7 +147,7 @@ public class ConveyorSegment : MonoBehaviour
                             valid = true;
                         }
                     }
-                    else if (this == conveyorObjects[i].nextController || this == conveyorObjects[i].nextController.nextSegment)
+                    else if (this == conveyorObjects[i].nextController || (conveyorObjects[i].nextController != null && this == conveyorObjects[i].nextController.nextSegment))
                     {
                         if (conveyorObjects[i].nextController != this &&
                             conveyorObjects[i].nextController != nextSegment)
