@@ -42,6 +42,7 @@ public class Crusher : Saveable_Entity
 
     bool active = false;
     bool collidersActivated = false;
+    bool crushing = false;
 
     public Action OnAnticipate;
 
@@ -90,7 +91,7 @@ public class Crusher : Saveable_Entity
             return;
 
         timer += Time.deltaTime;
-        if (timer >= interval)
+        if (timer >= interval && !crushing)
         {
             timer = 0f;
             StartCoroutine(Crush());
@@ -104,6 +105,8 @@ public class Crusher : Saveable_Entity
 
     IEnumerator Crush()
     {
+        crushing = true;
+
         // Only the server announces, so the event is sent once and clients play their own copy
         // through ActivateFromEvent.
         if (BoltNetwork.IsRunning && !BoltNetwork.IsSinglePlayer)
@@ -148,10 +151,11 @@ public class Crusher : Saveable_Entity
 
         SetActiveColliders(false);
 
-        // A new Crush can start while Retract runs when interval is shorter than the cycle, and
-        // both then write the piston positions.
+        // The timer does not start a new Crush until Retract has finished, so only one cycle
+        // writes the piston positions at a time.
         yield return new WaitForSeconds(1f);
-        StartCoroutine(Retract());
+        yield return StartCoroutine(Retract());
+        crushing = false;
     }
 
     IEnumerator Retract()
