@@ -6,12 +6,14 @@ public class DontDestroyUI : MonoBehaviour
     /// Static, so every copy shares it. A copy that starts while it is set destroys itself.
     /// </summary>
     static bool hasBeenCreated;
+    bool isOriginal;
 
     void Start()
     {
         if (!hasBeenCreated)
         {
             hasBeenCreated = true;
+            isOriginal = true;
         }
         else
         {
@@ -22,6 +24,7 @@ public class DontDestroyUI : MonoBehaviour
 
     private void OnDestroy()
     {
-        hasBeenCreated = false;
+        if (isOriginal)
+            hasBeenCreated = false;
     }
 }
