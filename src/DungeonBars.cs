@@ -51,7 +51,7 @@ public class DungeonBars : Saveable_Entity
 	[SerializeField]
 	private bool startOpen;
 
-	private State state;
+	private State state = State.Offset;
 	private float timer = 0f;
 	private BoltSyncronizeTimer syncronizer;
 
