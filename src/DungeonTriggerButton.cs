@@ -5,7 +5,7 @@ using Bolt;
 
     /// <summary>
     /// Pressure plate that activates its connected hazards while a Player-layer collider is on it
-    /// and deactivates them when one leaves.
+    /// and deactivates them when the last one leaves.
     /// </summary>
     public class DungeonTriggerButton : Saveable_Entity
 	{
@@ -24,6 +24,7 @@ using Bolt;
         private List<Saveable_Entity> connection = new List<Saveable_Entity>();
 
         private Vector3 originPos;
+        private List<Collider> playersOnPlate = new List<Collider>();
 
         private void Start()
         {
@@ -102,8 +103,9 @@ using Bolt;
         {
             if (other.gameObject.layer == LayerMask.NameToLayer("Player"))
             {
-                // Each enter and exit acts at once. With two players, the first to leave switches
-                // the hazards off.
+                // Each enter acts at once. The hazards switch off only when the last player
+                // leaves.
+                playersOnPlate.Add(other);
                 ButtonDown();
                 InitHazard();
             }
@@ -114,6 +116,11 @@ using Bolt;
         {
             if (other.gameObject.layer == LayerMask.NameToLayer("Player"))
             {
+                playersOnPlate.Remove(other);
+                // A tank killed on the plate is switched off and sends no exit, so only active ones count.
+                playersOnPlate.RemoveAll(player => player == null || !player.gameObject.activeInHierarchy);
+                if (playersOnPlate.Count > 0)
+                    return;
                 ButtonUp();
                 DeactivateHazard();
             }
