@@ -140,9 +140,6 @@ public class ElectricTowerManager : Saveable_Entity {
 			}
 
 			SetUpTowers();
-
-			// Start connecting process
-			StartCoroutine(ConnectTowers());
 		}
     }
 
@@ -233,8 +230,8 @@ public class ElectricTowerManager : Saveable_Entity {
 
 		yield return new WaitForSeconds(startDelay);
 
-		// Only the host drives the cycle; clients follow through the event handlers.
-		while (Application.isPlaying && BoltNetwork.IsServer)
+		// Only the host, or an offline game, drives the cycle; clients follow through the event handlers.
+		while (Application.isPlaying && (BoltNetwork.IsServer || !BoltNetwork.IsRunning))
 		{
 			if (BoltNetwork.IsServer && !BoltNetwork.IsSinglePlayer)
 				OnStartConnection.Invoke(id);
@@ -247,12 +244,12 @@ public class ElectricTowerManager : Saveable_Entity {
 
 					for (int i = 0; i < maxNumberOfConnectionsAtATime && tempConnections.Count > 0; i++)
 					{
-						CreateConnection(Random.Range(0, tempConnections.Count), true);
-							// The seed is applied after each draw, so the next draw follows the
+							// The seed is applied before each draw, so every draw follows the
 							// seed sequence. The handler below does the same draws, which is what
 							// keeps host and clients matched.
 							Random.InitState(rngSeed.Variable);
 							rngSeed.Variable++;
+						CreateConnection(Random.Range(0, tempConnections.Count), true);
 					}
 
 					break;
@@ -267,9 +264,9 @@ public class ElectricTowerManager : Saveable_Entity {
 				case Method.SERIESRANDOM:
 					for (int i = 0; i < maxNumberOfConnectionsAtATime && tempConnections.Count > 0; i++)
 					{
-						CreateConnection(Random.Range(0, tempConnections.Count), true);
 						Random.InitState(rngSeed.Variable);
 						rngSeed.Variable++;
+						CreateConnection(Random.Range(0, tempConnections.Count), true);
 					}
 					break;
 			}
@@ -316,9 +313,9 @@ public class ElectricTowerManager : Saveable_Entity {
 
 				for (int i = 0; i < maxNumberOfConnectionsAtATime && tempConnections.Count > 0; i++)
 				{
-					CreateConnection(Random.Range(0, tempConnections.Count), true);
 					Random.InitState(rngSeed.Variable);
 					rngSeed.Variable++;
+					CreateConnection(Random.Range(0, tempConnections.Count), true);
 				}
 
 				break;
@@ -333,9 +330,9 @@ public class ElectricTowerManager : Saveable_Entity {
 			case Method.SERIESRANDOM:
 				for (int i = 0; i < maxNumberOfConnectionsAtATime && tempConnections.Count > 0; i++)
 				{
-					CreateConnection(Random.Range(0, tempConnections.Count), true);
 					Random.InitState(rngSeed.Variable);
 					rngSeed.Variable++;
+					CreateConnection(Random.Range(0, tempConnections.Count), true);
 				}
 				break;
 		}
