@@ -112,8 +112,8 @@ public class FloorSpikeManager : Saveable_Entity
 
     /// <summary>
     /// Drops spikes placed on exactly the same position, keeping one of each. Iterates backwards so
-    /// RemoveAt does not shift entries still to be visited; i can then exceed the shrunken list,
-    /// which only makes the index read fail if the removed entry was last.
+    /// RemoveAt does not shift entries still to be visited; i is stepped back when an entry before
+    /// it is removed, so it keeps pointing at the same spike.
     /// </summary>
     public override void ReadyFields()
     {
@@ -125,6 +125,8 @@ public class FloorSpikeManager : Saveable_Entity
                 if (i != j && editorSpikes[i].position == editorSpikes[j].position)
                 {
                     editorSpikes.RemoveAt(j);
+                    if (j < i)
+                        i--;
                 }
             }
         }
