@@ -33,7 +33,7 @@ public class FollowTransform3D : MonoBehaviour
             {
                 SetPosition();
             }
-            catch (NullReferenceException)
+            catch (Exception e) when (e is NullReferenceException || e is MissingReferenceException)
             {
                 hasTransformToFollow = false;
                 followTransform = null;
