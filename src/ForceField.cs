@@ -77,9 +77,13 @@ public class ForceField : MonoBehaviour
 
     private void Update()
     {
-        // Reads every listed tank's transform each frame, so each entry needs a non-null Tank.
+        // Reads every listed tank's transform each frame; entries without a tank object are skipped.
         foreach(var tank in tanks.Variable)
         {
+            if (tank.Tank == null)
+            {
+                continue;
+            }
             var tankPosition = tank.Tank.transform.position;
             forceFieldMaterial.SetVector(
                 positionProperties[(int)tank.Player], 
