@@ -57,6 +57,8 @@ public class GameInitializer : MonoBehaviour
     /// </summary>
     private static bool instanced = false;
 
+    private bool ownsStartup = false;
+
     [SerializeField]
     private TankPropertiesList tankList;
 
@@ -74,6 +76,7 @@ public class GameInitializer : MonoBehaviour
             tankList.Clean();
 
             instanced = true;
+            ownsStartup = true;
             StartCoroutine(Initialize());
         }
         else
@@ -84,7 +87,8 @@ public class GameInitializer : MonoBehaviour
 
     private void OnDestroy()
     {
-        tankList.Clean();
+        if (ownsStartup)
+            tankList.Clean();
     }
 
     System.Collections.IEnumerator Initialize()
