@@ -102,7 +102,13 @@ public class GameManager : MonoBehaviour
         }
         
         TagsAndLayersUtil.Initialize();
+        bool isDuplicate = hasBeenCreated;
         BaseInitialize();
+        if (isDuplicate)
+        {
+            initialized = false;
+            return;
+        }
         FullInitialize();
     }
 
@@ -388,10 +394,16 @@ public class GameManager : MonoBehaviour
     #region Destroy/Unsubscribe
 
     /// <summary>
-    /// The singleton flag is cleared on destroy, so a later GameManager can initialize.
+    /// The GameManager that initialized clears the singleton flag on destroy, so a later one can
+    /// initialize; a destroyed duplicate leaves it set.
     /// </summary>
     private void OnDestroy()
     {
+        if (inputManager == null)
+        {
+            return;
+        }
+
         hasBeenCreated = false;
         DeInitialize();
     }
@@ -757,6 +769,7 @@ public class GameManager : MonoBehaviour
 
             levelManager.ResetLevelManager();
             scoreManager.SaveFinalScore();
+            yield break;
         }
 
         CheckForNewPlayer();
