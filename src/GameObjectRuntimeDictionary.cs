@@ -18,15 +18,28 @@ public class GameObjectRuntimeDictionary : RuntimeDictionary<GameObject, GameObj
 			if (items.TryGetValue(key, out var list))
 			{
 				// Returns the first inactive instance; activating it is left to the caller.
+				GameObject template = null;
 				foreach (GameObject go in list)
 				{
+					if (go == null)
+					{
+						continue;
+					}
+					if (template == null)
+					{
+						template = go;
+					}
 					if (!go.activeInHierarchy)
 					{
 						return go;
 					}
 				}
+				if (template == null)
+				{
+					return null;
+				}
 				//instantiate new
-				var newGo = Instantiate(list[0]);
+				var newGo = Instantiate(template);
 				list.Add(newGo);
 
 				return newGo;
