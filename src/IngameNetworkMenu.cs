@@ -102,6 +102,7 @@ public class IngameNetworkMenu : Bolt.GlobalEventListener
         InitBolt.OnInitializerStateChanged -= this.OnInitializerStateChanged;
         InitBolt.OnConnectionStateChanged -= this.OnConnectionStateChanged;
         InitBolt.OnBoltStateChanged -= this.OnBoltStateChanged;
+        LevelManager.OnLevelFinishLoading -= this.OnLevelFinishedLoading;
 
         this.IDPuncher.OnInputFinished -= this.OnEnterIDDone;
         this.IDPuncher.OnInputCancelled -= this.OnEnterIDCancelled;
