@@ -37,7 +37,7 @@ public class IonCannonController : EntityEventListener<IIonCannonState>
     {
         // Server state updates
         OnActiveTrigger = TriggerActive;
-        state.AddCallback("Active", OnActiveTrigger);
+        state.AddCallback("Token", OnActiveTrigger);
 
         if (ionCannon == null)
         {
