@@ -51,7 +51,10 @@ public class KrokogatorEggShot : BaseShot
 
         if (krokogator != null)
         {
-            shotInfo.Terminate();
+            if (shotInfo != null)
+            {
+                shotInfo.Terminate();
+            }
             krokogator.ShotInfo = info;
         }
 
