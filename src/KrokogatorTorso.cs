@@ -27,8 +27,8 @@ public class KrokogatorTorso : MonoBehaviour {
             dot = Mathf.Sign(dot);
         }
 
-        // With the default 40 and dot 1 this gives 20, and with dot -1 it gives -60.
-        float rotation = totalRotationAngle * dot - middleRotation;
+        // With the default 40 and dot 1 this gives 20, and with dot -1 it gives -20.
+        float rotation = middleRotation * dot;
 
         currentEulerAngles.z = -rotation;
 		transform.localEulerAngles = currentEulerAngles;
