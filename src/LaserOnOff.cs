@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// Laser that cycles Offset, then Off (anticipation), then On. Online the server drives the state
-/// and timer through BoltSyncronizeTimer; offline and in single player it keeps them locally.
+/// and timer through BoltSyncronizeTimer; in single player it keeps them locally, and offline
+/// the coroutine TurnOnOff runs the cycle.
 /// </summary>
 public class LaserOnOff : Saveable_Entity
 {
@@ -101,7 +102,7 @@ public class LaserOnOff : Saveable_Entity
     }
 
     /// <summary>
-    /// Offline the coroutine TurnOnOff also runs alongside CheckState, so both toggle the laser.
+    /// Offline the coroutine TurnOnOff toggles the laser; CheckState only runs with Bolt.
     /// </summary>
     void Start()
     {
@@ -113,6 +114,7 @@ public class LaserOnOff : Saveable_Entity
             laser = Instantiate(laserPrefab, spawnPoint.position, spawnPoint.rotation, transform);
             laser.Range = range;
             laser.Active = false;
+            state = State.Offset;
 
             StartCoroutine(TurnOnOff());
 
@@ -142,7 +144,10 @@ public class LaserOnOff : Saveable_Entity
             timer += Time.deltaTime;
         }
 
-        CheckState();
+        if (BoltNetwork.IsRunning)
+        {
+            CheckState();
+        }
 
         // Restarting anticipationTimer at 0 replays the scale curve from its start; it stops at
         // anticipationTime.
