@@ -104,12 +104,12 @@ public class LaserTurretVacillating : Saveable_Entity
         }
 
         // if current angle < angle left change rotation to right
-        if (Mathf.Round(currentAngle) < angleLeft)
+        if (currentAngle < angleLeft)
         {
             currentAngle = angleLeft;
             ChangeRotateDirection(Direction.RIGHT);
         } // if current angle > angle right change rotation to left 
-        else if (Mathf.Round(currentAngle) > angleRight)
+        else if (currentAngle > angleRight)
         {
             currentAngle = angleRight;
             ChangeRotateDirection(Direction.LEFT);
