@@ -154,10 +154,7 @@ public class LevelData
         GameObject objectInstance = UnityEngine.Object.Instantiate(objectsToSpawn[index],parent);
         try
         {
-            while (LoadLevelEntity(objectInfo[index], objectInstance) == false && index < objectsToSpawn.Count)
-            {
-                index++;
-            }
+            LoadLevelEntity(objectInfo[index], objectInstance);
 
         }
         catch (ArgumentException)
