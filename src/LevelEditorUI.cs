@@ -298,7 +298,8 @@ public class LevelEditorUI : MonoBehaviour
                                     selectedObj = hit.collider.gameObject;
                                     ToggleHoldingObject(true, selectedObj.GetComponent<LevelEntity>().LevelEditorSettings);
                                 }
-                                else if (!hit.collider.transform.parent.name.Contains("LevelBounds")) // prevent level bounds from being moved
+                                else if (!hit.collider.transform.parent.name.Contains("LevelBounds") // prevent level bounds from being moved
+                                    && hit.collider.transform.parent.GetComponent<LevelEntity>() != null)
                                 {
                                     selectedObj = hit.collider.transform.parent.gameObject;
                                     ToggleHoldingObject(true, selectedObj.GetComponent<LevelEntity>().LevelEditorSettings);
@@ -317,8 +318,9 @@ public class LevelEditorUI : MonoBehaviour
                     {
                         if (Physics.Raycast(cameraRay, out hit,  10000))
                         {
-                            if (hit.collider.GetComponent<LevelEntity>() != null 
+                            if ((hit.collider.GetComponent<LevelEntity>() != null 
                                 || (!hit.collider.transform.parent.name.Contains("LevelBounds")))
+                                && hit.collider.GetComponentInParent<LevelEntity>() != null)
                             {
                                 // The clicked collider is kept as the selection even when the
                                 // LevelEntity sits on a parent. ConfigureSettings repeats the same
