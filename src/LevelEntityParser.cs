@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
+using Newtonsoft.Json.Serialization;
 using UnityEngine;
 
 public class LevelEntityParser : MonoBehaviour
@@ -23,11 +24,33 @@ public class LevelEntityParser : MonoBehaviour
     {
         JsonSerializerSettings settings = new JsonSerializerSettings();
         settings.TypeNameHandling = TypeNameHandling.Auto;
+        settings.SerializationBinder = new LevelTypeBinder();
         settings.ReferenceLoopHandling = ReferenceLoopHandling.Serialize;
         settings.Converters.Add(new Vector3Converter());
         settings.Converters.Add(new QuaternionConverter());
         levelData = JsonConvert.DeserializeObject<LevelData>(data, settings);
 
+    }
+
+    private class LevelTypeBinder : DefaultSerializationBinder
+    {
+        public override System.Type BindToType(string assemblyName, string typeName)
+        {
+            System.Type type = base.BindToType(assemblyName, typeName);
+            if (!Allowed(type))
+                throw new JsonSerializationException("Type not allowed in level data: " + typeName);
+            return type;
+        }
+
+        // Saved fields hold the game's and the engine's types, and arrays and lists of them.
+        private static bool Allowed(System.Type type)
+        {
+            if (type.IsArray)
+                return Allowed(type.GetElementType());
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
+                return Allowed(type.GetGenericArguments()[0]);
+            return type.Assembly == typeof(LevelData).Assembly || type.Assembly == typeof(Vector3).Assembly;
+        }
     }
 
 }
