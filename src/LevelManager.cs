@@ -137,14 +137,14 @@ public class LevelManager : MonoBehaviour
   }
 
   /// <summary>
-  /// A second instance destroys itself, but the rest of this method still runs on it during the
-  /// current frame.
+  /// A second instance destroys itself and returns without running the rest of this method.
   /// </summary>
   public void Initialize()
   {
     if (hasBeenCreated)
     {
       Destroy(gameObject);
+      return;
     }
     else
     {
@@ -1021,6 +1021,7 @@ public class LevelManager : MonoBehaviour
       if (repeatLevel)
       {
         repeatedLevel = levelToLoad;
+        repeatedTheme = activeTheme.Theme;
       }
 
     }
