@@ -43,9 +43,8 @@ public class Magnet : Saveable_Entity
     private void CheckRange()
     {
         Collider[] colliders = Physics.OverlapSphere(transform.position, radius, (int)layerMask.Variable);
-        // An empty scan keeps the previous list, so the last bodies seen stay affected until
-        // something is found in range again.
-        if (colliders.Length != 0) objectsWithinRange.Clear();
+        // Every scan rebuilds the list, so an empty scan leaves no bodies affected.
+        objectsWithinRange.Clear();
 
         for (int i = 0; i < colliders.Length; i++)
         {
