@@ -289,6 +289,13 @@ public class MenuNavigation : MonoBehaviour
 
     private void CloseMenu()
     {
+        if (currentTab != null)
+        {
+            currentTab.Deselect();
+            currentTab.OnNavigateNext -= NavigateNext;
+            currentTab = null;
+        }
+
         menuParent.SetActive(false);
 
         menuState = MenuState.CLOSED;
@@ -329,7 +336,7 @@ public class MenuNavigation : MonoBehaviour
         {
             newTab.Select();
 
-            // Removed first: a tab that was current when the menu closed is still subscribed.
+            // Removed first, so a tab is never subscribed twice.
             newTab.OnNavigateNext -= NavigateNext;
             newTab.OnNavigateNext += NavigateNext;
 
