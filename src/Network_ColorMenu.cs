@@ -58,12 +58,9 @@ public class Network_ColorMenu : Bolt.GlobalEventListener
         colorMenu.OnNextColor -= OnNextColorSelected;
         tankList.OnTankAdded -= AddColorListener;
         tankList.OnTankRemoved -= RemoveColorListener;
-        if (BoltNetwork.IsClient)
+        foreach (TankPropertiesContent tank in tankList.Variable)
         {
-            foreach (TankPropertiesContent tank in tankList.Variable)
-            {
-                RemoveColorListener(tank);
-            }
+            RemoveColorListener(tank);
         }
     }
 
