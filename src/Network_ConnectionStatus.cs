@@ -186,9 +186,9 @@ public class Network_ConnectionStatus : GlobalEventListener, IConnectionCallback
             retries++;
         }
 
-        // Any finished ping counts as proof of internet. It resets the retry and timeout counters
+        // A finished ping with a reply counts as proof of internet. It resets the retry and timeout counters
         // and starts the next ping at once.
-        if (ping.isDone)
+        if (ping.isDone && ping.time >= 0)
         {
             if (TanknarokDebug.IsLogLevelActive(TanknarokDebug.LogCategory.NETWORK_STATUS)) Debug.Log("Pinged Google.com in " + ping.time + " ms");
             Ping(); //Ping again
