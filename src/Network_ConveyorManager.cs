@@ -47,10 +47,11 @@ public class Network_ConveyorManager : GlobalEventListener
         if (BoltNetwork.IsServer)
         {
             UpdateManager(player, false);
+            TriggerUpdateEvent(player, false);
         }
         else
         {
-            // Exits are broadcast by clients, not the server.
+            // Exits are broadcast by clients as well as the server.
             TriggerUpdateEvent(player, false);
         }
     }
