@@ -108,7 +108,7 @@ public class Network_HostMigration : Bolt.GlobalEventListener
 
 		var connectedClient = (ProtocolTokens.ConnectedClient)evnt.ClientConnectedToken;
 		// This client's own ID is not queued; only other clients are paired with tanks.
-		if (connectedClient.connectionID != InitBolt.clientID)
+		if (connectedClient.connectionID != InitBolt.clientID && connectedClient.connectionID != Guid.Empty)
 			OnConnection (connectedClient.connectionID); // Register connectionID
 	}
 
@@ -514,7 +514,7 @@ public class Network_HostMigration : Bolt.GlobalEventListener
 		if (BoltNetwork.IsServer)
 		{
 			// Reselects the backup and rebroadcasts scores so remaining clients stay current.
-			UpdateBackupHost (token.connectionID);
+			UpdateBackupHost (Guid.Empty);
 			SendExistingHostMigrationInfoEvent (null);
         }
 	}
