@@ -151,7 +151,15 @@ public class ObjectPoolBolt : RuntimeSet<Network_NetworkObject>
         else
         {
             Network_NetworkObject g = new Network_NetworkObject();
+            g.connection = list[0].connection;
             g.Spawn(BoltPrefabs.Shot_ControlledMissile);
+            try
+            {
+                g.networkObject.GetComponent<BaseShot>().OnShotExplode += PoolObjectExploded;
+            }
+            catch (NullReferenceException)
+            {
+            }
             Add(g);
             return g;
         }
