@@ -109,6 +109,10 @@ public class ObjectPoolManager : Bolt.GlobalEventListener
         }
         foreach (var poolParent in allPoolParents)
         {
+            if (poolParent == null)
+            {
+                continue;
+            }
             foreach (Transform obj in poolParent)
             {
                 obj.gameObject.SetActive(false);
