@@ -12,9 +12,14 @@ public class PathfindingGridUpdater : MonoBehaviour
     private void Start()
     {
         astarPath = GetComponent<AstarPath>();
-        // The handler is never unsubscribed, so a destroyed instance stays subscribed to the
-        // static event.
+        // The handler is unsubscribed in OnDestroy, so a destroyed instance does not stay
+        // subscribed to the static event.
         LevelManager.OnLevelFinishLoading += UpdateGrid;
+    }
+
+    private void OnDestroy()
+    {
+        LevelManager.OnLevelFinishLoading -= UpdateGrid;
     }
 
     private void UpdateGrid(Theme currentTheme, string currentLevel)
