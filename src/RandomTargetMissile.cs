@@ -228,6 +228,7 @@ public class RandomTargetMissile : BaseShot {
     private void ResetMissile() {
         rotationSpeed = originRotSpeed;
         targetSpeed = originSpeed;
+        target = null;
     }
 
     private void PlayAudio(string clip) {
