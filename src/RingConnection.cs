@@ -165,9 +165,8 @@ public class RingConnection : Hazard
         float factor = Mathf.Clamp(Mathf.Ceil(frames / 10), 1, 10);
         for (int i = 0; i < (int)frames;)
         {
-            // The body only runs when i lands on a multiple of 10, so with a factor that does not
-            // divide 10 most steps only advance i.
-            if (i % 10 == 0)
+            // The body runs on every step, since i always lands on a multiple of the factor.
+            if (i % factor == 0)
             {
                 ctDist += increment * factor;
                 Move(ctDist);
