@@ -93,7 +93,7 @@ public class SC_Airstrike : BaseShot
             transform.localScale += scaleIncrease;
         }
 
-        if (distanceMoved < totalDistance)
+        if (distanceMoved < totalDistance || nextTargetDistance <= totalDistance)
         {
             // At most one bomb per physics step, and the first only after a full step.
             if (distanceMoved > nextTargetDistance)
