@@ -375,6 +375,7 @@ public class SC_BioRifle : BaseShot
         targetLastPosition = transform.position;
         targetToFollow = null;
         active = false;
+        rbody.useGravity = true;
     }
     #endregion
 
@@ -432,6 +433,7 @@ public class SC_BioRifle : BaseShot
     public IEnumerator LandingAnim()
     {
         float counter = 0;
+        Vector3 baseScale = currentStage > 1 ? bubbleParticles.transform.localScale : originalScale;
 
         while (counter < landingAnimDuration)
         {
@@ -441,7 +443,7 @@ public class SC_BioRifle : BaseShot
 
             // This changes only the visual. The collider radius and particle scale are left as
             // they were set before landing.
-            visual.localScale = originalScale * landingCurve.Variable.Evaluate(lerpDelta);
+            visual.localScale = baseScale * landingCurve.Variable.Evaluate(lerpDelta);
 
             yield return null;
         }
