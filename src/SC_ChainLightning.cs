@@ -138,6 +138,8 @@ public class SC_ChainLightning : BaseShot
         RaycastHit hit;
         bool didHit = false;
         bool didHitPlayer = false;
+        Vector3 lastHitPoint = Vector3.zero;
+        float lastHitDistance = 0;
         // Raycast 3 times and draw lines parallel to each other
         for (int i = 0; i < 3; i++)
         {
@@ -146,6 +148,8 @@ public class SC_ChainLightning : BaseShot
             if (Physics.Raycast(new Ray((transform.forward * -1) + transform.position + (-transform.right * beamWidth * beamOffset), transform.forward), out hit, maxShootDistance, collisionMask.Variable))
             {
                 didHit = true;
+                lastHitPoint = hit.point;
+                lastHitDistance = hit.distance;
                 if (damageParticle != null)
                 {
                     damageParticle.transform.position = hit.point;
@@ -160,6 +164,7 @@ public class SC_ChainLightning : BaseShot
                     if (hit.collider.gameObject.layer == TagsAndLayersUtil.playerLayer)
                     {
                         hitTanks.Add(hit.collider.transform);
+                        lastHitTank = hit.collider.transform;
                         didHitPlayer = true;
                         CheckForChainReaction(hit.point);
                         i = 3;
@@ -174,9 +179,7 @@ public class SC_ChainLightning : BaseShot
                 StartCoroutine(CoolDown());
             }
 
-            // If no ray hit, hit is left as default, so this draws from the muzzle to the origin.
-            // The full-length beam after the loop then draws over it.
-            DrawAllBeams(transform.position, hit.point, hit.distance);
+            // The beam is drawn once after the loop, to the last point a ray hit.
 
             if (i == 0)
                 beamOffset = -1;
@@ -189,6 +192,7 @@ public class SC_ChainLightning : BaseShot
         }
         else
         {
+            DrawAllBeams(transform.position, lastHitPoint, lastHitDistance);
             ScreenShaker.AddTrauma(1);
         }
     }
