@@ -128,17 +128,19 @@ public class SC_ControlledMissileBehaviour : ControllableShot
 		{
 			timer += Time.deltaTime;
 		}
-		else if (timer >= maxDuration)
+		else if (timer >= maxDuration && !isBeingDestroyed)
 		{
 			// In single player the missile blows itself up on timeout. Online only the controlling
 			// peer raises the event, so the destruction is requested once.
 			if (BoltNetwork.IsSinglePlayer)
 			{
+				isBeingDestroyed = true;
 				DealDamage(transform.position);
 				DestroyShot(transform.position);
 			}
 			else if (underMyControl)
             {
+				isBeingDestroyed = true;
 				OnMissileDestroy?.Invoke();
 			}
 		}
@@ -430,7 +432,7 @@ public class SC_ControlledMissileBehaviour : ControllableShot
 		if (timer < damageToSelfAfterSeconds && tb != null && tb.Player == owner)
 			return;
 
-		if (missileState == State.FIRED && ((int)collisionMask.Variable & 1 << other.gameObject.layer) == (1 << other.gameObject.layer))
+		if (!isBeingDestroyed && missileState == State.FIRED && ((int)collisionMask.Variable & 1 << other.gameObject.layer) == (1 << other.gameObject.layer))
         {
 			isBeingDestroyed = true;
 
