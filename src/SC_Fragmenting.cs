@@ -91,7 +91,7 @@ public class SC_Fragmenting : BaseShot{
             
             //making use of fixed random - sorry about it
             randomDuration = Random.Range(-durationVariation, durationVariation);
-            randomDuration += shot.MaxDuration;
+            randomDuration += fragments.Prefab.GetComponent<BaseShot>().MaxDuration;
             shot.MaxDuration = randomDuration;
             
 
