@@ -47,8 +47,8 @@ public class SC_GigaVolt : BaseShot{
 
         originPosition = transform.position;
 
-        float distOfFarthestRaycast = 0f;
-        Vector3 pointOfFarthestRaycast = Vector3.zero;
+        float distOfFarthestRaycast = maxDistance;
+        Vector3 pointOfFarthestRaycast = transform.position + transform.forward * maxDistance;
         RaycastHit hit;
 
         float offset = 0f;
