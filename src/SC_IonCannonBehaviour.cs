@@ -239,7 +239,7 @@ public class SC_IonCannonBehaviour : ControllableShot
 
 
             if (timer >= maxDuration - 1)
-                CoolDown(false);
+                StartCoroutine(CoolDown(true));
         }
     }
 
