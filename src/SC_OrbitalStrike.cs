@@ -137,6 +137,7 @@ public class SC_OrbitalStrike : BaseShot
         ResetRigidbodyVelocity();
         rbody.isKinematic = false;
         activated = false;
+        orbitalIsRunning = false;
 
         target = null;
         isFollowing = false;
@@ -468,10 +469,10 @@ public class SC_OrbitalStrike : BaseShot
         Vector2 randPoint = (Random.insideUnitCircle * dangerRadius);
         Vector3 pos = new Vector3(randPoint.x, 0, randPoint.y);
 
-        Ray ray = new Ray(pos + vector_up * heightOffset, -vector_up);
+        Ray ray = new Ray(transform.position + pos + vector_up * heightOffset, -vector_up);
         if (Physics.Raycast(ray, out RaycastHit hit, 100, collisionMask.Variable))
         {
-            return hit.point;
+            return hit.point - transform.position;
         }
 
         return pos;
