@@ -85,9 +85,9 @@ public class ScoreList : ScriptableObject
             }
         }
 
-        // Keeps the passed list itself, then copies it into OldScores, so old and current scores
+        // Copies the passed list, then copies it into OldScores, so old and current scores
         // match afterwards.
-        variable = resetTo;
+        variable = new List<int>(resetTo);
         lastRoundsWinner = Players.NONE;
         ResetOldScores();
         OnScoreReset?.Invoke();
