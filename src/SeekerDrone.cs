@@ -172,7 +172,7 @@ public class SeekerDrone : EntityBehaviour<IFactoryDroneState>
                     acceleration += Time.deltaTime * 1.5f;
                 }
 
-                droneAudioSource.Play();
+                if (!droneAudioSource.IsPlaying()) droneAudioSource.Play();
 
                 // Alerts and particles fire only when the target changes, not on every frame the
                 // target is held.
