@@ -527,9 +527,9 @@ public class TankBehaviour : Actor
 
     void GravitateAddedForce()
     {
-        // MoveTowards with a negative step moves away from zero, so with the default gravity of
-        // -22 addedForce grows rather than decays.
-        this.addedForce = Vector3.MoveTowards(this.addedForce, Vector3.zero, Time.fixedDeltaTime * gravity);
+        // addedForce is a distance per step, so the pull per step is gravity's magnitude times the
+        // step squared, and addedForce decays toward zero.
+        this.addedForce = Vector3.MoveTowards(this.addedForce, Vector3.zero, Time.fixedDeltaTime * Time.fixedDeltaTime * Mathf.Abs(gravity));
     }
 
     /// <summary>
