@@ -22,7 +22,11 @@ public class TankInitializer : Bolt.EntityBehaviour<ITankState>
     /// </summary>
     public void UpdateAttachTokenColorIndex(TankPropertiesContent tank)
     {
-        ((TankSettings)entity.AttachToken).colorKey = tankBehaviour.TankProperties.ColorKey;
+        TankSettings settings = entity.AttachToken as TankSettings;
+        if (settings != null)
+        {
+            settings.colorKey = tankBehaviour.TankProperties.ColorKey;
+        }
     }
 
     #endregion
