@@ -111,19 +111,20 @@ public class TargetingStrategy_SpecificTarget : AITargetingStrategy
     {
 		if (IsTanksActive())
 		{
-			// Caps the retry loop at 60 draws so it ends once every index is in prevTargets.
+			// After 60 draws the first active tank drawn is taken, so the loop ends once every index is
+			// in prevTargets.
 			float timeOutDuration = 60;
 			float timeOutCounter = 0;
 
 			//Flow: Check prevTarget
 			int targetPlayerIndex = Random.Range(0, tanks.Variable.Count);
-			// Redraws while the index is already in prevTargets; after the cap the repeated index
-			// is accepted.
-			while (prevTargets.Contains(targetPlayerIndex))
+			// Redraws while the index is already in prevTargets or its tank is inactive; after the cap
+			// a repeated index is accepted if its tank is active.
+			while (prevTargets.Contains(targetPlayerIndex) || !tanks.GetTank((Players)targetPlayerIndex).Tank.gameObject.activeInHierarchy)
 			{
 				targetPlayerIndex = Random.Range(0, tanks.Variable.Count);
 				timeOutCounter++;
-				if (timeOutCounter >= timeOutDuration)
+				if (timeOutCounter >= timeOutDuration && tanks.GetTank((Players)targetPlayerIndex).Tank.gameObject.activeInHierarchy)
 				{
 					break;
 				}
