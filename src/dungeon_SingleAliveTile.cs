@@ -39,9 +39,9 @@ public class dungeon_SingleAliveTile : MonoBehaviour
 		}
 		else
 		{
-			// With no target, this direction depends on world position and not only on facing. The
+			// With no target, the tile flies along its facing. The
 			// y component is then flattened.
-			dir = transform.forward - transform.position;
+			dir = transform.forward;
 		}
         // Keeps the flight horizontal. Normalizing after this gives a constant ground speed.
         dir.y = 0;
@@ -85,7 +85,6 @@ public class dungeon_SingleAliveTile : MonoBehaviour
 
 	private void OnDestroy()
 	{
-		RuntimeManager.PlayOneShot(breakSnd, transform.position);
 		destructable.OnDestructed -= TriggerStateChange;
 		rbodySync.OnActivation -= TriggerRecieved;
 	}
@@ -94,6 +93,7 @@ public class dungeon_SingleAliveTile : MonoBehaviour
 	{
 		if(BoltNetwork.IsRunning && !BoltNetwork.IsClient)
 		{
+			RuntimeManager.PlayOneShot(breakSnd, transform.position);
 			rbodySync.TriggerStateChange(false, true);
 			// Deactivating hands the tile back to the spawner's pool instead of destroying it.
 			gameObject.SetActive(false);
@@ -117,6 +117,7 @@ public class dungeon_SingleAliveTile : MonoBehaviour
 	{
 		if(spawnAOE)
 		{
+			RuntimeManager.PlayOneShot(breakSnd, transform.position);
 			particle.ForceSpawnParticles();
 			GetComponent<InteractableCollider>().ExternalTrigger(this.gameObject, true);
 		}
