@@ -8,6 +8,7 @@ public class FPSDisplay : MonoBehaviour
     private TextMeshProUGUI textComp;
 
     private static bool instanced;
+    private bool isOriginal;
 
     // Start is called before the first frame update
     void Start()
@@ -20,6 +21,7 @@ public class FPSDisplay : MonoBehaviour
         }
         
         instanced = true;
+        isOriginal = true;
         
         textComp = GetComponent<TextMeshProUGUI>();
         // Starts hidden. F10 toggles it.
@@ -28,7 +30,8 @@ public class FPSDisplay : MonoBehaviour
 
     void OnDestroy()
     {
-        instanced = false;
+        if (isOriginal)
+            instanced = false;
     }
 
     // Update is called once per frame

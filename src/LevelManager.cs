@@ -10,6 +10,7 @@ public class LevelManager : MonoBehaviour
 {
   #region Variables
   public static bool hasBeenCreated = false;
+  private bool isOriginal;
   private State state;
   private TransitionState transitionState = TransitionState.DONE;
   private List<TextAsset> currentLevelLoop = new List<TextAsset>();
@@ -133,7 +134,8 @@ public class LevelManager : MonoBehaviour
 
   private void OnDestroy()
   {
-    hasBeenCreated = false;
+    if (isOriginal)
+      hasBeenCreated = false;
   }
 
   /// <summary>
@@ -149,6 +151,7 @@ public class LevelManager : MonoBehaviour
     else
     {
       hasBeenCreated = true;
+      isOriginal = true;
     }
 
     TanknarokProfiler.BeginSample("LevelManager.Initialize() - sample");
