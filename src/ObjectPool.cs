@@ -161,6 +161,13 @@ public class ObjectPool : RuntimeSet<GameObject>
         else
         {
             GameObject g = GameObject.Instantiate(prefab, list[0].transform.parent);
+            try
+            {
+                g.GetComponent<BaseShot>().OnShotExplode += PoolObjectExploded;
+            }
+            catch (NullReferenceException)
+            {
+            }
             Add(g);
             return g;
         }
@@ -196,6 +203,13 @@ public class ObjectPool : RuntimeSet<GameObject>
             // current state.
             GameObject g = GameObject.Instantiate(list[0]);
             g.transform.parent = list[0].transform.parent;
+            try
+            {
+                g.GetComponent<BaseShot>().OnShotExplode += PoolObjectExploded;
+            }
+            catch (NullReferenceException)
+            {
+            }
             Add(g);
             // After the loop, i equals the old count, so this makes the new item's ID match its
             // position.
