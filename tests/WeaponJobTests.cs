@@ -293,6 +293,12 @@ public class WeaponJobTests : GameTest
         Assert.Equal(lightning.transform.position + lightning.transform.forward * 60f, core.GetPosition(core.positionCount - 1));
         EngineLoop.RunFrames(130);
         Assert.False(lightning.gameObject.activeSelf);
+
+        // Fired at a tank ahead with no other tank near it, it hits that tank once.
+        Ahead(6f, Install("Chain Lightning").CurrentBarrelWeapon.Weapon);
+        Fire();
+        EngineLoop.RunFrames(90);
+        Assert.Single(damages);
     }
 
     [Fact]
@@ -318,6 +324,8 @@ public class WeaponJobTests : GameTest
         Assert.Single(airstrike.OnShoot.GetInvocationList());
         Fire("tank_ShootAddon", 1);
         SC_Airstrike plane = Live<SC_Airstrike>();
+        int blasts = 0;
+        plane.bombList.OnPoolObjectExplode += (pool, point, origin, owner) => blasts++;
         Assert.Equal(10f, plane.transform.position.y - airstrike.SpawnPoint.position.y, 1);
         Assert.True(plane.transform.localScale.x < 1f);
 
@@ -329,6 +337,8 @@ public class WeaponJobTests : GameTest
 
         // Past its run the plane goes back to its pool; the next strike takes it and grows in again.
         RunUntil(() => !plane.gameObject.activeSelf);
+        // Each of its ten bombs has burst or is still falling.
+        Assert.Equal(10, blasts + Object.FindObjectsOfType<SC_AirstrikeBomb>().Length);
         Install("Airstrike");
         Fire("tank_ShootAddon", 1);
         Assert.True(Live<SC_Airstrike>().transform.localScale.x < 1f);
@@ -347,6 +357,17 @@ public class WeaponJobTests : GameTest
         Assert.Equal((Players.PLAYER1, 14), (damages[0].Attacker, damages[0].WeaponID));
         EngineLoop.RunFrames(90);
         Assert.False(strike.gameObject.activeSelf);
+        Assert.Empty(Object.FindObjectsOfType<SC_OrbitalBeam>());
+
+        // A strike taken back while it drops (as at a round's end) drops nothing when reused until it hits.
+        Install("Orbital Strike");
+        Fire("tank_ShootAddon", 1);
+        RunUntil(() => Object.FindObjectsOfType<SC_OrbitalBeam>().Length > 0);
+        strike.gameObject.SetActive(false);
+        EngineLoop.RunFrames(60);
+        Install("Orbital Strike");
+        Fire("tank_ShootAddon", 1);
+        Assert.Same(strike, Live<SC_OrbitalStrike>());
         Assert.Empty(Object.FindObjectsOfType<SC_OrbitalBeam>());
     }
 
