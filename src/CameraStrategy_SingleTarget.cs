@@ -167,12 +167,12 @@ public class CameraStrategy_SingleTarget : CameraStrategy
             return;
         }
 
-        float tmpZoom = this.rewiredPlayer.GetAxis(RewiredInputStrings.tankShootBarrel);
-        float tmpClear = this.rewiredPlayer.GetAxis(RewiredInputStrings.tankShootAddon);
+        float zoomOut = this.rewiredPlayer.GetAxis(RewiredInputStrings.tankShootBarrel);
+        float zoomIn = this.rewiredPlayer.GetAxis(RewiredInputStrings.tankShootAddon);
 
         // Barrel zooms out and addon zooms in; both fully pressed cancel to 0, one fully pressed
         // gives ±0.5.
-        float val = (tmpZoom - tmpClear) * 0.5f;
+        float val = (zoomOut - zoomIn) * 0.5f;
 
         // Zoom stays within 0..200; at zoomSpeed 10 one step moves it by at most 5.
         zoom = Mathf.Clamp(zoom + val * zoomSpeed, 0, 200);

@@ -89,18 +89,18 @@ public class ConveyorSegment : MonoBehaviour
             // The probe points sit one unit ahead of and behind the centre, so the closest
             // neighbour to each becomes next or previous; one neighbour can fill both slots if it
             // is nearest to both.
-            float tempDist = Vector3.Distance(transform.forward + transform.position, neighbours[i].transform.position);
-            float tempDist2 = Vector3.Distance(transform.forward * -1 + transform.position, neighbours[i].transform.position);
+            float nextDistance = Vector3.Distance(transform.forward + transform.position, neighbours[i].transform.position);
+            float previousDistance = Vector3.Distance(transform.forward * -1 + transform.position, neighbours[i].transform.position);
 
-            if (tempDist < smallestNextDistance)
+            if (nextDistance < smallestNextDistance)
             {
-                smallestNextDistance = tempDist;
+                smallestNextDistance = nextDistance;
                 nextSegment = neighbours[i];
             }
 
-            if (tempDist2 < smallestPreviousDistance)
+            if (previousDistance < smallestPreviousDistance)
             {
-                smallestPreviousDistance = tempDist2;
+                smallestPreviousDistance = previousDistance;
                 prevSegment = neighbours[i];
             }
         }
