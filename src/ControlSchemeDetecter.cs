@@ -53,7 +53,7 @@ public class ControlSchemeDetecter
     private void GotInput(InputActionEventData inputData)
     {
         // The first current input source for the action decides which scheme is active.
-        string activeMap = ((ControllerMap)(rewiredMainPlayer.GetCurrentInputSources(inputData.actionName)[0].controllerMap)).ToString();
+        string activeMap = rewiredMainPlayer.GetCurrentInputSources(inputData.actionName)[0].controllerMap.ToString();
         ControlScheme newControlScheme;
         ControllerTypes newControllerTypes;
 

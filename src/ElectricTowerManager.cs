@@ -200,7 +200,7 @@ public class ElectricTowerManager : Saveable_Entity {
 		// Spreads the series start indices evenly. For example, 6 connections with 2 at a time
 		// give an increment of 3, so starts are 0 and 3.
 		float increment = towerConnections.Count / (float)(maxNumberOfConnectionsAtATime);
-		for (int i = 0; i < (Mathf.RoundToInt(towerConnections.Count / (float)(increment))); i++)
+		for (int i = 0; i < (Mathf.RoundToInt(towerConnections.Count / increment)); i++)
 		{
 			if ((i * Mathf.RoundToInt(increment)) >= towerConnections.Count)
 				break;

@@ -96,7 +96,7 @@ public class FallingTimeBomb : MonoBehaviour
 
         // Each time the ceiling of the timer drops by one, a scale pulse starts. From 10.0 that
         // gives pulses at 10, 9, ... 1.
-        if ((int)Mathf.CeilToInt(timer) != count)
+        if (Mathf.CeilToInt(timer) != count)
         {
             count = Mathf.CeilToInt(timer);
             StartCoroutine(Flash());
@@ -106,7 +106,7 @@ public class FallingTimeBomb : MonoBehaviour
 
     void HeatUp()
     {
-        float colorPercentage = 1 - (float)(timer / countFrom);
+        float colorPercentage = 1 - timer / countFrom;
 
         material.color = Color.Lerp(originColor, heatupColor, colorPercentage);
     }

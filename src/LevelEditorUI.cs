@@ -924,13 +924,13 @@ public class LevelEditorUI : MonoBehaviour
         UnityEngine.Object[] objPrefabs = UnityEngine.Resources.LoadAll("StreamingAssets/" + lData.Theme, typeof(LevelEntity));
         foreach (LevelEntity obj in objPrefabs)
         {
-            entities.Add(obj as LevelEntity);
+            entities.Add(obj);
         }
         
         UnityEngine.Object[] objCommons = Resources.LoadAll("StreamingAssets/Common", typeof(LevelEntity));
         foreach (LevelEntity com in objCommons)
         {
-            commons.Add(com as LevelEntity);
+            commons.Add(com);
         }
 
         if (TanknarokDebug.IsLogLevelActive(TanknarokDebug.LogCategory.LEVEL_EDITOR))
@@ -947,7 +947,7 @@ public class LevelEditorUI : MonoBehaviour
         UnityEngine.Object[] objs = UnityEngine.Resources.LoadAll("StreamingAssets/" + keyword, typeof(LevelEntity));
         foreach (LevelEntity obj in objs)
         {
-            entities.Add(obj as LevelEntity);
+            entities.Add(obj);
         }
     }
 
@@ -956,7 +956,7 @@ public class LevelEditorUI : MonoBehaviour
         UnityEngine.Object[] objs = Resources.LoadAll("StreamingAssets/Common", typeof(LevelEntity));
         foreach (LevelEntity com in objs)
         {
-            commons.Add(com as LevelEntity);
+            commons.Add(com);
         }
     }
     

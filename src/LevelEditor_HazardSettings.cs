@@ -85,7 +85,7 @@ public class LevelEditor_HazardSettings : MonoBehaviour
         {
             // Reads every InputField under this object, which can include rows still awaiting
             // destruction; non-numeric text throws FormatException.
-            values.Add(System.Convert.ToDouble(field.text) as object);
+            values.Add(System.Convert.ToDouble(field.text));
         }
 
         ObjectInfo objectInfo = new ObjectInfo();

@@ -31,7 +31,7 @@ public class LevelEntity : MonoBehaviour
         if (Values.Count > 0) Values.Clear();
 
         Saveable_Entity saveableEntity = GetComponent<Saveable_Entity>();
-        if (saveableEntity == null) saveableEntity = (Saveable_Entity)GetComponentInChildren<Saveable_Entity>();
+        if (saveableEntity == null) saveableEntity = GetComponentInChildren<Saveable_Entity>();
 
         if (saveableEntity != null)
         {
@@ -105,7 +105,7 @@ public class LevelEntity : MonoBehaviour
     private void InitEntity(ObjectInfo info)
     {
         Saveable_Entity saveableEntity = GetComponent<Saveable_Entity>();
-        if (saveableEntity == null) saveableEntity = (Saveable_Entity)GetComponentInChildren<Saveable_Entity>();
+        if (saveableEntity == null) saveableEntity = GetComponentInChildren<Saveable_Entity>();
 
         if (saveableEntity != null)
         {

@@ -34,7 +34,7 @@ public class LobbyBehaviour : MonoBehaviour
     {
         // The uint cast makes this true only for states numbered 0, 1 and 2; a negative value
         // becomes large and fails.
-        if ((uint)(int)newBoltState <= 2u)
+        if ((uint)newBoltState <= 2u)
         {
             SetLobbyType(Theme.MAINLOBBY);
         }

@@ -401,7 +401,7 @@ public class NPCTank_Movement
         // slow down when approaching the end of the path
         float speed = reachedEndOfPath ? Mathf.Sqrt( distance / nextWaypointDistance ) : 1f;
 
-        MovementDirection = ((Vector3)path.vectorPath[currentWaypoint] - tankTransform.position).normalized * speed;
+        MovementDirection = (path.vectorPath[currentWaypoint] - tankTransform.position).normalized * speed;
 
     }
 

@@ -40,7 +40,7 @@ public class Network_BoltSessionStats : Bolt.GlobalEventListener
 
         foreach (var session in sessionList)
         {
-            var photonSession = (UdpKit.UdpSession)session.Value;
+            var photonSession = session.Value;
 
             currentPlayerCount += photonSession.ConnectionsCurrent;
             currentRoomCount++;

@@ -41,7 +41,7 @@ public class Network_SC_BioBlaster : Bolt.GlobalEventListener
         // Scale updates are sent unreliably because a later update supersedes an earlier one. The
         // destroy event is sent reliable and ordered.
         BioShotUpdateEvent evnt = BioShotUpdateEvent.Create(Bolt.GlobalTargets.AllClients, Bolt.ReliabilityModes.Unreliable);
-        evnt.ScaleMultiplier = (float)bioBlaster.CurrentStage;
+        evnt.ScaleMultiplier = bioBlaster.CurrentStage;
         evnt.ID = transform.position;
         evnt.Send();
     }

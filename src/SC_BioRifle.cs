@@ -731,7 +731,7 @@ public class SC_BioRifle : BaseShot
                 // points.
                 otherShot.DamageShot(hitPoints, otherShot.transform.position);
                 damageIsFromAoe = true;
-                DamageShot((int)otherShot.HitPoints, transform.position);
+                DamageShot(otherShot.HitPoints, transform.position);
                 return true;
             }
         }

@@ -169,11 +169,11 @@ public class SC_GigaVolt : BaseShot{
     IEnumerator FadeBeam(LineRenderer lr, float distance){
 
         float timer = 0f;
-        float duration = (float) fadeDuration;
+        float duration = fadeDuration;
 
         while(timer < duration){
 
-            float progress = (float) timer / duration;
+            float progress = timer / duration;
             lr.material.SetFloat("_BeamFade", fadeCurve.Variable.Evaluate(progress));
             timer += Time.deltaTime;
             yield return null;

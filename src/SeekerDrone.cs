@@ -176,9 +176,9 @@ public class SeekerDrone : EntityBehaviour<IFactoryDroneState>
 
                 // Alerts and particles fire only when the target changes, not on every frame the
                 // target is held.
-                if (target == null || target != (Transform)t) 
+                if (target == null || target != t) 
                 {
-                    target = (Transform)t;
+                    target = t;
                     FoundTarget();
                 }
 
@@ -200,7 +200,7 @@ public class SeekerDrone : EntityBehaviour<IFactoryDroneState>
                 }
                 transform.rotation = Quaternion.AngleAxis(-20 * rotation, rotationAxis);
 
-                rbody.MovePosition(movement.Move(rbody.position, (Transform)t, accelerationCurveValue));
+                rbody.MovePosition(movement.Move(rbody.position, t, accelerationCurveValue));
                 targetDirection = rbody.position;
             }
 

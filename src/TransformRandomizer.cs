@@ -58,6 +58,6 @@ public class TransformRandomizer : MonoBehaviour
         transformToEdit.localScale = new Vector3(width, height, width);
         // Integer Range excludes 360, giving whole degrees 0 to 359, added to the current
         // rotation.
-        transformToEdit.Rotate(new Vector3(0, (int)Random.Range(0, 360), 0f));
+        transformToEdit.Rotate(new Vector3(0, Random.Range(0, 360), 0f));
     }
 }

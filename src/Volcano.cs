@@ -124,7 +124,7 @@ public class Volcano : Saveable_Entity {
             return;
         }
         // Works on a copy of the seed asset, so incrementing it never changes the shared asset.
-        seed = Instantiate(seed) as IntVariable;
+        seed = Instantiate(seed);
 
         StartCoroutine(Delay());       
             

@@ -46,7 +46,7 @@ namespace Tanknarok.Analytics
 			OnMatchDataRegistered?.Invoke(matchData);
 			string eventName = "match_data";
 			IDictionary<string, object> eventValues = new Dictionary<string, object>();
-			eventValues.Add("match_duration", Math.Round((double) matchData.duration, 2));
+			eventValues.Add("match_duration", Math.Round(matchData.duration, 2));
 			eventValues.Add("player_kills", matchData.playerKills);
 			eventValues.Add("hazard_kills", matchData.hazardKills);
 			eventValues.Add("match_online", matchData.onlineMatch);

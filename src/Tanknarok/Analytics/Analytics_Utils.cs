@@ -49,7 +49,7 @@ namespace Tanknarok.Analytics
 			StringBuilder content = new StringBuilder();
 			content.Append("TOTAL MATCH STATS:\n");
 			content.AppendFormat("Online match: {0}\n", matchData.onlineMatch);
-			content.AppendFormat("Match duration: {0} sec\n", Math.Round((double) matchData.duration, 2));
+			content.AppendFormat("Match duration: {0} sec\n", Math.Round(matchData.duration, 2));
 			content.AppendFormat("Rounds played: {0}\n", matchData.roundsPlayed);
 			content.AppendFormat("Player kills: {0} \n", matchData.playerKills);
 			content.AppendFormat("Hazard kills: {0} \n", matchData.hazardKills);
@@ -69,7 +69,7 @@ namespace Tanknarok.Analytics
 			{
 				contentString.Append("-----------------------------------------------\n");
 				contentString.AppendFormat("Round {0} - {1}\n", count, roundData.levelName);
-				contentString.AppendFormat("Round duration: {0} sec\n", Math.Round((double) roundData.duration, 2));
+				contentString.AppendFormat("Round duration: {0} sec\n", Math.Round(roundData.duration, 2));
 				contentString.AppendFormat("Number of players: {0} \n", roundData.numberOfPlayers);
 				contentString.AppendFormat("Player kills: {0}\n", roundData.playerKills);
 				contentString.AppendFormat("Hazard kills: {0} \n", roundData.hazardKills);
