@@ -375,20 +375,15 @@ public class ColorMenu : MonoBehaviour {
                 // The return value is ignored; an unknown key leaves palette null.
                 GetPaletteFromKey(tank.ColorKey, out ColorPalette palette);
 
-                Texture mainTexture = palette.Texture;
-                tankMaterial.SetTexture(mainTex, mainTexture);
+                tankMaterial.SetTexture(mainTex, palette.Texture);
 
-                Color rColor = palette.RimColor;
-                tankMaterial.SetColor(rimColor, rColor);
+                tankMaterial.SetColor(rimColor, palette.RimColor);
 
-                Color sColor = palette.SilhouetteColor;
-                tankMaterial.SetColor(silhouetteColor, sColor);
+                tankMaterial.SetColor(silhouetteColor, palette.SilhouetteColor);
 
-                Color eColor = palette.EnergyColor;
-                tankMaterial.SetColor(energyColor, eColor);
+                tankMaterial.SetColor(energyColor, palette.EnergyColor);
 
-                Color tColor = palette.TextColor;
-                tankMaterial.SetColor(textColor, tColor);
+                tankMaterial.SetColor(textColor, palette.TextColor);
 
                 tank.UpdatePlayerMaterial(tankMaterial, palette);
 

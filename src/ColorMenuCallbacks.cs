@@ -99,9 +99,7 @@ public class ColorMenuCallbacks : GlobalEventListener
 
         usedMaterials[updatedIndex] = true;
 
-        key = ColorMenu.Instance.GetKeyFromIndex(updatedIndex);
-
-        return key;
+        return ColorMenu.Instance.GetKeyFromIndex(updatedIndex);
     }
 
     private int FindNextAvailable(int index, Direction dir)

@@ -910,9 +910,7 @@ public class GameManager : MonoBehaviour
 
     private bool LevelManagerResetCheck()
     {
-        bool shouldReset = !BoltNetwork.IsSinglePlayer && BoltNetwork.IsServer && Network_ConnectionManager.Connections.Count < 1;
-
-        return shouldReset;
+        return !BoltNetwork.IsSinglePlayer && BoltNetwork.IsServer && Network_ConnectionManager.Connections.Count < 1;
 
     }
 

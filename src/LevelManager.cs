@@ -448,8 +448,7 @@ public class LevelManager : MonoBehaviour
 
   public string GetLevelPath(string levelName)
   {
-    var path = "EditorLevels/" + activeTheme.Theme.ToString() + "/" + levelName;
-    return path;
+    return "EditorLevels/" + activeTheme.Theme.ToString() + "/" + levelName;
   }
 
   public void LoadLevelWithLevelPath(string levelPath)

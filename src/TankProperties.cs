@@ -37,16 +37,11 @@ public class TankProperties : MonoBehaviour
         // texture read below fails on null.
         ColorMenu.Instance.GetPaletteFromKey(colorKey, out colorPalette);
 
-        Texture teamTexture = colorPalette.Texture;
-        mat.SetTexture(mainTex, teamTexture);
-        Color rimColorValue = colorPalette.RimColor;
-        mat.SetColor(rimColor, rimColorValue);
-        Color silhouetteColorValue = colorPalette.SilhouetteColor;
-        mat.SetColor(silhouetteColor, silhouetteColorValue);
-        Color energyColorValue = colorPalette.EnergyColor;
-        mat.SetColor(energyColor, energyColorValue);
-        Color textColorValue = colorPalette.TextColor;
-        mat.SetColor(textColor, textColorValue);
+        mat.SetTexture(mainTex, colorPalette.Texture);
+        mat.SetColor(rimColor, colorPalette.RimColor);
+        mat.SetColor(silhouetteColor, colorPalette.SilhouetteColor);
+        mat.SetColor(energyColor, colorPalette.EnergyColor);
+        mat.SetColor(textColor, colorPalette.TextColor);
 
         properties.PlayerMaterial = mat;
         properties.Tank = tank;

@@ -29,8 +29,7 @@ namespace UnityEngine
         {
             get
             {
-                Vector3 p = onUnitSphere;
-                return p * (float)Math.Pow(random.NextDouble(), 1.0 / 3.0);
+                return onUnitSphere * (float)Math.Pow(random.NextDouble(), 1.0 / 3.0);
             }
         }
 
