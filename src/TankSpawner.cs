@@ -88,7 +88,7 @@ public class TankSpawner : Bolt.GlobalEventListener
     /// </summary>
     static private bool CheckIfTankListFull()
     {
-        if (tanksDict.Count >= 4)
+        if (tanksDict.Count >= maxPlayerCount)
         {
             if (TanknarokDebug.IsLogLevelActive(TanknarokDebug.LogCategory.TANKSPAWNER))
             {
