@@ -161,13 +161,7 @@ public class ObjectPool : RuntimeSet<GameObject>
         else
         {
             GameObject g = GameObject.Instantiate(prefab, list[0].transform.parent);
-            try
-            {
-                g.GetComponent<BaseShot>().OnShotExplode += PoolObjectExploded;
-            }
-            catch (NullReferenceException)
-            {
-            }
+            ListenToExplosion(g);
             Add(g);
             return g;
         }
@@ -203,19 +197,28 @@ public class ObjectPool : RuntimeSet<GameObject>
             // current state.
             GameObject g = GameObject.Instantiate(list[0]);
             g.transform.parent = list[0].transform.parent;
-            try
-            {
-                g.GetComponent<BaseShot>().OnShotExplode += PoolObjectExploded;
-            }
-            catch (NullReferenceException)
-            {
-            }
+            ListenToExplosion(g);
             Add(g);
             // After the loop, i equals the old count, so this makes the new item's ID match its
             // position.
             i++;
             ID = displayName + (i).ToString();
             return g;
+        }
+    }
+
+    /// <summary>
+    /// A copy made when the pool grows raises the pool's explode event like the ones made at
+    /// start; one without a BaseShot raises none.
+    /// </summary>
+    private void ListenToExplosion(GameObject item)
+    {
+        try
+        {
+            item.GetComponent<BaseShot>().OnShotExplode += PoolObjectExploded;
+        }
+        catch (NullReferenceException)
+        {
         }
     }
 }
