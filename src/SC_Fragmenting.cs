@@ -67,6 +67,8 @@ public class SC_Fragmenting : BaseShot{
 
         RuntimeManager.PlayOneShot(splitSnd, transform.position);
 
+        // Each fragment's lifetime varies around the prefab's, not around what the last burst left.
+        float baseDuration = fragments.Prefab.GetComponent<BaseShot>().MaxDuration;
         for(int i=0; i<numOfFragments; i++){
 
             shot = fragments.GetAvailable().GetComponent<BaseShot>();
@@ -91,7 +93,7 @@ public class SC_Fragmenting : BaseShot{
             
             //making use of fixed random - sorry about it
             randomDuration = Random.Range(-durationVariation, durationVariation);
-            randomDuration += fragments.Prefab.GetComponent<BaseShot>().MaxDuration;
+            randomDuration += baseDuration;
             shot.MaxDuration = randomDuration;
             
 
