@@ -120,11 +120,11 @@ public class TargetingStrategy_SpecificTarget : AITargetingStrategy
 			int targetPlayerIndex = Random.Range(0, tanks.Variable.Count);
 			// Redraws while the index is already in prevTargets or its tank is inactive; after the cap
 			// a repeated index is accepted if its tank is active.
-			while (prevTargets.Contains(targetPlayerIndex) || !tanks.GetTank((Players)targetPlayerIndex).Tank.gameObject.activeInHierarchy)
+			while (prevTargets.Contains(targetPlayerIndex) || !IsTankActive(targetPlayerIndex))
 			{
 				targetPlayerIndex = Random.Range(0, tanks.Variable.Count);
 				timeOutCounter++;
-				if (timeOutCounter >= timeOutDuration && tanks.GetTank((Players)targetPlayerIndex).Tank.gameObject.activeInHierarchy)
+				if (timeOutCounter >= timeOutDuration && IsTankActive(targetPlayerIndex))
 				{
 					break;
 				}
@@ -148,12 +148,17 @@ public class TargetingStrategy_SpecificTarget : AITargetingStrategy
 		bool isActive = false;
 		for (int i = 0; i < tanks.Variable.Count; i++)
 		{
-			if (tanks.GetTank((Players)i).Tank.gameObject.activeInHierarchy)
+			if (IsTankActive(i))
 			{
 				isActive = true;
 			}
 		}
 		return isActive;
+	}
+
+	private bool IsTankActive(int index)
+	{
+		return tanks.GetTank((Players)index).Tank.gameObject.activeInHierarchy;
 	}
 
 	public override void Visual(Transform transform)
