@@ -8,8 +8,8 @@ using UnityEngine;
 /// </summary>
 public class ColorMenu : MonoBehaviour {
     /// <summary>
-    /// Static and filled by every Initialize; palettes are added, never cleared, so a second
-    /// ColorMenu would add duplicates to the list and make the dictionary throw on existing keys.
+    /// Static and refilled by every Initialize, so a second ColorMenu, as after a scene reload,
+    /// starts from the loaded palettes alone.
     /// </summary>
     public static List<ColorPalette> colorPalettes = new List<ColorPalette>();
     private static Dictionary<string, ColorPalette> colorPaletteDictionary = new Dictionary<string, ColorPalette>();
@@ -273,6 +273,8 @@ public class ColorMenu : MonoBehaviour {
     private void GetPalettes() {
         // Load order is not relied on; the list is sorted afterwards so indices are stable for the
         // usedMaterials flags.
+        colorPalettes.Clear();
+        colorPaletteDictionary.Clear();
         foreach (ColorPalette palette in Resources.LoadAll<ColorPalette>(AssetPathsUtil.colorPallettes)) {
             colorPalettes.Add(palette);
             colorPaletteDictionary.Add(palette.Key, palette);

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Rewired;
 using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -236,6 +237,12 @@ public class CameraFXTests : GameTest
         Tap(0, RewiredInputStrings.lobbyChangeColorLeft);
         Assert.Equal("green", first.ColorKey);
         Assert.False(Tank(Players.PLAYER2).Find("Color Change Particle").GetComponent<ParticleSystem>().isPlaying);
+
+        // A reloaded lobby's colour menu starts from the six palettes, each free.
+        SceneManager.LoadScene("Lobby Intro");
+        EngineLoop.RunFrames(10);
+        Assert.Equal(6, ColorMenu.colorPalettes.Count);
+        Assert.True(ColorMenu.Instance.ColorAvailable("red"));
     }
 
     [Fact]
