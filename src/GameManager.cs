@@ -405,6 +405,7 @@ public class GameManager : MonoBehaviour
         }
 
         hasBeenCreated = false;
+        inputManager.Release();
         DeInitialize();
     }
 

@@ -33,12 +33,17 @@ public class InputManager
     public InputManager()
     {
         stateListener.Initialize();
-        // A finalizer runs only when the collector reclaims this object, so the handler can stay
-        // subscribed long after the manager is no longer used.
+        // The static event holds this manager, so its finalizer never runs while subscribed;
+        // Release removes the handler when the GameManager that made it is destroyed.
         ReInput.ControllerDisconnectedEvent += ControllerDisconnected;
     }
 
     ~InputManager()
+    {
+        ReInput.ControllerDisconnectedEvent -= ControllerDisconnected;
+    }
+
+    public void Release()
     {
         ReInput.ControllerDisconnectedEvent -= ControllerDisconnected;
     }

@@ -455,6 +455,13 @@ public class LoopTests : LoopTest
         InitBolt.OnRichPresenceDenied();
         Assert.True(box.activeSelf);
         Assert.Equal("network_error_friendjoin", Get<LocalizedText>(errorBox, "titleText").textKey);
+
+        // A reloaded lobby has no tanks, so a pad that drops there raises no error box.
+        ReInput.controllers.Plug(ReInput.players.GetPlayer(0), "XboxOne");
+        SceneManager.LoadScene("Lobby Intro");
+        EngineLoop.RunFrames(10);
+        ReInput.controllers.Unplug(ReInput.players.GetPlayer(0));
+        Assert.False(Get<GameObject>(Find<ErrorBoxUI>(), "box").activeSelf);
     }
 
     [Fact]
