@@ -121,7 +121,10 @@ namespace Tanknarok.Network
 				BoltNetwork.Destroy(controlledMissile.gameObject);
 			}
 			// Clearing the reference makes GetControlledMissile fetch the component again and
-			// subscribe its callbacks again.
+			// subscribe its callbacks again, so the old subscriptions go first.
+			controlledMissile.OnClientMissileDestroy -= TriggerDestroyClientControlledMissileEvent;
+			controlledMissile.OnMissileDestroy -= TriggerDestroyControlledMissileEvent;
+			controlledMissile.OnDeactivate -= TriggerDeativateControlledMissileEvent;
 			controlledMissile = null;
 		}
 
