@@ -81,7 +81,7 @@ public class BoltEntityLoadingCallbacks : GlobalEventListener
                     {
                         spawnedObjects[i].GetComponent<LevelEntity>().Load(objectInfos[indexList[i]], spawnedObjects[i].name);
                     }
-                    catch (NullReferenceException e)
+                    catch (Exception e) when (e is NullReferenceException || e is ArgumentOutOfRangeException)
                     {
                         if (TanknarokDebug.IsLogLevelActive(TanknarokDebug.LogCategory.BOLT))
                         {
