@@ -127,6 +127,7 @@ public class Network_Matchmaking : GlobalEventListener
                     // Cancel search if not attempting to connect
                     searchingForSession = false;
                     timer = 0f;
+                    retries = 0;
                     FirstAttempt = false;
                     // Callback
                     OnJoinViaIDFailed?.Invoke();
@@ -144,6 +145,7 @@ public class Network_Matchmaking : GlobalEventListener
                 // Cancel search if not attempting to connect
                 searchingForSession = false;
                 timer = 0f;
+                retries = 0;
 
                 if (joinMethod == JoinMethod.ID) {
                     FirstAttempt = false;
@@ -363,8 +365,9 @@ public class Network_Matchmaking : GlobalEventListener
             if (TanknarokDebug.IsLogLevelActive(TanknarokDebug.LogCategory.MATCHMAKING)) {
                 Debug.Log("Trying to join via match name (rich pressence/host migration)");
             }
-            // Match-name joins simply re-issue the join on each list update.
-            JoinSessionViaMatchName(lastSavedJoinID, lastSavedConnectionInfo);
+            // Match-name joins simply re-issue the join on each list update, keeping the search's
+            // timer running.
+            BoltMatchmaking.JoinSession(lastSavedJoinID, lastSavedConnectionInfo);
         }
     }
 
