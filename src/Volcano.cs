@@ -265,8 +265,9 @@ public class Volcano : Saveable_Entity {
 
             if(timeValue <= 0)
             {
-                // Only the server changes the state; clients receive it through the synchronizer.
-                if (BoltNetwork.IsServer)
+                // Only the server or an offline game changes the state; clients receive it through
+                // the synchronizer.
+                if (!BoltNetwork.IsClient)
                 {
                     volcanoState = VolcanoState.IDLE;
                 }
@@ -278,7 +279,7 @@ public class Volcano : Saveable_Entity {
                     
                     PlaySound(anticipationSnd);
 
-                    if (BoltNetwork.IsServer)
+                    if (!BoltNetwork.IsClient)
                     {
                         volcanoState = VolcanoState.ANTICIPATING;
                     }
@@ -297,7 +298,7 @@ public class Volcano : Saveable_Entity {
         float afterSpitScaleValue = vulcanoAfterSpitAnimCurve.Variable.Evaluate(afterSpitTimeValue);
         if (afterSpitTimeValue == 1 && volcanoBehaviour == VolcanoBehaviour.Looping)
         {
-            if (BoltNetwork.IsServer)
+            if (!BoltNetwork.IsClient)
             {
                 volcanoState = VolcanoState.IDLE;
             }
