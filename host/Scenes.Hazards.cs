@@ -116,13 +116,13 @@ public static partial class Scenes
         Add<Rigidbody>(stone);
         Add<VolcanoStone>(stone, "targetMarker", Part<Transform>(stone, "Target Marker").gameObject, "trail", Part<ParticleSystem>(stone, "Trail"),
             "stoneExplosionPrefab", Effect("Stone Explosion").gameObject, "collisionMask", hazardMask);
-        Asset<AnimationCurveVariable>("ScriptableObjects/Curves/VolcanoAfterSpit", "variable", new AnimationCurve(new Keyframe(0, 0.5f), new Keyframe(1, 1)));
+        AnimationCurveVariable afterSpit = Asset<AnimationCurveVariable>("ScriptableObjects/Curves/VolcanoAfterSpit", "variable", new AnimationCurve(new Keyframe(0, 0.5f), new Keyframe(1, 1)));
         GameObject volcano = Hazard("Volcano");
         Add<BoltEntity>(volcano);
         Add<BoltSyncronizeTimer>(volcano);
         Add<Volcano>(volcano, "seed", entitySeed, "spawnpoint", Part<Transform>(volcano, "Spawnpoint"), "vulcanoStonePrefab", stone.GetComponent<VolcanoStone>(),
             "spitParticles", new[] { Part<ParticleSystem>(volcano, "Spit"), Part<ParticleSystem>(volcano, "Smoke") }, "vulcanoAnticipationAnimCurve", Asset<AnimationCurveVariable>(null, "variable", new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 1.3f))),
-            "motorShake", Part<MotorShake>(volcano, "Visual"), "volcanoSpitAnimPath", "ScriptableObjects/Curves/VolcanoAfterSpit");
+            "vulcanoAfterSpitAnimCurve", afterSpit, "motorShake", Part<MotorShake>(volcano, "Visual"), "volcanoSpitAnimPath", "ScriptableObjects/Curves/VolcanoAfterSpit");
 
         GameObject missile = EngineLoop.CreatePrefab("Death Box Missile");
         missile.layer = 10;
