@@ -186,7 +186,7 @@ public class NetworkTests : GameTest
         Assert.True(Active(Find<Animator>("Retry ID Popup")));
         Assert.True(entry.activeSelf);
 
-        // A search that times out after empty lists leaves the next search all its retries.
+        // A search that times out after an empty list leaves the next search all its retries.
         Type(KeyCode.Alpha0, KeyCode.Alpha1, KeyCode.Alpha2, KeyCode.Alpha3, KeyCode.Alpha4, KeyCode.Alpha5, KeyCode.Return);
         EngineLoop.RunFrames(5);
         matchmaking.SessionListUpdated(new Map<Guid, UdpSession>());
