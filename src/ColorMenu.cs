@@ -50,11 +50,10 @@ public class ColorMenu : MonoBehaviour {
     private ColorPalette tempColorPalette;
 
     /// <summary>
-    /// The key must resolve to a palette in the list; otherwise the index is -1 and indexing
-    /// usedMaterials throws.
+    /// A key that resolves to no palette in the list is not available.
     /// </summary>
     public bool ColorAvailable(string colorKey) {
-        GetPaletteFromKey(colorKey, out tempColorPalette);
+        if (!GetPaletteFromKey(colorKey, out tempColorPalette)) return false;
 
         int index = GetIndexOfPalette(tempColorPalette);
 

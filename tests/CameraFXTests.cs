@@ -205,6 +205,8 @@ public class CameraFXTests : GameTest
     [Fact]
     public void LobbyColourButtonsStepToTheNextFreeColourAndRecolourTheTank()
     {
+        // A stored colour that names no palette: player one gets the default.
+        PlayerPrefs_TankSettings.StoreTankColor("teal");
         Join(0);
         TankPropertiesContent first = Scenes.TankList.GetTank(Players.PLAYER1);
         Assert.Equal("red", first.ColorKey);
@@ -243,6 +245,7 @@ public class CameraFXTests : GameTest
         EngineLoop.RunFrames(10);
         Assert.Equal(6, ColorMenu.colorPalettes.Count);
         Assert.True(ColorMenu.Instance.ColorAvailable("red"));
+        Assert.False(ColorMenu.Instance.ColorAvailable("teal"));
     }
 
     [Fact]
