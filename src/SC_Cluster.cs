@@ -110,6 +110,10 @@ public class SC_Cluster : BaseShot{
 
     void InitTargetMarker(){
 
+        if (targetMarker == null){
+            return;
+        }
+
         CalculateTrajectory(out hitPosition);
         targetMarker.transform.position = (hitPosition + vector_up*0.1f);
         if (!targetMarker.gameObject.activeInHierarchy){
