@@ -67,14 +67,15 @@ public class SpinningFlamethrower : Saveable_Entity
 
             // Range is truncated to an int, so 25.9 becomes 25.
             instance.Range = (int)range;
-            instance.Active = true;
+            // A dependent trap's flames start only if Activate came during the delay.
+            instance.Active = indepentent || !paused;
 
             flamethrowers.Add(instance);
         }
 
-        // Networked flamethrowers always start active and spinning, whatever indepentent is set
-        // to.
-        paused = false;
+        // An independent trap starts spinning here; a dependent one keeps the state that Activate
+        // or Deactivate left it in.
+        if (indepentent) paused = false;
     }
 
     /// <summary>
