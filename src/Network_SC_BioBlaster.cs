@@ -7,8 +7,9 @@ public class Network_SC_BioBlaster : Bolt.GlobalEventListener
 
     public override void OnEvent(BioShotUpdateEvent evnt)
     {
-        // The shot is matched by its exact position vector. Events for any other shot are ignored.
-        if (evnt.ID != transform.position)
+        // The shot is matched by its position: the sender's shot lies within this one. Events for
+        // any other shot are ignored.
+        if (Vector3.Distance(evnt.ID, transform.position) > GetComponent<SphereCollider>().radius)
             return;
 
         if (evnt.ScaleMultiplier != bioBlaster.CurrentStage)
@@ -17,7 +18,7 @@ public class Network_SC_BioBlaster : Bolt.GlobalEventListener
 
     public override void OnEvent(BioShotDestroyedEvent evnt)
     {
-        if (evnt.ID != transform.position)
+        if (Vector3.Distance(evnt.ID, transform.position) > GetComponent<SphereCollider>().radius)
             return;
 
         bioBlaster.ExternalDestroyShot();
