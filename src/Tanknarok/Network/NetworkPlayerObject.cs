@@ -55,8 +55,8 @@ namespace Tanknarok.Network
                     if (availableSlot == 0)
                     {
                         settingsToken.colorKey = PlayerPrefs_TankSettings.GetStoredTankColor();
-                        // A stored key that names no palette gets the default colour too.
-                        if (settingsToken.colorKey == ColorMenu.undefinedColorKey || !ColorMenu.Instance.GetPaletteFromKey(settingsToken.colorKey, out _))
+                        // No stored key, or one that names no palette, gets the default colour.
+                        if (!ColorMenu.Instance.GetPaletteFromKey(settingsToken.colorKey, out _))
                         {
                             settingsToken.colorKey = ColorMenu.Instance.GetDefaultColorKey(availableSlot);
                         }
